@@ -1,0 +1,7 @@
+namespace Telvonex.OptimizerCommon {
+    public enum NotificationSetting {
+        NotSet,
+        Enable,
+        Disable
+    }
+}

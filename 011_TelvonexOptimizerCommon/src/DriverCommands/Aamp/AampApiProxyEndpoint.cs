@@ -1,0 +1,13 @@
+namespace Telvonex.OptimizerCommon.DriverCommands.Aamp
+{
+    /// <summary>
+    /// The proxied endpoints that driver commands can reach.
+    /// </summary>
+    public enum AampApiProxyEndpoint
+    {
+        GetServerInfo,
+        GetTargets,
+        GetClips,
+        GetVisualProfiles
+    }
+}

@@ -1,0 +1,46 @@
+using Telvonex.OptimizerCommon.Persistence.Stores.AudioProConfig;
+using Telvonex.OptimizerCommon.Properties;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using VideoOS.Platform;
+
+namespace Telvonex.OptimizerCommon.Services.SpeakerManager
+{
+    /// <summary>
+    /// Adapts an <see cref="AudioProZone"/> to the unified <see cref="IAudioTarget"/> interface.
+    /// </summary>
+    internal class ProAudioTarget : IAudioTarget
+    {
+        [Localizable(false)]
+        private const string DeviceZoneIdPrefix = "dev";
+
+        private readonly AudioProZone proZone;
+
+        public ProAudioTarget(AudioProZone proZone, List<FQID> speakers, List<FQID> cameras)
+        {
+            this.proZone = proZone ?? throw new ArgumentNullException(nameof(proZone));
+            Speakers = speakers ?? new List<FQID>();
+            Cameras = cameras ?? new List<FQID>();
+        }
+
+        public string Id => proZone.Id;
+
+        public string Name => proZone.Name;
+
+        public List<FQID> Speakers { get; }
+
+        public List<FQID> Cameras { get; }
+
+        public bool ShowInSidePanel => true;
+
+        public bool IsAccessible => true;
+
+        /// <summary>
+        /// Zones whose ids start with this prefix are treated as standalone devices.
+        /// </summary>
+        public bool IsStandalone => proZone.Id.StartsWith(DeviceZoneIdPrefix);
+
+        internal AudioProZone UnderlyingProZone => proZone;
+    }
+}

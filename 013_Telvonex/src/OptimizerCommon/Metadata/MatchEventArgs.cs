@@ -1,0 +1,31 @@
+namespace Telvonex.OptimizerCommon.Metadata
+{
+    using System;
+    using System.Collections.Generic;
+    using VideoOS.Platform;
+
+    /// <summary>
+    /// Carries one metadata event that matched a rule; all values are fixed at construction and are
+    /// not checked for null, so handlers must not assume any are set.
+    /// </summary>
+    internal class MatchEventArgs : EventArgs
+    {
+        public MatchEventArgs(DateTime timestamp, Item metadataItem, List<SimpleItem> simpleItems, EventRule matchedRule, object cookie)
+        {
+            this.Timestamp = timestamp;
+            this.MetadataItem = metadataItem;
+            this.SimpleItems = simpleItems;
+            this.MatchedRule = matchedRule;
+            this.Cookie = cookie;
+        }
+
+        public DateTime Timestamp { get; private set; }
+        public Item MetadataItem { get; private set; }
+        public List<SimpleItem> SimpleItems { get; private set; }
+        public EventRule MatchedRule { get; private set; }
+        /// <summary>
+        /// Passed through as given; this class never reads or interprets it.
+        /// </summary>
+        public object Cookie { get; private set; }
+    }
+}

@@ -1,0 +1,50 @@
+using Telvonex.TelvonexDoorStation.OptimizerCommon.Util;
+using Telvonex.OptimizerCommon.Metadata;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using VideoOS.Platform;
+using VideoOS.Platform.Search;
+using VideoOS.Platform.Search.Results;
+
+namespace Telvonex.SearchAgents
+{
+    public class AcapSearchResultData : SearchResultData
+    {
+        private List<SimpleItem> simpleItems;
+        private List<MetadataAcap> acapList;
+
+        public AcapSearchResultData(System.Guid id, List<SimpleItem> simpleItems, List<MetadataAcap> acapList) : base(id) 
+        {
+            this.simpleItems = simpleItems;
+            this.acapList = acapList;
+        } 
+
+        protected override Task<ICollection<ResultProperty>> GetPropertiesAsync(CancellationToken token)
+        {
+            Collection<ResultProperty> resultProperties = new Collection<ResultProperty>();
+
+            // Items whose name matches no filter definition in any app are skipped, so results
+            // show only known properties.
+            foreach (var item in simpleItems)
+            {
+                // When several apps define the same metadata key, the first definition in list
+                // order wins and sets the label and converter.
+                var knownProperty = acapList
+                                    .SelectMany(a => a.FilterDefinitions)
+                                    .FirstOrDefault(f => f.MetadataKey == item.Name);
+
+                if (knownProperty != null)
+                {
+                    // The label is the filter type's description attribute, falling back to its
+                    // enum name, and the value passes through the definition's converter.
+                    resultProperties.Add(new ResultProperty(EnumHelper.GetDescription(knownProperty.FilterType), knownProperty.GetValue(item.Value)));
+                }
+            }
+            return Task.FromResult((ICollection<ResultProperty>)resultProperties);
+        }
+
+    }
+}

@@ -1,0 +1,52 @@
+using System.ComponentModel;
+
+namespace Telvonex.SearchAgents
+{
+    /// <summary>
+    /// The names are used as keys in per-source filter values, so renaming a member changes which
+    /// value is looked up.
+    /// </summary>
+    public enum DataSourceType
+    {
+        Alpv,
+        Lpr,
+        Cammra,
+        Vaxtor,
+        VaxtorContainer,
+    }
+
+    /// <summary>
+    /// Description attributes give the display text for each filter.
+    /// </summary>
+    public enum SearchFilterType
+    {
+        [Description("License plate")]
+        LicencePlate,
+        [Description("Country")]
+        Country,
+        [Description("Vehicle color")]
+        Color,
+        [Description("Vehicle brand")]
+        Brand,
+        [Description("Vehicle model")]
+        Model,
+        [Description("Direction")]
+        Direction,
+        [Description("Vehicle type")]
+        VehicleType,
+        [Description("Container code")]
+        ContainerCode,
+        [Description("Owner")]
+        Owner,
+        [Description("Owner code")]
+        OwnerCode,
+        [Description("Size")]
+        Size,
+        [Description("Size code")]
+        SizeCode,
+        [Description("City or country")]
+        CityCountry,
+        [Description("Validation")]
+        Validation
+    }
+}

@@ -1,0 +1,14 @@
+using Telvonex.OptimizerCommon.Api.CGI;
+using Newtonsoft.Json;
+
+namespace CustomTransform.TransformTable
+{
+    /// <summary>
+    /// Reply to listTables; Data holds the table list.
+    /// </summary>
+    public class ListTableResponse : Response
+    {
+        [JsonProperty("data")]
+        public ListTableData Data { get; set; }
+    }
+}

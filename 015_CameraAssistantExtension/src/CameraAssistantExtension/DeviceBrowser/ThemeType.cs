@@ -1,0 +1,10 @@
+namespace CameraAssistantExtension.DeviceBrowser
+{
+    /// <summary>
+    /// Colour theme for the device browser.
+    /// </summary>
+    public enum ThemeType
+    {
+        Light, Dark
+    }
+}

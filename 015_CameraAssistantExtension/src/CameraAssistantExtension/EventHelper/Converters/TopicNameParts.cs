@@ -1,0 +1,10 @@
+namespace CameraAssistantExtension.EventHelper.Converters
+{
+    /// <summary>
+    /// Parts of an event topic name.
+    /// </summary>
+    enum TopicNameParts
+    {
+        Namespace, EventName
+    }
+}

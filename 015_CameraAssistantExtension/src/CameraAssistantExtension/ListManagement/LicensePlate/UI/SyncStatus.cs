@@ -1,0 +1,10 @@
+namespace CameraAssistantExtension.ListManagement.LicensePlate.UI
+{
+    /// <summary>
+    /// Synchronization state of a licence plate list.
+    /// </summary>
+    enum SyncStatus
+    {
+        Synchronizing, Synchronized, Error, FatalError, WaitingForSync
+    }
+}

@@ -1,0 +1,12 @@
+namespace CameraAssistantExtension.OperatorControls.Services
+{
+    /// <summary>
+    /// Feature state; Undetermined when the state is unknown.
+    /// </summary>
+    internal enum OscFeatureStatus
+    {
+        Enabled,
+        Undetermined,
+        Disabled
+    }
+}

@@ -1,0 +1,15 @@
+namespace CameraAssistantExtension.PasswordManagement
+{
+    /// <summary>
+    /// Where a password reset failed, if it did.
+    /// </summary>
+    internal enum ErrorType
+    {
+        NoError,
+        ErrorNullDriver,
+        ErrorConnection,
+        ErrorAccountDevice,
+        ErrorAccountMilestone,
+        ErrorCanceled,
+    }
+}

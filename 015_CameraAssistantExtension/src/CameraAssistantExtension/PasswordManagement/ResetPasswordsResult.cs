@@ -1,0 +1,12 @@
+namespace CameraAssistantExtension.PasswordManagement
+{
+    /// <summary>
+    /// Final outcome of a password reset run.
+    /// </summary>
+    internal enum ResetPasswordsResult
+    {
+        Done,
+        Canceled,
+        Error
+    }
+}

@@ -1,0 +1,12 @@
+namespace CameraAssistantExtension.SecureEntry.Common
+{
+    /// <summary>
+    /// Kind of access control error.
+    /// </summary>
+    internal enum SecureEntryErrorTypes
+    {
+        Unknown,
+        Browser,
+        Disconnected
+    }
+}

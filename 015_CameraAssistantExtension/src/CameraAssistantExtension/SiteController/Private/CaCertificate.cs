@@ -1,0 +1,10 @@
+namespace CameraAssistantExtension.SiteController.Private
+{
+    /// <summary>
+    /// Holds the PEM text of a CA certificate.
+    /// </summary>
+    class CaCertificate
+    {
+        public string Pem { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using VideoOS.ConfigurationAPI;
+
+namespace CameraAssistantExtension.SiteDesigner.Services.Private
+{
+    /// <summary>
+    /// Adds and removes rules in a rules folder.
+    /// </summary>
+    internal interface IRulesConfigurationService
+    {
+        void AddRule(ConfigurationItem rulesFolder, string name, string description);
+        void RemoveRule(ConfigurationItem rulesFolder, string ruleId);
+    }
+}

@@ -1,0 +1,11 @@
+namespace CameraAssistantExtension.SiteDesigner.Services.Private
+{
+    /// <summary>
+    /// Kinds of rule action: start or stop.
+    /// </summary>
+    internal enum RuleActionTypes
+    {
+        Start,
+        Stop
+    }
+}

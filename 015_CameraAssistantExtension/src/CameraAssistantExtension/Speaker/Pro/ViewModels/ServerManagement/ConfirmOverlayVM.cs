@@ -1,0 +1,55 @@
+using System;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using Telvonex.OptimizerCommon.Administration;
+using CameraAssistantExtension.Properties;
+using CameraAssistantExtension.Speaker.Common.Helpers;
+using CameraAssistantExtension.Speaker.Pro.Models;
+using CameraAssistantExtension.Speaker.Pro.Services.ServerManagement;
+using CommunityToolkit.Mvvm.Input;
+
+namespace CameraAssistantExtension.Speaker.Pro.ViewModels.ServerManagement
+{
+    internal class ConfirmOverlayVM : OverlayVM
+    {
+        private string message;
+        private AampServerModel site;
+
+        private readonly IAampServerManagementService aampServerManagementService = new AampServerManagementService();
+
+        public ConfirmOverlayVM()
+        {
+        }
+
+        public string Message
+        {
+            get => message;
+            set => SetProperty(ref message, value);
+        }
+
+        /// <summary>
+        /// A new command on each read. DeleteServer runs off the UI thread; if it throws, the
+        /// overlay keeps loading and Success is not raised.
+        /// </summary>
+        public ICommand ConfirmCommand => new AsyncRelayCommand(async () =>
+        {
+            Tracker.Instance.TrackEvent("Audio Manager Pro Server Delete");
+
+            IsLoading = true;
+            await Task.Run(() => aampServerManagementService.DeleteServer(site.Id));
+
+            IsLoading = false;
+            Show = false;
+
+            OnSuccess(EventArgs.Empty);
+        });
+
+        /// <summary>
+        /// Must be called before confirming; site is null until then.
+        /// </summary>
+        public void InitForm(AampServerModel site)
+        {
+            this.site = site;
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using System.Drawing;
+using System.Drawing.Text;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+
+namespace CameraAssistantExtension.SystemOverview
+{
+    /// <summary>
+    /// Extension for setting a font supplied as raw bytes, kept in one collection shared by all
+    /// labels.
+    /// </summary>
+    public static class LabelExtension
+    {
+        private static readonly PrivateFontCollection PrivateFontCollection = new PrivateFontCollection();
+
+        /// <summary>
+        /// Each call adds the font again; the label always gets the first family in the collection,
+        /// not necessarily the one just passed.
+        /// </summary>
+        public static void SetCustomizedFont(
+            this Label label,
+            byte[] fontFromResources,
+            FontStyle style = FontStyle.Regular)
+        {
+            var dataLength = fontFromResources.Length;
+            var fontData = fontFromResources;
+            // The unmanaged copy is not freed here, so it stays alive for the collection to read.
+            var pointer = Marshal.AllocCoTaskMem(dataLength);
+            Marshal.Copy(fontData, 0, pointer, dataLength);
+            PrivateFontCollection.AddMemoryFont(pointer, dataLength);
+
+            label.Font = new Font(
+                PrivateFontCollection.Families[0],
+                label.Font.Size,
+                style);
+        }
+    }
+}

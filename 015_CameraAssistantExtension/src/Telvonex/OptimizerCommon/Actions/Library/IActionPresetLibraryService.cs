@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+
+namespace Telvonex.OptimizerCommon.Actions.Library
+{
+    /// <summary>
+    /// Stores and retrieves action presets. GetLatestSaveDate reports when presets were last saved.
+    /// </summary>
+    internal interface IActionPresetLibraryService
+    {
+        IList<ActionPreset> GetActionPresets();
+        void SaveActionPreset(ActionPreset preset);
+        void DeleteActionPreset(ActionPreset preset);
+        DateTime GetLatestSaveDate();
+    }
+}

@@ -1,0 +1,13 @@
+namespace Telvonex.OptimizerCommon.Persistence
+{
+    using System;
+
+    [Serializable]
+    internal class MilestoneItemStoreServiceException : Exception
+    {
+        public MilestoneItemStoreServiceException(string message, Exception innerException = null)
+            : base(message, innerException)
+        {
+        }
+    }
+}
