@@ -6,6 +6,7 @@ namespace Telvonex.EventServer.UpgradeTasks
 	using System.Linq;
 	using System.Threading;
 	using System.Windows.Forms;
+	using Telvonex.OptimizerCommon.Util.Service;
 
 	internal static class Program
 	{

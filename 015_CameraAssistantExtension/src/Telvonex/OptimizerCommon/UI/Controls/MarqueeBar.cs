@@ -13,7 +13,7 @@ namespace Telvonex.OptimizerCommon.UI.Controls
 	/// <summary>
 	/// An indeterminate progress bar with synchronizable start and stop methods
 	/// </summary>
-	internal class MarqueeBar : Control
+	public class MarqueeBar : Control
 	{
 		/// <summary>
 		/// Reference timer

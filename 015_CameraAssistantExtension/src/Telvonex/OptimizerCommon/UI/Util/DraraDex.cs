@@ -6,7 +6,7 @@ namespace Telvonex.OptimizerCommon.UI.Util
     /// Shared palette for the common UI controls, as opaque RGB values. The progress ring falls
     /// back to Green, Red and Grey2 when no palette is set, and link labels use Blue4 and Blue5.
     /// </summary>
-    internal static class DraraDex
+    public static class DraraDex
     {
         /// <summary>
         /// Each numbered family runs from lightest to darkest, so a higher number always means a

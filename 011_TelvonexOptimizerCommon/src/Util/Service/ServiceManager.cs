@@ -1,4 +1,4 @@
-namespace Telvonex.EventServer.UpgradeTasks
+namespace Telvonex.OptimizerCommon.Util.Service
 {
 	using System;
 	using System.Diagnostics;
@@ -46,6 +46,23 @@ namespace Telvonex.EventServer.UpgradeTasks
 					// ServiceController caches status and start type until Refresh.
 					this.serviceController.Refresh();
 					if (this.serviceController.StartType == ServiceStartMode.Disabled)
+					{
+						return true;
+					}
+				}
+
+				return false;
+			}
+		}
+
+		public bool IsManualStart
+		{
+			get
+			{
+				if (IsInstalled)
+				{
+					this.serviceController.Refresh();
+					if (this.serviceController.StartType == ServiceStartMode.Manual)
 					{
 						return true;
 					}
