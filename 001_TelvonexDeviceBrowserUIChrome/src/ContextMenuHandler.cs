@@ -1,6 +1,7 @@
 using CefSharp;
+using Telvonex.WebBrowser.Properties;
 
-namespace Telvonex.DeviceBrowser.UI.Chrome
+namespace Telvonex.WebBrowser.Chromium.Private
 {
     /// <summary>
     /// Replaces Chromium's default context menu with a fixed set of items; only Reload is handled
@@ -24,14 +25,14 @@ namespace Telvonex.DeviceBrowser.UI.Chrome
             // right-clicked.
             model.Clear();
 
-            model.AddItem(CustomMenuCommandReload, "Reload");
+            model.AddItem(CustomMenuCommandReload, Resources.ContextMenuReload);
             model.AddSeparator();
             
-            model.AddItem(CefMenuCommand.Cut, "Cut");
-            model.AddItem(CefMenuCommand.Copy, "Copy");
-            model.AddItem(CefMenuCommand.Paste, "Paste");
+            model.AddItem(CefMenuCommand.Cut, Resources.ContextMenuCut);
+            model.AddItem(CefMenuCommand.Copy, Resources.ContextMenuCopy);
+            model.AddItem(CefMenuCommand.Paste, Resources.ContextMenuPaste);
             model.AddSeparator();
-            model.AddItem(CefMenuCommand.Print, "Print...");
+            model.AddItem(CefMenuCommand.Print, Resources.ContextMenuPrint);
         }
 
         public bool OnContextMenuCommand(IWebBrowser browserControl, IBrowser browser, IFrame frame, IContextMenuParams parameters, CefMenuCommand commandId, CefEventFlags eventFlags)

@@ -23,7 +23,7 @@ namespace Telvonex.ApplicationTracking
 
         void TrackError(string error, Exception exception = null, string message = null, params object[] args);
 
-        void TrackException(Exception exception, string message = null, string propertyName = null, string propertyValue = null);
+        void TrackException(Exception exception, string message = null, IDictionary<string, string> properties = null, IDictionary<string, double> metrics = null);
 
         object StartMeasureOperation(string operationName);
 

@@ -56,15 +56,9 @@ namespace Telvonex.ApplicationTracking
             Record(LogType.Error, "Error " + error + (message != null ? ": " + message : string.Empty), exception);
         }
 
-        public void TrackException(Exception exception, string message = null, string propertyName = null, string propertyValue = null)
+        public void TrackException(Exception exception, string message = null, IDictionary<string, string> properties = null, IDictionary<string, double> metrics = null)
         {
-            var text = "Exception " + (message ?? exception?.Message);
-            if (propertyName != null)
-            {
-                text += $" {{{propertyName}={propertyValue}}}";
-            }
-
-            Record(LogType.Error, text, exception);
+            Record(LogType.Error, "Exception " + (message ?? exception?.Message) + Describe(properties, metrics), exception);
         }
 
         public object StartMeasureOperation(string operationName)

@@ -10,7 +10,7 @@ namespace Telvonex.WebBrowser
     /// SuppressCommonNameValidation together.
     /// </summary>
     [Flags]
-    public enum BrowserSecurityOptions { Default = 0, SuppressAuthorityValidation = 1, SuppressCommonNameValidation = 2, LegacyMode = 3 }
+    public enum BrowserSecurityOptions { Default = 0, None = Default, SuppressAuthorityValidation = 1, IgnoreCertificateDateTimeErrors = SuppressAuthorityValidation, SuppressCommonNameValidation = 2, IgnoreCertificateHostnameMismatch = SuppressCommonNameValidation, LegacyMode = 3, AllowFileAccessFromFileUrls = 4 }
 
     internal interface IWebBrowserControl
     {

@@ -49,9 +49,8 @@ namespace Telvonex.WebBrowser
             {
                 Log.Debug("Args: " + string.Join(" ", args));
 
-                // Fewer than three arguments exits with ArgumentError. int.Parse and
-                // GetProcessById also throw ArgumentException subclasses, for a bad or missing
-                // parent id.
+                // Fewer than three arguments exits with ArgumentError, and so does a bad or missing
+                // parent id: int.Parse throws FormatException, GetProcessById ArgumentException.
                 if (args.Length < 3)
                 {
                     throw new ArgumentException("Missing arguments");
@@ -83,7 +82,11 @@ namespace Telvonex.WebBrowser
                 // CefRelaunchException thrown here becomes the RelaunchError exit code.
                 ChromeBrowser.Init(cachePath, null);
 
+                // Mono's message loop without a main form installs no WinForms context, so it is
+                // installed here on the UI thread and handed to the manager before IPC starts.
+                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
                 webBrowserManager = new WebBrowserManager();
+                webBrowserManager.SynchronizationContext = SynchronizationContext.Current;
                 // The IPC server starts only after the manager exists, so remote calls never see a
                 // null manager.
                 SetupCommunication(webBrowserCommunicationPort);
@@ -92,7 +95,7 @@ namespace Telvonex.WebBrowser
                 // The message loop runs with no main form and ends only through Application.Exit.
                 Application.Run();
             }
-            catch (ArgumentException e)
+            catch (Exception e) when (e is ArgumentException || e is FormatException)
             {
                 Tracker.Instance.TrackError("Missing Arguments Error", e, string.Join(" ", args));
                 Environment.ExitCode = WebBrowserExitCode.ArgumentError;
@@ -150,8 +153,7 @@ namespace Telvonex.WebBrowser
         /// </summary>
         private static void Application_Idle(object sender, EventArgs e)
         {
-            // Captured on the first idle, when the UI thread's WindowsFormsSynchronizationContext
-            // is installed. Until then, Invoke from an IPC thread has no context.
+            // Captured again on the first idle, when the UI thread's message loop runs.
             webBrowserManager.SynchronizationContext = SynchronizationContext.Current;
             Application.Idle -= Application_Idle;
         }

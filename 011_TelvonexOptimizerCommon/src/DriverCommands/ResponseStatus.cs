@@ -19,6 +19,9 @@ namespace Telvonex.OptimizerCommon.DriverCommands
         MessageProcessingError,
         HttpsError,
         TokenError,
-        HttpErrorCode
+        HttpErrorCode,
+        MissingEndpoint,
+        PlatformTooOld,
+        ResourceNotFound
     }
 }

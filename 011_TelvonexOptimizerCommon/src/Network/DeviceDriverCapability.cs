@@ -12,6 +12,7 @@ namespace Telvonex.OptimizerCommon.Network
         None = 0,
         ContentType = 1 << 0,
         BinaryPost = 1 << 1,
-        CustomMethod = 3
+        CustomMethod = 3,
+        DirectAccess = 1 << 2
     }
 }

@@ -2,11 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.Serialization;
+using Telvonex.LoggerRegistryConfig;
 using Telvonex.OptimizerCommon.Administration;
 using Telvonex.OptimizerCommon.Persistence;
+using Telvonex.OptimizerCommon.Tracking;
 using Telvonex.OptimizerCommon.Util;
 using VideoOS.Platform;
 using VideoOS.Platform.Admin;
+using VideoOS.Platform.Util;
 
 namespace Telvonex.OptimizerCommon.RoleSettings
 {

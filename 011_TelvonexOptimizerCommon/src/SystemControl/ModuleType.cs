@@ -13,6 +13,14 @@ namespace Telvonex.OptimizerCommon.SystemControl
         OptimizerClientPlugins = 1,
         BodyWornExtension = 2,
         EventPlugin = 3,
-        MetadataProcessor = 4
+        MetadataProcessor = 4,
+
+        // Names other parts use for the same modules.
+        Extension = OptimizerClientPlugins,
+        Optimizer = OptimizerClientPlugins,
+        OptimizerApp = OptimizerClientPlugins,
+        TelvonexBodyWorn = BodyWornExtension,
+        Event = EventPlugin,
+        EventServer = EventPlugin
     }
 }

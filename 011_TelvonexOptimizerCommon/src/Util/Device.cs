@@ -95,7 +95,7 @@ namespace Telvonex.OptimizerCommon.Util
         /// <summary>
         /// With no security options, HTTPS is assumed. Otherwise the ForceHttps flag decides.
         /// </summary>
-        public bool IsHttps => SecurityOptions != null ? SecurityOptions.Value.HasFlag(OptimizerCommon.SecurityOptions.ForceHttps) : true;
+        public bool IsHttps => SecurityOptions != null ? SecurityOptions.Value.HasFlag(OptimizerCommon.Util.SecurityOptions.ForceHttps) : true;
         public FQID CameraFqid { get; private set; }
         public bool IsComplete { get; private set; }
         #endregion

@@ -23,7 +23,7 @@ namespace Telvonex.OptimizerService.ProcessUtil
 			Definitions.OptimizerInstallerFile;
 
         public bool IsUpToDate => Settings.CurrentVersion == SetupVersion;
-		public bool IsUpgradeAvailable => !IsUpToDate && IsInstallerAvailable && SetupVersion >= new Version(4, 3, 16, 0);
+		public bool IsUpgradeAvailable => SetupVersion.CompareTo(Settings.CurrentVersion) > 0 && IsInstallerAvailable && SetupVersion >= new Version(4, 3, 16, 0);
 		public int NumberOfRunningClients
 		{
 			get
@@ -117,7 +117,7 @@ namespace Telvonex.OptimizerService.ProcessUtil
 				throw new Exception("Installer signature not valid");
 			}
 
-			if (!validation.IsOptimizerSetup(OptimizerInstallerFile, ref certSubject))
+			if (!validation.IsOptimizerSetup(OptimizerInstallerFile, out certSubject))
 			{
 				throw new Exception("Non-supported installer found");
 			}

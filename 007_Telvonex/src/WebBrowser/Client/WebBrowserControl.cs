@@ -46,13 +46,22 @@ namespace Telvonex.WebBrowser.Client
 
                 this.window = webBrowserManager.GetWindow(this.browserId);
 
-                // SetParent, then the style change, then the move, in that order: the window is
-                // reparented, stripped to a plain visible child, then sized to this control.
-                NativeMethods.SetParent(this.window, this.Handle);
-                NativeMethods.SetWindowLong(this.window, NativeMethods.GwlStyle, NativeMethods.WsVisible);
-                NativeMethods.MoveWindow(this.window, 0, 0, this.Width, this.Height, true);
+                try
+                {
+                    // SetParent, then the style change, then the move, in that order: the window is
+                    // reparented, stripped to a plain visible child, then sized to this control.
+                    NativeMethods.SetParent(this.window, this.Handle);
+                    NativeMethods.SetWindowLong(this.window, NativeMethods.GwlStyle, NativeMethods.WsVisible);
+                    NativeMethods.MoveWindow(this.window, 0, 0, this.Width, this.Height, true);
 
-                Log.Debug("Web browser control embedded.");
+                    Log.Debug("Web browser control embedded.");
+                }
+                catch (TypeLoadException e)
+                {
+                    // Without Win32 (Mono elsewhere) the browser window stays a window of its own.
+                    Log.Debug("Web browser control not embedded: " + e.Message);
+                    this.window = IntPtr.Zero;
+                }
 
                 if (focusedControl != null)
                 {
@@ -352,7 +361,14 @@ namespace Telvonex.WebBrowser.Client
             // window is zero when embedding failed, so nothing is moved.
             if (window != IntPtr.Zero)
             {
-                NativeMethods.MoveWindow(window, 0, 0, Width, Height, true);
+                try
+                {
+                    NativeMethods.MoveWindow(window, 0, 0, Width, Height, true);
+                }
+                catch (TypeLoadException)
+                {
+                    // Without Win32 there is no embedded window to move.
+                }
             }
 
             base.OnResize(e);

@@ -55,7 +55,7 @@ namespace Telvonex.WebBrowser.Client
             var currentAssemblyPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
             Log.Debug("Starting web browser process. " + currentAssemblyPath + " " + args);
-            process = Process.Start(currentAssemblyPath + "\\WebBrowser.exe", args);
+            process = Process.Start(Path.Combine(currentAssemblyPath, "WebBrowser.exe"), args);
             // Blocks until the child's message loop is idle, so the IPC server has a chance to be
             // registered before the first call.
             process.WaitForInputIdle();
@@ -66,7 +66,8 @@ namespace Telvonex.WebBrowser.Client
             // browser cache, so the exit code is checked after the wait.
             if (process.HasExited)
             {
-                if (process.ExitCode == WebBrowserExitCode.RelaunchError)
+                // Unix keeps only the low byte of an exit code: -3 comes back as 253.
+                if ((sbyte)process.ExitCode == WebBrowserExitCode.RelaunchError)
                 {
                     throw new CefRelaunchException("Web browser is only supported in a single client");
                 }

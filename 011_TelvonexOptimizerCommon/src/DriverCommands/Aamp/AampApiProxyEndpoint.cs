@@ -5,9 +5,9 @@ namespace Telvonex.OptimizerCommon.DriverCommands.Aamp
     /// </summary>
     public enum AampApiProxyEndpoint
     {
-        GetServerInfo,
-        GetTargets,
-        GetClips,
-        GetVisualProfiles
+        ServerInfo,
+        Targets,
+        AudioFiles,
+        VisualProfiles
     }
 }

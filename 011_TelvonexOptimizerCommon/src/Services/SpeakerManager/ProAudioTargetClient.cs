@@ -16,6 +16,7 @@ using Telvonex.OptimizerCommon.Persistence.Stores.AudioProConfig;
 using Telvonex.OptimizerCommon.Properties;
 using Telvonex.OptimizerCommon.Services.SpeakerManager.Pro.AampApiService;
 using Telvonex.OptimizerCommon.Services.SpeakerManager.Pro.AampApiService.Json;
+using Telvonex.OptimizerCommon.Tracking;
 
 namespace Telvonex.OptimizerCommon.Services.SpeakerManager
 {

@@ -7,7 +7,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Telvonex.ApplicationTracking;
 using Telvonex.LoggerRegistryConfig;
-using Telvonex.MipSdkExtensions;
+using Telvonex.OptimizerCommon.Tracking;
 using Telvonex.OptimizerCommon.SystemControl.Communication;
 using VideoOS.ConfigurationAPI;
 using VideoOS.Platform;

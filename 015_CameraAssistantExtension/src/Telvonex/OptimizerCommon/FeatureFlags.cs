@@ -8,7 +8,7 @@ namespace Telvonex.OptimizerCommon
     /// a missing value means the feature is off.
     /// </summary>
     [Localizable(false)]
-    class FeatureFlags
+    public class FeatureFlags
     {
         /// <summary>
         /// Shared by all switches; the key path is fixed, under SOFTWARE in the hive that

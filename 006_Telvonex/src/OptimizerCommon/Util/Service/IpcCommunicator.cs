@@ -44,12 +44,14 @@ namespace Telvonex.OptimizerCommon.Util.Service {
                 var properties = new System.Collections.Hashtable();
                 properties["name"] = portName;
                 properties["portName"] = portName;
-                var networkSid = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
-                var currentUser = WindowsIdentity.GetCurrent().User;
-                var sid = restrictToCurrentUser ? currentUser : networkSid;
-                CommonSecurityDescriptor securityDescriptor = CreateSecurityDescriptorFromSid(sid);
-                serverChannel = new IpcChannel(properties, null, serverSinkProvider, securityDescriptor);
-                ChannelServices.RegisterChannel(serverChannel, true);
+                if (IsMono) {
+                    // Mono's IpcChannel is a Unix socket: it takes no Windows security descriptor and can't be secured.
+                    serverChannel = new IpcChannel(properties, null, serverSinkProvider);
+                    ChannelServices.RegisterChannel(serverChannel, false);
+                } else {
+                    serverChannel = CreateSecuredChannel(properties, serverSinkProvider, restrictToCurrentUser);
+                    ChannelServices.RegisterChannel(serverChannel, true);
+                }
                 RemotingConfiguration.RegisterWellKnownServiceType(typeof(TRemoteObjectImpl), remoteObjectName,
                                                                    WellKnownObjectMode.Singleton);
             }
@@ -60,7 +62,7 @@ namespace Telvonex.OptimizerCommon.Util.Service {
         public TInterface SetupClient() {
             if (clientChannel == null) {
                 clientChannel = new IpcChannel();
-                ChannelServices.RegisterChannel(clientChannel, true);
+                ChannelServices.RegisterChannel(clientChannel, !IsMono);
             }
 
             return (TInterface) Activator.GetObject(typeof(TInterface), "ipc://" + portName + "/" + remoteObjectName);
@@ -71,6 +73,21 @@ namespace Telvonex.OptimizerCommon.Util.Service {
                 ChannelServices.UnregisterChannel(serverChannel);
                 serverChannel = null;
             }
+        }
+
+        private static bool IsMono => Type.GetType("Mono.Runtime") != null;
+
+        /// <summary>
+        /// A channel only the given users can reach (Windows named pipes). Kept apart from SetupServer,
+        /// so that Mono, which lacks this constructor, never compiles it.
+        /// </summary>
+        private IChannel CreateSecuredChannel(System.Collections.Hashtable properties, IServerChannelSinkProvider serverSinkProvider,
+                                              bool restrictToCurrentUser) {
+            var networkSid = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
+            var currentUser = WindowsIdentity.GetCurrent().User;
+            var sid = restrictToCurrentUser ? currentUser : networkSid;
+            CommonSecurityDescriptor securityDescriptor = CreateSecurityDescriptorFromSid(sid);
+            return new IpcChannel(properties, null, serverSinkProvider, securityDescriptor);
         }
 
         /// <summary>

@@ -5,7 +5,7 @@ namespace Telvonex.OptimizerCommon.UI.Elements
     /// <summary>
     /// Hidden until at least one bar is shown, so an empty container takes no space in the layout.
     /// </summary>
-    class NotificationBarContainer : TableLayoutPanel
+    public class NotificationBarContainer : TableLayoutPanel
     {
         public NotificationBarContainer()
         {

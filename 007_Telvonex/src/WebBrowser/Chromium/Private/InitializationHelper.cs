@@ -90,7 +90,7 @@ namespace Telvonex.WebBrowser.Chromium.Private
 				cefLibLocation = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
 			// Without cefLibLocation the subprocess must sit beside this assembly.
-			settings.BrowserSubprocessPath = cefLibLocation + "\\CefSharp.BrowserSubprocess.exe";
+			settings.BrowserSubprocessPath = Path.Combine(cefLibLocation, "CefSharp.BrowserSubprocess.exe");
 
 			if (!File.Exists(settings.BrowserSubprocessPath))
 				throw new Exception("Cannot find browser subprocess: " + settings.BrowserSubprocessPath);

@@ -11,7 +11,11 @@ namespace Telvonex.OptimizerCommon.Metadata.EventSearch.Acap
         FfGroupCammra,
         FfGroupCammraAi,
         Vaxtor,
-        VaxtorContainer,
-        SpeedMonitor
+        Container,
+        ZoneSpeed,
+        /// <summary>
+        /// Not an ACAP: asks for filter values as the list filter holds them.
+        /// </summary>
+        ListValue
     }
 }

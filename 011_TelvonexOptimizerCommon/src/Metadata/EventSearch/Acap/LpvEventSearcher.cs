@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Telvonex.OptimizerCommon.Application;
+using Telvonex.OptimizerCommon.Tracking;
 using Telvonex.OptimizerCommon.Metadata.Source;
 using Telvonex.OptimizerCommon.Util;
 using Telvonex.OptimizerCommon.Util.Data;

@@ -24,9 +24,15 @@ namespace Telvonex.OptimizerCommon.Persistence.Stores.AudioEdgeConfig
         IEnumerable<string> GetCamerasForZone(AudioEdgeZone zone);
         IList<AudioEdgeZone> GetZonesForCamera(string cameraId);
         /// <summary>
-        /// Tells whether the configuration is in legacy mode rather than edge mode.
+        /// Tells whether the configuration stored by the older speaker manager is in Audio Edge mode.
         /// </summary>
         bool GetLegacyAudioEdgeMode();
+        bool GetAudioEdgeMode();
+        void SetAudioEdgeMode(bool isAudioEdge);
+        /// <summary>
+        /// Tells whether an Audio Edge configuration has been saved.
+        /// </summary>
+        bool Exists { get; }
         /// <summary>
         /// Clears the stored edge configuration.
         /// </summary>

@@ -5,6 +5,7 @@ using System.Linq;
 using System.ServiceModel;
 using Telvonex.LoggerRegistryConfig;
 using Telvonex.OptimizerCommon.Persistence.Stores.AudioLegacyConfig;
+using Telvonex.OptimizerCommon.Tracking;
 using Telvonex.OptimizerCommon.Util;
 using VideoOS.ConfigurationApi.ClientService;
 using VideoOS.Platform;

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
+using Telvonex.OptimizerCommon.Tracking;
 
 namespace Telvonex.OptimizerCommon.UI.Wpf.Controls
 {

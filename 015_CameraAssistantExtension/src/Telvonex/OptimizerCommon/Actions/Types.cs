@@ -3,7 +3,8 @@ using System.Runtime.Serialization;
 namespace Telvonex.OptimizerCommon.Actions
 {
     /// <summary>
-    /// DataContract allows this enum to be serialized with the data contract serializer.
+    /// DataContract allows this enum to be serialized with the data contract serializer; with it
+    /// only the members marked EnumMember can be written.
     /// </summary>
     [DataContract]
     public enum ActionType
@@ -11,17 +12,17 @@ namespace Telvonex.OptimizerCommon.Actions
         /// <summary>
         /// Unknown is the default value.
         /// </summary>
-        Unknown,
-        OnScreenControl,
-        PlayAudioClip,
-        Radar,
-        NdsCall,
-        CamDry,
-        AutoFocus,
-        StrobeSiren
+        [EnumMember] Unknown,
+        [EnumMember] OnScreenControl,
+        [EnumMember] PlayAudioClip,
+        [EnumMember] Radar,
+        [EnumMember] NdsCall,
+        [EnumMember] CamDry,
+        [EnumMember] AutoFocus,
+        [EnumMember] StrobeSiren
     }
 
-    internal enum SirenMethod
+    public enum SirenMethod
     {
         Start,
         Stop

@@ -17,7 +17,7 @@ namespace Telvonex.OptimizerCommon.Administration
     /// client produced them so GetPassword can reuse it.
     /// </summary>
     [Localizable(false)]
-    internal class DeviceConfigurationItems
+    public class DeviceConfigurationItems
     {
         private readonly SiteFinder siteFinder;
         /// <summary>

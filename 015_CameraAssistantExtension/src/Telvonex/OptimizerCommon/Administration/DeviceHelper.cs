@@ -7,7 +7,7 @@ using VideoOS.Platform;
 namespace Telvonex.OptimizerCommon.Administration
 {
     [Localizable(false)]
-    internal class DeviceHelper
+    public class DeviceHelper
     {
         /// <summary>
         /// Matched against the lowercased model name. Groups 2, 4 and 6 hold the letter prefix of

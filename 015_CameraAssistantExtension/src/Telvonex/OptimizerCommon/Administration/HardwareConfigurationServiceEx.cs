@@ -6,7 +6,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.ServiceModel;
 using VideoOS.ConfigurationAPI;
-using VideoOS.ConfigurationAPI.ConfigurationFaultException;
+using VideoOS.ConfigurationApi.ClientService;
 using VideoOS.Platform;
 using Log = Telvonex.LoggerRegistryConfig.Log;
 using MIPException = VideoOS.Platform.MIPException;
@@ -17,7 +17,7 @@ namespace Telvonex.OptimizerCommon.Administration
     /// Only IsTelvonexDevice with an FQID is implemented; the other interface members throw.
     /// </summary>
     [Localizable(false)]
-    internal class HardwareConfigurationServiceEx : IHardwareConfigurationService
+    public class HardwareConfigurationServiceEx : IHardwareConfigurationService
     {
         private readonly DeviceConfigurationItems deviceConfigurationItems;
 
@@ -149,6 +149,27 @@ namespace Telvonex.OptimizerCommon.Administration
         public bool IsTelvonexDevice(ConfigurationItem hardware)
         {
             throw new NotImplementedException();
+        }
+
+        public void SetAddress(ConfigurationItem hardware, string address)
+        {
+            new HardwareConfigurationService(EnvironmentManager.Instance.MasterSite.ServerId).SetAddress(hardware, address);
+        }
+
+        public ConfigurationItem GetHardwareById(string hardwareId)
+        {
+            return new HardwareConfigurationService(EnvironmentManager.Instance.MasterSite.ServerId).GetHardwareById(hardwareId);
+        }
+
+        /// <summary>
+        /// The driver settings of the device (the first settings group when the server groups
+        /// them).
+        /// </summary>
+        public Property[] GetDeviceSettings(FQID device)
+        {
+            deviceConfigurationItems.PopulateConfigurationItems(device, false, true);
+            ConfigurationItem settings = deviceConfigurationItems.DeviceSettingsConfigurationItem;
+            return settings?.Children?.FirstOrDefault()?.Properties ?? settings?.Properties;
         }
 
         public void DisableMotionDetection(string cameraDeviceId)

@@ -8,7 +8,7 @@ using VideoOS.Platform;
 namespace Telvonex.OptimizerCommon.Administration
 {
     [Localizable(false)]
-    internal class XProtectVersionService
+    public class XProtectVersionService
     {
         // Example
         // Client version: 13.1

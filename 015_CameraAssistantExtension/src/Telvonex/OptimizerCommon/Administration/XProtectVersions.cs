@@ -4,7 +4,7 @@ namespace Telvonex.OptimizerCommon.Administration
 {
     // https://en.wikipedia.org/wiki/Milestone_XProtect#:~:text=New%20versions%20of%20the%20VMS,and%20expect%20support%20for%20XProtect.
     [Localizable(false)]
-    internal class XProtectVersions
+    public class XProtectVersions
     {
         /// <summary>
         /// Values are compared as strings, so each must keep the "major.minor" form with two-digit
@@ -26,5 +26,7 @@ namespace Telvonex.OptimizerCommon.Administration
         public static readonly XProtectVersion Version2020R2 = new XProtectVersion("20.2", "2020 R2");
         public static readonly XProtectVersion Version2022R2 = new XProtectVersion("22.2", "2022 R2");
         public static readonly XProtectVersion Version2022R3 = new XProtectVersion("22.3", "2022 R3");
+        public static readonly XProtectVersion Version2023R3 = new XProtectVersion("23.3", "2023 R3");
+        public static readonly XProtectVersion Version2024R1 = new XProtectVersion("24.1", "2024 R1");
     }
 }

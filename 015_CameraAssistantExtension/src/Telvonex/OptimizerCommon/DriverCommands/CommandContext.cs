@@ -1,10 +1,9 @@
-using ServerCommandPlugin;
 namespace Telvonex.OptimizerCommon.DriverCommands
 {
     /// <summary>
     /// Immutable bundle of the camera, the handler and the caller data for one driver command.
     /// </summary>
-    internal class CommandContext
+    public class CommandContext
     {
         public CommandContext(VideoOS.Platform.FQID cameraId, ISendDriverCommands handler, string requestInfo, object userData)
         {

@@ -13,7 +13,7 @@ namespace Telvonex.OptimizerCommon.DriverCommands
   /// Generic command sender.
   /// </summary>
   [Localizable(false)]
-  class DriverCommandSender : IDeviceDriver, ISendDriverCommands
+  public class DriverCommandSender : IDeviceDriver, ISendDriverCommands
   {
     /// <summary>
     /// Shared by every sender and incremented without locking, so ids only tag log lines;

@@ -13,7 +13,7 @@ namespace Telvonex.OptimizerCommon.DriverCommands
   /// Class to handle sending and receiving data to/from Driver Commands.
   /// </summary>
   [Localizable(false)]
-  class DriverCommandService : IDriverCommandService
+  public class DriverCommandService : IDriverCommandService
   {
     object responseReceiver;
     /// <summary>

@@ -12,7 +12,7 @@ namespace Telvonex.OptimizerCommon.DriverCommands
   /// Factory for IDevice class returned from DriverCommand.
   /// </summary>
   [Localizable(false)]
-  class NetworkDeviceFactory
+  public class NetworkDeviceFactory
   {
     /// <summary>
     /// Static and shared by all calls without locking; each Create fills it again for its device.

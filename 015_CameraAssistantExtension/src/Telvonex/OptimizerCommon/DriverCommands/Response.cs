@@ -5,7 +5,7 @@ namespace Telvonex.OptimizerCommon.DriverCommands
   /// <summary>
   /// Response holder from a driver command.
   /// </summary>
-  class Response
+  public class Response
   {
     /// <summary>
     /// Create a new response.

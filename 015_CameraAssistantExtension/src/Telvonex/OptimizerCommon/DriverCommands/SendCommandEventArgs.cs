@@ -5,7 +5,7 @@ namespace Telvonex.OptimizerCommon.DriverCommands
   /// <summary>
   /// Event arguments for driver commands.
   /// </summary>
-  class SendCommandEventArgs
+  public class SendCommandEventArgs
   {
     /// <summary>
     /// Create a new set of arguments.

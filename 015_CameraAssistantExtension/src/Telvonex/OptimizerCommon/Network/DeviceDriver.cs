@@ -14,7 +14,7 @@ namespace Telvonex.OptimizerCommon.Network
     using System.Threading.Tasks;
 
     [Localizable(isLocalizable: false)]
-    internal class DeviceDriver : IDeviceDriver
+    public class DeviceDriver : IDeviceDriver
     {
         private static UnsafeHeaderService unsafeHeaderService;
 
@@ -39,7 +39,7 @@ namespace Telvonex.OptimizerCommon.Network
 
         public int LoggingMaxResponseLength { get; set; }
 
-        public DeviceDriverCapability Capabilities => DeviceDriverCapability.CustomMethod;
+        public DeviceDriverCapability Capabilities => DeviceDriverCapability.CustomMethod | DeviceDriverCapability.DirectAccess;
 
         public async Task<string> SendGetCommandAsync(string path, string query, CancellationToken ct = default)
         {

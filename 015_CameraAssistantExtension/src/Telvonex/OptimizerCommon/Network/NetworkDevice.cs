@@ -1,6 +1,6 @@
 namespace Telvonex.OptimizerCommon.Network
 {
-    internal class NetworkDevice
+    public class NetworkDevice
     {
         public NetworkDevice(string host, string userName, string password, int httpPort, int httpsPort, SecurityOptions securityOptions)
         {

@@ -30,6 +30,7 @@ namespace Telvonex.OptimizerCommon.Network
             if (aNetAssembly == null)
             {
                 Log.Error("Could not get assembly for SettingsSection - could not enable unsafe headers");
+                return;
             }
 
             // Use the assembly in order to get the internal type for the internal class
@@ -37,6 +38,7 @@ namespace Telvonex.OptimizerCommon.Network
             if (aSettingsSectionType == null)
             {
                 Log.Error("Could not get SettingsSectionInternal type - could not enable unsafe headers");
+                return;
             }
 
             // Use the internal static property to get an instance of the internal settings class.
@@ -46,6 +48,7 @@ namespace Telvonex.OptimizerCommon.Network
             if (anInstance == null)
             {
                 Log.Error("Could not get instance of Section - could not enable unsafe headers");
+                return;
             }
 
             // Locate the private field on the instance that controls this functionality
@@ -53,6 +56,7 @@ namespace Telvonex.OptimizerCommon.Network
             if (aUseUnsafeHeaderParsing == null)
             {
                 Log.Error("Could not get field info - could not enable unsafe headers");
+                return;
             }
 
             aUseUnsafeHeaderParsing.SetValue(anInstance, true);

@@ -16,7 +16,7 @@ namespace Telvonex.OptimizerCommon.Persistence
     /// item, addressed by a fixed store id, item kind and the per-instance item id.
     /// </summary>
     [Localizable(false)]
-    internal class MilestoneItemStoreService<T> : IObjectStoreService<T>
+    public class MilestoneItemStoreService<T> : IObjectStoreService<T>
     {
         /// <summary>
         /// Store id and item kind are shared by every instance; only itemId tells stored objects

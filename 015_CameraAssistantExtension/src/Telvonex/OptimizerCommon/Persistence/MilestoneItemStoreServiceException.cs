@@ -3,7 +3,7 @@ namespace Telvonex.OptimizerCommon.Persistence
     using System;
 
     [Serializable]
-    internal class MilestoneItemStoreServiceException : Exception
+    public class MilestoneItemStoreServiceException : Exception
     {
         public MilestoneItemStoreServiceException(string message, Exception innerException = null)
             : base(message, innerException)

@@ -10,7 +10,7 @@ namespace Telvonex.OptimizerCommon.Persistence
     using VideoOS.Platform.ConfigurationItems;
     using VideoOS.ConfigurationApi.ClientService;
 
-    internal class MilestoneMIPItemService<T> : IObjectStoreService<T>
+    public class MilestoneMIPItemService<T> : IObjectStoreService<T>
     {
         private readonly ServerId serverId;
         private readonly Guid itemId;

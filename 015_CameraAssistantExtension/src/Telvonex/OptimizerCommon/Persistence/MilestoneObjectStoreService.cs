@@ -15,7 +15,7 @@ namespace Telvonex.OptimizerCommon.Persistence
     /// set.
     /// </summary>
     [Localizable(false)]
-    internal class MilestoneObjectStoreService<T> : IObjectStoreService<T>
+    public class MilestoneObjectStoreService<T> : IObjectStoreService<T>
     {
         private readonly Guid id;
         private readonly bool userPrivate;

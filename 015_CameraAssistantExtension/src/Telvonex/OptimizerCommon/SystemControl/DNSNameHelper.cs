@@ -7,7 +7,7 @@ namespace Telvonex.OptimizerCommon.SystemControl
     using System.Net;
     using System.Net.Sockets;
 
-    internal static class DnsNameHelper
+    public static class DnsNameHelper
     {
         /// <summary>
         /// Resolves the host name through DNS. On any failure it returns false with an empty list,

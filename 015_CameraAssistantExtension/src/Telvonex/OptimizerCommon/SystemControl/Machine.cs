@@ -13,7 +13,7 @@ namespace Telvonex.OptimizerCommon.SystemControl
     /// lets entries be added from several threads without outside locking.
     /// </summary>
     [Localizable(false)]
-    internal class Machine
+    public class Machine
     {
         [CanBeNull]
         public ConcurrentDictionary<string, Module> ModuleList { get; } = new ConcurrentDictionary<string, Module>();

@@ -9,7 +9,7 @@ namespace Telvonex.OptimizerCommon.SystemControl
     using Version = System.Version;
 
     [Localizable(false)]
-    internal class Module
+    public class Module
     {
         /// <summary>
         /// Prefers the localized name for the type. The name argument is used only when the type

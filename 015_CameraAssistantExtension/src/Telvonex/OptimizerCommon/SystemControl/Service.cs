@@ -5,7 +5,7 @@ namespace Telvonex.OptimizerCommon.SystemControl
     using JetBrains.Annotations;
 
     [Localizable(false)]
-    internal class Service
+    public class Service
     {
         public Service(string id, string serverType, string ip)
         {

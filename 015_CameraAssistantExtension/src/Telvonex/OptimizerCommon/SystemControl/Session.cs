@@ -5,7 +5,7 @@ namespace Telvonex.OptimizerCommon.SystemControl
     using JetBrains.Annotations;
 
     [Localizable(false)]
-    internal class Session
+    public class Session
     {
         public Session([NotNull] string id, [NotNull] string user, [NotNull] string type)
         {

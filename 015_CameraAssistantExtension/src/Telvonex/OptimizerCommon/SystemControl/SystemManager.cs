@@ -20,7 +20,7 @@ namespace Telvonex.OptimizerCommon.SystemControl
     /// To get the singleton instance use the method SystemManager.Instance.
     /// </summary>
     [Localizable(false)]
-    internal class SystemManager : ISystemManager, IDisposable
+    public class SystemManager : ISystemManager, IDisposable
     {
         /// <summary>
         /// Sent as a status text, so it is kept as a fixed constant and excluded from localization.

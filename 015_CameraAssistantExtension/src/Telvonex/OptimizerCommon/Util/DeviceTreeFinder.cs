@@ -17,7 +17,7 @@ namespace Telvonex.OptimizerCommon.Util
     /// With this helper you get a view only list of cameras. (Originally intended for C# clients to view cameras)
     /// </summary>
     [Localizable(false)]
-    internal class DeviceTreeFinder
+    public class DeviceTreeFinder
     {
         /// <summary>
         /// Strips any trailing run of " - Camera N", " - Speaker N" and " - Output N" suffixes, so
@@ -185,6 +185,7 @@ namespace Telvonex.OptimizerCommon.Util
                 fqid.ObjectId.ToString(),
                 telvonexDeviceType,
                 deviceHost,
+                fqid.ServerId?.ServerHostname,
                 deviceModel,
                 string.Empty,
                 string.Empty,
@@ -520,6 +521,7 @@ namespace Telvonex.OptimizerCommon.Util
                 device.Id,
                 device.DeviceType,
                 device.Host,
+                device.RecordingServerHost,
                 modelName,
                 firmwareVersion,
                 serialNumber,

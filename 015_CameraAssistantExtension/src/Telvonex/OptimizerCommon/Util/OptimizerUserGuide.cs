@@ -5,7 +5,7 @@ using System.Diagnostics;
 namespace Telvonex.OptimizerCommon.Util
 {
     [Localizable(false)]
-    internal class OptimizerUserGuide
+    public class OptimizerUserGuide
     {
         private static string guideBaseUrl = "https://help.telvonex.com?piaId=50331";
 

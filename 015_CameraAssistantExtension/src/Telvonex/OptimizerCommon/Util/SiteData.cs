@@ -5,7 +5,7 @@ namespace Telvonex.OptimizerCommon.Util
     /// <summary>
     /// Class that holds data needed for connection of a XProtect site. 
     /// </summary>
-    internal class SiteData
+    public class SiteData
     {
         /// <param name="isMasterSite">Indicates wheter or not this site is a master or a subsite.</param>
         /// <param name="host">The address to the host where the site could be connected. E.g 127.0.0.1</param>

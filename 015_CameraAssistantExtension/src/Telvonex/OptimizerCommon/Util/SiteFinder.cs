@@ -8,7 +8,7 @@ using Log = Telvonex.LoggerRegistryConfig.Log;
 namespace Telvonex.OptimizerCommon.Util
 {
     [Localizable(false)]
-    internal class SiteFinder
+    public class SiteFinder
     {
         /// <summary>
         /// Finds all  connected sites, from this site and sub sites

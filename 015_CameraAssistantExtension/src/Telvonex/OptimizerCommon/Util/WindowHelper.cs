@@ -11,7 +11,7 @@ using Log = Telvonex.LoggerRegistryConfig.Log;
 namespace Telvonex.OptimizerCommon.Util
 {
     [Localizable(false)]
-    internal class WindowHelper
+    public class WindowHelper
     {
         /// <summary>
         /// Gets the camera shown in the view item that the view item instance belongs to.

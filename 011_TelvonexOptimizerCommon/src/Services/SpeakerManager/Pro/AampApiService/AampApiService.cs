@@ -1,4 +1,3 @@
-using Telvonex.ApplicationTracking.SessionContext;
 using Telvonex.LoggerRegistryConfig;
 using Telvonex.OptimizerCommon.Services.SpeakerManager.Pro.AampApiService.Json;
 using Telvonex.OptimizerCommon.Util.Data;
@@ -343,16 +342,16 @@ namespace Telvonex.OptimizerCommon.Services.SpeakerManager.Pro.AampApiService
             // exception types fall through and are rethrown unchanged.
             if (ex is SocketException || ex is TimeoutException || ex is HttpRequestException)
             {
-                // A failed TLS validation shows up as an HttpRequestException wrapping a
-                // WebException wrapping an AuthenticationException. Only this case carries the
-                // captured certificate, so the caller can show the subject and fingerprint and
-                // offer to pin the key.
-                if (ex?.InnerException?.InnerException is AuthenticationException authException)
+                // A failed TLS validation shows up as an HttpRequestException wrapping an
+                // AuthenticationException (on .NET Framework with a WebException between them).
+                // Only this case carries the captured certificate, so the caller can show the
+                // subject and fingerprint and offer to pin the key.
+                if (FindInnerException<AuthenticationException>(ex) is AuthenticationException authException)
                 {
                     throw new AampApiException(authException.Message, AampApiErrorType.Certificate, default(HttpStatusCode), certificateInfo);
                 }
 
-                if (ex?.InnerException?.InnerException is SocketException)
+                if (FindInnerException<SocketException>(ex) != null)
                 {
                     throw new AampApiException("Could not reach the server", AampApiErrorType.NoConnection, default(HttpStatusCode), null);
                 }
@@ -370,6 +369,23 @@ namespace Telvonex.OptimizerCommon.Services.SpeakerManager.Pro.AampApiService
                     throw new AampApiException(webException.Message, AampApiErrorType.HttpErrorStatus, webResponse.StatusCode, null);
                 }
             }
+        }
+
+        /// <summary>
+        /// The first exception of type T among the inner exceptions of ex, at whatever depth the
+        /// runtime's HTTP stack nests it.
+        /// </summary>
+        private static T FindInnerException<T>(Exception ex) where T : Exception
+        {
+            for (Exception inner = ex?.InnerException; inner != null; inner = inner.InnerException)
+            {
+                if (inner is T found)
+                {
+                    return found;
+                }
+            }
+
+            return null;
         }
 
         /// <summary>

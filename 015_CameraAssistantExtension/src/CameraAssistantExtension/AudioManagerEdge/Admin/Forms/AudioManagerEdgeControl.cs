@@ -72,7 +72,7 @@ namespace CameraAssistantExtension.AudioManagerEdge.Admin.Forms
             var device = audioEdgeTreeViewControl.DeviceList.FirstOrDefault(d => d.Host == ip);
             if (device != null)
             {
-                webBrowserControl.SetCredentials(device.UserName, device.Password);
+                webBrowserControl.SetCredentials(new Telvonex.WebBrowser.Credentials(device.UserName, device.Password, device.Host));
                 webBrowserControl.LoadPage(device.Host + "/" + subPath);
             }
         }

@@ -6,7 +6,7 @@ namespace Telvonex.OptimizerCommon.Actions.Library
     /// <summary>
     /// Stores and retrieves action presets. GetLatestSaveDate reports when presets were last saved.
     /// </summary>
-    internal interface IActionPresetLibraryService
+    public interface IActionPresetLibraryService
     {
         IList<ActionPreset> GetActionPresets();
         void SaveActionPreset(ActionPreset preset);

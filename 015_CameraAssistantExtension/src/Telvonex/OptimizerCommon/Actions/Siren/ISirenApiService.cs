@@ -9,7 +9,7 @@ namespace Telvonex.OptimizerCommon.Actions.Siren
     /// <summary>
     /// Each request goes through the given device driver and can be cancelled with ct.
     /// </summary>
-    internal interface ISirenApiService
+    public interface ISirenApiService
     {
         Task<List<string>> RequestVersionAsync(IDeviceDriver deviceDriver, CancellationToken ct = default);
         Task<List<Profile>> RequestProfilesAsync(IDeviceDriver deviceDriver, CancellationToken ct = default);

@@ -4,8 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using MineNo;
-using Telvonex.OptimizerCommon.Administration.ActionHandling;
+using Telvonex.OptimizerCommon.Actions.Library;
 using Telvonex.OptimizerCommon.Persistence;
 using Telvonex.OptimizerCommon.RoleSettings;
 using VideoOS.Platform;
@@ -18,7 +17,7 @@ namespace Telvonex.OptimizerCommon.Administration.ListManagement
     /// Base for list services that keep one library of lists per library id. The cache and the
     /// per-library semaphore are static, so every instance for the same library id shares them.
     /// </summary>
-    internal abstract class SynchronizableListService<T> : ISynchronizableListService<T> where T : ListElement
+    public abstract class SynchronizableListService<T> : ISynchronizableListService<T> where T : ListElement
     {
         /// <summary>
         /// Keyed by library id. A list is only held in memory after RefreshCache or SaveList.

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using VideoOS.Platform;
+using VideoOS.Platform.Messaging;
 
 namespace Telvonex.OptimizerCommon.SystemControl.Communication
 {

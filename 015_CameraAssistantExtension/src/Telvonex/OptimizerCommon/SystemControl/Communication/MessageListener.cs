@@ -18,7 +18,7 @@ namespace Telvonex.OptimizerCommon.SystemControl.Communication
 
         private readonly object messageReceiver;
 
-        private MessageListener(MessageFilter filter)
+        private MessageListener(MessageIdFilter filter)
         {
             messageReceiver = EnvironmentManager.Instance.RegisterReceiver(MessageHandler, filter);
         }

@@ -7,7 +7,7 @@ namespace Telvonex.OptimizerCommon.SystemControl.Communication
     /// Static class containing the shared communication messages between Optimizers and Client Plugins.
     /// </summary>
     [Localizable(false)]
-    internal static class OptimizerMessages
+    public static class OptimizerMessages
     {
         #region Get online machines, modules and events
 
@@ -42,6 +42,13 @@ namespace Telvonex.OptimizerCommon.SystemControl.Communication
         /// </summary>
         public static readonly string OpenListManagerCommand = "Optimizer.OpenLpListManager.v1"; // Open the LP List manager in the Smart client. Just fire and forget
         public static readonly string OpenListManagerCommandV2 = "Optimizer.OpenLpListManager.v2"; // Open the LP List manager in the Smart client. Just fire and forget
+        #endregion
+
+        #region Secure Entry
+
+        public static readonly string SecureEntryAuth = "Optimizer.SecureEntryAuth.v1";
+        public static readonly string DeviceDiscovery = "Optimizer.DeviceDiscovery.v1";
+
         #endregion
     }
 }

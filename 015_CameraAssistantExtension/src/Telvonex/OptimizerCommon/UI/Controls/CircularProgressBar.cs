@@ -140,8 +140,8 @@ namespace Telvonex.OptimizerCommon.UI.Controls
             // 
             // progressCircle
             // 
-            chartArea1.TelvonexX.TitleForeColor = System.Drawing.Color.DimGray;
-            chartArea1.TelvonexY.TitleForeColor = System.Drawing.Color.Maroon;
+            chartArea1.AxisX.TitleForeColor = System.Drawing.Color.DimGray;
+            chartArea1.AxisY.TitleForeColor = System.Drawing.Color.Maroon;
             chartArea1.Name = "ChartArea1";
             this.progressCircle.ChartAreas.Add(chartArea1);
             this.progressCircle.Dock = System.Windows.Forms.DockStyle.Fill;

@@ -11,7 +11,7 @@ using System.Xml.Serialization;
 namespace Telvonex.OptimizerCommon.Vapix.Applications
 {
     [Localizable(false)]
-    internal class ApplicationManagementService : IApplicationManagementService
+    public class ApplicationManagementService : IApplicationManagementService
     {
         private IDeviceDriver deviceDriver;
 

@@ -3,7 +3,7 @@ namespace Telvonex.OptimizerCommon.Vapix.PackageManagement
   /// <summary>
   /// Data holder with no logic.
   /// </summary>
-  class PackageInfo
+  public class PackageInfo
   {
     public string Id { get; set; }
     public string VersionName { get; set; }

@@ -13,7 +13,7 @@ namespace Telvonex.OptimizerCommon.Vapix.PackageManagement
     /// All literals here are protocol text, not user-facing strings.
     /// </summary>
     [Localizable(false)]
-    internal class PackageManagementService : IPackageManagement
+    public class PackageManagementService : IPackageManagement
     {
         private IDeviceDriver deviceDriver;
 

@@ -7,7 +7,8 @@ namespace Telvonex.OptimizerCommon.Services.SpeakerManager.Pro.AampApiService.Js
 {
     /// <summary>
     /// The StringEnumConverter writes the EnumMember text, so the JSON holds "DEFAULT", "FALSE" or
-    /// "TRUE" rather than numbers. Localizable(false) keeps this text from being translated.
+    /// "TRUE" (or "TRUE_BY_PROFILE" when a chosen profile is shown) rather than numbers.
+    /// Localizable(false) keeps this text from being translated.
     /// </summary>
     [Localizable(false)]
     [JsonConverter(typeof(StringEnumConverter))]
@@ -15,6 +16,7 @@ namespace Telvonex.OptimizerCommon.Services.SpeakerManager.Pro.AampApiService.Js
     {
         [EnumMember(Value = "DEFAULT")] Default,
         [EnumMember(Value = "FALSE")] False,
-        [EnumMember(Value = "TRUE")] True
+        [EnumMember(Value = "TRUE")] True,
+        [EnumMember(Value = "TRUE_BY_PROFILE")] TrueByProfile
     }
 }

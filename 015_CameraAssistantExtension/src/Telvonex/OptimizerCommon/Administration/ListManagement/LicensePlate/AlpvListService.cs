@@ -5,16 +5,14 @@ using System.Linq;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
-using MineNo;
 using Telvonex.OptimizerCommon.DriverCommands;
 using Telvonex.OptimizerCommon.Network;
-using Telvonex.OptimizerCommon.Service.Entity;
 using Newtonsoft.Json;
 using VideoOS.Platform;
 
 namespace Telvonex.OptimizerCommon.Administration.ListManagement.LicensePlate
 {
-    internal class AlpvListService : SynchronizableListService<LicensePlateElement>
+    public class AlpvListService : SynchronizableListService<LicensePlateElement>
     {
         [Localizable(false)]
         private readonly string endPointUpload = "local/fflprapp/upload.cgi";

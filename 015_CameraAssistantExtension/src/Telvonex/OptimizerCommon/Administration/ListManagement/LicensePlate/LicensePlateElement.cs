@@ -13,7 +13,7 @@ namespace Telvonex.OptimizerCommon.Administration.ListManagement.LicensePlate
     /// data from deserializing into this type.
     /// </summary>
     [DataContract(Namespace = "http://schemas.datacontract.org/2004/07/CameraAssistantExtension.ListManagement.LicensePlate.Services")]
-    internal class LicensePlateElement : ListElement
+    public class LicensePlateElement : ListElement
     {
 		/// <summary>
 		/// Icons are built once and shared by every element, so ActiveIcon never allocates per row.

@@ -10,7 +10,7 @@ namespace Telvonex.OptimizerCommon.Persistence.Stores.AudioEdgeConfig
     /// <summary>
     /// Utility class for management of <see cref="AudioEdgeConfiguration"/>.
     /// </summary>
-    internal class AudioEdgeConfigurationService : IAudioEdgeConfigurationService
+    public class AudioEdgeConfigurationService : IAudioEdgeConfigurationService
     {
         /// <summary>
         /// Static, so the "Loaded" debug line is written once per version change across all
@@ -121,6 +121,10 @@ namespace Telvonex.OptimizerCommon.Persistence.Stores.AudioEdgeConfig
             return zones;
         }
 
+        public bool Exists => configurationService.Exists;
+
+        public bool GetLegacyAudioEdgeMode() => GetAudioEdgeMode();
+
         public bool GetAudioEdgeMode()
         {
             var configuration = LoadAudioEdgeConfiguration(); 
@@ -230,19 +234,11 @@ namespace Telvonex.OptimizerCommon.Persistence.Stores.AudioEdgeConfig
 
         public override string ToString() => Name;
     }
-
-    [Serializable]
-    public class IncompatibleVersionException : Exception
-    {
-        public IncompatibleVersionException(string message = null) : base(message)
-        {
-        }
-    }
 }
 namespace Telvonex.OptimizerCommon.Administration
 {
     [Serializable]
-    class ConfigApiClientConfigurationException : Exception
+    public class ConfigApiClientConfigurationException : Exception
     {
         public ConfigApiClientConfigurationException()
         {

@@ -1,0 +1,16 @@
+// Stand-in for the VMS SDK (VideoOS.*): the base of a toolbar button a plug-in adds to view items. See the README.
+using System;
+
+namespace VideoOS.Platform.Client
+{
+    public abstract class ViewItemToolbarPlugin
+    {
+        public abstract Guid Id { get; }
+        public abstract string Name { get; }
+        public virtual ToolbarPluginOverflowMode ToolbarPluginOverflowMode => ToolbarPluginOverflowMode.AsNeeded;
+
+        public abstract void Init();
+        public abstract void Close();
+        public abstract ViewItemToolbarPluginInstance GenerateViewItemToolbarPluginInstance();
+    }
+}

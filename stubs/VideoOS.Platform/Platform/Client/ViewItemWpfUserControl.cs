@@ -1,0 +1,49 @@
+// Stand-in for the VMS SDK (VideoOS.*): the base of a view item's WPF control. See the README.
+using System;
+using System.Windows.Controls;
+
+namespace VideoOS.Platform.Client
+{
+    public class ViewItemWpfUserControl : UserControl
+    {
+        public event EventHandler ClickEvent;
+        public event EventHandler DoubleClickEvent;
+
+        public WindowInformation WindowInformation { get; set; }
+
+        /// <summary>The window the view item is shown in.</summary>
+        public Item Window => WindowInformation?.Window;
+
+        public virtual bool Selectable => true;
+        public virtual bool Maximizable => true;
+        public virtual bool Selected { get; set; }
+
+        /// <summary>Whether the Smart Client shows its view item toolbar over the control.</summary>
+        public virtual bool ShowToolbar => true;
+
+        /// <summary>Set by the Smart Client when the view item is hidden (another is maximized).</summary>
+        public virtual bool Hidden { get; set; }
+
+        public virtual void Init()
+        {
+        }
+
+        public virtual void Close()
+        {
+        }
+
+        public virtual void Print()
+        {
+        }
+
+        protected void FireClickEvent()
+        {
+            ClickEvent?.Invoke(this, EventArgs.Empty);
+        }
+
+        protected void FireDoubleClickEvent()
+        {
+            DoubleClickEvent?.Invoke(this, EventArgs.Empty);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in for the VMS SDK (VideoOS.*): selects the messages of one id for a receiver (null: all). See the README.
+namespace VideoOS.Platform.Messaging
+{
+    public class MessageIdFilter
+    {
+        public MessageIdFilter(string messageId)
+        {
+            MessageId = messageId;
+        }
+
+        public string MessageId { get; }
+
+        public bool Matches(Message message) => MessageId == null || message.MessageId == MessageId;
+    }
+}
