@@ -86,7 +86,7 @@ namespace Telvonex.Reporting.Reports
 
             var timestamp = DateTime.Now.ToString(DateTimeFormat);
 
-            return $"{reportDestinationLinkLabel.Text}\\{reportName}_{timestamp}.pdf";
+            return Path.Combine(reportDestinationLinkLabel.Text, $"{reportName}_{timestamp}.pdf");
         }
 
         private void LoadVideoSearchItem(int index)
@@ -285,7 +285,7 @@ namespace Telvonex.Reporting.Reports
             {
                 // Any missing or empty path falls back to the Milestone folder under the user's
                 // documents, which itself need not exist.
-                return $"{Environment.GetFolderPath(Environment.SpecialFolder.Personal)}\\{MilestoneFolderName}";
+                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), MilestoneFolderName);
             }
 
             return pathToValidate;

@@ -2,6 +2,7 @@ using Telvonex.OptimizerCommon;
 using Telvonex.OptimizerCommon.Properties;
 using PdfSharp.Drawing;
 using PdfSharp.Drawing.Layout;
+using PdfSharp.Fonts;
 using PdfSharp.Pdf;
 using System;
 using System.ComponentModel;
@@ -14,13 +15,22 @@ namespace Telvonex.Reporting.Reports
 {
     public class PdfSearchReportService : ISearchReportService
     {
+        static PdfSearchReportService()
+        {
+            // PDFsharp finds no fonts of its own outside Windows.
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT && GlobalFontSettings.FontResolver == null)
+            {
+                GlobalFontSettings.FontResolver = new SystemFontResolver();
+            }
+        }
+
         private readonly XVector margins = new XVector(50, 36);
-        private XFont titleFont = new XFont("Verdana", 32, XFontStyle.Bold);
-        private XFont subTitleFont = new XFont("Verdana", 20, XFontStyle.Bold);
-        private XFont resultTitleFont = new XFont("Verdana", 16, XFontStyle.Bold);
-        private XFont fieldTitleFont = new XFont("Verdana", 10, XFontStyle.Bold);
-        private XFont fieldContentFont = new XFont("Verdana", 12, XFontStyle.Regular);
-        private XFont footerFont = new XFont("Verdana", 10, XFontStyle.Bold);
+        private XFont titleFont = new XFont("Verdana", 32, XFontStyleEx.Bold);
+        private XFont subTitleFont = new XFont("Verdana", 20, XFontStyleEx.Bold);
+        private XFont resultTitleFont = new XFont("Verdana", 16, XFontStyleEx.Bold);
+        private XFont fieldTitleFont = new XFont("Verdana", 10, XFontStyleEx.Bold);
+        private XFont fieldContentFont = new XFont("Verdana", 12, XFontStyleEx.Regular);
+        private XFont footerFont = new XFont("Verdana", 10, XFontStyleEx.Bold);
 
         [Localizable(false)]
         private const string DateTimeFormat = @"yyyy'-'MM'-'dd' 'HH':'mm':'ss K";
@@ -160,12 +170,12 @@ namespace Telvonex.Reporting.Reports
 
             // Advances by one line height only, so text wrapping onto more lines is overdrawn by
             // the next element.
-            return AddSpace(rect, font.GetHeight(gfx));
+            return AddSpace(rect, font.GetHeight());
         }
 
         private XRect DrawImageUnstreteched(XGraphics gfx, PdfPage page, Image image, XRect rect, double maxHeight = 0)
         {
-            var document = PdfSharp.Drawing.XImage.FromGdiPlusImage(image);
+            var document = PdfSharp.Drawing.XImage.FromStream(ToPngStream(image));
             // Ratio of width to height; a 1920x1080 image gives about 1.78.
             var ar = document.PointWidth / document.PointHeight; // aspect ratio
             var targetAr = rect.Width / rect.Height;
@@ -191,9 +201,17 @@ namespace Telvonex.Reporting.Reports
                 destRect = new XRect(rect.TopLeft, new XVector(maxHeight * ar, maxHeight));
             }
 
-            gfx.DrawImage(image, destRect);
+            gfx.DrawImage(document, destRect);
 
             return AddSpace(rect, destRect.Height);
+        }
+
+        private static Stream ToPngStream(Image image)
+        {
+            var stream = new MemoryStream();
+            image.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+            stream.Position = 0;
+            return stream;
         }
 
         private XRect AddSpace(XRect rect, double height)

@@ -1,4 +1,3 @@
-using VideoOS.Platform.DriverFramework.Constants;
 using VideoOS.Platform.DriverFramework.Definitions;
 using System;
 using System.Collections.Generic;

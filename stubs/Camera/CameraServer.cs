@@ -30,12 +30,18 @@ namespace Telvonex.Stubs.Camera
             password = hardware.Properties.TryGetValue("Password", out var pass) ? pass : string.Empty;
             AuthenticationType = hardware.Properties.TryGetValue("AuthenticationType", out var type) && type == "Basic" ? "Basic" : "Digest";
             State = new CameraState(hardware, json);
+            Apis = new DeviceApis(State, json);
+            TransformTables = new TransformTables(json);
+            Accounts = new CameraAccounts(userName, password);
         }
 
         public string Name { get; }
         public Uri Address { get; }
         public string AuthenticationType { get; }
         public CameraState State { get; }
+        public DeviceApis Apis { get; }
+        public TransformTables TransformTables { get; }
+        public CameraAccounts Accounts { get; }
 
         /// <summary>Starts a server for each hardware of the site that has an address (all, or those named).</summary>
         public static List<CameraServer> StartAll(SiteFile site, IList<string> names)
@@ -86,7 +92,8 @@ namespace Telvonex.Stubs.Camera
                     return;
                 }
                 var path = context.Request.Url.AbsolutePath.TrimStart('/');
-                var query = Query(context.Request);
+                var content = ReadBody(context.Request);
+                var query = Query(context.Request, content);
                 string body;
                 switch (path)
                 {
@@ -101,9 +108,27 @@ namespace Telvonex.Stubs.Camera
                     case "telvonex-cgi/applications/control.cgi":
                         body = State.ControlApplication(query);
                         break;
+                    case "telvonex-cgi/admin/pwdgrp.cgi":
+                        body = Accounts.PasswordGroups(query);
+                        break;
+                    case "telvonex-cgi/packagemanager.cgi":
+                        body = State.PackageManager(content);
+                        break;
+                    case "telvonex-cgi/transform-table.cgi":
+                        body = TransformTables.Handle(content);
+                        if (body == null)
+                        {
+                            response.StatusCode = 404;
+                            body = "404 Not Found";
+                        }
+                        break;
                     default:
-                        response.StatusCode = 404;
-                        body = "404 Not Found";
+                        body = Apis.Handle(path, query, content);
+                        if (body == null)
+                        {
+                            response.StatusCode = 404;
+                            body = "404 Not Found";
+                        }
                         break;
                 }
                 Write(response, body);
@@ -124,20 +149,25 @@ namespace Telvonex.Stubs.Camera
             response.OutputStream.Close();
         }
 
+        private static string ReadBody(HttpListenerRequest request)
+        {
+            if (request.HttpMethod != "POST" || !request.HasEntityBody)
+            {
+                return null;
+            }
+            using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+
         /// <summary>The query of the URL, and for a form POST also the body's.</summary>
-        private static Dictionary<string, string> Query(HttpListenerRequest request)
+        private static Dictionary<string, string> Query(HttpListenerRequest request, string body)
         {
             var text = request.Url.Query.TrimStart('?');
-            if (request.HttpMethod == "POST" && request.HasEntityBody)
+            if (body != null && !body.TrimStart().StartsWith("{", StringComparison.Ordinal) && !body.TrimStart().StartsWith("<", StringComparison.Ordinal))
             {
-                using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
-                {
-                    var body = reader.ReadToEnd();
-                    if (!body.TrimStart().StartsWith("{", StringComparison.Ordinal) && !body.TrimStart().StartsWith("<", StringComparison.Ordinal))
-                    {
-                        text = text.Length == 0 ? body : text + "&" + body;
-                    }
-                }
+                text = text.Length == 0 ? body : text + "&" + body;
             }
             var result = new Dictionary<string, string>();
             foreach (var part in text.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
@@ -178,7 +208,9 @@ namespace Telvonex.Stubs.Camera
                     return false;
                 }
                 var pair = Encoding.UTF8.GetString(Convert.FromBase64String(header.Substring(6).Trim()));
-                return pair == userName + ":" + password;
+                int colon = pair.IndexOf(':');
+                var basicPassword = colon < 0 ? null : Accounts.PasswordOf(pair.Substring(0, colon));
+                return basicPassword != null && pair.Substring(colon + 1) == basicPassword;
             }
             if (!header.StartsWith("Digest ", StringComparison.OrdinalIgnoreCase))
             {
@@ -193,11 +225,12 @@ namespace Telvonex.Stubs.Camera
                     return false;
                 }
             }
-            if (Field("username") != userName || Field("realm") != Realm)
+            var accountPassword = Accounts.PasswordOf(Field("username"));
+            if (accountPassword == null || Field("realm") != Realm)
             {
                 return false;
             }
-            var ha1 = Md5(userName + ":" + Realm + ":" + password);
+            var ha1 = Md5(Field("username") + ":" + Realm + ":" + accountPassword);
             var ha2 = Md5(request.HttpMethod + ":" + Field("uri"));
             var expected = Field("qop") == null
                 ? Md5(ha1 + ":" + Field("nonce") + ":" + ha2)

@@ -151,6 +151,31 @@ namespace Telvonex.Stubs.Camera
             }
         }
 
+        /// <summary>
+        /// packagemanager.cgi (JSON, method getInfo): the applications as packages; an application's
+        /// "Generation" in the site (2 when not given) and its status as state active or inactive.
+        /// </summary>
+        public string PackageManager(string request)
+        {
+            var method = (string)JObject.Parse(string.IsNullOrEmpty(request) ? "{}" : request)["method"];
+            if (method != "getInfo")
+            {
+                return new JObject { ["apiVersion"] = "1.2", ["error"] = new JObject { ["code"] = 2, ["message"] = "Method not supported: " + method } }.ToString();
+            }
+            lock (sync)
+            {
+                var items = new JArray(applications.Select(a => new JObject
+                {
+                    ["id"] = a.TryGetValue("Name", out var name) ? name : null,
+                    ["versionName"] = a.TryGetValue("Version", out var version) ? version : null,
+                    ["generation"] = a.TryGetValue("Generation", out var generation) ? int.Parse(generation) : 2,
+                    ["state"] = a.TryGetValue("Status", out var status) && status == "Running" ? "active" : "inactive",
+                    ["mainPage"] = string.Empty
+                }));
+                return new JObject { ["apiVersion"] = "1.2", ["method"] = method, ["data"] = new JObject { ["items"] = items } }.ToString();
+            }
+        }
+
         /// <summary>applications/control.cgi: action=start|stop|restart|remove&amp;package=Name.</summary>
         public string ControlApplication(IDictionary<string, string> query)
         {

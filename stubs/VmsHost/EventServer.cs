@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using VideoOS.Platform;
+using VideoOS.Platform.AccessControl.Plugin;
 using VideoOS.Platform.Admin;
 using VideoOS.Platform.Background;
 using VideoOS.Platform.Messaging;
@@ -17,6 +18,9 @@ namespace Telvonex.Stubs.VmsHost
     {
         private readonly LoadedPlugins plugins;
         private readonly List<Action> closers = new List<Action>();
+
+        /// <summary>The access-control part of each access-control plug-in definition.</summary>
+        public List<AccessControlHost> AccessControl { get; } = new List<AccessControlHost>();
 
         public EventServer(LoadedPlugins plugins)
         {
@@ -45,23 +49,47 @@ namespace Telvonex.Stubs.VmsHost
                     }
                 }
             }
-            foreach (var accessControl in plugins.AccessControlDefinitions)
+            // The item managers of the plug-ins' nodes serve the items the rules pick.
+            foreach (var node in plugins.Initialized.SelectMany(d => Safe(() => d.ItemNodes, d.Name + " ItemNodes")).Where(n => n.ItemManager != null))
             {
-                // The access-control framework is another part of the SDK: its definitions are started by name.
                 try
                 {
-                    accessControl.GetType().GetMethod("Init", Type.EmptyTypes)?.Invoke(accessControl, null);
-                    closers.Add(() => accessControl.GetType().GetMethod("Close", Type.EmptyTypes)?.Invoke(accessControl, null));
+                    node.ItemManager.Init();
+                    closers.Add(node.ItemManager.Close);
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine("ItemManager of " + node.NodesName + " failed: " + Program.Describe(ex));
+                }
+            }
+            foreach (var accessControl in plugins.AccessControlDefinitions.OfType<ACPluginDefinition>())
+            {
+                var host = new AccessControlHost(accessControl);
+                try
+                {
+                    host.Start();
+                    AccessControl.Add(host);
+                    closers.Add(host.Close);
                     Console.WriteLine("Access-control plug-in started: " + accessControl.GetType().FullName);
                 }
                 catch (Exception ex)
                 {
-                    Console.WriteLine("Access-control plug-in " + accessControl.GetType().FullName + " failed: " + Program.Describe(ex.InnerException ?? ex));
+                    Console.WriteLine("Access-control plug-in " + accessControl.GetType().FullName + " failed: " + Program.Describe(ex));
                 }
             }
 
             // The Event Server has its configuration: the plug-ins waiting for it go on.
             EnvironmentManager.Instance.PostMessage(new Message(MessageId.Server.ConfigurationChangedIndication, SiteFile.Current.ManagementServer.FQID));
+
+            if (options.AccessControlCommand != null)
+            {
+                // "<command id>:<element name or id>", once the configuration is there.
+                var parts = options.AccessControlCommand.Split(new[] { ':' }, 2);
+                foreach (var host in AccessControl.Where(h => h.WaitForConfiguration(TimeSpan.FromSeconds(30))))
+                {
+                    host.ExecuteCommand(parts.Length > 1 ? parts[1] : string.Empty, parts[0]);
+                }
+            }
 
             var actions = ListActions();
             if (options.Action != null)
@@ -103,11 +131,22 @@ namespace Telvonex.Stubs.VmsHost
         /// <summary>Executes the action on the named items: site items, stored items or the items of the plug-ins' nodes.</summary>
         public void Execute(ActionManager manager, ActionDefinition action, IEnumerable<string> itemNames)
         {
-            var items = new Collection<FQID>(itemNames.Select(n => FindItem(n, action.ActionItemKind?.Kind ?? Guid.Empty)).Where(i => i != null).Select(i => i.FQID).ToList());
-            Console.WriteLine("Executing " + action.Name + " on " + items.Count + " item(s)");
+            // An action with a second element gets the items of that element's kind as its second list.
+            var kind2 = action.ActionItemKind2?.Kind;
+            var found = itemNames.Select(n => FindItem(n, action.ActionItemKind?.Kind ?? Guid.Empty, kind2)).Where(i => i != null).ToList();
+            var items = new Collection<FQID>(found.Where(i => i.FQID.Kind != kind2).Select(i => i.FQID).ToList());
+            var items2 = new Collection<FQID>(found.Where(i => i.FQID.Kind == kind2).Select(i => i.FQID).ToList());
+            Console.WriteLine("Executing " + action.Name + " on " + items.Count + " item(s)" + (kind2 != null ? " and " + items2.Count + " second item(s)" : string.Empty));
             try
             {
-                manager.ExecuteAction(action.Id, items, null);
+                if (kind2 == null)
+                {
+                    manager.ExecuteAction(action.Id, items, null);
+                }
+                else
+                {
+                    manager.ExecuteAction2(action.Id, items, items2, null);
+                }
                 Console.WriteLine("Executed " + action.Name);
             }
             catch (Exception ex)
@@ -116,13 +155,13 @@ namespace Telvonex.Stubs.VmsHost
             }
         }
 
-        private Item FindItem(string name, Guid kind)
+        private Item FindItem(string name, Guid kind, Guid? kind2 = null)
         {
             Item Match(IEnumerable<Item> items) => items.FirstOrDefault(i => string.Equals(i.Name, name, StringComparison.OrdinalIgnoreCase) || i.FQID.ObjectId.ToString() == name);
             var item = Match(SiteFile.Current.AllItems) ?? Match(Configuration.Instance.GetItemsByKind(kind));
             if (item == null)
             {
-                foreach (var node in plugins.Initialized.SelectMany(d => Safe(() => d.ItemNodes, d.Name + " ItemNodes")).Where(n => n.ItemKind == kind && n.ItemManager != null))
+                foreach (var node in plugins.Initialized.SelectMany(d => Safe(() => d.ItemNodes, d.Name + " ItemNodes")).Where(n => (n.ItemKind == kind || n.ItemKind == kind2) && n.ItemManager != null))
                 {
                     item = item ?? Match(Safe(() => node.ItemManager.GetItems(), node.NodesName + " items"));
                 }

@@ -55,7 +55,7 @@ namespace Telvonex.Stubs.VmsHost
 
     public static class PluginLoader
     {
-        public const string DriverDefinitionType = "VideoOS.Platform.DriverFramework.Definitions.DriverDefinition";
+        public const string DriverDefinitionType = "VideoOS.Platform.DriverFramework.DriverDefinition";
         public const string AccessControlDefinitionType = "VideoOS.Platform.AccessControl.Plugin.ACPluginDefinition";
 
         private static readonly List<string> folders = new List<string>();
@@ -101,7 +101,7 @@ namespace Telvonex.Stubs.VmsHost
                 {
                     continue;
                 }
-                foreach (var type in types.Where(t => t.IsClass && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null))
+                foreach (var type in types.Where(t => t.IsClass && !t.IsAbstract && HasDefaultConstructor(t)))
                 {
                     try
                     {
@@ -127,6 +127,19 @@ namespace Telvonex.Stubs.VmsHost
             Console.WriteLine("Loaded " + loaded.Definitions.Count + " plug-in definition(s), " + loaded.DriverDefinitions.Count
                               + " driver definition(s), " + loaded.AccessControlDefinitions.Count + " access-control definition(s)");
             return loaded;
+        }
+
+        /// <summary>A type whose fields can't load here (WPF under Mono) is no definition the host can create.</summary>
+        private static bool HasDefaultConstructor(Type type)
+        {
+            try
+            {
+                return type.GetConstructor(Type.EmptyTypes) != null;
+            }
+            catch (TypeLoadException)
+            {
+                return false;
+            }
         }
 
         private static IEnumerable<string> Files(string path)

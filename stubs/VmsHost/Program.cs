@@ -15,8 +15,9 @@ namespace Telvonex.Stubs.VmsHost
     {
         public const string Usage =
             "VmsHost.exe (--admin | --client | --event | --recorder)... [--site <site.json>] [--plugins <dll or folder>]...\n" +
-            "            [--node <name>] [--view-item <name>] [--action <name> --items <name,...>]\n" +
-            "            [--search <name> --from <time> --to <time>] [--theme Dark|Light] [--close-after <seconds>]\n" +
+            "            [--node <name>] [--view-item <name>] [--action <name> --items <name,...>] [--ac-command <command id>:<element>]\n" +
+            "            [--search <name> --from <time> --to <time> [--filter <filter name>=<value>]... [--toolbar <name>]]\n" +
+            "            [--theme Dark|Light] [--close-after <seconds>]\n" +
             "Without --plugins the host loads the plug-ins in its own folder.";
 
         [STAThread]
@@ -142,9 +143,11 @@ namespace Telvonex.Stubs.VmsHost
     public class Options
     {
         public bool Admin, Client, Event, Recorder;
-        public string Site, Node, ViewItem, Action, Search, Theme;
+        public string Site, Node, ViewItem, Action, Search, Theme, AccessControlCommand;
         public List<string> Items = new List<string>();
         public List<string> Plugins = new List<string>();
+        public List<string> Filters = new List<string>();
+        public string Toolbar;
         public DateTime From = DateTime.UtcNow.AddHours(-1), To = DateTime.UtcNow;
         public double? CloseAfter;
 
@@ -165,8 +168,11 @@ namespace Telvonex.Stubs.VmsHost
                     case "--node": options.Node = Value(); break;
                     case "--view-item": options.ViewItem = Value(); break;
                     case "--action": options.Action = Value(); break;
+                    case "--ac-command": options.AccessControlCommand = Value(); break;
                     case "--items": options.Items.AddRange(Value().Split(',').Select(s => s.Trim()).Where(s => s.Length > 0)); break;
                     case "--search": options.Search = Value(); break;
+                    case "--filter": options.Filters.Add(Value()); break;
+                    case "--toolbar": options.Toolbar = Value(); break;
                     case "--from": options.From = DateTime.Parse(Value(), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeLocal); break;
                     case "--to": options.To = DateTime.Parse(Value(), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeLocal); break;
                     case "--theme": options.Theme = Value(); break;

@@ -20,11 +20,16 @@ namespace Telvonex.Stubs.VmsHost
         public RecordingServer(LoadedPlugins plugins)
         {
             this.plugins = plugins;
+            Drivers = new RecorderDrivers(plugins);
+            DriverRoute = Drivers.Route;
         }
 
+        /// <summary>The driver framework's part: the containers of the loaded drivers.</summary>
+        public RecorderDrivers Drivers { get; }
+
         /// <summary>
-        /// Where a loaded driver (a hardware whose "Driver" property names its definition) takes a command;
-        /// the driver framework's part of the host sets it.
+        /// Where a loaded driver (a hardware whose "Driver" property names its definition) takes a command for a
+        /// device (or the hardware); the driver framework's part of the host sets it.
         /// </summary>
         public Func<Item, DriverCommandData, DriverResponseData> DriverRoute { get; set; }
 
@@ -44,6 +49,7 @@ namespace Telvonex.Stubs.VmsHost
                 Console.WriteLine("Hardware: " + hardware.Name + " at " + (hardware.Properties.TryGetValue("Address", out var address) ? address : "(no address)")
                                   + (hardware.Properties.TryGetValue("Driver", out var driver) ? " driver " + driver : string.Empty));
             }
+            Drivers.ConnectAll();
         }
 
         private object OnDriverCommand(Message message, FQID destination, FQID sender)
@@ -69,7 +75,7 @@ namespace Telvonex.Stubs.VmsHost
                     response.ErrorText = "Unsupported by device: no driver loaded for " + hardware.Name;
                     return response;
                 }
-                return DriverRoute(hardware, command);
+                return DriverRoute(device, command);
             }
             if (hardware == null || !hardware.Properties.TryGetValue("Address", out var address))
             {
@@ -138,6 +144,7 @@ namespace Telvonex.Stubs.VmsHost
         public void Close()
         {
             EnvironmentManager.Instance.UnRegisterReceiver(commandReceiver);
+            Drivers.Close();
         }
     }
 }

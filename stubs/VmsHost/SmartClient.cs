@@ -40,7 +40,8 @@ namespace Telvonex.Stubs.VmsHost
             Registered("Work space toolbar", d => d.WorkSpaceToolbarPlugins, p => p.Name, p => p.Id, p => p.Init(), p => p.Close());
             Registered("Settings panel", d => d.SettingsPanelPlugins, p => p.Title, p => p.Id, p => p.Init(), p => p.Close());
             var searchAgents = Registered("Search agent", d => d.SearchAgentPlugins, p => p.Name, p => p.Id, p => p.Init(), p => p.Close());
-            Registered("Search toolbar", d => d.SearchToolbarPlugins, p => p.Name, p => p.Id, p => p.Init(), p => p.Close());
+            Registered("Search filter editor", d => d.SearchUserControlsPlugins, p => p.Name + " (" + p.FilterConfigurationType.Name + ")", p => p.Id, p => p.Init(), p => p.Close());
+            var searchToolbars = Registered("Search toolbar", d => d.SearchToolbarPlugins, p => p.Name, p => p.Id, p => p.Init(), p => p.Close());
 
             if (options.Search != null)
             {
@@ -51,7 +52,19 @@ namespace Telvonex.Stubs.VmsHost
                 }
                 else
                 {
-                    RunSearch(agent, options.From, options.To, ResolveItems(options.Items));
+                    var results = RunSearch(agent, options.From, options.To, ResolveItems(options.Items), options.Filters);
+                    if (options.Toolbar != null)
+                    {
+                        var toolbar = searchToolbars.FirstOrDefault(t => Named(options.Toolbar, t.Name, t.Id));
+                        if (toolbar == null)
+                        {
+                            Console.WriteLine("No search toolbar named " + options.Toolbar);
+                        }
+                        else
+                        {
+                            SearchRun.RunToolbar(toolbar, results);
+                        }
+                    }
                 }
             }
             if (options.ViewItem != null)
@@ -159,7 +172,7 @@ namespace Telvonex.Stubs.VmsHost
         }
 
         /// <summary>Runs the agent's search over the time span and items and prints each result.</summary>
-        public List<SearchResultData> RunSearch(SearchAgentPlugin agent, DateTime from, DateTime to, List<Item> items)
+        public List<SearchResultData> RunSearch(SearchAgentPlugin agent, DateTime from, DateTime to, List<Item> items, IEnumerable<string> filters = null)
         {
             var results = new List<SearchResultData>();
             try
@@ -170,6 +183,8 @@ namespace Telvonex.Stubs.VmsHost
                     Console.WriteLine("Search " + agent.Name + ": no search definition");
                     return results;
                 }
+                SearchRun.SetFilters(agent, definition, filters ?? Enumerable.Empty<string>());
+                definition.ErrorOccurred += (s, e) => Console.WriteLine("Search " + e.Error.ErrorType + ": " + e.Error.Message);
                 definition.SearchResultsReady += (s, e) =>
                 {
                     lock (results)
@@ -178,7 +193,9 @@ namespace Telvonex.Stubs.VmsHost
                     }
                     foreach (var result in e.Results)
                     {
-                        Console.WriteLine("Result: " + result.TriggerTime.ToString("u") + " " + result.Title + " (" + result.Item?.Name + ")");
+                        var properties = result.GetCachedPropertiesAsync(CancellationToken.None).Result;
+                        Console.WriteLine("Result: " + result.TriggerTime.ToString("u") + " " + result.Title + " (" + result.Item?.Name + ")" +
+                                          string.Concat(properties.Select(p => "; " + p.Title + " " + p.Value)));
                     }
                 };
                 Console.WriteLine("Search " + agent.Name + " from " + from.ToString("u") + " to " + to.ToString("u") + " over " + items.Count + " item(s)");

@@ -87,7 +87,7 @@ namespace Telvonex.WebBrowser
                     SelectedBackColor = DraraDex.Grey9,
                     ForeColor = DraraDex.Grey2,
                     SelectedForeColor = DraraDex.Grey2,
-                    ThemeHint = ThemeHint.AppThemeDarkStyle
+                    ThemeHint = ThemeHint.Dark
                 };
 
                 this.chromeBrowser.ApplyTheme(theme);

@@ -8,7 +8,6 @@ using VideoOS.Platform.DriverFramework.Exceptions;
 using VideoOS.Platform.DriverFramework;
 using VideoOS.Platform.DriverFramework.Definitions;
 using VideoOS.Platform.DriverFramework.Managers;
-using VideoOS.Platform.DriverFramework.Managers.Parameters;
 using VideoOS.Platform.DriverFramework.Data;
 
 namespace Telvonex.AudioManagerProDriver.DriverFramework

@@ -120,19 +120,19 @@ namespace Telvonex.EventServer.Actions
 
             switch (actionType)
             {
-                case ActionType.AudioPreset:
+                case ActionType.OnScreenControl:
                     return new OscMultiDeviceAction(actionPreset);
-                case ActionType.AudioClip:
+                case ActionType.PlayAudioClip:
                     return new PlayClipMultiDeviceAction(actionPreset);
                 case ActionType.Radar:
                     return new ToggleRadarAction(toggleState, actionItem);
-                case ActionType.Nds:
+                case ActionType.NdsCall:
                     return new NdsCallAction(actionItem);
-                case ActionType.Camdry:
+                case ActionType.CamDry:
                     return new CamDryAction(actionItem);
-                case ActionType.Focus:
+                case ActionType.AutoFocus:
                     return new AutoFocusAction(actionItem);
-                case ActionType.SirenProfile:
+                case ActionType.StrobeSiren:
                     return new SirenMultiDeviceAction(actionPreset);
                 default:
                     throw new NotSupportedException(string.Format("Action type ({0}) is not supported", actionType));

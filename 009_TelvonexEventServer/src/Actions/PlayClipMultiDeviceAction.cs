@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Telvonex.EventServer.OptimizerCommon.Actions.AudioClip;
+using Telvonex.OptimizerCommon.Actions.AudioClip;
 using Telvonex.OptimizerCommon.Actions;
 using Telvonex.OptimizerCommon.Persistence.Stores.CommonAudioConfig;
 using Telvonex.OptimizerCommon.Services.SpeakerManager;

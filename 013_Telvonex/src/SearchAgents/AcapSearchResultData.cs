@@ -1,5 +1,7 @@
 using Telvonex.TelvonexDoorStation.OptimizerCommon.Util;
 using Telvonex.OptimizerCommon.Metadata;
+using Telvonex.OptimizerCommon.Metadata.EventSearch.Acap;
+using Telvonex.SearchAgents.Filters;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -14,12 +16,12 @@ namespace Telvonex.SearchAgents
     public class AcapSearchResultData : SearchResultData
     {
         private List<SimpleItem> simpleItems;
-        private List<MetadataAcap> acapList;
+        private AcapDefinition acap;
 
-        public AcapSearchResultData(System.Guid id, List<SimpleItem> simpleItems, List<MetadataAcap> acapList) : base(id) 
+        public AcapSearchResultData(System.Guid id, List<SimpleItem> simpleItems, AcapDefinition acap) : base(id) 
         {
             this.simpleItems = simpleItems;
-            this.acapList = acapList;
+            this.acap = acap;
         } 
 
         protected override Task<ICollection<ResultProperty>> GetPropertiesAsync(CancellationToken token)
@@ -30,10 +32,10 @@ namespace Telvonex.SearchAgents
             // show only known properties.
             foreach (var item in simpleItems)
             {
-                // When several apps define the same metadata key, the first definition in list
-                // order wins and sets the label and converter.
-                var knownProperty = acapList
-                                    .SelectMany(a => a.FilterDefinitions)
+                // When the app defines the same metadata key twice, the first definition wins and
+                // sets the label and converter.
+                var knownProperty = acap.FilterDefinitions
+                                    .OfType<ExtendedAcapFilterDefinition>()
                                     .FirstOrDefault(f => f.MetadataKey == item.Name);
 
                 if (knownProperty != null)

@@ -21,7 +21,7 @@ namespace Telvonex.SearchAgents
     public enum SearchFilterType
     {
         [Description("License plate")]
-        LicencePlate,
+        LicensePlate,
         [Description("Country")]
         Country,
         [Description("Vehicle color")]
@@ -47,6 +47,30 @@ namespace Telvonex.SearchAgents
         [Description("City or country")]
         CityCountry,
         [Description("Validation")]
-        Validation
+        Validation,
+        [Description("Region of origin")]
+        RegionOfOrigin,
+        [Description("Vehicle color")]
+        VehicleColor,
+        [Description("Upper clothing color")]
+        ClothingColorUpper,
+        [Description("Lower clothing color")]
+        ClothingColorLower,
+        [Description("Object type")]
+        ObjectType,
+        [Description("Region")]
+        Region,
+        [Description("Speed")]
+        Speed,
+        [Description("Time of day")]
+        TimeOfDay,
+        [Description("Minimum time in scene")]
+        MinTimeInScene,
+        [Description("Swaying objects")]
+        SwayingObjects,
+        [Description("Max speed")]
+        ZoneMaxSpeed,
+        [Description("Speed zone")]
+        SpeedZoneName
     }
 }

@@ -11,12 +11,14 @@ namespace Telvonex.SearchAgents
         /// kept.
         /// </summary>
         public OptimizerSearchError(Exception ex)
+            : base(ex)
         {
             ErrorType = SearchErrorType.Error;
             Message = ex.Message;
         }
 
         public OptimizerSearchError(string warning)
+            : base(warning)
         {
             ErrorType = SearchErrorType.Warning;
             Message = warning;

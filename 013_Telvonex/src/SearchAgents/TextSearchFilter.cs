@@ -14,7 +14,7 @@ namespace Telvonex.SearchAgents
 
         public TextSearchFilter()
         {
-            MultipleValuesAllowed = false;
+            AllowMultipleValues = false;
             UseInlineEdit = true;
         }
 

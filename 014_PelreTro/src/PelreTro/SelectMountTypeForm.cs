@@ -1,5 +1,4 @@
 using PelreTro.Client.Data;
-using Telvonex.OptimizerCommon.Resource;
 using System;
 using System.Windows.Forms;
 using VideoOS.Platform;

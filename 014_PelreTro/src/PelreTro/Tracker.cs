@@ -1,5 +1,4 @@
 using Telvonex.ApplicationTracking;
-using Telvonex.OptimizerCommon.FilterModels;
 using Telvonex.OptimizerCommon.Tracking;
 
 namespace PelreTro

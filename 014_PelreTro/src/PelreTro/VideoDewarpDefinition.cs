@@ -7,7 +7,6 @@ using Telvonex.LoggerRegistryConfig;
 using Telvonex.OptimizerCommon;
 using Telvonex.OptimizerCommon.Administration;
 using Telvonex.OptimizerCommon.Util;
-using Intermediate_Utility;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -127,7 +126,16 @@ namespace PelreTro
             _viewItemToolbarPlugins.Add(new SetViewItemToolbarPlugin(MessageType.StartManualRecording, ToolbarButtons.RecImageOff, Resources.StartManualRecording, false));
             _viewItemToolbarPlugins.Add(new SetViewItemToolbarPlugin(MessageType.ConfigureDewarper, ToolbarButtons.ToolsImage, Resources.ConfgureDewarpButton));
 
-            _settingsPanelPlugins.Add(new BelraLinSettingsPanelPlugin());
+            try
+            {
+                AddSettingsPanel();
+            }
+            catch (TypeLoadException e)
+            {
+                // The settings panel is WPF. Where WPF is missing (the stand-in host under Mono) its
+                // type can't load; the rest of the plug-in still starts.
+                Log.Error("Settings panel not available on this platform: " + e.Message);
+            }
             _viewItemPlugin.Add(new ZalmeLixViewItemPlugin());
 
             performanceMonitor.Init();
@@ -139,6 +147,12 @@ namespace PelreTro
             timer.Enabled = true;
             timer.Start();
         }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void AddSettingsPanel()
+        {
+            _settingsPanelPlugins.Add(new BelraLinSettingsPanelPlugin());
+        }
+
         private System.Timers.Timer timer = new System.Timers.Timer(1 * 1000);
         private void OnTimedEvent(Object sender, ElapsedEventArgs e)
         {

@@ -84,6 +84,11 @@ namespace CameraAssistantExtension
         private static readonly Guid eventHelperKind = new Guid("21CDD084-CFB7-4E06-87E3-B5B43CECE14D");
         private static readonly Guid metadataConfigKind = new Guid("BCB1DEEC-F6E1-4F4B-8EA0-0FAD40F046A5");
         private static readonly Guid secureEntryConfigKind = new Guid("B0C0C98A-BD23-4823-941A-A8AB16108C0B");
+        /// <summary>
+        /// The online check asks the telemetry host; the setting TELVONEX_ONLINE_CHECK_URL points it
+        /// elsewhere (a run on this machine points it here).
+        /// </summary>
+        private static string OnlineCheckAddress => Environment.GetEnvironmentVariable("TELVONEX_ONLINE_CHECK_URL") ?? "https://dc.services.visualstudio.com/";
         private static Image speakerImage;
         private CancellationTokenSource cts = new CancellationTokenSource();
         private List<ItemNode> adminItemNodes;
@@ -95,6 +100,9 @@ namespace CameraAssistantExtension
         private List<WorkSpacePlugin> workSpacePlugins = new List<WorkSpacePlugin>();
         private List<WorkSpaceToolbarPlugin> workSpaceToolbarPlugins = new List<WorkSpaceToolbarPlugin>();
         private List<ItemNode> adminItemChildNodes = new List<ItemNode>();
+        private List<VideoOS.Platform.Search.SearchAgentPlugin> searchAgentPlugins;
+        private List<VideoOS.Platform.Search.SearchUserControlsPlugin> searchUserControlsPlugins;
+        private List<VideoOS.Platform.Search.SearchToolbarPlugin> searchToolbarPlugins;
         private bool speakerConfigurationVersionCorrect;
 
         static CameraAssistantConfigDefinition()
@@ -144,6 +152,11 @@ namespace CameraAssistantExtension
         public override List<WorkSpacePlugin> WorkSpacePlugins => workSpacePlugins;
 
         public override List<WorkSpaceToolbarPlugin> WorkSpaceToolbarPlugins => workSpaceToolbarPlugins;
+
+        // The search agents, their filter editors and the report button (Telvonex.SearchAgents), made once.
+        public override List<VideoOS.Platform.Search.SearchAgentPlugin> SearchAgentPlugins => searchAgentPlugins ??= Telvonex.SearchAgents.SearchAgentFactory.CreateSearchAgentPlugins(false).ToList();
+        public override List<VideoOS.Platform.Search.SearchUserControlsPlugin> SearchUserControlsPlugins => searchUserControlsPlugins ??= Telvonex.SearchAgents.SearchAgentFactory.CreateSearchUserControlsPlugin().ToList();
+        public override List<VideoOS.Platform.Search.SearchToolbarPlugin> SearchToolbarPlugins => searchToolbarPlugins ??= Telvonex.SearchAgents.SearchAgentFactory.CreateSearchToolbarPlugin().ToList();
 
 
         public override System.Collections.ObjectModel.Collection<LicenseInformation> PluginLicenseRequest => SecureEntry.Services.License.DoorLicenseHandler.Instance.LicenseRequest;
@@ -438,7 +451,7 @@ namespace CameraAssistantExtension
                 adminItemChildNodes.Add(new ItemNode(
                         passwordManagerKind,
                         mineNoToolsKind,
-                        "Properties",
+                        Resources.PasswordResetNode,
                         Resources.Key_16x16,
                         Resources.PasswordResetNode,
                         Resources.Key_16x16,
@@ -1098,7 +1111,7 @@ namespace CameraAssistantExtension
             // The system proxy is tried first and a direct connection second; the check fails only
             // if both return an error.
             var errorMessage = await CheckNetworkErrorAsync(
-                    "https://dc.services.visualstudio.com/",
+                    OnlineCheckAddress,
                     HttpStatusCode.NotFound);
 
             if (string.IsNullOrEmpty(errorMessage))
@@ -1107,7 +1120,7 @@ namespace CameraAssistantExtension
             }
 
             errorMessage = await CheckNetworkErrorAsync(
-                    "https://dc.services.visualstudio.com/",
+                    OnlineCheckAddress,
                     HttpStatusCode.NotFound,
                     useSystemProxy: false);
 

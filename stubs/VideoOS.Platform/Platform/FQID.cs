@@ -4,6 +4,7 @@ using System.Xml;
 
 namespace VideoOS.Platform
 {
+    [Serializable]
     public class FQID
     {
         public FQID()

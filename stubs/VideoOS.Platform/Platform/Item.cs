@@ -5,6 +5,7 @@ using System.Linq;
 
 namespace VideoOS.Platform
 {
+    [Serializable]
     public class Item
     {
         internal readonly List<Item> children = new List<Item>();

@@ -50,6 +50,7 @@ namespace VideoOS.Platform
         public virtual ActionManager ActionManager => null;
         public virtual List<SearchAgentPlugin> SearchAgentPlugins => new List<SearchAgentPlugin>();
         public virtual List<SearchToolbarPlugin> SearchToolbarPlugins => new List<SearchToolbarPlugin>();
+        public virtual List<SearchUserControlsPlugin> SearchUserControlsPlugins => new List<SearchUserControlsPlugin>();
 
         public abstract void Init();
         public abstract void Close();

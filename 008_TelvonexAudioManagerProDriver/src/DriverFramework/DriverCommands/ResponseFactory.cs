@@ -9,22 +9,22 @@ namespace Telvonex.AudioManagerProDriver.DriverFramework.DriverCommands
 	{
 		/// <summary>
 		/// Maps API errors to HTTP-style statuses: TLS errors give BadGateway with certificate
-		/// info, timeouts give GatewayTimeout, and server response errors give OK carrying the
+		/// info, no connection gives GatewayTimeout, and server error statuses give OK carrying the
 		/// server's own status code.
 		/// </summary>
 		public static BaseResponseData CreateResponseFromException(Exception ex)
 		{
 			if(ex is AampApiException aampApiException)
 			{
-				if(aampApiException.ErrorType == AampApiErrorType.TlsError)
+				if(aampApiException.ErrorType == AampApiErrorType.Certificate)
 				{
 					return new BaseResponseData(HttpStatusCode.BadGateway, null, aampApiException.CertificateInfo);
 				}
-				if(aampApiException.ErrorType == AampApiErrorType.NetworkTimeout)
+				if(aampApiException.ErrorType == AampApiErrorType.NoConnection)
 				{
 					return new BaseResponseData(HttpStatusCode.GatewayTimeout);
 				}
-				if(aampApiException.ErrorType == AampApiErrorType.ResponseError)
+				if(aampApiException.ErrorType == AampApiErrorType.HttpErrorStatus)
 				{
 					return new BaseResponseData(HttpStatusCode.OK, aampApiException.StatusCode);
 				}

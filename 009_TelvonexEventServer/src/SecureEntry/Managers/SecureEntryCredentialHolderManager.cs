@@ -46,7 +46,7 @@ namespace Telvonex.EventServer.SecureEntry.Managers
                 // caller gets null instead of an exception.
                 if (e is SecureEntryWsException)
                 {
-                    _ = Log.Error("A web socket error occurred when getting cardholders", e);
+                    Log.Error("A web socket error occurred when getting cardholders", e);
                 }
                 else
                 {
@@ -74,7 +74,7 @@ namespace Telvonex.EventServer.SecureEntry.Managers
             {
                 if (e is SecureEntryWsException)
                 {
-                    _ = Log.Error("A web socket error occurred when searching cardholders", e);
+                    Log.Error("A web socket error occurred when searching cardholders", e);
                 }
                 else
                 {

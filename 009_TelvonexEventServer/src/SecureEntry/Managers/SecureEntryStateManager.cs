@@ -1,4 +1,3 @@
-using Telvonex.EventServer.SecureEntry.Constants;
 using Telvonex.EventServer.SecureEntry.Definitions;
 using Telvonex.EventServer.SecureEntry.Protocol;
 using System;

@@ -27,7 +27,14 @@ namespace Telvonex.EventServer.SecureEntry.Protocol
         /// Only the loopback address is dialled, so the access-control service must run on the same
         /// machine as the event server.
         /// </summary>
-        private const string SecureEntryAddress = "wss://127.0.0.1:53458/";
+        private const string DefaultSecureEntryAddress = "wss://127.0.0.1:53458/";
+        /// <summary>
+        /// The settings (environment variables) TELVONEX_SECURE_ENTRY_ADDRESS and
+        /// TELVONEX_SECURE_ENTRY_DATA replace the address and the folder of the certificate and
+        /// definition files.
+        /// </summary>
+        private static string SecureEntryAddress => Environment.GetEnvironmentVariable("TELVONEX_SECURE_ENTRY_ADDRESS") ?? DefaultSecureEntryAddress;
+        internal static string SecureEntryDataFolder => Environment.GetEnvironmentVariable("TELVONEX_SECURE_ENTRY_DATA") ?? Telvonex.OptimizerCommon.Definitions.EventServerSecureEntryAppData;
         /// <summary>
         /// Messages larger than this arrive in several frames and are joined in ReceiveMessageAsync
         /// until EndOfMessage.
@@ -38,9 +45,9 @@ namespace Telvonex.EventServer.SecureEntry.Protocol
         /// <summary>
         /// The presence of this server certificate file alone decides IsConfigured.
         /// </summary>
-        private static readonly string SecureEntryPublicCertificatePemFile = Path.Combine(Definitions.EventServerSecureEntryAppData, "se.mxp.cert.der.pem");
-        private static readonly string OptimizerPublicCertificatePemFile = Path.Combine(Definitions.EventServerSecureEntryAppData, "optimizer.mxp.cert.der.pem");
-        private static readonly string OptimizerPrivateCertificateKeyPemFile = Path.Combine(Definitions.EventServerSecureEntryAppData, "optimizer.mxp.key.rsa.pkcs1.pem");
+        private static string SecureEntryPublicCertificatePemFile => Path.Combine(SecureEntryDataFolder, "se.mxp.cert.der.pem");
+        private static string OptimizerPublicCertificatePemFile => Path.Combine(SecureEntryDataFolder, "optimizer.mxp.cert.der.pem");
+        private static string OptimizerPrivateCertificateKeyPemFile => Path.Combine(SecureEntryDataFolder, "optimizer.mxp.key.rsa.pkcs1.pem");
 
         /// <summary>
         /// Maps each request context to the waiter completed by the receive loop; entries are
@@ -379,7 +386,7 @@ namespace Telvonex.EventServer.SecureEntry.Protocol
             if (socketEx?.SocketErrorCode == SocketError.ConnectionRefused)
                 throw new SecureEntryWsNotAvailableException(errorMessage, ex);
 
-            var authEx = FindInnerExceptionOfType<AuthenticationException>(ex);
+            var authEx = FindInnerExceptionOfType<System.Security.Authentication.AuthenticationException>(ex);
             if (authEx != null)
                 throw new SecureEntryWsAuthenticationException($"{errorMessage}. SSL/TLS error: {authEx.Message}", ex);
 

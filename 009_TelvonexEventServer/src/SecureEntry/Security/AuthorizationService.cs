@@ -70,11 +70,11 @@ namespace Telvonex.EventServer.SecureEntry.Security
             }
             catch (SecureEntryWsNotAvailableException e)
             {
-                throw new SecureConnectionException(SecureConnectionError.SecureEntryServiceNotAvailable, e);
+                throw new SecureConnectionException(SecureConnectionError.ServerNotAvailable, e);
             }
             catch (SecureEntryWsAuthenticationException e)
             {
-                throw new SecureConnectionException(SecureConnectionError.InvalidCredentials, e);
+                throw new SecureConnectionException(SecureConnectionError.AuthenticationFailure, e);
             }
         }
 
@@ -100,7 +100,7 @@ namespace Telvonex.EventServer.SecureEntry.Security
             // unchanged.
             if (!SecureEntryWsClient.IsConfigured)
             {
-                throw new SecureConnectionException(SecureConnectionError.SecureEntryServiceNotConfigured);
+                throw new SecureConnectionException(SecureConnectionError.ServerNotInstalled);
             }
 
             var request = new CreateAcApiAuthTokenRequestData(

@@ -65,7 +65,7 @@ namespace Telvonex.EventServer.SecureEntry.Util
         private string GetJsonStringFromFile(string fileName)
         {
             // For example "mxp_events" resolves to mxp_events.json in that folder.
-            return File.ReadAllText(Path.Combine(Definitions.EventServerSecureEntryAppData, $"{fileName}.json"));
+            return File.ReadAllText(Path.Combine(Protocol.SecureEntryWsClient.SecureEntryDataFolder, $"{fileName}.json"));
         }
     }
 }

@@ -8,7 +8,6 @@ using Telvonex.OptimizerCommon.Metadata.Source;
 using Telvonex.OptimizerCommon.UI.Elements;
 using Telvonex.OptimizerCommon.Util;
 using Telvonex.OptimizerCommon.Util.Data;
-using Telvonex.OptimizerCommon.Util.ExtensionMethods;
 using Telvonex.SearchAgents.Filters;
 using Telvonex.SearchAgents.Metadata;
 using Telvonex.SearchAgents.Properties;
@@ -131,12 +130,11 @@ namespace Telvonex.SearchAgents.Container
 
                         if (filterStringValues.Any())
                         {
-                            // Every value of one filter must be present, because mustMatchAll is
-                            // true.
+                            // Any value of one filter may match, also in part and ignoring case.
                             conditions.Add(new StringCondition(
                                                metadataKey,
                                                filterStringValues,
-                                               mustMatchAll: true));
+                                               partialMatch: true, ignoreCase: true));
                         }
                     }
 

@@ -1,5 +1,6 @@
 using Telvonex.ApplicationTracking;
 using Telvonex.OptimizerCommon.Metadata;
+using Telvonex.OptimizerCommon.Metadata.EventSearch;
 using Telvonex.OptimizerCommon.Metadata.VideoObjectSearch;
 using Telvonex.OptimizerCommon.UI.Elements;
 using Telvonex.OptimizerCommon.Util;
@@ -232,7 +233,7 @@ namespace Telvonex.SearchAgents.ForensicSearch
                         { "HasObjectType", searchReport.DeviceReports.Any(d => d.Value.DetectedObjectAttributes.HasFlag(ObjectAttribute.ObjectType)).ToString() },
                         { "HasVehicleType", searchReport.DeviceReports.Any(d => d.Value.DetectedObjectAttributes.HasFlag(ObjectAttribute.VehicleType)).ToString() },
                         { "HasColor", searchReport.DeviceReports.Any(d => d.Value.DetectedObjectAttributes.HasFlag(ObjectAttribute.Color) ||
-                                                                          d.Value.DetectedObjectAttributes.HasFlag(ObjectAttribute.VehicleColor)).ToString()}
+                                                                          d.Value.DetectedObjectAttributes.HasFlag(ObjectAttribute.Color)).ToString()}
                     },
                     new Dictionary<string, double>
                     {

@@ -1,4 +1,5 @@
 using Telvonex.OptimizerCommon.Metadata.Data;
+using Telvonex.OptimizerCommon.Metadata.EventSearch.Acap;
 using Telvonex.OptimizerCommon.Persistence.Stores.MetadataSearchConfig;
 using Telvonex.SearchAgents.Filters;
 using Telvonex.SearchAgents.Properties;

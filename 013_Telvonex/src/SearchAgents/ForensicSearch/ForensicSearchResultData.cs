@@ -3,7 +3,6 @@ namespace Telvonex.SearchAgents.ForensicSearch
     using Telvonex.OptimizerCommon.Metadata.Data;
     using Telvonex.OptimizerCommon.Metadata.VideoObjectSearch;
     using Telvonex.SearchAgents.Properties;
-    using Telvonex.Utility;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
@@ -84,9 +83,9 @@ namespace Telvonex.SearchAgents.ForensicSearch
                 // Clothing colours take precedence over a general object colour; the second
                 // clothing colour is formatted even when it could not be read, using whatever
                 // default TryGetColor leaves.
-                if (videoObject.TryGetColor(ObjectColor.Clothing, out var upper))
+                if (videoObject.TryGetColor(ObjectColor.ClothingUpper, out var upper))
                 {
-                    videoObject.TryGetColor(ObjectColor.ClothingSecond, out var lower);
+                    videoObject.TryGetColor(ObjectColor.ClothingLower, out var lower);
                     properties.Add(new VideoOS.Platform.Search.Results.ResultProperty(
                         Resources.FsResultPropClothingColor,
                         string.Format(
@@ -94,7 +93,7 @@ namespace Telvonex.SearchAgents.ForensicSearch
                             KnownColorDescription.AsDisplayString(upper),
                             KnownColorDescription.AsDisplayString(lower))));
                 }
-                else if (videoObject.TryGetColor(ObjectColor.Object, out var objectColor))
+                else if (videoObject.TryGetColor(ObjectColor.Any, out var objectColor))
                 {
                     properties.Add(new VideoOS.Platform.Search.Results.ResultProperty(Resources.FsResultPropColor, KnownColorDescription.AsDisplayString(objectColor)));
                 }
@@ -235,7 +234,7 @@ namespace Telvonex.SearchAgents.ForensicSearch
             }
 
             shapes.Add(CreateBoundingBoxShape(actualBoundingBox,
-                videoObject.ObjectClassType == ObjectClassType.LplCar ? (Color?)Colors.Red : null));
+                videoObject.ObjectClassType == ObjectClassType.LicensePlate ? (Color?)Colors.Red : null));
 
             // The start and end markers are highlighted only when the tracked object travelled
             // more than 0.06; shorter tracks keep their small uniform dots.

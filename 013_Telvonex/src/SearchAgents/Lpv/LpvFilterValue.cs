@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using VideoOS.Platform.Search;
-using VideoOS.Platform.Search.Configurations;
 using VideoOS.Platform.Search.FilterConfigurations;
 using VideoOS.Platform.Search.FilterValues;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using VideoOS.Platform.Search;
-using VideoOS.Platform.Search.Configurations;
 using VideoOS.Platform.Search.FilterConfigurations;
 using VideoOS.Platform.Search.FilterValues;
 
@@ -16,7 +15,7 @@ namespace Telvonex.SearchAgents.Lpv
         {
 
             // One text value per filter, edited inline in the search panel.
-            this.MultipleValuesAllowed = false;
+            this.AllowMultipleValues = false;
             this.UseInlineEdit = true;
         }
 

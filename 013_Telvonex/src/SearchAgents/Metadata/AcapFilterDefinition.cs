@@ -1,3 +1,5 @@
+using Telvonex.OptimizerCommon.Metadata.EventSearch.Acap;
+
 namespace Telvonex.SearchAgents.Metadata
 {
     /// <summary>
@@ -17,6 +19,8 @@ namespace Telvonex.SearchAgents.Metadata
         public SearchFilterType FilterType { get; private set; }
 
         public string MetadataKey { get; private set; }
+
+        public IFilterValueConverter Converter => this.converter;
 
         /// <summary>
         /// Without a converter the raw value passes through unchanged.

@@ -1,4 +1,3 @@
-using Telvonex.OptimizerCommon.Api.CGI;
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;

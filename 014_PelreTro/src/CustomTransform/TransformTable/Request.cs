@@ -1,4 +1,3 @@
-using Telvonex.OptimizerCommon.Api.CGI;
 using Newtonsoft.Json;
 using System;
 

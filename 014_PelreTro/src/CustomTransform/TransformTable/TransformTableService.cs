@@ -1,4 +1,3 @@
-using Telvonex.OptimizerCommon.Api.CGI;
 using System;
 using System.IO;
 using System.Linq;
@@ -95,8 +94,10 @@ namespace CustomTransform.TransformTable
         {
             HttpWebRequest request = CreateHttpWebRequest(path, query);
 
-            HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-            return new StreamReader(response.GetResponseStream()).ReadToEnd();
+            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+            {
+                return new StreamReader(response.GetResponseStream()).ReadToEnd();
+            }
         }
 
         public string CallPostMethod(string path, string postString)
@@ -114,8 +115,10 @@ namespace CustomTransform.TransformTable
             // The request stream has to be closed before GetResponse, or the body is not complete.
             reqStream.Close();
 
-            HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-            return new StreamReader(response.GetResponseStream()).ReadToEnd();
+            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+            {
+                return new StreamReader(response.GetResponseStream()).ReadToEnd();
+            }
         }
 
         private HttpWebRequest CreateHttpWebRequest(string path, string query)

@@ -1,9 +1,7 @@
-using Telvonex.OptimizerCommon.Configuration.DeviceSetting;
 using CustomTransform.TransformTable;
 using VideoOS.ConfigurationAPI;
 using VideoOS.Platform;
 using VideoOS.Platform.ConfigurationItems;
-using VideoOS.Platform.SDK.Platform;
 
 namespace GarlaLio.Client
 {

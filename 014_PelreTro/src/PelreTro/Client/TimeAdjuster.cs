@@ -54,6 +54,7 @@ namespace PelreTro.Client
             lock (criticalSection)
             {
                 Clear();
+                index = 0;
             }
         }
 

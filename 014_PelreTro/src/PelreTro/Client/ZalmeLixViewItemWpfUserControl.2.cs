@@ -1,12 +1,12 @@
 using System;
 using System.Diagnostics;
 using System.Drawing;
+using Visibility = System.Windows.Visibility;
 using System.Threading.Tasks;
 using PelreTro.Client.Forms;
 using PelreTro.Utility;
 using Telvonex.LoggerRegistryConfig;
 using Telvonex.OptimizerCommon.Util;
-using Dewarper;
 using Microsoft.Win32;
 using Transformer;
 using VideoOS.Platform;

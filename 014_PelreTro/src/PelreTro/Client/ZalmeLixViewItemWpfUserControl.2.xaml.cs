@@ -12,8 +12,6 @@ using Telvonex.LoggerRegistryConfig;
 using Telvonex.OptimizerCommon.DriverCommands;
 using Telvonex.OptimizerCommon.UI.Util;
 using Telvonex.OptimizerCommon.Util;
-using PelreTro.Foundation;
-using PelreTro.GlobalSettings;
 using PelreTro.Option;
 using PelreTro.Properties;
 using PelreTro.Utility;
@@ -478,13 +476,13 @@ namespace PelreTro.Client
             // used so the text fits.
             if (((int)canvasMain.ActualWidth) <= Converter.WpfUnitsToPixels(260, 260).Width)
             {
-                theFont = CreateFont(8, FontStyle.Bold);
-                textFont = CreateFont(8, FontStyle.Regular);
+                theFont = CreateFont(8, System.Drawing.FontStyle.Bold);
+                textFont = CreateFont(8, System.Drawing.FontStyle.Regular);
             }
             else
             {
-                theFont = CreateFont(24, FontStyle.Regular);
-                textFont = CreateFont(12, FontStyle.Regular);
+                theFont = CreateFont(24, System.Drawing.FontStyle.Regular);
+                textFont = CreateFont(12, System.Drawing.FontStyle.Regular);
             }
 
             StringFormat sf = new StringFormat();
@@ -851,7 +849,7 @@ namespace PelreTro.Client
                 Log.Debug("Could not refresh transform position: " + ex.Message);
             }
         }
-        private bool TryGetStablePitchRoll(out ValueType pitch, out ValueType roll)
+        private bool TryGetStablePitchRoll(out float pitch, out float roll)
         {
             pitch = 0;
             roll = 0;
@@ -943,19 +941,5 @@ namespace PelreTro.Client
                 Monitor.Exit(transformRestartLock);
             }
         }
-
-        /// <summary>
-        /// Play mode commands
-        /// </summary>
-        private enum MyPlayCommand
-        {
-            None,
-            Start,
-            End,
-            PrevSequence,
-            NextSequence,
-            PrevFrame,
-            NextFrame
-        };
     }
 }

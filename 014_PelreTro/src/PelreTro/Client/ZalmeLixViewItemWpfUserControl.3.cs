@@ -1,20 +1,14 @@
 using Telvonex.ApplicationTracking;
 using Telvonex.LoggerRegistryConfig;
 using Telvonex.OptimizerCommon.DriverCommands;
+using Telvonex.OptimizerCommon.Joystick;
 using GarlaLio.Client;
 using PelreTro.Client;
 using PelreTro.Client.Data;
-using PelreTro.Client.Runtime.ServerServices;
-using PelreTro.Definition;
-using PelreTro.Definition.User;
-using PelreTro.MIPIntegration;
 using PelreTro.Option;
 using PelreTro.Properties;
 using PelreTro.Utility;
-using Client.Application.Hotkey;
-using CustomTransform;
 using CustomTransform.TransformTable;
-using DirectShowLib;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -837,7 +831,7 @@ namespace PelreTro.Client
                     // A Fasett camera is probed with a list request, and the reply decides the
                     // path. If sending fails, it falls back to plain dewarping.
                     OnSendDriverCommand.Invoke(this,
-                        new SendCommandEventArgs(_viewItemManager.SelectedCamera.FQID, Verb.List,
+                        new SendCommandEventArgs(_viewItemManager.SelectedCamera.FQID, Verb.GET,
                             paramCgiPath, "action=list&group=" + identificationProperty,
                             RequestType.IsSupported));
                 }
@@ -864,7 +858,7 @@ namespace PelreTro.Client
         {
             var body = "{\"apiVersion\":\"" + version.ToString() + "\",\"context\":\"DewarpingSDK\",\"method\":\"getSupportedVersions\"}";
             OnSendDriverCommand.Invoke(this,
-                new SendCommandEventArgs(_viewItemManager.SelectedCamera.FQID, Verb.Post,
+                new SendCommandEventArgs(_viewItemManager.SelectedCamera.FQID, Verb.POST,
                     apiPath, body,
                     RequestType.IsSupportedVersion));
         }
@@ -873,7 +867,7 @@ namespace PelreTro.Client
         {
             var body = "{\"apiVersion\":\"1.0\",\"context\":\"DewarpingSDK\",\"method\":\"listTables\"}";
             OnSendDriverCommand.Invoke(this,
-                new SendCommandEventArgs(_viewItemManager.SelectedCamera.FQID, Verb.Post,
+                new SendCommandEventArgs(_viewItemManager.SelectedCamera.FQID, Verb.POST,
                    apiPath, body,
                     RequestType.ListTables));
         }
@@ -882,7 +876,7 @@ namespace PelreTro.Client
         {
             var body = "{\"params\":{\"id\":\"" + tableDescription.Id + "\"},\"apiVersion\":\"1.0\",\"context\":\"DewarpingSDK\",\"method\":\"getTable\"}";
             OnSendDriverCommand.Invoke(this,
-                new SendCommandEventArgs(_viewItemManager.SelectedCamera.FQID, Verb.Post,
+                new SendCommandEventArgs(_viewItemManager.SelectedCamera.FQID, Verb.POST,
                     apiPath, body,
                     RequestType.GetTable));
         }
@@ -945,8 +939,6 @@ namespace PelreTro.Client
                 }
             }
         }
-
-        private delegate void UpdateLabelNameDelegate(string str);
 
         private void UpdateLabelName(string str)
         {

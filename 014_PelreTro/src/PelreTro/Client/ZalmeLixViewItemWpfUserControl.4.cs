@@ -17,23 +17,17 @@ using Telvonex.OptimizerCommon.DriverCommands;
 using Telvonex.OptimizerCommon.Tracking;
 using Telvonex.OptimizerCommon.UI.Util;
 using GarlaLio.Client;
-using PelreTro.Aligner;
-using PelreTro.Classes.DriverCommands;
-using PelreTro.Client.AdaptivePtz;
 using PelreTro.Utility;
-using PelreTro.VectorDewarp;
 using CustomTransform.TransformTable;
-using CustomTransform.TransformTable.Dewarping;
 using Newtonsoft.Json;
 using VideoOS.Platform;
 using VideoOS.Platform.Client;
 using VideoOS.Platform.Login;
 using VideoOS.Platform.Messaging;
-using VideoOS.Platform.Proxy.AlarmClient;
-using VideoOS.Platform.SDK.Proxy.Commands;
 using VideoOS.Platform.SDK.Proxy.RecorderServices;
 using Keys = System.Windows.Forms.Keys;
 using Log = Telvonex.LoggerRegistryConfig.Log;
+using Response = Telvonex.OptimizerCommon.DriverCommands.Response;
 
 namespace PelreTro.Client
 {

@@ -5,7 +5,6 @@ using Telvonex.OptimizerCommon.DriverCommands;
 using Telvonex.OptimizerCommon.Joystick;
 using Telvonex.OptimizerCommon.RoleSettings;
 using Telvonex.OptimizerCommon.UI.Util;
-using Client.Application.Hotkey;
 using Microsoft.Win32;
 using System.Collections.Generic;
 using System.Threading;

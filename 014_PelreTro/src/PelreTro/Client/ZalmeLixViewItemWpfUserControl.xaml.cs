@@ -19,7 +19,6 @@ using PelreTro.Client.Data;
 using PelreTro.Option;
 using PelreTro.Properties;
 using PelreTro.Utility;
-using Client.Application.Hotkey;
 using VideoOS.Platform;
 using VideoOS.Platform.Client;
 using VideoOS.Platform.Live;
@@ -559,7 +558,7 @@ namespace PelreTro.Client
                     // pass if correct instanceid (or receiving all by empty source viewItem) and if correct window
                     if ((data.ViewItemInstanceFQID == null || data.ViewItemInstanceFQID.Equals(viewItem.FQID)) && (data.WindowFQID == null || data.WindowFQID.Equals(WindowInformation.Window.FQID)))
                     {
-                        if (data.MessageType == VideoDewarpDefinition.MessageType.ShowConfigMenu)
+                        if (data.MessageType == VideoDewarpDefinition.MessageType.ConfigureDewarper)
                         {
                             ShowConfigMenu();
                         }
@@ -601,7 +600,7 @@ namespace PelreTro.Client
             // the completion handler runs back on the UI synchronization context.
             SetRecordingButtonState(true);
             Task.Run(() => manualRecordService.StartManualRecord())
-                .ContinueWith(StartManualRecordComplete, TaskScheduler.FromCurrentSynchronizationContext());
+                .ContinueWith(OnStartManualRecordCompleted, TaskScheduler.FromCurrentSynchronizationContext());
         }
 
         private void StopManualRecord(MessageData messageData)

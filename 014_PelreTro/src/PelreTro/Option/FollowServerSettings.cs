@@ -1,5 +1,3 @@
-using Telvonex.OptimizerCommon.Logging.Security;
-using Telvonex.OptimizerCommon.LogUtil;
 using Telvonex.OptimizerCommon.Persistence;
 using PelreTro.Utility;
 using System;

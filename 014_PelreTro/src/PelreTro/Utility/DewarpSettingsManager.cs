@@ -1,6 +1,5 @@
 using PelreTro.Option;
 using PelreTro.Properties;
-using Telvonex.OptimizerCommon.Logging;
 using Telvonex.OptimizerCommon.Persistence;
 using VideoOS.Platform;
 using VideoOS.Platform.Admin;
@@ -14,13 +13,13 @@ namespace PelreTro.Utility
         /// Per-user settings, stored under the PrivateProperties id.
         /// </summary>
         public static readonly MilestoneUserOptionsStore<DewarpSettingsPrivate> PrivateStore = new(
-            VideoDewarpDefinition.PrivateProperties);
+            VideoDewarpDefinition.PrivateProperties, true);
         /// <summary>
         /// Settings that follow the server. They are not re-synced on save.
         /// </summary>
         public static readonly MilestoneUserOptionsStore<DewarpSettingsFollowServer> FollowServerStore = new(
             VideoDewarpDefinition.FollowServerProperties,
-            syncOnSaveToServer: false);
+            userPrivate: false);
 
         /// <summary>
         /// Reads the current option values and reports them as tracking properties. Tracker must

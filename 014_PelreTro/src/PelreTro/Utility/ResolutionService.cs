@@ -1,4 +1,3 @@
-using Telvonex.OptimizerCommon.Logging;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -55,7 +55,7 @@ namespace PelreTro.Utility
         /// </summary>
         public static void SetOverlayTransform(ref Transformer.Transform transform, ref ICameraService cameraService, TextOverlay textOverlay, int outputHeight, int inputHeight, int inputWidth)
         {
-            if (WindowSettingsManager.ShowOverlay)
+            if (DewarpSettingsManager.PrivateStore.Options.ShowOverlay)
             {
                 if (textOverlay.IsTextOverlayEnabled || cameraService.IncludeDate || cameraService.IncludeTime)
                 {

@@ -290,7 +290,7 @@ namespace CameraAssistantExtension.DeviceDiagnostics
 
 
             // Add online status of non-Vapix drivers.
-            if (deviceState.DeviceStatus == Telvonex.OptimizerCommon.Util.DeviceState.DeviceStatus.Unavailable)
+            if (deviceState.DeviceStatus == Telvonex.OptimizerCommon.Util.DeviceState.DeviceStatus.NotResponding)
             {
                 propertyCollection.AddProperty("Online", "No");
             }
@@ -324,7 +324,7 @@ namespace CameraAssistantExtension.DeviceDiagnostics
                     deviceDiagnosticsState.AcapInstallStates.UpdateStates(stateList);
                 }
             }
-            else if (deviceState.DeviceStatus == Telvonex.OptimizerCommon.Util.DeviceState.DeviceStatus.Available)
+            else if (deviceState.DeviceStatus == Telvonex.OptimizerCommon.Util.DeviceState.DeviceStatus.OK)
             {
                 propertyCollection.AddProperty("Online", "Yes");
             }

@@ -81,7 +81,7 @@ namespace CameraAssistantExtension.PasswordManagement
                 // Devices that share a host are all excluded, because a password change on one
                 // address would affect each entry.
                 bool isDuplicate = duplicateHosts.Any(h => h == deviceState.Device.Host);
-                bool isDeviceStatusOk = deviceState.DeviceStatus == Telvonex.OptimizerCommon.Util.DeviceState.DeviceStatus.Ok;
+                bool isDeviceStatusOk = deviceState.DeviceStatus == Telvonex.OptimizerCommon.Util.DeviceState.DeviceStatus.OK;
                 bool isSupported = !deviceState.IsDisabled && isDeviceStatusOk && !isDuplicate && isDriverAvailable;
                 string deviceInfoMessage = GetDeviceInfoMessage(deviceState, isDuplicate, isDriverAvailable);
 
@@ -178,7 +178,7 @@ namespace CameraAssistantExtension.PasswordManagement
             {
                 return Resources.PasswordResetDeviceDetailsStatusDisabled;
             }
-            else if (deviceState.DeviceStatus == Telvonex.OptimizerCommon.Util.DeviceState.DeviceStatus.Error)
+            else if (deviceState.DeviceStatus == Telvonex.OptimizerCommon.Util.DeviceState.DeviceStatus.NotResponding)
             {
                 return Resources.PasswordResetDeviceDetailsStatusConnectionBroken;
             }

@@ -116,6 +116,11 @@ namespace VideoOS.ConfigurationApi.ClientService
                     return FindItem(owner)?.GetChildren().Where(c => c.FQID.Kind == Kind.Hardware).Select(ToConfigurationItem);
                 case "RoleFolder":
                     return site.Roles.Select(r => RoleItem((JObject)r));
+                case "TimeProfileFolder":
+                    return (site.Json["timeProfiles"] ?? new JArray()).Select(t => new ConfigurationItem
+                    {
+                        Path = "TimeProfile[" + (string)t["id"] + "]", ParentPath = "/TimeProfileFolder", ItemType = "TimeProfile", DisplayName = (string)t["name"]
+                    });
                 case "UserFolder":
                     var role = site.Roles.FirstOrDefault(r => "Role[" + (string)r["id"] + "]" == owner);
                     return role == null ? null : site.Users.Where(u => IsMember((JObject)u, (JObject)role)).Select(u => UserItem((JObject)u, owner));

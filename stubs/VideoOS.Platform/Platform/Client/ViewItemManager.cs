@@ -24,6 +24,22 @@ namespace VideoOS.Platform.Client
 
         public WindowInformation WindowInformation { get; set; }
 
+        private FQID fqid;
+
+        /// <summary>The view item's place: its ObjectIdString is the view item's index in the view's layout.</summary>
+        public FQID FQID
+        {
+            get
+            {
+                if (fqid == null && ViewItemInstance != null && ViewItemInstance.Properties.TryGetValue("Index", out var index))
+                {
+                    fqid = new FQID(ViewItemInstance.FQID.ServerId, ViewItemInstance.FQID.ParentId, index, FolderType.No, Kind.View);
+                }
+                return fqid;
+            }
+            set { fqid = value; }
+        }
+
         public string GetProperty(string key)
         {
             return properties.TryGetValue(key, out var value) ? value : null;

@@ -9,6 +9,9 @@ namespace VideoOS.Platform.Client
         public abstract string Name { get; }
         public virtual ToolbarPluginOverflowMode ToolbarPluginOverflowMode => ToolbarPluginOverflowMode.AsNeeded;
 
+        /// <summary>Where the button is shown; the plug-in fills it in Init.</summary>
+        public ViewItemToolbarPlaceDefinition ViewItemToolbarPlaceDefinition { get; } = new ViewItemToolbarPlaceDefinition();
+
         public abstract void Init();
         public abstract void Close();
         public abstract ViewItemToolbarPluginInstance GenerateViewItemToolbarPluginInstance();

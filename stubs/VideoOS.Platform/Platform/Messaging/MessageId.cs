@@ -23,8 +23,13 @@ namespace VideoOS.Platform.Messaging
             public const string WorkSpaceStateChangedIndication = "SmartClient.WorkSpaceStateChangedIndication";
             public const string GetCurrentWorkspaceRequest = "SmartClient.GetCurrentWorkspaceRequest";
             public const string SmartClientMessageCommand = "SmartClient.SmartClientMessageCommand";
+            /// <summary>Removes the message with the SmartClientMessageData's MessageId.</summary>
+            public const string SmartClientMessageRemoveCommand = "SmartClient.SmartClientMessageRemoveCommand";
             public const string PlaybackCommand = "SmartClient.PlaybackCommand";
             public const string PlaybackDeviceInformation = "SmartClient.PlaybackDeviceInformation";
+            public const string PlaybackCurrentTimeIndication = "SmartClient.PlaybackCurrentTimeIndication";
+            public const string ShownWorkSpaceChangedIndication = "SmartClient.ShownWorkSpaceChangedIndication";
+            public const string SelectedViewChangedIndication = "SmartClient.SelectedViewChangedIndication";
         }
 
         public static class Control

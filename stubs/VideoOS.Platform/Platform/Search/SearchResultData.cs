@@ -1,6 +1,9 @@
 // Stand-in for the VMS SDK (VideoOS.*): the base of one search result (what, where, when). See the README.
 using System;
 using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+using VideoOS.Platform.Search.Results;
 
 namespace VideoOS.Platform.Search
 {
@@ -18,5 +21,29 @@ namespace VideoOS.Platform.Search
         public DateTime BeginTime { get; set; }
         public DateTime TriggerTime { get; set; }
         public DateTime EndTime { get; set; }
+
+        private Task<ICollection<ResultProperty>> properties;
+
+        /// <summary>The result's properties, asked of the result once and kept.</summary>
+        public Task<ICollection<ResultProperty>> GetCachedPropertiesAsync(CancellationToken token)
+        {
+            return properties ?? (properties = GetPropertiesAsync(token));
+        }
+
+        protected virtual Task<ICollection<ResultProperty>> GetPropertiesAsync(CancellationToken token)
+        {
+            return Task.FromResult((ICollection<ResultProperty>)new List<ResultProperty>());
+        }
+
+        [Obsolete]
+        protected virtual Task<ICollection<BoundingShape>> GetBoundingShapesAsync(CancellationToken token)
+        {
+            return Task.FromResult((ICollection<BoundingShape>)new List<BoundingShape>());
+        }
+
+        protected virtual Task<ICollection<BoundingShape>> GetBoundingShapesAsync(DateTime time, CancellationToken token)
+        {
+            return Task.FromResult((ICollection<BoundingShape>)new List<BoundingShape>());
+        }
     }
 }

@@ -76,7 +76,7 @@ namespace Telvonex.WebBrowser.Chromium.Private
 			this.theme = theme;
 
 			BackColor = theme.BackColor;
-			errorPanel.BackColor = theme.ThemeHint == ThemeHint.DarkForeground ? DraraDex.Grey9 : DraraDex.Grey1;
+			errorPanel.BackColor = theme.ThemeHint == ThemeHint.Dark ? DraraDex.Grey9 : DraraDex.Grey1;
 
 			iconPictureBox.Image = ImageManipulator.Colorize(iconPictureBox.Image, theme.ForeColor);
 			titleLabel.ForeColor = theme.ForeColor;
@@ -393,13 +393,13 @@ namespace Telvonex.WebBrowser.Chromium.Private
 			}
 			else
 			{
-				progressPictureBox.Image = ImageManipulator.Colorize(GetRefreshIcon(), theme.ThemeHint == ThemeHint.DarkForeground ? Color.White : DraraDex.Grey7);
+				progressPictureBox.Image = ImageManipulator.Colorize(GetRefreshIcon(), theme.ThemeHint == ThemeHint.Dark ? Color.White : DraraDex.Grey7);
 			}
 		}
 
 		private Image GetLoaderIcon(Theme theme)
 		{
-			if (theme.ThemeHint == ThemeHint.DarkForeground)
+			if (theme.ThemeHint == ThemeHint.Dark)
 			{
 				return Resources.LoaderDarkTheme;
 			}

@@ -2,6 +2,7 @@ using Telvonex.ApplicationTracking;
 using Telvonex.DeviceDiscovery.Bonjour;
 using Telvonex.LoggerRegistryConfig;
 using Telvonex.OptimizerCommon.SystemControl.Communication.SimpleMessage;
+using Telvonex.OptimizerCommon.Tracking;
 using Telvonex.OptimizerCommon.Util.Data;
 using System;
 using System.Collections.Generic;

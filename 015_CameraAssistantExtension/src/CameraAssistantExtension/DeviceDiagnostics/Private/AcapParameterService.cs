@@ -136,7 +136,7 @@ namespace CameraAssistantExtension.DeviceDiagnostics.Private
                 AcapNumber = "0", // We are not yet interested in "AcapNumber"
                 AcapVersion = packageInfo.VersionName,
                 Generation = packageInfo.Generation.ToString(),
-                Status = packageInfo.State == Telvonex.OptimizerCommon.Vapix.PackageManagement.State.Running ? "Running" : "Stopped"
+                Status = packageInfo.State == Telvonex.OptimizerCommon.Vapix.PackageManagement.State.Active ? "Running" : "Stopped"
             };
             return appInfo;
         }

@@ -135,8 +135,8 @@ namespace CameraAssistantExtension.PasswordManagement.Forms
             ((ISupportInitialize)progressCircle).BeginInit();
             SuspendLayout();
 
-            chartArea.TelvonexX.TitleForeColor = Color.DimGray;
-            chartArea.TelvonexY.TitleForeColor = Color.Maroon;
+            chartArea.AxisX.TitleForeColor = Color.DimGray;
+            chartArea.AxisY.TitleForeColor = Color.Maroon;
             chartArea.Name = "ChartArea1";
             progressCircle.ChartAreas.Add(chartArea);
             progressCircle.Dock = DockStyle.Fill;

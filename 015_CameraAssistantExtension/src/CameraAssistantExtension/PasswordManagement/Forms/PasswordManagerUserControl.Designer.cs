@@ -30,7 +30,7 @@ namespace CameraAssistantExtension.PasswordManagement.Forms
 			this.legendHasXProtectText = new System.Windows.Forms.Label();
 			this.accountDonut = new Telvonex.OptimizerCommon.UI.Controls.CircularProgressBar();
 			this.elementHost1 = new System.Windows.Forms.Integration.ElementHost();
-			this.spinner1 = new Telvonex.OptimizerCommon.UI.Wpf.Spinner();
+			this.spinner1 = new Telvonex.OptimizerCommon.UI.Wpf.Controls.Spinner();
 			this.tableLayoutPanel1 = new System.Windows.Forms.TableLayoutPanel();
 			this.infoTextMain = new Telvonex.OptimizerCommon.UI.Controls.SmartLinkLabel();
 			this.progressPanel = new System.Windows.Forms.Panel();
@@ -354,7 +354,7 @@ namespace CameraAssistantExtension.PasswordManagement.Forms
 		private System.Windows.Forms.LinkLabel displayProgressLink;
 		private System.Windows.Forms.TableLayoutPanel tableLayoutPanel9;
 		private System.Windows.Forms.Integration.ElementHost elementHost1;
-		private Telvonex.OptimizerCommon.UI.Wpf.Spinner spinner1;
+		private Telvonex.OptimizerCommon.UI.Wpf.Controls.Spinner spinner1;
 		private System.Windows.Forms.TableLayoutPanel infoTextExpandedPanel;
 		private System.Windows.Forms.Button resetButton;
 	}

@@ -431,11 +431,11 @@ namespace CameraAssistantExtension.PasswordManagement.Forms
 			// 
 			// progressDataItemBindingSource
 			// 
-			this.progressDataItemBindingSource.DataSource = typeof(CameraAssistantExtension.PasswordManagement.Forms.ProgressDataItem);
+			this.progressDataItemBindingSource.DataSource = typeof(CameraAssistantExtension.PasswordManagement.ProgressDataItem);
 			// 
 			// deviceListServiceBindingSource
 			// 
-			this.deviceListServiceBindingSource.DataSource = typeof(CameraAssistantExtension.DeviceListManager);
+			this.deviceListServiceBindingSource.DataSource = typeof(CameraAssistantExtension.PasswordManagement.DeviceListManager);
 			// 
 			// ProgressViewWindow
 			// 

@@ -108,8 +108,9 @@ namespace Telvonex.OptimizerCommon.Administration
                         if (milestoneVersion == 0)
                         {
                             // The first number starting with "20" becomes the major, e.g. 2016
-                            // gives 10 and 2022 gives 16.
-                            milestoneVersion = versionNumber - 2006;
+                            // gives 10; from 2020 the major is the year's last two digits, e.g.
+                            // 2024 gives 24 (see XProtectVersions).
+                            milestoneVersion = versionNumber >= 2020 ? versionNumber - 2000 : versionNumber - 2006;
                             continue;
                         }
                     }

@@ -21,7 +21,7 @@ namespace CameraAssistantExtension.ActionManager.UI.Parameters.Siren
         /// <summary>
         /// Each group's key is a profile name and holds that profile's per-device entries.
         /// </summary>
-        internal List<IGrouping<string, ActionManager.Siren.DeviceProfile>> ProfilesFqid { private get; set; }
+        internal List<IGrouping<string, CameraAssistantExtension.ActionManager.Siren.DeviceProfile>> ProfilesFqid { private get; set; }
 
         [Localizable(false)]
         internal void UpdateData(string profileName, List<Item> devices)
@@ -36,7 +36,7 @@ namespace CameraAssistantExtension.ActionManager.UI.Parameters.Siren
                 var parr = ProfilesFqid.Find(p => p.Key == profileName);
                 List<SirenDataTable> profiles = new List<SirenDataTable>();
 
-                foreach (ActionManager.Siren.DeviceProfile pf in parr)
+                foreach (CameraAssistantExtension.ActionManager.Siren.DeviceProfile pf in parr)
                 {
                     var p = pf.Profile;
                     // First throws when a profile's device is not in the list, and the catch below

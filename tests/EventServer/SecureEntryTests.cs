@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Newtonsoft.Json.Linq;
+using Telvonex.OptimizerCommon.RoleSettings.SecureEntry;
+using Telvonex.OptimizerCommon.SystemControl.Communication;
+using Telvonex.OptimizerCommon.SystemControl.Communication.SecureConnection;
+using Telvonex.OptimizerCommon.SystemControl.Communication.SimpleMessage;
+using Telvonex.Stubs.VmsHost;
+using VideoOS.Platform;
+using VideoOS.Platform.Data;
+using VideoOS.Platform.Messaging;
+using Xunit;
+using EventServerHost = Telvonex.Stubs.VmsHost.EventServer;
+
+namespace Telvonex.Tests.EventServer
+{
+    /// <summary>
+    /// The access-control plug-in of WelvaTec in the host's Event Server part, against the access-control
+    /// service stand-in.
+    /// </summary>
+    [Collection("VideoOS site")]
+    public class SecureEntryTests
+    {
+        private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(30);
+
+        public SecureEntryTests()
+        {
+            SiteFile.Load(SiteFile.DefaultPath());
+        }
+
+        [Fact]
+        public void DoorCommandReachesTheServiceAndTheNewDoorStateComesBack()
+        {
+            using (var service = new SecureEntryService())
+            {
+                var eventServer = StartEventServer();
+                try
+                {
+                    var accessControl = eventServer.AccessControl.Single();
+                    Assert.True(accessControl.WaitForConfiguration(Timeout), "no configuration fetched");
+                    Assert.Contains(accessControl.Configuration.Elements, e => e.Id == "door-1" && e.Name == "Front door");
+
+                    var result = accessControl.ExecuteCommand("Front door", "unlock");
+
+                    Assert.True(result.Success, result.ErrorText);
+                    Assert.Contains(("unlock", "door-1"), service.State.ReceivedCommands);
+                    Assert.True(SpinWait.SpinUntil(() => accessControl.States.TryGetValue("door-1", out var state) && state.StateTypes.Contains("Unlocked"), Timeout));
+                    Assert.False(accessControl.ExecuteCommand("Staff entrance", "lockdown").Success);
+                }
+                finally
+                {
+                    eventServer.Close();
+                }
+            }
+        }
+
+        [Fact]
+        public void EventBatchBecomesAVmsEventAndIsAcknowledged()
+        {
+            using (var service = new SecureEntryService())
+            {
+                var received = new List<BaseEvent>();
+                var receiver = EnvironmentManager.Instance.RegisterReceiver((message, destination, sender) =>
+                {
+                    lock (received)
+                    {
+                        received.Add((BaseEvent)message.Data);
+                    }
+                    return null;
+                }, new MessageIdFilter(MessageId.Server.NewEventIndication));
+                var eventServer = StartEventServer();
+                try
+                {
+                    Assert.True(eventServer.AccessControl.Single().WaitForConfiguration(Timeout), "no configuration fetched");
+
+                    var ackId = service.Server.PushEvents(new[]
+                    {
+                        new JObject
+                        {
+                            ["id"] = "ev-1", ["eventTypeId"] = "accessGranted", ["sourceOperationInstanceId"] = "door-1",
+                            ["timeStamp"] = DateTime.UtcNow.ToString("o"), ["message"] = "Alice Andersson", ["relatedCredentialHolders"] = new JArray("ch-1")
+                        }
+                    });
+
+                    Assert.True(SpinWait.SpinUntil(() => { lock (received) { return received.Any(); } }, Timeout), "no VMS event");
+                    var vmsEvent = received.Single();
+                    Assert.Equal("Front door", vmsEvent.EventHeader.Source.Name);
+                    Assert.Equal("Access granted: Alice Andersson", vmsEvent.EventHeader.Message);
+                    Assert.True(SpinWait.SpinUntil(() => { lock (service.State) { return service.State.EventBatchAcks.Contains(ackId); } }, Timeout), "batch not acknowledged");
+                }
+                finally
+                {
+                    eventServer.Close();
+                    EnvironmentManager.Instance.UnRegisterReceiver(receiver);
+                }
+            }
+        }
+
+        [Fact]
+        public void ClientTokenRequestIsAnsweredWithTheServiceAddressTokenAndPinnedKey()
+        {
+            using (var service = new SecureEntryService())
+            {
+                new SecureEntryPermissionItemManager().InitDefaultPermissions();
+                var eventServer = StartEventServer();
+                try
+                {
+                    var connectionInfo = new SecureConnectionClient(OptimizerMessages.SecureEntryAuth).AuthorizeAsync(KnownEndpoint.EventServer).Result;
+
+                    Assert.Equal("https://127.0.0.1:" + service.Rest.Port, connectionInfo.Address);
+                    Assert.True(service.State.IsTokenValid(connectionInfo.AccessToken, "config_rw"));
+                    Assert.True(service.State.IsTokenValid(connectionInfo.AccessToken, "cardholders_rw"));
+                    var serviceCertificate = new System.Security.Cryptography.X509Certificates.X509Certificate2(service.ServiceCertificateFile);
+                    Assert.Equal(serviceCertificate.GetPublicKeyString(), connectionInfo.PublicCertificateKey);
+                }
+                finally
+                {
+                    eventServer.Close();
+                }
+            }
+        }
+
+        [Fact]
+        public void TokenRequestWhileTheServiceIsNotReachableIsRefusedAsServerNotAvailable()
+        {
+            using (var service = new SecureEntryService())
+            {
+                new SecureEntryPermissionItemManager().InitDefaultPermissions();
+                service.Server.Dispose();
+                var eventServer = StartEventServer();
+                try
+                {
+                    var error = Assert.Throws<AggregateException>(() => new SecureConnectionClient(OptimizerMessages.SecureEntryAuth).AuthorizeAsync(KnownEndpoint.EventServer).Wait()).InnerException;
+
+                    var clientError = Assert.IsType<SimpleMessageClientException>(error);
+                    Assert.Equal(SecureConnectionError.ServerNotAvailable.ToString(), clientError.SourceErrors.Single().Value.ErrorCode);
+                    Assert.False(eventServer.AccessControl.Single().IsConnected);
+                }
+                finally
+                {
+                    eventServer.Close();
+                }
+            }
+        }
+
+        /// <summary>The host's Event Server part with the WelvaTec assembly, as the README starts it.</summary>
+        private static EventServerHost StartEventServer()
+        {
+            var loaded = PluginLoader.Load(new[] { typeof(Telvonex.EventServer.SecureEntryPluginDefinition).Assembly.Location });
+            var eventServer = new EventServerHost(loaded);
+            eventServer.Start(new Options { Event = true });
+            return eventServer;
+        }
+    }
+}

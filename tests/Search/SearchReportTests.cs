@@ -1,0 +1,61 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using Telvonex.Reporting.Reports;
+using UglyToad.PdfPig;
+using VideoOS.Platform;
+using Xunit;
+
+namespace Telvonex.Tests.Search
+{
+    [Collection("VideoOS site")]
+    public class SearchReportTests
+    {
+        [Fact]
+        public void ReportHasAFrontPageAndOnePagePerResultWithItsFieldsAndSnapshot()
+        {
+            SiteFile.Load(SiteFile.DefaultPath());
+            var camera = SiteFile.Current.FindByName("Entrance camera");
+            var time = new DateTime(2024, 5, 1, 12, 0, 10, DateTimeKind.Utc);
+            var first = new VideoSearchItem("ABC123", time, camera, new Dictionary<string, string> { { "Brand", "Volvo" }, { "Model", "" } });
+            first.Snapshots.Add(new Bitmap(64, 48));
+            var second = new VideoSearchItem("XYZ789", time.AddMinutes(1), camera, new Dictionary<string, string> { { "Brand", "BMW" } });
+            var report = new VideoSearchReport("Search report", "Gate", "Two cars", time, "operator", new ReportSettings(true), new List<VideoSearchItem> { first, second });
+
+            var progress = new List<double>();
+            var stream = new MemoryStream();
+            new PdfSearchReportService().CreateAsync(report, stream, new SyncProgress(progress)).Wait();
+
+            using (var pdf = PdfDocument.Open(stream.ToArray()))
+            {
+                Assert.Equal(3, pdf.NumberOfPages);
+                string front = Text(pdf.GetPage(1));
+                Assert.Contains("Search report", front);
+                Assert.Contains("Two cars", front);
+                Assert.Contains("operator", front);
+                string page = Text(pdf.GetPage(2));
+                Assert.Contains("ABC123", page);
+                Assert.Contains("Entrance camera", page);
+                Assert.Contains("Volvo", page);
+                Assert.Contains("1 / 2", page);
+                Assert.Single(pdf.GetPage(2).GetImages());
+                Assert.Contains("XYZ789", Text(pdf.GetPage(3)));
+                Assert.Equal("Search report", pdf.Information.Title);
+            }
+            Assert.Equal(new[] { 0.5, 1.0 }, progress);
+        }
+
+        private static string Text(UglyToad.PdfPig.Content.Page page) => string.Join(" ", page.GetWords().Select(w => w.Text));
+
+        private class SyncProgress : IProgress<double>
+        {
+            private readonly List<double> values;
+
+            public SyncProgress(List<double> values) => this.values = values;
+
+            public void Report(double value) => values.Add(value);
+        }
+    }
+}
