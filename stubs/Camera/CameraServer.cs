@@ -31,6 +31,8 @@ namespace Telvonex.Stubs.Camera
             AuthenticationType = hardware.Properties.TryGetValue("AuthenticationType", out var type) && type == "Basic" ? "Basic" : "Digest";
             State = new CameraState(hardware, json);
             Apis = new DeviceApis(State, json);
+            PlateLists = new PlateLists(State);
+            DeviceAssistant = new DeviceAssistantApis(hardware.Name, State, json);
             TransformTables = new TransformTables(json);
             Accounts = new CameraAccounts(userName, password);
         }
@@ -40,6 +42,8 @@ namespace Telvonex.Stubs.Camera
         public string AuthenticationType { get; }
         public CameraState State { get; }
         public DeviceApis Apis { get; }
+        public PlateLists PlateLists { get; }
+        public DeviceAssistantApis DeviceAssistant { get; }
         public TransformTables TransformTables { get; }
         public CameraAccounts Accounts { get; }
 
@@ -100,7 +104,8 @@ namespace Telvonex.Stubs.Camera
                     case "telvonex-cgi/param.cgi":
                     case "telvonex-cgi/view/param.cgi":
                     case "telvonex-cgi/admin/param.cgi":
-                        body = State.Param(query);
+                        body = (query.TryGetValue("action", out var action) && action == "listdefinitions" ? Apis.ParameterDefinitions(query) : null)
+                               ?? State.Param(query);
                         break;
                     case "telvonex-cgi/applications/list.cgi":
                         body = State.ListApplications();
@@ -123,7 +128,7 @@ namespace Telvonex.Stubs.Camera
                         }
                         break;
                     default:
-                        body = Apis.Handle(path, query, content);
+                        body = Apis.Handle(path, query, content) ?? PlateLists.Handle(path, query) ?? DeviceAssistant.Handle(path, content);
                         if (body == null)
                         {
                             response.StatusCode = 404;

@@ -176,6 +176,15 @@ namespace Telvonex.Stubs.Camera
             }
         }
 
+        /// <summary>Whether the application of that name is installed and running.</summary>
+        public bool IsRunning(string name)
+        {
+            lock (sync)
+            {
+                return applications.Any(a => a.TryGetValue("Name", out var n) && n == name && a.TryGetValue("Status", out var status) && status == "Running");
+            }
+        }
+
         /// <summary>applications/control.cgi: action=start|stop|restart|remove&amp;package=Name.</summary>
         public string ControlApplication(IDictionary<string, string> query)
         {

@@ -3,12 +3,14 @@
 // device offers a function when its site entry's "camera" object describes it:
 //   "onScreenControls": { locale: feature group }, "radar": { "enabled": false }, "ptz": [ info lines ],
 //   "optics": [ capabilities ], "sirenProfiles": [ { "name", "description" } ], "doorStation": true;
-// media clips, OpticsSetup and ClearView come from the device's parameters. What the device did is kept in
+// media clips (played, uploaded, removed), OpticsSetup and ClearView come from the device's parameters, the values a
+// parameter takes (e.g. a speaker's AudioSource.A0.OutputGain) from "parameterDefinitions". What the device did is kept in
 // Performed. See the README.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Xml.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -108,15 +110,57 @@ namespace Telvonex.Stubs.Camera
             return state.Param(new Dictionary<string, string> { ["action"] = "list", ["group"] = key }).Trim() == "root." + key + "=" + value;
         }
 
-        /// <summary>getSupportedVersions, getAllFeatures (every locale), features (one locale).</summary>
+        /// <summary>
+        /// getSupportedVersions, getAllFeatures (every locale; disabled groups only with showDisabled), features (one
+        /// locale), enableFeature/disableFeature (a group's status), addFeatures/removeFeatures (groups under the
+        /// locale's "postinst" group).
+        /// </summary>
         private string OnScreenControls(JObject features, JObject request)
         {
+            var parameters = request["params"] as JObject ?? new JObject();
             switch ((string)request["method"])
             {
                 case "getSupportedVersions":
                     return Reply(request, new JObject { ["apiVersions"] = new JArray("1.0", "1.1", "1.3") });
                 case "getAllFeatures":
-                    return Reply(request, features);
+                    var all = (JObject)features.DeepClone();
+                    if (parameters.Value<bool?>("showDisabled") != true)
+                    {
+                        all.Properties().SelectMany(locale => OnScreenControlGroups.Groups(locale.Value)).Where(g => (string)g["status"] == "disabled").ToList().ForEach(g => g.Remove());
+                    }
+                    return Reply(request, all);
+                case "enableFeature":
+                case "disableFeature":
+                    var groups = features.Properties().SelectMany(locale => OnScreenControlGroups.Groups(locale.Value)).Where(g => (string)g["name"] == (string)parameters["name"]).ToList();
+                    if (groups.Count == 0)
+                    {
+                        return Reply(request, null, 3, "No such group: " + parameters["name"]);
+                    }
+                    var status = (string)request["method"] == "enableFeature" ? "enabled" : "disabled";
+                    groups.ForEach(g => g["status"] = status);
+                    performed.Add("osc " + status + " " + parameters["name"]);
+                    return Reply(request);
+                case "addFeatures":
+                    var added = parameters["featureDescription"] as JObject;
+                    if (added == null || string.IsNullOrEmpty((string)added["name"]))
+                    {
+                        return Reply(request, null, 0, "Invalid feature description");
+                    }
+                    var postinst = (JArray)OnScreenControlGroups.PostInstalled(features, (string)parameters["locale"] ?? "en-us", true)["featureGroups"];
+                    postinst.Where(g => (string)g["name"] == (string)added["name"]).ToList().ForEach(g => g.Remove());
+                    postinst.Add(added.DeepClone());
+                    performed.Add("osc add " + added["name"]);
+                    return Reply(request);
+                case "removeFeatures":
+                    var removed = (OnScreenControlGroups.PostInstalled(features, (string)parameters["locale"] ?? "en-us", false)?["featureGroups"] as JArray)?
+                        .Where(g => (string)g["name"] == (string)parameters["name"]).ToList();
+                    if (removed == null || removed.Count == 0)
+                    {
+                        return Reply(request, null, 3, "No such group: " + parameters["name"]);
+                    }
+                    removed.ForEach(g => g.Remove());
+                    performed.Add("osc remove " + parameters["name"]);
+                    return Reply(request);
                 case "features":
                     var locale = (string)request["params"]?["locale"];
                     return features[locale ?? string.Empty] is JObject group
@@ -127,18 +171,63 @@ namespace Telvonex.Stubs.Camera
             }
         }
 
-        /// <summary>action=play&amp;clip=n plays the clip the MediaClip.Mn parameters describe.</summary>
+        /// <summary>
+        /// action=play&amp;clip=n plays the clip the MediaClip.Mn parameters describe; action=remove&amp;clip=n removes it;
+        /// action=upload&amp;media=audio&amp;name=x stores the posted clip as a new MediaClip.Mn (refused when the device's
+        /// "camera": { "mediaClipSlots": n } clips are already there).
+        /// </summary>
         private string MediaClip(IDictionary<string, string> query)
         {
             query.TryGetValue("action", out var action);
             query.TryGetValue("clip", out var clip);
+            if (action == "upload")
+            {
+                query.TryGetValue("name", out var newName);
+                var clips = state.Param(new Dictionary<string, string> { ["action"] = "list", ["group"] = "MediaClip" });
+                int count = clips.Split('\n').Count(l => l.StartsWith("root.MediaClip.M", StringComparison.Ordinal) && l.Contains(".Name="));
+                if (string.IsNullOrEmpty(newName) || count >= (camera.Value<int?>("mediaClipSlots") ?? int.MaxValue))
+                {
+                    return "Error: no space left for clip " + newName;
+                }
+                var added = state.Param(new Dictionary<string, string>
+                {
+                    ["action"] = "add", ["group"] = "MediaClip", ["MediaClip.Name"] = newName, ["MediaClip.Location"] = "/etc/audioclips/" + newName + ".au", ["MediaClip.Type"] = "audio"
+                });
+                performed.Add("mediaclip upload " + newName);
+                return added;
+            }
             var name = state.Param(new Dictionary<string, string> { ["action"] = "list", ["group"] = "MediaClip.M" + clip + ".Name" });
-            if (action != "play" || !name.StartsWith("root.", StringComparison.Ordinal))
+            if ((action != "play" && action != "remove") || !name.StartsWith("root.", StringComparison.Ordinal))
             {
                 return "Error: clip " + clip + " not found";
             }
-            performed.Add("mediaclip play " + clip + " " + name.Substring(name.IndexOf('=') + 1).Trim());
+            if (action == "remove")
+            {
+                state.Param(new Dictionary<string, string> { ["action"] = "remove", ["group"] = "MediaClip.M" + clip });
+            }
+            performed.Add("mediaclip " + action + " " + clip + " " + name.Substring(name.IndexOf('=') + 1).Trim());
             return "OK";
+        }
+
+        /// <summary>
+        /// param.cgi action=listdefinitions&amp;group=root.Key: the parameter's current value and the values it takes, from
+        /// the site entry's "camera": { "parameterDefinitions": { Key: [ values ] } }; null when the device has none.
+        /// </summary>
+        public string ParameterDefinitions(IDictionary<string, string> query)
+        {
+            query.TryGetValue("group", out var group);
+            var key = (group ?? string.Empty).StartsWith("root.", StringComparison.Ordinal) ? group.Substring(5) : group ?? string.Empty;
+            if (!(camera["parameterDefinitions"]?[key] is JArray values))
+            {
+                return null;
+            }
+            var current = state.Param(new Dictionary<string, string> { ["action"] = "list", ["group"] = key }).Trim();
+            XNamespace ns = "http://www.telvonex.com/ParameterDefinitionsSchema";
+            var definitions = new XElement(ns + "parameterDefinitions",
+                new XElement(ns + "group", new XAttribute("name", "root"),
+                    new XElement(ns + "parameter", new XAttribute("name", key), new XAttribute("value", current.Substring(current.IndexOf('=') + 1)),
+                        new XElement(ns + "type", new XElement(ns + "enum", values.Select(v => new XElement(ns + "entry", new XAttribute("value", (string)v))))))));
+            return definitions.ToString();
         }
 
         /// <summary>setEnabled { enabled } and getEnabled.</summary>

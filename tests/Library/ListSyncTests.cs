@@ -13,6 +13,7 @@ namespace Telvonex.Tests.Library
     /// License plate lists kept by the list service in the VMS configuration and marked for
     /// synchronizing to their devices. Another client's edits are made in the store directly.
     /// </summary>
+    [Collection(LibrarySite.Collection)]
     public class ListSyncTests
     {
         private static readonly Guid LibraryId = new Guid("00E2B621-B5EC-4BD9-A947-48DCE7CC4C66");
@@ -21,6 +22,7 @@ namespace Telvonex.Tests.Library
 
         public ListSyncTests()
         {
+            LibrarySite.Load();
             service.RefreshCache();
             foreach (var list in service.GetLists(false))
             {

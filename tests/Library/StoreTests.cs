@@ -11,9 +11,15 @@ namespace Telvonex.Tests.Library
     /// <summary>
     /// The stores keep one object per id in the VMS configuration (the stand-in's item store).
     /// </summary>
+    [Collection(LibrarySite.Collection)]
     public class StoreTests
     {
         private static readonly Guid AudioEdgeStoreId = new Guid("10492181-BEF0-498C-99C6-D22B1E8BE9BF");
+
+        public StoreTests()
+        {
+            LibrarySite.Load();
+        }
 
         [DataContract]
         public class Note

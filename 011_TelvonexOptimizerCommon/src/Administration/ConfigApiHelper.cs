@@ -20,7 +20,7 @@ namespace Telvonex.OptimizerCommon.Administration
         /// Matches on the exact key and takes the first match; property is null when no key
         /// matches.
         /// </summary>
-        public static bool TryGetProperty(ConfigurationItem configItem, string propertyKey, out Property property)
+        public static bool TryGetProperty(this ConfigurationItem configItem, string propertyKey, out Property property)
         {
             property = configItem?.Properties?.FirstOrDefault(p => p.Key == propertyKey);
             return property != null;
@@ -29,7 +29,7 @@ namespace Telvonex.OptimizerCommon.Administration
         /// <summary>
         /// Returns null when the item has no property with the key.
         /// </summary>
-        public static Property GetProperty(ConfigurationItem configItem, string propertyKey)
+        public static Property GetProperty(this ConfigurationItem configItem, string propertyKey)
         {
             TryGetProperty(configItem, propertyKey, out Property property);
             return property;

@@ -9,6 +9,7 @@ namespace Telvonex.OptimizerCommon.Util
         Radar,
         Speaker,
         Camera,
-        Output
+        Output,
+        Microphone
     }
 }

@@ -7,12 +7,18 @@ namespace Telvonex.OptimizerCommon.Util
     /// </summary>
     public class FolderData : IComparable<FolderData>
     {
-        public FolderData(string name)
+        public FolderData(string name, string pathName = null)
         {
             Name = name;
+            PathName = pathName ?? name;
         }
 
         public string Name { get; }
+
+        /// <summary>
+        /// The folder's path from the top, "/" between the names.
+        /// </summary>
+        public string PathName { get; }
 
         public int CompareTo(FolderData other)
         {

@@ -25,6 +25,19 @@ namespace Telvonex.OptimizerCommon.Util
         /// <summary>
         /// A Guid made from the first 16 bytes of the SHA-256 hash of the UTF-8 text.
         /// </summary>
+        /// <summary>
+        /// The first four bytes of the value's SHA-256 as a number, the same for the same text in
+        /// every process (unlike string.GetHashCode).
+        /// </summary>
+        public static int GetHashedInt(string value)
+        {
+            using (var sha256 = SHA256.Create())
+            {
+                byte[] hash = sha256.ComputeHash(Encoding.UTF8.GetBytes(value ?? string.Empty));
+                return BitConverter.ToInt32(hash, 0);
+            }
+        }
+
         public static Guid GetGuid(string value)
         {
             using (var sha256 = SHA256.Create())

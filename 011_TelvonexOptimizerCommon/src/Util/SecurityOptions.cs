@@ -3,8 +3,8 @@ using System;
 namespace Telvonex.OptimizerCommon.Util
 {
     /// <summary>
-    /// Same names and values as the first two Network.SecurityOptions members, so a cast between
-    /// them keeps ForceDigest and ForceHttps.
+    /// Same names and values as the Network.SecurityOptions members, so a cast between them keeps
+    /// every flag.
     /// </summary>
     [Flags]
     public enum SecurityOptions
@@ -19,6 +19,16 @@ namespace Telvonex.OptimizerCommon.Util
         /// <summary>
         /// Always tries communicates over https unless server does not respond to https
         /// </summary>
-        ForceHttps = 2
+        ForceHttps = 2,
+
+        /// <summary>
+        /// Validates the server's certificate (a device reached through a proxy)
+        /// </summary>
+        ValidateCertificate = 4,
+
+        /// <summary>
+        /// Validates that the certificate names the server
+        /// </summary>
+        ValidateHostname = 8
     }
 }

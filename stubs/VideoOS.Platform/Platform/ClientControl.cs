@@ -50,6 +50,19 @@ namespace VideoOS.Platform
             ApplyTheme(control);
         }
 
+        /// <summary>
+        /// Gives a WPF control the theme's colours now (WPF controls are not recoloured later). Taken as object so that
+        /// callers without WPF references still bind the WinForms overload.
+        /// </summary>
+        public void RegisterUIControlForAutoTheming(object element)
+        {
+            if (element is System.Windows.Controls.Control control)
+            {
+                control.Background = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromRgb(Theme.BackgroundColor.R, Theme.BackgroundColor.G, Theme.BackgroundColor.B));
+                control.Foreground = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromRgb(Theme.TextColor.R, Theme.TextColor.G, Theme.TextColor.B));
+            }
+        }
+
         /// <summary>Changes the theme (host): recolours the registered controls; the host sends ThemeChangedIndication.</summary>
         public void SetTheme(ThemeType themeType)
         {

@@ -134,6 +134,17 @@ namespace VideoOS.Platform
             return item;
         }
 
+        /// <summary>Takes an item and the items under it out of the site (this process only).</summary>
+        public void Remove(Item item)
+        {
+            foreach (var child in item.GetChildren())
+            {
+                Remove(child);
+            }
+            item.parent?.children.Remove(item);
+            byId.Remove(item.FQID.ObjectId);
+        }
+
         private void Add(Item item)
         {
             byId[item.FQID.ObjectId] = item;

@@ -57,6 +57,14 @@ namespace Telvonex.OptimizerCommon.Administration.MipSdk
             return Service.SetItem(item);
         }
 
+        /// <summary>
+        /// Runs one of the item's methods; the result is the form to fill or the task started.
+        /// </summary>
+        public ConfigurationItem InvokeMethod(ConfigurationItem item, string methodId)
+        {
+            return Service.InvokeMethod(item, methodId);
+        }
+
         private IConfigurationService Service =>
             service ?? throw new InvalidOperationException("ConfigApiClient is not initialized");
     }

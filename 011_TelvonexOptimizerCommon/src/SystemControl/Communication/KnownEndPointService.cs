@@ -17,6 +17,8 @@ namespace Telvonex.OptimizerCommon.SystemControl.Communication
             switch (knownEndpoint)
             {
                 case KnownEndpoint.EventServer:
+                case KnownEndpoint.Mendel:
+                case KnownEndpoint.Http:
                     var eventServer = Configuration.Instance.GetItemsByKind(Kind.Server)
                         .FirstOrDefault(s => s.FQID.ServerId?.ServerType == ServerId.CorporateEventServerType);
                     return eventServer?.FQID ?? throw new InvalidOperationException("The site has no event server");

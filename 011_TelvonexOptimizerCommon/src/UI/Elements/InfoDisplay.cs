@@ -55,5 +55,14 @@ namespace Telvonex.OptimizerCommon.UI.Elements
         }
 
         public string Message => messageLabel.Text;
+
+        /// <summary>
+        /// Shows the message without blocking the caller, titled with the part that raised it.
+        /// </summary>
+        public void ShowAsNotification(string source)
+        {
+            Text = source;
+            Show();
+        }
     }
 }

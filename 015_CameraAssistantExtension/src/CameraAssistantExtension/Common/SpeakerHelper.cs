@@ -1,6 +1,7 @@
 using Telvonex.LoggerRegistryConfig;
 using Telvonex.OptimizerCommon.Tracking;
 using Telvonex.OptimizerCommon.Util;
+using Telvonex.OptimizerCommon.Persistence.Stores.AudioLegacyConfig;
 using CameraAssistantExtension.Speaker.Common.Config;
 using System;
 using System.Collections.Generic;

@@ -8,6 +8,13 @@ namespace CameraAssistantExtension.EventHelper
         Inactive = 0,
         OnlyRising = 1,
         OnlyFalling = 2,
-        Active = 3
+        Active = 3,
+
+        // Names the device event view model uses: Primary for an event without a pair, Secondary
+        // for a pair of which only one side (rising or falling) is used.
+        PrimaryInactive = Inactive,
+        PrimaryActive = Active,
+        SecondaryActive = OnlyRising,
+        SecondaryInactive = OnlyFalling
     }
 }

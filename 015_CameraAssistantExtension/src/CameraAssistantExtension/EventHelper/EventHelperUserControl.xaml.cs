@@ -13,8 +13,6 @@ namespace CameraAssistantExtension.EventHelper
     using Telvonex.ApplicationTracking;
     using Telvonex.LoggerRegistryConfig;
     using Telvonex.OptimizerCommon.UI.Wpf;
-    using Telvonex.OptimizerCommon.Util.UserInterface;
-    using Telvonex.OptimizerCommon.Util.UserInterface.Events;
     using CameraAssistantExtension.EventHelper.ViewModels;
     using Properties;
 
@@ -47,7 +45,7 @@ namespace CameraAssistantExtension.EventHelper
         {
 
             // Only an explicit Yes unsubscribes; No or closing the box does nothing.
-            if (MessageBox.Show(Resources.EventHelperConfirmDeviceUnsubscriptionText, Resources.EventHelperConfirmDeviceUnsubscriptionTitle, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+            if (MessageBox.Show(Properties.Resources.EventHelperConfirmDeviceUnsubscriptionText, Properties.Resources.EventHelperConfirmDeviceUnsubscriptionTitle, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
             {
                 Tracker.Instance.TrackEvent("Started Device Event Unsubscription");
                 try
@@ -60,7 +58,7 @@ namespace CameraAssistantExtension.EventHelper
                     Log.Error("Could not unsubscribe from device event.", e);
                     // Failures show as status text on the event type. With no WPF Application
                     // object in the process, the text is not set.
-                    Application.Current?.Dispatcher?.BeginInvoke(new Action(() => { eventType.StatusText = Resources.EventHelperUnsubscribeDeviceEventError; }));
+                    Application.Current?.Dispatcher?.BeginInvoke(new Action(() => { eventType.StatusText = Properties.Resources.EventHelperUnsubscribeDeviceEventError; }));
                 }
             }
         }
@@ -82,7 +80,7 @@ namespace CameraAssistantExtension.EventHelper
             var window = new DeviceEventPickerWindow(availableDevices)
             {
                 Icon = Telvonex.OptimizerCommon.Properties.Resources.Optimizer_16x16.ToBitmapImage(),
-                Title = Resources.EventHelperSubscriptionWindowTitle
+                Title = Properties.Resources.EventHelperSubscriptionWindowTitle
             };
 
             // The helper exists only to set Owner, which keeps the dialog above the host process's

@@ -7,6 +7,7 @@ namespace CameraAssistantExtension.EventHelper
     {
         Rising,
         Falling,
-        Stateless
+        Stateless,
+        Returning = Falling
     }
 }

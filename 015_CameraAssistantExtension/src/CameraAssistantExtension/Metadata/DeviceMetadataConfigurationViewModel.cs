@@ -241,35 +241,35 @@ namespace CameraAssistantExtension.Metadata
         internal List<ConfigurationItem> MetadataItems { get; set; }
 
         /// <summary>
-        /// Humans and vehicles are only listed when BitmaskShape is set, and speed and license
-        /// plate depend on it too. Polygon alone gives only the generic shapes entry, and neither
-        /// flag gives an empty list.
+        /// Humans and vehicles are only listed when ObjectTypes is set, and speed and license
+        /// plate depend on it too. ObjectShape alone gives only the generic shapes entry, and
+        /// neither flag gives an empty list.
         /// </summary>
         private static List<string> GetTooltips(AnalyticsCapabilities flags)
         {
             List<string> tooltips = new List<string>();
 
-            if (flags.HasFlag(AnalyticsCapabilities.BitmaskShape))
+            if (flags.HasFlag(AnalyticsCapabilities.ObjectTypes))
             {
-                if (flags.HasFlag(AnalyticsCapabilities.HasHumanColor))
+                if (flags.HasFlag(AnalyticsCapabilities.ClothingColors))
                     tooltips.Add(Resources.AnalyticsCapabilitiesToolTipHumansWithColor);
                 else
                     tooltips.Add(Resources.AnalyticsCapabilitiesToolTipHumans);
-                if (flags.HasFlag(AnalyticsCapabilities.HasVehicleType))
+                if (flags.HasFlag(AnalyticsCapabilities.VehicleTypes))
                 {
-                    if (flags.HasFlag(AnalyticsCapabilities.HasVehicleColor))
+                    if (flags.HasFlag(AnalyticsCapabilities.VehicleColors))
                         tooltips.Add(Resources.AnalyticsCapabilitiesToolTipVehicleTypesWithColor);
                     else
                         tooltips.Add(Resources.AnalyticsCapabilitiesToolTipVehicleTypes);
                 }
                 else
                     tooltips.Add(Resources.AnalyticsCapabilitiesToolTipVehicles);
-                if (flags.HasFlag(AnalyticsCapabilities.HasSpeed))
+                if (flags.HasFlag(AnalyticsCapabilities.Speed))
                     tooltips.Add(Resources.AnalyticsCapabilitiesToolTipSpeed);
-                if (flags.HasFlag(AnalyticsCapabilities.HasLicensePlate))
+                if (flags.HasFlag(AnalyticsCapabilities.LicensePlateInfo))
                     tooltips.Add(Resources.AnalyticsCapabilitiesToolTipLicensePlate);
             }
-            else if (flags.HasFlag(AnalyticsCapabilities.HasPolygon))
+            else if (flags.HasFlag(AnalyticsCapabilities.ObjectShape))
                 tooltips.Add(Resources.AnalyticsCapabilitiesToolTipShapes);
 
             return tooltips;

@@ -1,4 +1,3 @@
-using System.Diagnostics.CodeAnalysis;
 using System.Windows.Controls;
 
 namespace CameraAssistantExtension.Metadata
@@ -8,39 +7,8 @@ namespace CameraAssistantExtension.Metadata
     /// </summary>
     public partial class MetadataConfigurationUserControl : UserControl
     {
-        /// <summary>
-        /// These field names match elements named in the XAML. Keep both sides in step when
-        /// renaming.
-        /// </summary>
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")] // Used in XAML
-        internal Grid MainContent;
-
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")] // Used in XAML
-        internal Grid Header;
-
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")] // Used in XAML
-        internal Telvonex.OptimizerCommon.UI.Wpf.Controls.TextInput SearchBox;
-
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")] // Used in XAML
-        internal Grid Table;
-
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")] // Used in XAML
-        internal Telvonex.OptimizerCommon.UI.Wpf.Controls.TelvonexDataGrid datagrid;
-
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")] // Used in XAML
-        internal DataGridTemplateColumn DeviceNameColumn;
-
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")] // Used in XAML
-        internal DataGridTemplateColumn EventDataColumn;
-
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")] // Used in XAML
-        internal DataGridTemplateColumn AnalyticsDataColumn;
-
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")] // Used in XAML
-        internal DataGridTemplateColumn CapabilitiesColumn;
-
-        [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")] // Used in XAML
-        internal DataGridTemplateColumn ConsolidatedColumn;
+        // The named elements (MainContent, Header, SearchBox, Table, datagrid and the five columns)
+        // are declared by the XAML.
 
         /// <summary>
         /// Each control instance gets its own view model.

@@ -140,11 +140,11 @@ namespace CameraAssistantExtension.Metadata
 
                 if (appearance != null)
                 {
-                    capabilities |= appearance.Shape != null ? AnalyticsCapabilities.BoundingBox : AnalyticsCapabilities.None;
-                    capabilities |= appearance.Class != null ? AnalyticsCapabilities.ObjectCategorization : AnalyticsCapabilities.None;
-                    capabilities |= appearance.VehicleInfo != null ? AnalyticsCapabilities.VehicleInfo : AnalyticsCapabilities.None;
-                    capabilities |= appearance.Color != null ? AnalyticsCapabilities.ColorDetection : AnalyticsCapabilities.None;
-                    capabilities |= appearance.HumanBody != null ? AnalyticsCapabilities.WearableElements : AnalyticsCapabilities.None;
+                    capabilities |= appearance.Shape != null ? AnalyticsCapabilities.ObjectShape : AnalyticsCapabilities.None;
+                    capabilities |= appearance.Class != null ? AnalyticsCapabilities.ObjectTypes : AnalyticsCapabilities.None;
+                    capabilities |= appearance.VehicleInfo != null ? AnalyticsCapabilities.VehicleTypes : AnalyticsCapabilities.None;
+                    capabilities |= appearance.Color != null ? AnalyticsCapabilities.VehicleColors : AnalyticsCapabilities.None;
+                    capabilities |= appearance.HumanBody != null ? AnalyticsCapabilities.ClothingColors : AnalyticsCapabilities.None;
                     capabilities |= appearance.LicensePlateInfo != null ? AnalyticsCapabilities.LicensePlateInfo : AnalyticsCapabilities.None;
                 }
 
@@ -185,7 +185,7 @@ namespace CameraAssistantExtension.Metadata
                     // The state is not null here whenever HasDeviceState is true, so the short
                     // circuit avoids dereferencing null.
                     m.IsEnabled = m.HasDeviceState && !state.IsDisabled;
-                    m.IsOnline = m.IsEnabled && state.DeviceStatus == DeviceStatus.Online;
+                    m.IsOnline = m.IsEnabled && state.DeviceStatus == DeviceStatus.OK;
                 });
 
                 // Online devices come first, then devices without a known state, then known
@@ -520,7 +520,7 @@ namespace CameraAssistantExtension.Metadata
 
         private Device CreateDummyDevice(string name)
         {
-            return new Device(name, name, DeviceType.Unknown, string.Empty, string.Empty, string.Empty,
+            return new Device(name, name, DeviceType.Generic, string.Empty, string.Empty, string.Empty,
                 string.Empty, string.Empty, string.Empty, string.Empty, 80, 443, null, new List<FolderData>(),
                 null, null, null, false, null);
         }

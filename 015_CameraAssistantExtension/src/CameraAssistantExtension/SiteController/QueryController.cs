@@ -23,6 +23,22 @@ namespace CameraAssistantExtension.SiteController
 
         public QueryController() { }
 
+        /// <summary>
+        /// The test steps; a button's Tag names the step it runs.
+        /// </summary>
+        internal enum ButtonActions
+        {
+            OrganizationSetup,
+            CreateSite,
+            ProvisionOrganization,
+            GetOrganization,
+            GenerateKeyPair,
+            ProvisionWithCSR,
+            RequestCSRFromSiteController,
+            GetCertificateDataFromPEM,
+            Authorize
+        }
+
         public void SetDebugWindowRef(ref DebugWindow window)
         {
             debugWindow = window;

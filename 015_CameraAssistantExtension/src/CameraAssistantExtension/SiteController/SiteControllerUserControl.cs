@@ -14,11 +14,13 @@ namespace CameraAssistantExtension.SiteController
     {
         private string accessToken;
 
-        private string telvonexQueryUrl = "https://prod.cloud-query.example/query";
+        // The addresses are settings: TELVONEX_CLOUD_URL for the cloud, TELVONEX_SITE_CONTROLLER ("host:port") for the
+        // site controller.
+        private string telvonexQueryUrl = (Environment.GetEnvironmentVariable("TELVONEX_CLOUD_URL") ?? "https://prod.cloud-query.example") + "/query";
         private DebugWindow debugWindow = new DebugWindow();
         private QueryController queryController = new QueryController();
-        private string siteControllerIp = "127.0.0.1";
-        private string siteControllerPort = "37443";
+        private string siteControllerIp = (Environment.GetEnvironmentVariable("TELVONEX_SITE_CONTROLLER") ?? "127.0.0.1:37443").Split(':')[0];
+        private string siteControllerPort = (Environment.GetEnvironmentVariable("TELVONEX_SITE_CONTROLLER") ?? "127.0.0.1:37443").Split(':')[1];
 
         public SiteControllerUserControl()
         {

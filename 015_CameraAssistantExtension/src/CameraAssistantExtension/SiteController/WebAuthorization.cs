@@ -14,7 +14,8 @@ namespace CameraAssistantExtension.SiteController
 {
     public class WebAuthorization
     {
-        private string tokenizerLink = @"https://token.stage.tokenizer.example/";
+        // The sign-in service's address is a setting (TELVONEX_CLOUD_LOGIN_URL).
+        private string tokenizerLink = (Environment.GetEnvironmentVariable("TELVONEX_CLOUD_LOGIN_URL") ?? "https://token.stage.tokenizer.example") + "/";
 
         public async Task<string> GetAuthorizationContentAsync()
         {
@@ -47,7 +48,7 @@ namespace CameraAssistantExtension.SiteController
             loginForm.Show();
             // Completes when a frame from the callback page is found; the content may be null, so
             // the length is logged as 0.
-            string content = await authWebBrowser.FindWebFrameAsync(tokenizerLink, "token.stage.tokenizer.example/callback");
+            string content = await authWebBrowser.FindWebFrameAsync(tokenizerLink, new Uri(tokenizerLink).Authority + "/callback");
             Log.Debug("Frame content received, length: " + (content?.Length ?? 0));
             loginForm.Close();
             return content;

@@ -68,8 +68,8 @@ public partial class SpeakerManagerUserControl : UserControl
             {
                 audioEdgeConfigService.ResetAudioEdgeConfiguration();
                 commonAudioConfigService.AudioManagementMode =
-                    AudioManagementMode.AudioEdge;
-                InitSpeakerManager(AudioManagementMode.AudioEdge);
+                    AudioManagementMode.Edge;
+                InitSpeakerManager(AudioManagementMode.Edge);
             }
             else
             {
@@ -91,7 +91,7 @@ public partial class SpeakerManagerUserControl : UserControl
                     Properties.Resources.SpeakerManagerConfigLoadErrorDescription,
                     ex.Message));
         }
-        catch (IncompatibleVersionException ex)
+        catch (Telvonex.OptimizerCommon.Persistence.IncompatibleVersionException ex)
         {
             Log.Error("Common Audio Config in database not compatible with this version", ex);
             ShowErrorMessageInPanel(
@@ -190,7 +190,7 @@ public partial class SpeakerManagerUserControl : UserControl
 
         switch (audioManagementMode)
         {
-            case AudioManagementMode.AudioPro:
+            case AudioManagementMode.Pro:
             {
                 audioManagerProWrapperUserControl = new AudioManagerProWrapperUserControl();
                 audioManagerProWrapperUserControl.AudioManagerProWpfUserControl.VM
@@ -198,7 +198,7 @@ public partial class SpeakerManagerUserControl : UserControl
                 panel1.Controls.Add(audioManagerProWrapperUserControl);
             }
                 break;
-            case AudioManagementMode.AudioEdge:
+            case AudioManagementMode.Edge:
             {
                 audioManagerEdgeControl = new AudioManagerEdgeControl();
                 audioManagerEdgeControl.OnAudioManagementModeRequest += OnAudioManagementModeRequest;
@@ -279,13 +279,13 @@ public partial class SpeakerManagerUserControl : UserControl
         {
             // Default preselection: Audio Edge when nothing is saved, otherwise the mode implied
             // by the saved configuration, with Audio Edge data taking priority.
-            AudioManagementMode selectedMode = AudioManagementMode.AudioEdge;
+            AudioManagementMode selectedMode = AudioManagementMode.Edge;
 
             // Determine which audio manager configuration exists (if any are actually saved to database)
             if (audioEdgeConfigService.Exists)
             {
                 selectedMode = audioEdgeConfigService.GetLegacyAudioEdgeMode()
-                    ? AudioManagementMode.AudioEdge
+                    ? AudioManagementMode.Edge
                     : AudioManagementMode.Legacy;
             }
             else if (audioConfigService.Exists)

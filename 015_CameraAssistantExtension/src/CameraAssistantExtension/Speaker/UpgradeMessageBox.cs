@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Windows.Forms;
 using Telvonex.OptimizerCommon.Util;
-using Telvonex.OptimizerCommon.Util.Global;
 using CameraAssistantExtension.Properties;
 
 namespace CameraAssistantExtension.Speaker

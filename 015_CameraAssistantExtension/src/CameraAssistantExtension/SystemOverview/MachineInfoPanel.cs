@@ -26,8 +26,11 @@ namespace CameraAssistantExtension.SystemOverview
         /// </summary>
         private static readonly Dictionary<string, Task<Version>> LatestVersionTasks = new Dictionary<string, Task<Version>>();
 
+        /// <summary>
+        /// The vendor's site is a setting (TELVONEX_VENDOR_URL).
+        /// </summary>
         [Localizable(false)]
-        private const string BodyWornVersionUrl = "https://www.vendor.example/ftp/pub_soft/cam_srv/optimizer_body_worn/latest/ver.txt";
+        private static string BodyWornVersionUrl => (Environment.GetEnvironmentVariable("TELVONEX_VENDOR_URL") ?? "https://www.vendor.example") + "/ftp/pub_soft/cam_srv/optimizer_body_worn/latest/ver.txt";
 
         [Localizable(false)]
         private readonly string optimizerModule = "MineNo";
@@ -428,7 +431,6 @@ namespace CameraAssistantExtension.SystemOverview
             switch (moduleToCheck.Type)
             {
                 case ModuleType.Optimizer:
-                case ModuleType.OptimizerApp:
                     return await GetOptimizerVersionStatusAsync(moduleToCheck);
                 case ModuleType.TelvonexBodyWorn:
                     Version latestBodyWornVersion = await GetLatestVersionAsync(BodyWornVersionUrl);

@@ -65,7 +65,7 @@ namespace CameraAssistantExtension.SystemOverview
             var returnList = new List<MachineNameData>();
             foreach (var machine in machineDictionary)
             {
-                returnList.Add(new MachineNameData { MachineId = machine.Key, MachineName = machine.Value.Name });
+                returnList.Add(new MachineNameData { MachineId = machine.Key, MachineName = machine.Value.DisplayName });
             }
 
             return returnList;

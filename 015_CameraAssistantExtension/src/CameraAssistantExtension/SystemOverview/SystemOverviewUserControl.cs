@@ -746,8 +746,8 @@ namespace CameraAssistantExtension.SystemOverview
             // machine with no type, goes to Misc.
             switch (machinePanel.MachineInfoWrapper.MachineTypeList.FirstOrDefault())
             {
-                case MachineType.RecServer:
-                case MachineType.Master:
+                case MachineType.RecordingServer:
+                case MachineType.ManagementServer:
                     serversGroup.AddMachineInfoPanel(machinePanel);
                     break;
                 case MachineType.UserClient:

@@ -39,5 +39,6 @@ namespace Telvonex.OptimizerCommon
         public static bool ClothingColor => registryService.ReadBool("ClothingColor", false);
         public static bool IntercomAuxiliaryActions => registryService.ReadBool("IntercomAuxiliaryActions", false);
         public static bool EventHelper => registryService.ReadBool("EventHelper", false);
+        public static bool DeviceBridge => registryService.ReadBool("DeviceBridge", false);
     }
 }

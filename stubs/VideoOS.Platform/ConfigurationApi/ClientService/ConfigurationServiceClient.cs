@@ -1,5 +1,6 @@
 // Stand-in for the VMS SDK (VideoOS.*): the management server's configuration API, answered from the site file
-// (recording servers, hardware, devices, roles). Saved items change the site items of this process only. See the README.
+// (recording servers, hardware, devices, roles; storages, time profiles, rules and streams in RecordingSetup). Saved
+// items change the site items of this process only. See the README.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,7 +14,7 @@ namespace VideoOS.ConfigurationApi.ClientService
     {
         private static readonly string[] RootFolders =
         {
-            "RecordingServerFolder", "RoleFolder", "TimeProfileFolder", "RuleFolder", "AccessControlSystemFolder"
+            "RecordingServerFolder", "RoleFolder", "TimeProfileFolder", "RuleFolder", "AccessControlSystemFolder", "EventTypeGroupFolder"
         };
 
         private static readonly Dictionary<Guid, string> DeviceTypes = new Dictionary<Guid, string>
@@ -22,12 +23,12 @@ namespace VideoOS.ConfigurationApi.ClientService
             { Kind.Metadata, "Metadata" }, { Kind.InputEvent, "InputEvent" }, { Kind.Output, "Output" }
         };
 
-        private readonly SiteFile site;
+        /// <summary>The site loaded now: a client kept across a new site load answers from the new one.</summary>
+        private SiteFile site => SiteFile.Current;
 
         /// <summary>Connects to the management server at the address; it must be the site's.</summary>
         public ConfigurationServiceClient(string serverAddress, int port)
         {
-            site = SiteFile.Current;
             var serverId = site.ManagementServer.FQID.ServerId;
             if (!string.Equals(serverId.ServerHostname, serverAddress, StringComparison.OrdinalIgnoreCase) || serverId.Serverport != port)
             {
@@ -47,7 +48,7 @@ namespace VideoOS.ConfigurationApi.ClientService
                 var folderType = path.Substring(slash + 1);
                 return ChildItemsOf(path.Substring(0, slash == 0 ? 1 : slash))?.FirstOrDefault(c => c.ItemType == folderType);
             }
-            return ToConfigurationItem(FindItem(path)) ?? FindRole(path) ?? DriverSettings(path);
+            return ToConfigurationItem(FindItem(path)) ?? FindRole(path) ?? DriverSettings(path) ?? DeviceEvents.Item(site, path) ?? RecordingSetup.Item(site, path);
         }
 
         public ConfigurationItem[] GetChildItems(string path)
@@ -62,7 +63,9 @@ namespace VideoOS.ConfigurationApi.ClientService
                 .Where(p => p.ValueTypeInfos.Length > 0 && p.ValueTypeInfos.All(v => v.Value != p.Value))
                 .Select(p => new ErrorResult { ErrorProperty = p.Key, ErrorText = $"{p.Value} is not an allowed value", ErrorTextId = "ErrorOutOfRange" })
                 .ToArray();
-            return new ValidateResult { ValidatedOk = errors.Length == 0, ResultItem = item, ErrorResults = errors };
+            // A method's form validated again comes back refreshed.
+            var resultItem = item.ItemType == RecordingSetup.FormType ? RecordingSetup.Refresh(item) : item;
+            return new ValidateResult { ValidatedOk = errors.Length == 0, ResultItem = resultItem, ErrorResults = errors };
         }
 
         /// <summary>Stores name, enabled state and properties on the site item the path names.</summary>
@@ -74,20 +77,86 @@ namespace VideoOS.ConfigurationApi.ClientService
                 result.ResultItem = SetRole(item);
                 return result;
             }
+            if (item.ItemType == DeviceEvents.DeviceEventType)
+            {
+                result.ValidatedOk = DeviceEvents.Set(site, item);
+                result.ResultItem = DeviceEvents.Item(site, item.Path);
+                return result;
+            }
+            if (item.ItemType == "DeviceSettings" || item.ItemType == "HardwareSettings")
+            {
+                // A driver settings group: each "device/Key/id" (or "hardware/...") property is the item's Key.
+                var owner = DriverSettings(item.ParentPath ?? string.Empty) != null ? site.Find(Guid.Parse(item.ParentPath.Substring(item.ParentPath.IndexOf('[') + 1).TrimEnd(']')), Guid.Empty) : null;
+                if (!result.ValidatedOk || owner == null)
+                {
+                    result.ValidatedOk = false;
+                    return result;
+                }
+                foreach (var property in item.Properties.Where(p => p.Key.Split('/').Length == 3))
+                {
+                    owner.Properties[property.Key.Split('/')[1]] = property.Value;
+                }
+                result.ResultItem = DriverSettings(item.ParentPath).Children[0];
+                return result;
+            }
+            var stored = result.ValidatedOk ? RecordingSetup.Set(site, item, DriverSettings) : null;
+            if (stored != null)
+            {
+                result.ResultItem = stored;
+                return result;
+            }
             var siteItem = FindItem(item.Path);
             if (!result.ValidatedOk || siteItem == null)
             {
                 result.ValidatedOk = false;
                 return result;
             }
-            siteItem.Name = item.DisplayName;
+            // The Name property is the item's name.
+            siteItem.Name = item.Properties.FirstOrDefault(p => p.Key == "Name")?.Value ?? item.DisplayName;
             siteItem.Enabled = item.EnableProperty.Enabled;
-            foreach (var property in item.Properties.Where(p => p.Key != "Id" && p.Key != "Channel"))
+            foreach (var property in item.Properties.Where(p => p.Key != "Id" && p.Key != "Channel" && p.Key != "Name" && p.Key != "HardwareDriverPath"))
             {
                 siteItem.Properties[property.Key] = property.Value;
             }
             result.ResultItem = ToConfigurationItem(siteItem);
             return result;
+        }
+
+        /// <summary>
+        /// "DeleteHardware" on a hardware folder: the first call returns the form (ItemSelection: the hardware's
+        /// path), the second takes the hardware out of the site and returns the finished task. The recording set-up
+        /// methods are RecordingSetup's. No other method is served.
+        /// </summary>
+        public ConfigurationItem InvokeMethod(ConfigurationItem item, string methodId)
+        {
+            var recordingSetup = RecordingSetup.Invoke(site, item, methodId, ToConfigurationItem);
+            if (recordingSetup != null)
+            {
+                return recordingSetup;
+            }
+            if (methodId == "DeleteHardware" && item.ItemType == "HardwareFolder")
+            {
+                return new ConfigurationItem
+                {
+                    Path = item.Path, ItemType = "InvokeInfo", DisplayName = methodId,
+                    Properties = new[] { new Property { Key = "ItemSelection", DisplayName = "ItemSelection", IsSettable = true } }
+                };
+            }
+            if (methodId == "DeleteHardware" && item.ItemType == "InvokeInfo")
+            {
+                var hardware = FindItem(item.Properties.FirstOrDefault(p => p.Key == "ItemSelection")?.Value ?? string.Empty);
+                if (hardware == null || hardware.FQID.Kind != Kind.Hardware)
+                {
+                    throw new ArgumentMIPException("No hardware at " + item.Properties.FirstOrDefault(p => p.Key == "ItemSelection")?.Value);
+                }
+                site.Remove(hardware);
+                return new ConfigurationItem
+                {
+                    Path = "Task[" + Guid.NewGuid() + "]", ItemType = "Task", DisplayName = methodId,
+                    Properties = new[] { new Property { Key = "State", Value = "Success", DisplayName = "State" } }
+                };
+            }
+            throw new ArgumentMIPException($"Method '{methodId}' is not served on {item.Path}");
         }
 
         private IEnumerable<ConfigurationItem> ChildItemsOf(string path)
@@ -102,6 +171,10 @@ namespace VideoOS.ConfigurationApi.ClientService
                 var item = FindItem(path);
                 if (item == null)
                 {
+                    if (DeviceEvents.IsGroup(path))
+                    {
+                        return new[] { Folder(path + "/EventTypeFolder", path, "EventTypeFolder", "Event types") };
+                    }
                     return FindRole(path) != null ? new[] { Folder(path + "/UserFolder", path, "UserFolder", "Users") } : null;
                 }
                 return FolderTypesOf(item).Select(f => Folder(path + "/" + f, path, f, f));
@@ -116,15 +189,19 @@ namespace VideoOS.ConfigurationApi.ClientService
                     return FindItem(owner)?.GetChildren().Where(c => c.FQID.Kind == Kind.Hardware).Select(ToConfigurationItem);
                 case "RoleFolder":
                     return site.Roles.Select(r => RoleItem((JObject)r));
-                case "TimeProfileFolder":
-                    return (site.Json["timeProfiles"] ?? new JArray()).Select(t => new ConfigurationItem
-                    {
-                        Path = "TimeProfile[" + (string)t["id"] + "]", ParentPath = "/TimeProfileFolder", ItemType = "TimeProfile", DisplayName = (string)t["name"]
-                    });
                 case "UserFolder":
                     var role = site.Roles.FirstOrDefault(r => "Role[" + (string)r["id"] + "]" == owner);
                     return role == null ? null : site.Users.Where(u => IsMember((JObject)u, (JObject)role)).Select(u => UserItem((JObject)u, owner));
                 default:
+                    var events = DeviceEvents.ChildItems(site, owner, folderType) ?? RecordingSetup.ChildItems(site, owner, folderType, ToConfigurationItem);
+                    if (events != null)
+                    {
+                        return events;
+                    }
+                    if (folderType == "DeviceDriverSettingsFolder" && FindItem(owner) is Item device && DeviceTypes.ContainsKey(device.FQID.Kind))
+                    {
+                        return new[] { DriverSettings("DeviceDriverSettings[" + device.FQID.ObjectId + "]") };
+                    }
                     var deviceType = DeviceTypes.FirstOrDefault(d => d.Value + "Folder" == folderType);
                     if (deviceType.Value != null)
                     {
@@ -155,6 +232,10 @@ namespace VideoOS.ConfigurationApi.ClientService
             if (item.FQID.Kind == Kind.Hardware)
             {
                 return DeviceTypes.Values.Select(t => t + "Folder");
+            }
+            if (DeviceTypes.ContainsKey(item.FQID.Kind))
+            {
+                return new[] { "HardwareDeviceEventFolder", "DeviceDriverSettingsFolder" }.Concat(item.FQID.Kind == Kind.Camera ? new[] { "StreamFolder" } : new string[0]);
             }
             return Enumerable.Empty<string>();
         }
@@ -199,6 +280,24 @@ namespace VideoOS.ConfigurationApi.ClientService
             }
             var properties = item.Properties.Select(p => new Property { Key = p.Key, Value = p.Value, DisplayName = p.Key }).ToList();
             properties.Add(new Property { Key = "Id", Value = item.FQID.ObjectId.ToString(), DisplayName = "Id", IsSettable = false });
+            if (item.Properties.TryGetValue("Driver", out var driver))
+            {
+                // Hardware served by a plug-in driver names the driver's path.
+                properties.Add(new Property { Key = "HardwareDriverPath", Value = "HardwareDriver[" + driver.ToLowerInvariant() + "]", DisplayName = "HardwareDriverPath", IsSettable = false });
+            }
+            if (item.FQID.Kind == Kind.Hardware || DeviceTypes.ContainsKey(item.FQID.Kind))
+            {
+                // The name and the settings every device has, with their defaults until set.
+                properties.Add(new Property { Key = "Name", Value = item.Name, DisplayName = "Name" });
+                var settings = item.FQID.Kind == Kind.Hardware ? new[] { "Description" }
+                    : item.FQID.Kind == Kind.Camera ? new[] { "Description", "RecordingEnabled", "CoverageDepth", "CoverageDirection", "CoverageFieldOfView", "GisPoint" }
+                    : new[] { "Description", "RecordingEnabled" };
+                foreach (var key in settings.Where(k => !item.Properties.ContainsKey(k)))
+                {
+                    var value = key == "RecordingEnabled" ? "True" : key == "GisPoint" ? "POINT EMPTY" : key == "Description" ? string.Empty : "0";
+                    properties.Add(new Property { Key = key, Value = value, DisplayName = key });
+                }
+            }
             if (DeviceTypes.ContainsKey(item.FQID.Kind) && !item.Properties.ContainsKey("Channel"))
             {
                 // Devices without a channel in the site file are numbered by their place under the hardware.
@@ -276,7 +375,8 @@ namespace VideoOS.ConfigurationApi.ClientService
                 DisplayName = item.Name,
                 Properties = item.Properties.Select(p => new Property { Key = prefix + p.Key + "/" + id, Value = p.Value, DisplayName = p.Key }).ToArray()
             };
-            return new ConfigurationItem { Path = path, ItemType = type, DisplayName = item.Name, Children = new[] { group }, ChildrenFilled = true };
+            var streams = type == "DeviceDriverSettings" ? RecordingSetup.DriverStreams(site, item) : Enumerable.Empty<ConfigurationItem>();
+            return new ConfigurationItem { Path = path, ItemType = type, DisplayName = item.Name, Children = new[] { group }.Concat(streams).ToArray(), ChildrenFilled = true };
         }
 
         private ConfigurationItem FindRole(string path)

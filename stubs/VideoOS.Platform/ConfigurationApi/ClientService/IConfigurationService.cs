@@ -12,5 +12,7 @@ namespace VideoOS.ConfigurationApi.ClientService
         ValidateResult ValidateItem(ConfigurationItem item);
 
         ValidateResult SetItem(ConfigurationItem item);
+
+        ConfigurationItem InvokeMethod(ConfigurationItem item, string methodId);
     }
 }

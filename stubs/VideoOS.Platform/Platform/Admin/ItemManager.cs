@@ -1,5 +1,6 @@
 // Stand-in for the VMS SDK (VideoOS.*): the base of a plug-in's manager of one item node's items and their
 // detail control in the Management Client. See the README.
+using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
@@ -66,6 +67,15 @@ namespace VideoOS.Platform.Admin
 
         public virtual void SetItemName(string name)
         {
+        }
+
+        /// <summary>Raised when the detail control reports a change made by the user (the host then offers to save).</summary>
+        public event EventHandler ConfigurationChangedByUser;
+
+        /// <summary>Wired to a detail control's change event by the plug-in.</summary>
+        protected void ConfigurationChangedByUserHandler(object sender, EventArgs e)
+        {
+            ConfigurationChangedByUser?.Invoke(this, e);
         }
 
         public virtual bool IsContextMenuValid(string command)

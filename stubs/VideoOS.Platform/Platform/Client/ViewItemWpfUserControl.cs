@@ -9,10 +9,11 @@ namespace VideoOS.Platform.Client
         public event EventHandler ClickEvent;
         public event EventHandler DoubleClickEvent;
 
-        public WindowInformation WindowInformation { get; set; }
+        /// <summary>Raised to the Smart Client: maximize the view item, or restore it.</summary>
+        public event EventHandler MaximizeRequestEvent;
+        public event EventHandler RestoreRequestEvent;
 
-        /// <summary>The window the view item is shown in.</summary>
-        public Item Window => WindowInformation?.Window;
+        public WindowInformation WindowInformation { get; set; }
 
         public virtual bool Selectable => true;
         public virtual bool Maximizable => true;
@@ -44,6 +45,16 @@ namespace VideoOS.Platform.Client
         protected void FireDoubleClickEvent()
         {
             DoubleClickEvent?.Invoke(this, EventArgs.Empty);
+        }
+
+        protected void FireMaximizeRequestEvent()
+        {
+            MaximizeRequestEvent?.Invoke(this, EventArgs.Empty);
+        }
+
+        protected void FireRestoreRequestEvent()
+        {
+            RestoreRequestEvent?.Invoke(this, EventArgs.Empty);
         }
     }
 }

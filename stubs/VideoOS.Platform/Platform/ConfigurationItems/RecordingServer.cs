@@ -17,5 +17,8 @@ namespace VideoOS.Platform.ConfigurationItems
         public string HostName => item.FQID.ServerId?.ServerHostname;
 
         public bool Enabled => item.Enabled;
+
+        /// <summary>The configuration API path of the server.</summary>
+        public string Path => "RecordingServer[" + item.FQID.ObjectId + "]";
     }
 }

@@ -61,8 +61,14 @@ namespace Telvonex.OptimizerCommon.Util.Service {
 
         public TInterface SetupClient() {
             if (clientChannel == null) {
-                clientChannel = new IpcChannel();
-                ChannelServices.RegisterChannel(clientChannel, !IsMono);
+                // The client channel ("ipc") is one per process: communicators of other types share it.
+                lock (typeof(IpcChannel)) {
+                    clientChannel = ChannelServices.GetChannel("ipc");
+                    if (clientChannel == null) {
+                        clientChannel = new IpcChannel();
+                        ChannelServices.RegisterChannel(clientChannel, !IsMono);
+                    }
+                }
             }
 
             return (TInterface) Activator.GetObject(typeof(TInterface), "ipc://" + portName + "/" + remoteObjectName);

@@ -121,6 +121,7 @@ namespace Telvonex.OptimizerCommon.UI.Wpf.AttachedProperties
         TvScreen,
         TvScreenOutline,
         Warning,
-        WarningOutline
+        WarningOutline,
+        Link
     }
 }

@@ -22,7 +22,7 @@ namespace CameraAssistantExtension.ActionManager.Services
         /// </summary>
         public List<ActionPreset> GetActionPresets()
         {
-            return libraryService.GetActionPresetLibrary()
+            return libraryService.GetActionPresets()
                 .Where(a => a.ActionType != ActionType.Unknown)
                 .OrderBy(a => a.ActionType)
                 .ThenBy(a => a.Name)

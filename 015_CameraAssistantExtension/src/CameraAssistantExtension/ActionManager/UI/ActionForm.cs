@@ -114,13 +114,13 @@ namespace CameraAssistantExtension.ActionManager.UI
 
             switch (ActionType)
             {
-                case ActionType.OpenHttpsConnection:
+                case ActionType.OnScreenControl:
                     parameterControl = new OscParameterControl(parameter, description);
                     break;
-                case ActionType.TurnOnSiren:
+                case ActionType.StrobeSiren:
                     parameterControl = new SirenParameterControl(parameter, description);
                     break;
-                case ActionType.PlayAudioClips:
+                case ActionType.PlayAudioClip:
                     parameterControl = new AudioClipsParameterControl(parameter, description);
                     break;
                 default:

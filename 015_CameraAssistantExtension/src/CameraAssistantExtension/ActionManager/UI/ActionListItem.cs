@@ -157,7 +157,7 @@ namespace CameraAssistantExtension.ActionManager.UI
             // the icon.
             icon.Image = ActionPreset.ActionType switch
             {
-                ActionType.PlayAudioClips => Resources.Speaker_24x24,
+                ActionType.PlayAudioClip => Resources.Speaker_24x24,
                 _ => Resources.ActionPreset
             };
         }

@@ -299,7 +299,7 @@ namespace CameraAssistantExtension.ActionManager.UI
 			// 
 			// actionForm
 			// 
-			actionForm.ActionType = ActionType.Strobe;
+			actionForm.ActionType = ActionType.OnScreenControl;
 			actionForm.BackColor = Color.White;
 			resources.ApplyResources(actionForm, "actionForm");
 			actionForm.Name = "actionForm";

@@ -65,9 +65,9 @@ namespace CameraAssistantExtension.ActionManager.UI
 
 			// The strobe page is usable at once. The siren and audio pages stay locked until the
 			// event plugin status allows them.
-			ActionManagerPage strobePage = new ActionManagerPage(ActionType.Strobe, false);
+			ActionManagerPage strobePage = new ActionManagerPage(ActionType.OnScreenControl, false);
 			strobeSirenPage = new ActionManagerPage(ActionType.StrobeSiren);
-			audioClipsPage = new ActionManagerPage(ActionType.AudioClip);
+			audioClipsPage = new ActionManagerPage(ActionType.PlayAudioClip);
 			strobePage.LibraryUpdated += ShowAutoSaveNotification;
 			strobeSirenPage.LibraryUpdated += ShowAutoSaveNotification;
 			audioClipsPage.LibraryUpdated += ShowAutoSaveNotification;

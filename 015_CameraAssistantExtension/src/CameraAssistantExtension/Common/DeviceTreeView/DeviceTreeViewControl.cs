@@ -14,7 +14,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using VideoOS.ConfigurationAPI;
 using VideoOS.Platform;
-using static VideoOS.ConfigurationAPI.ConfigurationFaultException;
+using VideoOS.ConfigurationAPI.ConfigurationFaultException;
 
 namespace CameraAssistantExtension.Common.DeviceTreeView
 {

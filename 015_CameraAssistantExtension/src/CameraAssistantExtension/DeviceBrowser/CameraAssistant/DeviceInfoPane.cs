@@ -67,13 +67,13 @@ namespace CameraAssistantExtension.DeviceBrowser.CameraAssistant
     /// </summary>
     private Image GetDeviceTypeImage(DeviceType deviceType) {
       switch (deviceType) {
-        case DeviceType.RadarDevice:
+        case DeviceType.Radar:
         return Resources.Radar_16x16;
 
-        case DeviceType.SpeakerDevice:
+        case DeviceType.Speaker:
         return Resources.Speaker_16x16;
 
-        case DeviceType.CameraDevice:
+        case DeviceType.Camera:
         return Resources.Camera_16x16;
 
         default:

@@ -74,7 +74,7 @@ namespace CameraAssistantExtension.DeviceBrowser.Proxy
 
 			// The returned device always talks HTTPS to the bridge with certificate and hostname
 			// validation, whatever the device's own options are.
-			return new ProxyDevice(device, GetProxyHost(device), configuration.ProxyPort, Uri.UriSchemeHttps, SecurityOptions.SecureCommunication | SecurityOptions.ValidateCertificate | SecurityOptions.ValidateHostName);
+			return new ProxyDevice(device, GetProxyHost(device), configuration.ProxyPort, Uri.UriSchemeHttps, SecurityOptions.ForceHttps | SecurityOptions.ValidateCertificate | SecurityOptions.ValidateHostname);
 		}
 
 		public async Task TerminateAllAsync()
@@ -221,7 +221,7 @@ namespace CameraAssistantExtension.DeviceBrowser.Proxy
 			var so = device.SecurityOptions.Value;
 			using (var client = CreateHttpClient())
 			{
-				var settings = new TunnelSettings(device.Address, so.HasFlag(SecurityOptions.ValidateCertificate), so.HasFlag(SecurityOptions.ValidateHostName));
+				var settings = new TunnelSettings(device.Address, so.HasFlag(SecurityOptions.ValidateCertificate), so.HasFlag(SecurityOptions.ValidateHostname));
 				var json = Newtonsoft.Json.JsonConvert.SerializeObject(settings);
 				var requestUri = CreateApiUri(proxyHost, BaseApiTunnelsPath);
 				var content = new StringContent(json, Encoding.UTF8, JsonMediaType);

@@ -1,4 +1,4 @@
-using Telvonex.OptimizerCommon;
+using Telvonex.OptimizerCommon.Util;
 
 namespace CameraAssistantExtension.DeviceBrowser.Proxy
 {

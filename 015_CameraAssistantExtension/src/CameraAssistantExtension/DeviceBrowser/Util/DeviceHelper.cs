@@ -25,14 +25,14 @@ namespace CameraAssistantExtension.DeviceBrowser.Util
             var secOpt = device is IProxyDevice ? ((IProxyDevice)device).ProxySecurityOptions : device.SecurityOptions.Value;
 
             // Without online validation, certificate date errors are ignored.
-            if (!secOpt.HasFlag(Telvonex.OptimizerCommon.SecurityOptions.OnlineCertificateValidation))
+            if (!secOpt.HasFlag(SecurityOptions.ValidateCertificate))
             {
                 securityOptions |= BrowserSecurityOptions.IgnoreCertificateDateTimeErrors;
             }
 
             // Without server identity validation, host name mismatches are ignored; both flags can
             // be set together.
-            if (!secOpt.HasFlag(Telvonex.OptimizerCommon.SecurityOptions.ServerIdentityValidation))
+            if (!secOpt.HasFlag(SecurityOptions.ValidateHostname))
             {
                 securityOptions |= BrowserSecurityOptions.IgnoreCertificateHostnameMismatch;
             }

@@ -10,8 +10,6 @@ namespace CameraAssistantExtension.EventHelper.ViewModels
     using VideoOS.ConfigurationAPI;
     using VideoOS.Platform;
     using Telvonex.OptimizerCommon.Util.DeviceState;
-    using Telvonex.OptimizerCommon.Util.UserInterface.Events;
-    using Telvonex.OptimizerCommon.Util.UserInterface;
     using Telvonex.LoggerRegistryConfig;
     using Services;
     using Properties;
@@ -116,7 +114,7 @@ namespace CameraAssistantExtension.EventHelper.ViewModels
         }
 
         /// <summary>
-        /// Every state except Inactive counts as active, including PrimaryInactive and
+        /// Every state except Inactive (PrimaryInactive too) counts as active, including
         /// SecondaryInactive, so those devices are not offered for subscription.
         /// </summary>
         public bool IsActive => !this.ActiveState.Equals(EventActiveStates.Inactive);
@@ -218,7 +216,7 @@ namespace CameraAssistantExtension.EventHelper.ViewModels
         {
             get
             {
-                if (this.deviceState.DeviceStatus == DeviceStatus.Offline)
+                if (this.deviceState.DeviceStatus == DeviceStatus.NotResponding)
                 {
                     return Resources.EventHelperDeviceStateOffline;
                 }

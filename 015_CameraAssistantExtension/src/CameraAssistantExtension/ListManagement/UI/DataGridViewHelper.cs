@@ -15,12 +15,16 @@ namespace CameraAssistantExtension.ListManagement.UI
         /// </summary>
         /// <param name="dgv">The target DataGridView.</param>
         /// <param name="theme">Theme to use.</param>
-        public void ApplyStyles(ref DataGridView dgv, Theme theme)
+        /// <param name="autoSizeColumns">False keeps the grid's own column sizing.</param>
+        public void ApplyStyles(ref DataGridView dgv, Theme theme, bool autoSizeColumns = true)
         {
             DataGridViewCellStyle columnHeaderStyle = new DataGridViewCellStyle();
             DataGridViewCellStyle defaultCellStyle = new DataGridViewCellStyle();
 
-            dgv.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.AllCells;
+            if (autoSizeColumns)
+            {
+                dgv.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.AllCells;
+            }
             dgv.BackgroundColor = theme.BackColor;
             dgv.BorderStyle = BorderStyle.None;
             dgv.CellBorderStyle = DataGridViewCellBorderStyle.None;

@@ -13,6 +13,7 @@ using System.Threading;
 using Telvonex.LoggerRegistryConfig;
 using System.Threading.Tasks;
 using VideoOS.Platform;
+using IDeviceDriver = Telvonex.Osc.Api.IDeviceDriver;
 
 namespace CameraAssistantExtension.OperatorControls.Services
 {

@@ -57,7 +57,7 @@ namespace CameraAssistantExtension.OperatorControls.Services
                     return OscFeatureStatus.Enabled;
 
                 return deviceStates.Any(status => status.Status == OscFeatureStatus.Enabled)
-                    ? OscFeatureStatus.Mixed
+                    ? OscFeatureStatus.Undetermined
                     : OscFeatureStatus.Disabled;
             }
         }

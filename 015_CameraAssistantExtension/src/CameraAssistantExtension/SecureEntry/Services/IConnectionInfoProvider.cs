@@ -18,6 +18,6 @@ namespace CameraAssistantExtension.SecureEntry.Services
         /// <summary>
         /// Renew Connection Info to Access control server
         /// </summary>
-        Task<ConnectionInfo> GetConnectionInfoAsync(CancellationToken ct,bool forceRenew = false);
+        Task<ConnectionInfo> GetConnectionInfoAsync(CancellationToken ct = default, bool requestNewToken = false);
     }
 }

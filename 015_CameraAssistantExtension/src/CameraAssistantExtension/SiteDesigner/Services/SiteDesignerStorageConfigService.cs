@@ -104,7 +104,7 @@ internal class SiteDesignerStorageConfigService : ISiteDesignerConfigurationServ
 
                     // The new storage copies the default's size and disk path, and its retention
                     // is passed as total minutes, so 30 days gives "43200".
-                    _ = this.storageConfigService.AddStorage(
+                    this.storageConfigService.AddStorage(
                         recordingServer,
                         newStorageName,
                         Properties.Resources.SiteDesignerStorageDescription,

@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel;
 using System.Net;
 using System.Text;
@@ -9,7 +10,11 @@ namespace CameraAssistantExtension.SiteDesigner.Services
     [Localizable(false)]
     internal class SiteDesignerWebRequestService : ISiteDesignerWebRequestService
     {
-        private const string Url = "https://project-planner.example/external-api/project/settings/v1?token=";
+        /// <summary>
+        /// The design server's address; the setting TELVONEX_SITE_DESIGNER_URL points it elsewhere
+        /// (the design server stand-in).
+        /// </summary>
+        private static string Url => Environment.GetEnvironmentVariable("TELVONEX_SITE_DESIGNER_URL") ?? "https://project-planner.example/external-api/project/settings/v1?token=";
 
         /// <summary>
         /// The access code is appended to the query string without encoding. Cancellation calls

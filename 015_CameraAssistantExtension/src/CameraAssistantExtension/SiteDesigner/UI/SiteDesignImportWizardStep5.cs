@@ -1,8 +1,6 @@
 using Telvonex.OptimizerCommon.UI.Controls.Wizard;
 using Telvonex.OptimizerCommon.UI.Util;
 using CameraAssistantExtension.Properties;
-using CameraAssistantExtension.SiteDesigner.ServerSideSettings.Model;
-using CameraAssistantExtension.SiteDesigner.SiteDesignerSetups;
 using CameraAssistantExtension.SiteDesigner.UI.Step5;
 using CameraAssistantExtension.SiteDesigner.UI.Step5.ResultReport;
 using System;

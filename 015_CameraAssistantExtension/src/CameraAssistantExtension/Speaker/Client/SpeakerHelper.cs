@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 
 using Telvonex.LoggerRegistryConfig;
-using Telvonex.OptimizerCommon.Data;
 using Telvonex.OptimizerCommon.Persistence;
 using Telvonex.OptimizerCommon.Services.SpeakerManager;
 

@@ -9,7 +9,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using Telvonex.LoggerRegistryConfig;
-using Telvonex.OptimizerCommon.AppTracking;
 using Telvonex.OptimizerCommon.DriverCommands;
 using Telvonex.OptimizerCommon.Network;
 using Telvonex.OptimizerCommon.Services.SpeakerManager;
@@ -85,7 +84,7 @@ namespace CameraAssistantExtension.Speaker.Common
 
         public void Dispose()
         {
-            foreach (DirectSpeakerController mediaController in this.outgoingSpeakerControllers.Values)
+            foreach (OutgoingSpeakerController mediaController in this.outgoingSpeakerControllers.Values)
             {
                 mediaController.Dispose();
             }
@@ -221,7 +220,7 @@ namespace CameraAssistantExtension.Speaker.Common
                     this.ErrorOccurred(new AudioException
                     {
                         CaughtException = e,
-                        Error = ErrorTypes.ConnectionFailed,
+                        Error = ErrorTypes.Disconnected,
                         SpeakerFqid = id
                     });
                     // Null means the speaker could not be reached; ListClipsOnSpeakersAsync then

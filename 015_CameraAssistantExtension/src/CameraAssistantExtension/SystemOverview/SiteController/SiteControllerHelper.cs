@@ -85,7 +85,7 @@ namespace CameraAssistantExtension.SystemOverview.SiteController
             var devicesToAddIncludingOffline = milestoneDevices.Where(d => !scDevices.Any(d2 => d2.Id
                 .Equals(d.SerialNumber))).ToList();
             var deviceStates = await DeviceStateService.Instance.GetStatesAsync(devicesToAddIncludingOffline, ct);
-            var devicesOffline = deviceStates.Where(d => d.DeviceStatus != DeviceStatusCode.NoError).Select(d => d.Device).ToList();
+            var devicesOffline = deviceStates.Where(d => d.DeviceStatus != DeviceStatus.OK).Select(d => d.Device).ToList();
 
             var addedMilestoneDevices = milestoneDevices.Where(d => scDevices.Any(d2 => d2.Id.Equals(d.SerialNumber))).ToList();
             // A device already on the site whose site name differs from its local name is renamed
@@ -449,7 +449,7 @@ namespace CameraAssistantExtension.SystemOverview.SiteController
             return recServerScDatas;
         }
 
-        private Dictionary<string, RecServerScData> CreateRecServerScDatas(List<Organization> organizations)
+        private Dictionary<string, RecServerScData> CreateRecServerScDatas(List<Data.Json.Sites.Organization> organizations)
         {
             var ms = new ManagementServer(VideoOS.Platform.EnvironmentManager.Instance.MasterSite);
             var recServerScDatas = new Dictionary<string, RecServerScData>();

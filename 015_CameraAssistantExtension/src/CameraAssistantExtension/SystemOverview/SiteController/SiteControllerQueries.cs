@@ -20,6 +20,7 @@ using CameraAssistantExtension.SystemOverview.SiteController.Private;
 using CameraAssistantExtension.SystemOverview.SiteController.Services;
 using Newtonsoft.Json;
 using Error = CameraAssistantExtension.SystemOverview.SiteController.Data.Json.Error.Error;
+using Item = CameraAssistantExtension.SystemOverview.SiteController.Data.Json.OrganizationV3.Item;
 using Organization = CameraAssistantExtension.SystemOverview.SiteController.Data.Json.Organization.Organization;
 
 namespace CameraAssistantExtension.SystemOverview.SiteController
@@ -48,8 +49,14 @@ namespace CameraAssistantExtension.SystemOverview.SiteController
         /// Cached authorization tokens older than this many minutes are refreshed.
         /// </summary>
         private readonly int authzTokenTimeLifeSpan = 15; //Minutes
+        /// <summary>
+        /// The cloud's address is a setting (TELVONEX_CLOUD_URL, one address for its API, data collection and
+        /// authorizer); by default each has the vendor's own host.
+        /// </summary>
         [Localizable(false)]
-        private readonly string cloudUrl = "https://api.cloudhost.example/query";
+        private static string CloudAddress => Environment.GetEnvironmentVariable("TELVONEX_CLOUD_URL");
+        [Localizable(false)]
+        private readonly string cloudUrl = (CloudAddress ?? "https://api.cloudhost.example") + "/query";
         /// <summary>
         /// Keyed by organization id; value is the token and the local time it was fetched.
         /// </summary>
@@ -64,7 +71,7 @@ namespace CameraAssistantExtension.SystemOverview.SiteController
         public async Task<string> EnableIddDataCollectionAsync(string orgId)
         {
             // orgId is concatenated unescaped into the path.
-            var uri = "https://idd.cloudhost.example/sites/" + orgId + "/optin";
+            var uri = (CloudAddress ?? "https://idd.cloudhost.example") + "/sites/" + orgId + "/optin";
             var answer = await cloudRequestService.SendPutToCloudAsync(uri, await solmeBexLoginService.GetTokenAsync());
             // A null answer becomes empty so callers only test for empty.
             return answer ?? string.Empty;
@@ -78,7 +85,7 @@ namespace CameraAssistantExtension.SystemOverview.SiteController
         /// <param name="name">new name</param>
         /// <param name="comment">new comment</param>
         /// <returns>task</returns>
-        internal async Task<bool> UpdateDeviceAsync(RecServerScData recServerScData, string serialNumber, string name, string comment)
+        internal async Task<bool> UpdateDeviceAsync(RecServerScData recServerScData, string serialNumber, string name, string comment = null)
         {
             var parameter = GqlSiteControllerCommands.UpdateDevice(serialNumber, name, comment);
             var authzToken = await GetAuthTokenAsync(recServerScData.Organization.Id);
@@ -501,7 +508,7 @@ namespace CameraAssistantExtension.SystemOverview.SiteController
             // Stays empty when the authorizer returns nothing, and callers pass that empty string
             // on as the authorization token.
             var returnValue = string.Empty;
-            var uri = "https://authorizer.cloudhost.example/organization/" + orgId;
+            var uri = (CloudAddress ?? "https://authorizer.cloudhost.example") + "/organization/" + orgId;
             // Only the URI is logged, never the returned token.
             Log.Info(uri);
 

@@ -31,6 +31,16 @@ namespace Telvonex.OptimizerCommon.Administration
             return string.Empty;
         }
 
+        /// <summary>
+        /// The folder of this user in this VMS program (e.g. "ab12…\SmartClient"), so browser caches
+        /// of users and programs sharing a machine stay apart. No trailing separator: the path is
+        /// passed quoted on a command line, where "…\" would escape the closing quote.
+        /// </summary>
+        public string GetUserClientPath()
+        {
+            return $@"{GetUserId()}\{VideoOS.Platform.EnvironmentManager.Instance.EnvironmentType}";
+        }
+
         private string CreateUserId(string userId)
         {
             // The salt is appended before hashing, so the same user always maps to the same id.

@@ -33,6 +33,14 @@ namespace Telvonex.OptimizerCommon.Util
             }
         }
 
+        public static string SectionAudioManagerProMode
+        {
+            get
+            {
+                return "telvonex-audio-manager-pro-mode";
+            }
+        }
+
         public static string SectionAboutAdmx
         {
             get

@@ -42,8 +42,8 @@ namespace CameraAssistantExtension.ActionManager.UI.Parameters
             set
             {
                 statusControl.Status = value;
-                // The scroll panel stays visible only while the status is NotInitialized; Loading,
-                // Ok, Empty and Error all hide it here.
+                // The scroll panel stays visible only while the status is NotInitialized (also the
+                // status of a filled list); Loading, EmptyList and Error hide it here.
                 scrollPanel.Visible = value == ParameterListStatus.NotInitialized;
 
             }
@@ -146,7 +146,7 @@ namespace CameraAssistantExtension.ActionManager.UI.Parameters
             }
 
             // Set status
-            Status = listItems.Any() ? ParameterListStatus.Ok : ParameterListStatus.Empty;
+            Status = listItems.Any() ? ParameterListStatus.NotInitialized : ParameterListStatus.EmptyList;
             refreshButton.Show();
         }
 

@@ -138,7 +138,7 @@ namespace CameraAssistantExtension.DeviceBrowser.UI.Controls
             {
                 // Only driver and unauthorized-access failures are shown as an error state; any
                 // other exception is swallowed here and leaves the panel in Loading.
-                if (ex is DeviceDriverException || ex is FaultException<ConfigurationFaultException.UnauthorizedAccessFault>)
+                if (ex is DeviceDriverException || ex is FaultException<VideoOS.ConfigurationAPI.ConfigurationFaultException.UnauthorizedAccessFault>)
                 {
                     if (uiState == UiState.Loading && deviceToLoad == this.device)
                     {
@@ -352,7 +352,7 @@ namespace CameraAssistantExtension.DeviceBrowser.UI.Controls
                     Name = package.Id,
                     Version = package.VersionName,
                     ConfigurationPage = package.MainPage,
-                    IsStopped = package.State != PackageManagementState.RUNNING,
+                    IsStopped = package.State != State.Active,
                     Generation = package.Generation
                 });
             }
@@ -378,7 +378,7 @@ namespace CameraAssistantExtension.DeviceBrowser.UI.Controls
                     Name = application.NiceName,
                     Version = application.Version,
                     ConfigurationPage = application.ConfigurationPage,
-                    IsStopped = application.Status == Status.stopped,
+                    IsStopped = application.Status == Status.Stopped,
                     Generation = 2
                 });
             }

@@ -1,15 +1,12 @@
 using System.Windows.Forms;
 using VideoOS.Platform;
-using VideoOS.Platform.UI.Controls;
 using VideoOS.Platform.ConfigurationItems;
 using VideoOS.ConfigurationApi.ClientService;
 using Telvonex.OptimizerCommon.Util;
 using Telvonex.OptimizerCommon;
 using Telvonex.OptimizerCommon.UI;
 using Telvonex.OptimizerCommon.UI.Controls;
-using CameraAssistantExtension.Administration.EmbeddedFiles;
 using System.ServiceModel;
-using VideoOS.Platform.ConfigurationItems.Events;
 
 namespace CameraAssistantExtension.DeviceBrowser.UI.Controls
 {

@@ -3,7 +3,7 @@ using Telvonex.OptimizerCommon.Tracking;
 using Telvonex.OptimizerCommon.UI;
 using Telvonex.OptimizerCommon.UI.Util;
 using Telvonex.OptimizerCommon.Util;
-using CameraAssistantExtension.OptimizerCommon.Util;
+using CameraAssistantExtension.DeviceBrowser.CameraAssistant;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -144,7 +144,7 @@ namespace CameraAssistantExtension.DeviceBrowser.UI.Controls
                 TaskCreationOptions.LongRunning,
                 TaskScheduler.Default)
             .ContinueWith(
-                a => a.TrackTaskResult("Load device tree", new Action(() =>
+                a => Tracker.TrackTaskResult(a, "Load device tree", new Action(() =>
                 {
                     // This runs on the UI thread through the captured synchronization context, so
                     // the list is published only after every control has been built. Until then
@@ -309,7 +309,7 @@ namespace CameraAssistantExtension.DeviceBrowser.UI.Controls
                 TaskCreationOptions.LongRunning,
                 TaskScheduler.Default)
             .ContinueWith(
-                a => a.TrackTaskResult("Filter device tree", new Action(() =>
+                a => Tracker.TrackTaskResult(a, "Filter device tree", new Action(() =>
                 {
                     // Above DisplayedDevicesLimit (200) matches, no rows are laid out at all and
                     // only the hint is shown. This keeps the table from holding hundreds of

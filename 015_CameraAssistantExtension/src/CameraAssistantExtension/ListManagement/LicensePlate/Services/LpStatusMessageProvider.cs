@@ -70,9 +70,9 @@ namespace CameraAssistantExtension.ListManagement.LicensePlate.Services
             // These queries are lazy, so deviceStates is enumerated again by each Any and each
             // GetDeviceList. It must support repeated enumeration. One device can appear in more
             // than one section.
-            var groupsWithoutACap = deviceStates.Where(d => d.ApiStatus == ApiStatus.InvalidDevice);
-            var deviceErrors = deviceStates.Where(d => d.ErrorType == LicensePlateDeviceErrorType.DeviceError);
-            var noAcapErrors = deviceStates.Where(d => d.ErrorType == LicensePlateDeviceErrorType.ACapNotFound);
+            var groupsWithoutACap = deviceStates.Where(d => d.ApiStatus == ApiStatus.HasPlates);
+            var deviceErrors = deviceStates.Where(d => d.ErrorType == LicensePlateDeviceErrorType.DriverError);
+            var noAcapErrors = deviceStates.Where(d => d.ErrorType == LicensePlateDeviceErrorType.NoAcapFound);
 
             var newLine = System.Environment.NewLine + System.Environment.NewLine;
             var warningMessage = Properties.Resources.LpWarningMessage + newLine;
@@ -119,9 +119,9 @@ namespace CameraAssistantExtension.ListManagement.LicensePlate.Services
             // configuration lookups.
             var errorsByType = failedDeviceStates.GroupBy(ds => ds.ErrorType, d => "- " + (Configuration.Instance.GetItem(d.Device)?.Name ?? Properties.Resources.LpDeviceNotFound));
 
-            var deviceErrors = string.Join(Environment.NewLine, errorsByType.Where(g => g.Key == LicensePlateDeviceErrorType.DeviceError).SelectMany((g => g)));
-            var acapErrors = string.Join(Environment.NewLine, errorsByType.Where(g => g.Key == LicensePlateDeviceErrorType.ACapNotFound).SelectMany((g => g)));
-            var maxCharErrors = string.Join(Environment.NewLine, errorsByType.Where(g => g.Key == LicensePlateDeviceErrorType.MaxCharNumberExceeded).SelectMany((g => g)));
+            var deviceErrors = string.Join(Environment.NewLine, errorsByType.Where(g => g.Key == LicensePlateDeviceErrorType.DriverError).SelectMany((g => g)));
+            var acapErrors = string.Join(Environment.NewLine, errorsByType.Where(g => g.Key == LicensePlateDeviceErrorType.NoAcapFound).SelectMany((g => g)));
+            var maxCharErrors = string.Join(Environment.NewLine, errorsByType.Where(g => g.Key == LicensePlateDeviceErrorType.TooManyPlates).SelectMany((g => g)));
 
             var result = string.Empty;
             var newLine = Environment.NewLine + Environment.NewLine;

@@ -1,3 +1,4 @@
+using System.Runtime.Serialization;
 using Telvonex.Osc.Data;
 
 namespace CameraAssistantExtension.OperatorControls.Services.Library
@@ -5,6 +6,7 @@ namespace CameraAssistantExtension.OperatorControls.Services.Library
     /// <summary>
     /// Library entry; editable features are always visible regardless of the stored flag.
     /// </summary>
+    [DataContract]
     public class LibraryFeature
     {
         private bool visible;
@@ -14,10 +16,13 @@ namespace CameraAssistantExtension.OperatorControls.Services.Library
             Feature = feature;
         }
 
+        [DataMember]
         public Feature Feature { get; set; }
 
+        [DataMember]
         public bool Editable { get; set; }
 
+        [DataMember]
         public bool Visible { get => Editable || visible; set => visible = value; }
     }
 }

@@ -1,5 +1,6 @@
 namespace CameraAssistantExtension.SecureEntry.Management.ViewModels
 {
+    using Telvonex.ApplicationTracking;
     using Telvonex.LoggerRegistryConfig;
     using Telvonex.OptimizerCommon.RoleSettings.SecureEntry;
     using Telvonex.OptimizerCommon.SystemControl.Communication.SecureConnection;
@@ -391,7 +392,7 @@ namespace CameraAssistantExtension.SecureEntry.Management.ViewModels
                 this.SetErrorView(WebBrowserErrorView, ex.ToString());
             }
             else if (ex is SecureConnectionException connEx &&
-                     connEx.ErrorType == SecureConnectionError.SecureEntryVersionTooOld)
+                     connEx.ErrorType == SecureConnectionError.UnsupportedVMSVersion)
             {
                 Log.Error("VMS version 2024 R1 or higher required");
                 this.SetErrorView(UnsupportedErrorView, ex.ToString());
@@ -405,15 +406,15 @@ namespace CameraAssistantExtension.SecureEntry.Management.ViewModels
                 Log.Error("Server reported an error when trying to load a web view. " + error.FullDetails);
 
                 // Error codes come back as strings, so they are compared with the enum names.
-                if (errorCode == SecureConnectionError.DestinationOffline.ToString())
+                if (errorCode == SecureConnectionError.ServerNotAvailable.ToString())
                 {
                     this.SetErrorView(SecureEntryStoppedErrorView, error.FullDetails);
                 }
-                else if (errorCode == SecureConnectionError.SecureEntryNotFound.ToString())
+                else if (errorCode == SecureConnectionError.ServerNotInstalled.ToString())
                 {
                     this.SetErrorView(SecureEntryNotInstalledErrorView, error.FullDetails);
                 }
-                else if (errorCode == SecureConnectionError.ClaimNotTrusted.ToString())
+                else if (errorCode == SecureConnectionError.ServerNotTrusted.ToString())
                 {
                     this.SetErrorView(SecureEntryNotTrustedErrorView, error.FullDetails);
                 }

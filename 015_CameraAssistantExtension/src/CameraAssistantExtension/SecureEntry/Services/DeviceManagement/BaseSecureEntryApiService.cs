@@ -33,7 +33,7 @@ namespace CameraAssistantExtension.SecureEntry.Services.DeviceManagement
             HttpMethod method,
             CancellationToken ct = default)
         {
-            return await SendSecureRequestWithRetryAsync<object>(pathAndQuery, method, null, null, ct);
+            return await SendSecureRequestAsync<object>(pathAndQuery, method, null, null, ct);
         }
 
         /// <summary>
@@ -47,8 +47,7 @@ namespace CameraAssistantExtension.SecureEntry.Services.DeviceManagement
             string etag = null,
             CancellationToken ct = default)
         {
-            // This overload wraps errors, while the overload without a body calls the retry path
-            // directly and so does not.
+            // Both overloads wrap errors: the one without a body comes through here.
             try
             {
                 return await SendSecureRequestWithRetryAsync(pathAndQuery, method, requestData, etag, ct);
@@ -82,7 +81,7 @@ namespace CameraAssistantExtension.SecureEntry.Services.DeviceManagement
             catch (Exception ex) when (ex?.InnerException?.InnerException is System.Security.Authentication.AuthenticationException)
             {
                 Log.Debug("Authentication problem detected - requesting new connection info");
-                connectionInfo = await connectionInfoProvider.GetConnectionInfoAsync(ct, forceRenew: true);
+                connectionInfo = await connectionInfoProvider.GetConnectionInfoAsync(ct, requestNewToken: true);
                 return await SendSecureRequestAsync(pathAndQuery, method, requestData, connectionInfo, etag, ct);
             }
         }
@@ -153,7 +152,7 @@ namespace CameraAssistantExtension.SecureEntry.Services.DeviceManagement
 
             // Errors reported by the server while getting connection info surface through the
             // first source error's details.
-            if (ex.InnerException is SimpleMessageClientException simpleMessageClientException && simpleMessageClientException.SourceErrors.Any())
+            if (ex is SimpleMessageClientException simpleMessageClientException && simpleMessageClientException.SourceErrors.Any())
             {
                 var error = simpleMessageClientException.SourceErrors.First().Value;
                 throw new SecureEntryDeviceManagementException($"Server reported an error when getting connection information: {error.FullDetails}");

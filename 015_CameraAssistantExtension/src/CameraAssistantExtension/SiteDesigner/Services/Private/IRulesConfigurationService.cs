@@ -7,7 +7,6 @@ namespace CameraAssistantExtension.SiteDesigner.Services.Private
     /// </summary>
     internal interface IRulesConfigurationService
     {
-        void AddRule(ConfigurationItem rulesFolder, string name, string description);
         void RemoveRule(ConfigurationItem rulesFolder, string ruleId);
     }
 }

@@ -4,13 +4,13 @@ using VideoOS.ConfigurationAPI;
 
 namespace CameraAssistantExtension.SiteDesigner.Services.Private
 {
-    internal class SdConfigApiHelper
+    internal static class SdConfigApiHelper
     {
         /// <summary>
         /// Returns a localized type name and, for non-hardware items, can add a one-based channel.
         /// Unknown types fall back to the raw ItemType.
         /// </summary>
-        public static string GetItemTypeNiceName(ConfigurationItem item, bool includeChannel)
+        public static string GetItemTypeNiceName(this ConfigurationItem item, bool includeChannel)
         {
             string typeName;
             // Hardware never gets a channel suffix, even when includeChannel is set.

@@ -1,4 +1,13 @@
+using System;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Telvonex.LoggerRegistryConfig;
+using Telvonex.OptimizerCommon.Util;
+using CameraAssistantExtension.SiteDesigner.Api;
+using CameraAssistantExtension.SiteDesigner.Services;
 using CommunityToolkit.Mvvm.ComponentModel;
+using Newtonsoft.Json;
 
 namespace CameraAssistantExtension.SiteDesigner.UI.Step2
 {
@@ -16,6 +25,7 @@ namespace CameraAssistantExtension.SiteDesigner.UI.Step2
         private bool isLoading;
         private string designErrorToolTip;
         private string vmsErrorToolTip;
+        private readonly ISiteDesignerWebRequestService webRequestService = new SiteDesignerWebRequestService();
 
         public Step2ImportStatus DesignFetchStatus
         {
@@ -63,6 +73,59 @@ namespace CameraAssistantExtension.SiteDesigner.UI.Step2
         {
             get => designDevices;
             set => SetProperty(ref designDevices, value);
+        }
+
+        /// <summary>
+        /// True once both the design and the VMS devices are loaded.
+        /// </summary>
+        public bool IsValid => DesignFetchStatus == Step2ImportStatus.Done && VmsDeviceFetchStatus == Step2ImportStatus.Done;
+
+        /// <summary>
+        /// Loads the design (from the design server by access code, else from the chosen file's
+        /// content) and the VMS devices into the shared data. A failure sets that part's status to
+        /// Error with the reason as tool tip.
+        /// </summary>
+        public async Task LoadAsync(SiteDesignImportWizardData data, CancellationToken ct)
+        {
+            IsLoading = true;
+            try
+            {
+                var content = string.IsNullOrEmpty(data.AccessCode)
+                    ? data.SiteDesignerFileContent
+                    : await webRequestService.RequestProjectDataAsync(data.AccessCode, ct);
+                data.SiteDesign = JsonConvert.DeserializeObject<SdRoot>(content ?? string.Empty);
+                if (data.SiteDesign?.Settings?.Items == null)
+                {
+                    throw new JsonSerializationException("The file holds no site design");
+                }
+                DesignName = data.SiteDesign.Settings.Name;
+                DesignDevices = data.SiteDesign.Settings.Items.Devices.Count();
+                DesignFetchStatus = Step2ImportStatus.Done;
+            }
+            catch (Exception ex) when (!ct.IsCancellationRequested)
+            {
+                Log.Error("Could not load the site design", ex);
+                data.SiteDesign = null;
+                DesignErrorToolTip = ex.Message;
+                DesignFetchStatus = Step2ImportStatus.Error;
+            }
+
+            try
+            {
+                data.VmsDevices = await Task.Run(() => new DeviceFinder(false, true).FindAll().ToList(), ct);
+                VmsDevices = data.VmsDevices.Count;
+                VmsDeviceFetchStatus = Step2ImportStatus.Done;
+            }
+            catch (Exception ex) when (!ct.IsCancellationRequested)
+            {
+                Log.Error("Could not read the VMS devices", ex);
+                VmsErrorToolTip = ex.Message;
+                VmsDeviceFetchStatus = Step2ImportStatus.Error;
+            }
+            finally
+            {
+                IsLoading = false;
+            }
         }
     }
 }

@@ -165,7 +165,7 @@ namespace CameraAssistantExtension.SiteDesigner.UI.Step4
             Tracker.Instance.TrackEvent("Site Designer Import Complete", properties: new Dictionary<string, string>
             {
                 { "IsFailure", moduleResults.Any(r => r.Type == ResultType.Error).ToString() },
-            }, measures: new Dictionary<string, double>
+            }, metrics: new Dictionary<string, double>
             {
                 { "WarningCount", warnings.Count() },
                 { "DeviceCount", PairedDevices.Count },
@@ -196,7 +196,7 @@ namespace CameraAssistantExtension.SiteDesigner.UI.Step4
             var groupedWarnings = warnings.Where(w => w.Type == ResultType.Warning).GroupBy(w => w.Title + " - " + w.Description);
             foreach (var group in groupedWarnings)
             {
-                Tracker.Instance.TrackEvent("Site Designer Import Warning", measures: new Dictionary<string, double>
+                Tracker.Instance.TrackEvent("Site Designer Import Warning", metrics: new Dictionary<string, double>
                 {
                     { "Count", group.Count() },
                 }, properties: new Dictionary<string, string>

@@ -1,8 +1,6 @@
 using Telvonex.OptimizerCommon.UI.Wpf;
-using Telvonex.OptimizerCommon.UI.Wpf.Suit;
 using Telvonex.OptimizerCommon.UI.Util;
 using CameraAssistantExtension.SiteDesigner.UI.Step5.ResultReport;
-using CameraAssistantExtension.Wpf.Styles;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -19,7 +17,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
 using CommunityToolkit.Mvvm.ComponentModel;
-using Telvonex.OptimizerCommon.UI.Wpf.Converter;
 
 namespace CameraAssistantExtension.SiteDesigner.UI.Step5
 {

@@ -64,7 +64,7 @@ namespace CameraAssistantExtension.Speaker.AudioEdge.AudioSiteApi
                 switch (method)
                 {
                     case GET:
-                        response = await deviceDriver.SendGetCommandAsync(path);
+                        response = await deviceDriver.SendGetCommandAsync(path, string.Empty);
                         break;
                     case POST:
                     case PATCH:
@@ -672,8 +672,8 @@ namespace CameraAssistantExtension.Speaker.AudioEdge.AudioSiteApi
                 var deviceState = deviceStates.FirstOrDefault(ds => speaker.Id == ds.Fqid.ObjectId.ToString());
                 // By operator precedence this reads as (disabled and Success) or LinkDown. Only
                 // speakers in one of those two states are queried.
-                if (deviceState.IsDisabled && deviceState.DeviceStatus.Equals(DeviceStatus.Success) ||
-                    deviceState.DeviceStatus.Equals(DeviceStatus.LinkDown))
+                if (deviceState.IsDisabled && deviceState.DeviceStatus.Equals(DeviceStatus.OK) ||
+                    deviceState.DeviceStatus.Equals(DeviceStatus.NotResponding))
                 {
                     filteredSpeakers.Add(speaker);
                 }

@@ -5,9 +5,8 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Threading;
 using System.Windows.Forms;
-using CameraAssistantExtension.Speaker.AudioEdge.Forms.SelectedZoneError;
 using Telvonex.OptimizerCommon.Persistence.Stores.AudioEdgeConfig;
-using static CameraAssistantExtension.Speaker.AudioEdge.Forms.AudioEdgeControlContainer;
+using static CameraAssistantExtension.Speaker.AudioEdge.Forms.AudioManagerEdgeControl;
 
 namespace CameraAssistantExtension.Speaker.AudioEdge.Forms
 {
@@ -64,7 +63,7 @@ namespace CameraAssistantExtension.Speaker.AudioEdge.Forms
             {
                 // Paging setup is offered only to sites at or below the highest supported API
                 // version.
-                if (activeSite.Version <= Version.Parse(Common.Definitions.MaxApiVersionForPagingSetup))
+                if (activeSite.Version <= Version.Parse(Definitions.MaxApiVersionForPagingSetup))
                 {
                     if (taskQueue.TryGetValue(zone.Id, out var task))
                     {

@@ -7,8 +7,6 @@ using Telvonex.OptimizerCommon.Util;
 using Telvonex.OptimizerCommon.Util.DeviceState;
 using CameraAssistantExtension.Speaker.AudioEdge.AudioSiteApi;
 using CameraAssistantExtension.Speaker.AudioEdge.AudioTreeView;
-using CameraAssistantExtension.Speaker.AudioEdge.UserControls;
-using CameraAssistantExtension.Workflow.MessageCommon.UserControls;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

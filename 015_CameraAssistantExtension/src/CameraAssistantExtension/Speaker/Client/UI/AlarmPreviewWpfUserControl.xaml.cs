@@ -12,8 +12,6 @@ using VideoOS.Platform.Data;
 
 namespace CameraAssistantExtension.Speaker.Client.UI
 {
-    using Telvonex.OptimizerCommon.Context;
-    using Telvonex.OptimizerCommon.Extensions;
     using Telvonex.OptimizerCommon.Services.SpeakerManager;
 
     /// <summary>

@@ -37,7 +37,7 @@ namespace CameraAssistantExtension.Speaker.Client.VM
 
             // VisualProfileVM stays null when the manager lacks the visual profile capability;
             // child view models then use default paging options.
-            if (AudioTargetClientManager.Instance.Capabilities.HasFlag(AudioTargetCapabilities.VisualProfile))
+            if (AudioTargetClientManager.Instance.Capabilities.HasFlag(AudioTargetCapabilities.VisualProfiles))
             {
                 VisualProfileVM = new VisualProfileVM();
             }

@@ -36,7 +36,7 @@ namespace CameraAssistantExtension.Speaker.Client.VM
         {
             // The visual profile model exists only when the manager reports target details, so
             // VisualProfileVM can be null.
-            if (AudioTargetClientManager.Instance.Capabilities.HasFlag(AudioTargetCapabilities.AudioTargetDetails))
+            if (AudioTargetClientManager.Instance.Capabilities.HasFlag(AudioTargetCapabilities.VisualProfiles))
             {
                 VisualProfileVM = new VisualProfileVM();
             }

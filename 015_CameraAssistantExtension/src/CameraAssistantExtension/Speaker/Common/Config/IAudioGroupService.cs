@@ -1,3 +1,4 @@
+using Telvonex.OptimizerCommon.Persistence.Stores.AudioLegacyConfig;
 using VideoOS.Platform;
 
 namespace CameraAssistantExtension.Speaker.Common.Config

@@ -25,7 +25,7 @@ public partial class MediaListUserControl : System.Windows.Controls.UserControl
     private System.Collections.Generic.List<CameraAssistantExtension.Speaker.Common.MediaList.MediaClipItem> allClipsInList = new System.Collections.Generic.List <CameraAssistantExtension.Speaker.Common.MediaList.MediaClipItem>();
     private Telvonex.OptimizerCommon.Persistence.Stores.AudioLegacyConfig.AudioConfiguration audioConfiguration;
     private Telvonex.OptimizerCommon.Persistence.Stores.AudioLegacyConfig.AudioGroup audioGroup;
-    private CameraAssistantExtension.Speaker.Common.MediaList.AudioGroupController audioGroupController;
+    private CameraAssistantExtension.Speaker.Common.AudioGroupController audioGroupController;
     /// <summary>
     /// Holds clips whose upload or removal is still running, so a rebuild of the list can keep them
     /// marked as busy. Each entry is removed again in the ManageMediaClips continuation.
@@ -42,7 +42,7 @@ public partial class MediaListUserControl : System.Windows.Controls.UserControl
     /// Rebuilds the whole list: local clips first, then the speaker clips merged in. Returns false,
     /// with the exception tracked, when either listing fails.
     /// </summary>
-    public async System.Threading.Tasks.Task<bool> PopulateMediaListAsync(CameraAssistantExtension.Speaker.Common.MediaList.AudioGroupController audioGroupControllerIn, Telvonex.OptimizerCommon.Persistence.Stores.AudioLegacyConfig.AudioGroup audioGroupIn)
+    public async System.Threading.Tasks.Task<bool> PopulateMediaListAsync(CameraAssistantExtension.Speaker.Common.AudioGroupController audioGroupControllerIn, Telvonex.OptimizerCommon.Persistence.Stores.AudioLegacyConfig.AudioGroup audioGroupIn)
     {
         try
         {
@@ -256,7 +256,7 @@ public partial class MediaListUserControl : System.Windows.Controls.UserControl
     /// Chooses which speakers to query. Returns null, with the exception tracked, if anything
     /// fails.
     /// </summary>
-    private async System.Threading.Tasks.Task<Telvonex.OptimizerCommon.Services.SpeakerManager.MediaClip[]> GetMediaItemsOnDeviceAsync(CameraAssistantExtension.Speaker.Common.MediaList.AudioGroupController audioGroupController)
+    private async System.Threading.Tasks.Task<Telvonex.OptimizerCommon.Services.SpeakerManager.MediaClip[]> GetMediaItemsOnDeviceAsync(CameraAssistantExtension.Speaker.Common.AudioGroupController audioGroupController)
     {
         try
         {
@@ -427,7 +427,7 @@ public partial class MediaListUserControl : System.Windows.Controls.UserControl
     /// Does nothing unless item is a device MediaClip, so Local items only trigger the refresh.
     /// Failures from the controller fault the task, and ManageMediaClips logs them.
     /// </summary>
-    private async System.Threading.Tasks.Task RemoveMediaClipAsync(object item, CameraAssistantExtension.Speaker.Common.MediaList.MediaClipItem mediaClipItem, CameraAssistantExtension.Speaker.Common.MediaList.AudioGroupController audioGroupController)
+    private async System.Threading.Tasks.Task RemoveMediaClipAsync(object item, CameraAssistantExtension.Speaker.Common.MediaList.MediaClipItem mediaClipItem, CameraAssistantExtension.Speaker.Common.AudioGroupController audioGroupController)
     {
         Tracker.Instance.TrackEvent("Started Remove Media Clip");
         Telvonex.OptimizerCommon.Services.SpeakerManager.MediaClip mediaClip = item as Telvonex.OptimizerCommon.Services.SpeakerManager.MediaClip;
@@ -471,7 +471,7 @@ public partial class MediaListUserControl : System.Windows.Controls.UserControl
         }
     }
     
-    private async System.Threading.Tasks.Task UploadMediaClipAsync(object item, CameraAssistantExtension.Speaker.Common.MediaList.MediaClipItem mediaClipItem, CameraAssistantExtension.Speaker.Common.MediaList.AudioGroupController audioGroupController)
+    private async System.Threading.Tasks.Task UploadMediaClipAsync(object item, CameraAssistantExtension.Speaker.Common.MediaList.MediaClipItem mediaClipItem, CameraAssistantExtension.Speaker.Common.AudioGroupController audioGroupController)
     {
         Tracker.Instance.TrackEvent("Started Upload Media Clip");
         CameraAssistantExtension.Speaker.Common.MediaList.LocalMediaClip media = item as CameraAssistantExtension.Speaker.Common.MediaList.LocalMediaClip;
@@ -522,7 +522,7 @@ public partial class MediaListUserControl : System.Windows.Controls.UserControl
         {
             Telvonex.OptimizerCommon.Services.SpeakerManager.AudioException firstException = this.audioConfiguration.FolderToAudioGroupMap[speaker.ObjectId].AudioExceptions.FirstOrDefault();
             if ((firstException != null)
-                        && (firstException.Error == Telvonex.OptimizerCommon.Services.SpeakerManager.ErrorTypes.Unreachable))
+                        && (firstException.Error == Telvonex.OptimizerCommon.Services.SpeakerManager.ErrorTypes.Disconnected))
             {
                 return false;
             }
@@ -536,7 +536,7 @@ public partial class MediaListUserControl : System.Windows.Controls.UserControl
         {
             Telvonex.OptimizerCommon.Services.SpeakerManager.AudioException firstException = this.audioConfiguration.FolderToAudioGroupMap[speaker.ObjectId].AudioExceptions.FirstOrDefault();
             if ((firstException != null)
-                        && (firstException.Error == Telvonex.OptimizerCommon.Services.SpeakerManager.ErrorTypes.Unreachable))
+                        && (firstException.Error == Telvonex.OptimizerCommon.Services.SpeakerManager.ErrorTypes.Disconnected))
             {
                 return false;
             }
@@ -556,7 +556,7 @@ public partial class MediaListUserControl : System.Windows.Controls.UserControl
             {
                 Telvonex.OptimizerCommon.Services.SpeakerManager.AudioException firstException = this.audioConfiguration.FolderToAudioGroupMap[speaker.ObjectId].AudioExceptions.FirstOrDefault();
                 if ((firstException != null)
-                            && (firstException.Error == Telvonex.OptimizerCommon.Services.SpeakerManager.ErrorTypes.Unreachable))
+                            && (firstException.Error == Telvonex.OptimizerCommon.Services.SpeakerManager.ErrorTypes.Disconnected))
                 {
                     return false;
                 }

@@ -2,7 +2,6 @@ using Telvonex.ApplicationTracking;
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using VideoOS.Platform.Messages;
 
 using CameraAssistantExtension.Properties;
 using Telvonex.OptimizerCommon.Persistence.Stores.AudioLegacyConfig;

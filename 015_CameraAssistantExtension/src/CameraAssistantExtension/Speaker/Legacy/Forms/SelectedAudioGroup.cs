@@ -1,5 +1,4 @@
 using Telvonex.ApplicationTracking;
-using Telvonex.Logging.Configuration;
 using Telvonex.OptimizerCommon.Persistence.Stores.AudioLegacyConfig;
 using Telvonex.OptimizerCommon.UI.Util;
 using CameraAssistantExtension.Properties;

@@ -327,7 +327,7 @@ namespace CameraAssistantExtension.Speaker.Legacy.Forms
                         case Types.Speaker:
                             // A speaker that already has an error shows the error panel with a
                             // refresh option. No device calls are made for it.
-                            if (deviceNode.ErrorType == ErrorTypes.NoError)
+                            if (deviceNode.ErrorType == ErrorTypes.Nothing)
                             {
                                 this.SetUpAudioGroupAsync(deviceNode).ContinueWith(t =>
                                 {
@@ -359,7 +359,7 @@ namespace CameraAssistantExtension.Speaker.Legacy.Forms
                             }
                             break;
                         case Types.SpeakerInZone:
-                            if(deviceNode.ErrorType == ErrorTypes.NoError)
+                            if(deviceNode.ErrorType == ErrorTypes.Nothing)
                             {
                                 this.SetUpAudioGroupAsync(deviceNode).ContinueWith(t => {
                                     if (t.IsFaulted)
@@ -440,7 +440,7 @@ namespace CameraAssistantExtension.Speaker.Legacy.Forms
                 }));
                 //reset warnings
                 deviceNode.AudioGroup.AudioExceptions.Clear();
-                deviceNode.ErrorType = ErrorTypes.NoError;
+                deviceNode.ErrorType = ErrorTypes.Nothing;
                 this.audioGroupController.RegisterAudioGroup(deviceNode.AudioGroup);
 
                 this.audioGroupController.GetCurrentVolumeAsync(deviceNode.AudioGroup).ContinueWith(t =>
@@ -462,7 +462,7 @@ namespace CameraAssistantExtension.Speaker.Legacy.Forms
                                 {
                                     errorTypes.Add(treeNode.ErrorType);
                                 }
-                                if (errorTypes.TrueForAll(e => e == ErrorTypes.NoError)) 
+                                if (errorTypes.TrueForAll(e => e == ErrorTypes.Nothing)) 
                                 {
                                     parent.ImageIndex = 3;
                                     parent.SelectedImageIndex = 3;
@@ -501,7 +501,7 @@ namespace CameraAssistantExtension.Speaker.Legacy.Forms
                 if (this.AudioConfiguration.FolderToAudioGroupMap.ContainsKey(audioException.SpeakerFqid.ObjectId))
                 {
                     this.AudioConfiguration.FolderToAudioGroupMap[audioException.SpeakerFqid.ObjectId].AudioExceptions.Add(audioException);
-                    ErrorTypes errorType = ErrorTypes.NoError;
+                    ErrorTypes errorType = ErrorTypes.Nothing;
 
                     // Minor errors only post a notification and leave the node's error state
                     // unchanged. Major errors are sorted by exact message text, and anything
@@ -514,13 +514,13 @@ namespace CameraAssistantExtension.Speaker.Legacy.Forms
                     {
                         if (audioException.CaughtException.Message == AudioErrors.NoConnection)
                         {
-                            errorType = ErrorTypes.Offline;
+                            errorType = ErrorTypes.Disconnected;
                         }
                         else if (audioException.CaughtException.Message == AudioErrors.AccessDenied)
                         {
-                            errorType = ErrorTypes.NoPermission;
+                            errorType = ErrorTypes.AccessDenied;
                         }
-                        else { errorType = ErrorTypes.SomethingWentWrong; }
+                        else { errorType = ErrorTypes.Error; }
 
                         if (this.IsHandleCreated)
                         {
@@ -767,7 +767,7 @@ namespace CameraAssistantExtension.Speaker.Legacy.Forms
             try
             {
                 // This control only raises the request. Changing the mode is up to the subscriber.
-                this.OnAudioManagementModeRequest?.Invoke(sender, new AudioManagementModeRequestArgs(AudioManagementMode.Management));
+                this.OnAudioManagementModeRequest?.Invoke(sender, new AudioManagementModeRequestArgs(AudioManagementMode.Legacy));
             }
             catch (Exception ex)
             {

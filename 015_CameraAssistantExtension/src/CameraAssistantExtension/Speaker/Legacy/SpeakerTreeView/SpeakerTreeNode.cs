@@ -42,23 +42,23 @@ namespace CameraAssistantExtension.Speaker.Legacy.SpeakerTreeView
                 set
                 {
                     this.errorType = value;
-                    if ((this.NodeType == Types.AudioGroup || this.NodeType == Types.SpeakerInZone) && this.ErrorType == ErrorTypes.NoError)
+                    if ((this.NodeType == Types.Speaker || this.NodeType == Types.SpeakerInZone) && this.ErrorType == ErrorTypes.Nothing)
                     {
                         this.NodeImageKey = 2;
                         // With no error, the tooltip shows the node's Name, not its Text.
                         this.ToolTipText = Name;
                     }
-                    else if ((this.NodeType == Types.AudioGroup || this.NodeType == Types.SpeakerInZone) && this.ErrorType == ErrorTypes.NotFound)
+                    else if ((this.NodeType == Types.Speaker || this.NodeType == Types.SpeakerInZone) && this.ErrorType == ErrorTypes.Disconnected)
                     {
                         this.NodeImageKey = 4;
                         this.ToolTipText = Resources.SpeakerNodeDisconnected;
                     }
-                    else if ((this.NodeType == Types.AudioGroup || this.NodeType == Types.SpeakerInZone) && this.ErrorType == ErrorTypes.AccessDenied)
+                    else if ((this.NodeType == Types.Speaker || this.NodeType == Types.SpeakerInZone) && this.ErrorType == ErrorTypes.AccessDenied)
                     {
                         this.NodeImageKey = 6;
                         this.ToolTipText = Resources.SpeakerNodeAccessDenied;
                     }
-                    else if ((this.NodeType == Types.AudioGroup || this.NodeType == Types.SpeakerInZone) && this.ErrorType == ErrorTypes.Error)
+                    else if ((this.NodeType == Types.Speaker || this.NodeType == Types.SpeakerInZone) && this.ErrorType == ErrorTypes.Error)
                     {
                         this.NodeImageKey = 7;
                         this.ToolTipText = Resources.SpeakerNodeError;

@@ -164,7 +164,7 @@ namespace CameraAssistantExtension.Speaker.Legacy.SpeakerTreeView
                     NodeImageKey = 2,
                     AudioGroup = audioConfiguration.FolderToAudioGroupMap[fqid.ObjectId],
                     NodeType = Types.Speaker,
-                    ErrorType = ErrorTypes.NoError
+                    ErrorType = ErrorTypes.Nothing
                 };
 
                 this.AllNodes.Add(deviceNode);
@@ -210,7 +210,7 @@ namespace CameraAssistantExtension.Speaker.Legacy.SpeakerTreeView
                         NodeImageKey = 2,
                         AudioGroup = audioConfiguration.FolderToAudioGroupMap[fqid.ObjectId],
                         NodeType = Types.SpeakerInZone,
-                        ErrorType = ErrorTypes.NoError
+                        ErrorType = ErrorTypes.Nothing
                     };
 
                     // The leader's label is prefixed, giving for example "Leader - Lobby 1" when
@@ -611,7 +611,7 @@ namespace CameraAssistantExtension.Speaker.Legacy.SpeakerTreeView
             try
             {
                 var audioConfigurationService = new AudioConfigurationService();
-                var speakerFinder = new DeviceTreeFinder(Kind.Speaker, treeIncludesSearch: false);
+                var speakerFinder = new DeviceTreeFinder(Kind.Speaker, onlyShowOneDevicePerHost: false);
                 var folderList = (await speakerFinder.FindAllAsync()).ToList();
 
                 // The total is worked out before populating so the loading bar can advance.
@@ -685,8 +685,8 @@ namespace CameraAssistantExtension.Speaker.Legacy.SpeakerTreeView
             {
                 var exc = new Exception(AudioErrors.NoConnection);
                 this.speakerIdToNode[speaker.Fqid.ObjectId].AudioGroup.AudioExceptions.Add(
-                    new AudioException { Error = ErrorTypes.NoConnection, CaughtException = exc });
-                this.speakerIdToNode[speaker.Fqid.ObjectId].ErrorType = ErrorTypes.NoConnection;
+                    new AudioException { Error = ErrorTypes.Disconnected, CaughtException = exc });
+                this.speakerIdToNode[speaker.Fqid.ObjectId].ErrorType = ErrorTypes.Disconnected;
             });
         }
 

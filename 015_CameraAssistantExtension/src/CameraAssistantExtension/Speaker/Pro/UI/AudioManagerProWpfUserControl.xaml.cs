@@ -1,6 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Windows.Controls;
-using CameraAssistantExtension.Speaker.Common.Helpers;
 using CameraAssistantExtension.Speaker.Pro.ViewModels;
 
 namespace CameraAssistantExtension.Speaker.Pro.UI

@@ -248,7 +248,7 @@ namespace CameraAssistantExtension.Speaker.Pro.ViewModels
             {
                 switch (audioProTreeItem.Type)
                 {
-                    case AudioProTargetTypes.Server:
+                    case AudioProTargetTypes.Site:
                         try
                         {
                             // Set before LoadPage, so if loading throws, HandleException replaces

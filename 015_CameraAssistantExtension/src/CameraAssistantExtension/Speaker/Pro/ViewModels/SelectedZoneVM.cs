@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Telvonex.OptimizerCommon.Persistence.Stores.AudioProConfig;
-using CameraAssistantExtension.InvokeGuard;
 using CameraAssistantExtension.Speaker.Common.CameraAssociation;
 using CameraAssistantExtension.Speaker.Pro.Models;
 using CommunityToolkit.Mvvm.ComponentModel;

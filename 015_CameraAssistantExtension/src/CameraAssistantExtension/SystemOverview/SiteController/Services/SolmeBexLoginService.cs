@@ -23,9 +23,12 @@ namespace CameraAssistantExtension.SystemOverview.SiteController.Services
     {
         private const string Env = "eu"; // External value to determine how the user should log in.
 
-        private readonly string loginLink = "https://eu.login.vendor.example/login";
-        private readonly string loginCallback = "https://eu.login.vendor.example/callback";
-        private readonly string tokenizerLink = "https://eu.login.vendor.example/token?userinfo=1";
+        // The sign-in service's address is a setting (TELVONEX_CLOUD_LOGIN_URL), the vendor's by default.
+        private static string LoginAddress => Environment.GetEnvironmentVariable("TELVONEX_CLOUD_LOGIN_URL") ?? "https://eu.login.vendor.example";
+
+        private readonly string loginLink = LoginAddress + "/login";
+        private readonly string loginCallback = LoginAddress + "/callback";
+        private readonly string tokenizerLink = LoginAddress + "/token?userinfo=1";
 
         // Login page
         private WebBrowserControl webBrowserControl; // This is the user control widget that represent the web browser and its controls.

@@ -1,6 +1,6 @@
 using Telvonex.ApplicationTracking;
 using Telvonex.OptimizerCommon.UI.Util;
-using CameraAssistantExtension.esce.Util;
+using CameraAssistantExtension.Common.Util;
 using System;
 using System.Drawing;
 using System.Windows.Forms;

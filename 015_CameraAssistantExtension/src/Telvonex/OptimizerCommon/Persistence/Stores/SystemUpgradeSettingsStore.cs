@@ -5,7 +5,7 @@ using System.Runtime.Serialization;
 namespace Telvonex.OptimizerCommon.Persistence.Stores
 {
     [Localizable(false)]
-    internal class SystemUpgradeSettingsStore : MilestoneObjectStoreService<SystemUpgradeSettings>
+    public class SystemUpgradeSettingsStore : MilestoneObjectStoreService<SystemUpgradeSettings>
     {
         /// <summary>
         /// Shared, not user-private, options entry; changing the GUID loses the saved setting.
@@ -22,7 +22,7 @@ namespace Telvonex.OptimizerCommon.Persistence.Stores
     /// the [DataMember] attribute below has no effect.
     /// </summary>
     [Serializable]
-    internal class SystemUpgradeSettings
+    public class SystemUpgradeSettings
     {
         [DataMember]
         public bool DisableUpgradeNotifications { get; set; }

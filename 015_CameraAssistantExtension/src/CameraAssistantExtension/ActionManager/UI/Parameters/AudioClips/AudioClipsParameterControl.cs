@@ -4,8 +4,8 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Runtime.Serialization;
+using System.Threading.Tasks;
 using System.Windows.Forms;
-using CameraAssistantExtension.ActionManager.Actions;
 using CameraAssistantExtension.ActionManager.UI.AudioTargets;
 using CameraAssistantExtension.Properties;
 using CameraAssistantExtension.Speaker.Common;
@@ -16,7 +16,6 @@ using Telvonex.OptimizerCommon.Actions;
 using Telvonex.OptimizerCommon.Persistence;
 using Telvonex.OptimizerCommon.Persistence.Stores.CommonAudioConfig;
 using Telvonex.OptimizerCommon.Services.SpeakerManager;
-using Telvonex.OptimizerCommon.UI.Common;
 using Telvonex.OptimizerCommon.UI.Util;
 using Telvonex.OptimizerCommon.Util;
 using VideoOS.Platform;
@@ -212,11 +211,11 @@ namespace CameraAssistantExtension.ActionManager.UI.Parameters.AudioClips
                     // New audio source target selection for new audio clip creation
                     switch (commonAudioConfigService.AudioManagementMode)
                     {
-                        case AudioManagementMode.VapixCameraMode:
-                        case AudioManagementMode.ApiMode:
+                        case AudioManagementMode.Edge:
+                        case AudioManagementMode.Pro:
                             DestinationSelectionPanel.Controls.Add(zoneSelectionControl);
                             break;
-                        case AudioManagementMode.MilestoneMode:
+                        case AudioManagementMode.Legacy:
                             DestinationSelectionPanel.Controls.Add(speakerSelectionControl);
                             break;
                         default:
@@ -353,6 +352,52 @@ namespace CameraAssistantExtension.ActionManager.UI.Parameters.AudioClips
         }
 
         /// <summary>
+        /// Lists the clips of the chosen destination: the audio target's clips, or the clips on the
+        /// chosen speakers, and selects the preset's clip. After a destination change a clip the new
+        /// destination doesn't have is no longer the preset's clip.
+        /// </summary>
+        private async Task ReloadAudioClipListAsync(bool destinationChanged)
+        {
+            UpdateStatus(ParameterListStatus.Loading);
+            try
+            {
+                IList<IAudioTargetClip> clips = new List<IAudioTargetClip>();
+                if (!string.IsNullOrEmpty(parameter?.AudioTargetId))
+                {
+                    var target = zoneSelectionControl.SelectedAudioTarget
+                        ?? AudioTargetClientManager.Instance.GetAllAudioTargets().FirstOrDefault(t => t.Id == parameter.AudioTargetId);
+                    if (target != null)
+                    {
+                        clips = await AudioTargetClientManager.Instance.ListMediaClipsAsync(target);
+                    }
+                }
+                else if (parameter?.Speakers?.Any() == true)
+                {
+                    clips = (await audioGroupVapixService.ListClipsOnSpeakersAsync(parameter.Speakers))
+                        .Select(clip => new CgiAudioTargetClip(clip)).Cast<IAudioTargetClip>().ToList();
+                }
+
+                InvokeHelper.InvokeIfRequired(clipSelection, () =>
+                {
+                    clipSelection.SetParamListItems(clips.OrderBy(c => c.Name)
+                        .Select(c => new AudioClipsParameterListItem(c)).Cast<ParameterListItem>().ToList());
+                    clipSelection.SelectedParamValue = parameter.ClipName;
+
+                    if (destinationChanged && parameter.ClipName != null && clips.All(c => c.Name != parameter.ClipName))
+                    {
+                        parameter.ClipName = null;
+                        IsCompleteChanged?.Invoke(this, EventArgs.Empty);
+                    }
+                });
+            }
+            catch (Exception ex)
+            {
+                Log.Error("Error when listing the audio clips", ex);
+                UpdateStatus(ParameterListStatus.Error);
+            }
+        }
+
+        /// <summary>
         /// Marshals to the UI thread because clip list loading is asynchronous and may report
         /// status from another thread.
         /// </summary>
@@ -475,8 +520,8 @@ namespace CameraAssistantExtension.ActionManager.UI.Parameters.AudioClips
             this.customTextTblPanel = new System.Windows.Forms.TableLayoutPanel();
             this.customTextLabel = new System.Windows.Forms.Label();
             this.customTextTextBox = new System.Windows.Forms.TextBox();
-            this.clipSelection = new Telvonex.OptimizerCommon.UI.Common.ListParamSelectionControl();
-            this.visualProfileSelection = new Telvonex.OptimizerCommon.UI.Common.ListParamSelectionControl();
+            this.clipSelection = new ListParamSelectionControl();
+            this.visualProfileSelection = new ListParamSelectionControl();
             this.MainLayoutPanel.SuspendLayout();
             this.paramsEditTableLayoutPanel.SuspendLayout();
             this.ClipSelectionPanel.SuspendLayout();
@@ -551,7 +596,7 @@ namespace CameraAssistantExtension.ActionManager.UI.Parameters.AudioClips
             this.clipSelection.ListItemTypePlural = "audio clips";
             this.clipSelection.Name = "clipSelection";
             this.clipSelection.SelectedParamValue = null;
-            this.clipSelection.Status = Telvonex.OptimizerCommon.UI.Common.ParameterListStatus.NotInitialized;
+            this.clipSelection.Status = ParameterListStatus.NotInitialized;
             // 
             // visualProfileSelection
             // 
@@ -562,7 +607,7 @@ namespace CameraAssistantExtension.ActionManager.UI.Parameters.AudioClips
             this.visualProfileSelection.ListItemTypePlural = "visual profiles";
             this.visualProfileSelection.Name = "visualProfileSelection";
             this.visualProfileSelection.SelectedParamValue = null;
-            this.visualProfileSelection.Status = Telvonex.OptimizerCommon.UI.Common.ParameterListStatus.NotInitialized;
+            this.visualProfileSelection.Status = ParameterListStatus.NotInitialized;
             // 
             // AudioClipsParameterControl
             // 

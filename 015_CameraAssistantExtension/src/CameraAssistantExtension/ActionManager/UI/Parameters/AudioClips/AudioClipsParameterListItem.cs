@@ -1,5 +1,4 @@
 using Telvonex.OptimizerCommon.Services.SpeakerManager;
-using Telvonex.OptimizerCommon.UI.Common;
 
 namespace CameraAssistantExtension.ActionManager.UI.Parameters.AudioClips
 {

@@ -6,6 +6,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Telvonex.OptimizerCommon.Actions.Siren;
 using Telvonex.OptimizerCommon.UI.Util;
+using CameraAssistantExtension.ListManagement.UI;
 using CameraAssistantExtension.Properties;
 using VideoOS.Platform;
 

@@ -246,11 +246,11 @@ namespace CameraAssistantExtension.SecureEntry.Client.CardholderManagement.ViewM
                 var errorCode = errorData.ErrorCode;
                 Log.Error($"Server reported an error when trying to load a web view. {errorData.FullDetails}");
                 // Codes arrive as strings and are compared with the enum names.
-                if (errorCode == SecureConnectionError.ResponseCanceled.ToString())
+                if (errorCode == SecureConnectionError.ServerNotAvailable.ToString())
                 {
                     SetErrorView(secureEntryStoppedErrorView, errorData.FullDetails);
                 }
-                else if (errorCode == SecureConnectionError.RemoteProgramNotFound.ToString())
+                else if (errorCode == SecureConnectionError.ServerNotInstalled.ToString())
                 {
                     SetErrorView(secureEntryNotInstalledErrorView, errorData.FullDetails);
                 }

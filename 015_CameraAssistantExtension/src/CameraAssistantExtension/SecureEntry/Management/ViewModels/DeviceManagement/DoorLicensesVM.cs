@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using CameraAssistantExtension.Properties;
-using CameraAssistantExtension.SecureEntry.Services.Commands;
 using CameraAssistantExtension.SecureEntry.Services.DeviceManagement;
 using CameraAssistantExtension.SecureEntry.Services.License;
 using Telvonex.LoggerRegistryConfig;

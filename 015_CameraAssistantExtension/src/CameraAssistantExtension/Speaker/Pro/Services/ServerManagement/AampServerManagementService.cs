@@ -126,7 +126,7 @@ namespace CameraAssistantExtension.Speaker.Pro.Services.ServerManagement
 				throw new ArgumentNullException(nameof(hardwareId));
 			}
 
-			var hardware = hardwareConfigService.GetHardwareById(hardwareId);
+			var hardware = hardwareConfigService.GetHardwareById(hardwareId.ToString());
 			recordingServerConfigService.DeleteHardware(hardware);
 
 			audioProConfigService.ResetAudioProConfiguration();
@@ -162,7 +162,7 @@ namespace CameraAssistantExtension.Speaker.Pro.Services.ServerManagement
 			{
 				try
 				{
-					var responseJson = await driverCommandSender.SendGetCommandAsync(ConnectionEndpoint);
+					var responseJson = await driverCommandSender.SendGetCommandAsync(ConnectionEndpoint, string.Empty);
 					return JsonConvert.DeserializeObject<ConnectionResponseData>(responseJson);
 				}
 				catch (DriverCommandException) when (timer.Elapsed < AampDriverStartWaitDuration)

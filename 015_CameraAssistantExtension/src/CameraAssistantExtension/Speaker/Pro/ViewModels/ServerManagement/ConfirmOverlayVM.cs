@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Telvonex.OptimizerCommon.Administration;
 using CameraAssistantExtension.Properties;
-using CameraAssistantExtension.Speaker.Common.Helpers;
 using CameraAssistantExtension.Speaker.Pro.Models;
 using CameraAssistantExtension.Speaker.Pro.Services.ServerManagement;
 using CommunityToolkit.Mvvm.Input;

@@ -9,7 +9,6 @@ using Telvonex.OptimizerCommon;
 using Telvonex.OptimizerCommon.Administration;
 using Telvonex.OptimizerCommon.Util;
 using Telvonex.OptimizerCommon.Util.Data;
-using CameraAssistantExtension.Common.Interfaces;
 using CameraAssistantExtension.Common.Util;
 using CameraAssistantExtension.Properties;
 using CameraAssistantExtension.Speaker.Pro.Services.ServerManagement;

@@ -204,8 +204,9 @@ namespace Telvonex.OptimizerCommon.Persistence.Stores.AudioEdgeConfig
         /// <summary>
         /// Id must be non-null and the site leader id non-empty; name may be null.
         /// </summary>
-        public AudioEdgeZone(string id, string name, bool standalone, Guid siteLeaderObjectId)
+        public AudioEdgeZone(string id, string name, bool standalone, Guid siteLeaderObjectId, bool isSelfPaging = false)
         {
+            IsSelfPaging = isSelfPaging;
             Id = id ?? throw new ArgumentNullException(nameof(id));
             if (siteLeaderObjectId == Guid.Empty)
                 throw new ArgumentException(nameof(SiteLeaderObjectId));
@@ -217,6 +218,11 @@ namespace Telvonex.OptimizerCommon.Persistence.Stores.AudioEdgeConfig
         [DataMember] public string Name { get; private set; }
 
         [DataMember] public bool IsStandalone { get; private set; }
+
+        /// <summary>
+        /// A standalone speaker that pages itself; read from the audio site, not stored.
+        /// </summary>
+        [IgnoreDataMember] public bool IsSelfPaging { get; private set; }
 
         [DataMember] public string Id { get; private set; }
         [DataMember] public Guid SiteLeaderObjectId { get; private set; }

@@ -7,7 +7,7 @@ using Telvonex.OptimizerCommon.UI.Util;
 
 namespace Telvonex.OptimizerCommon.UI.Controls.Wizard
 {
-    internal partial class WizardFormBase
+    public partial class WizardFormBase
     {
         /// <summary> 
         /// Required designer variable.

@@ -8,7 +8,7 @@ namespace Telvonex.OptimizerCommon.UI.Controls.Wizard
     using Telvonex.OptimizerCommon.UI.Util;
     using JetBrains.Annotations;
 
-    internal partial class WizardFormBase : UserControl
+    public partial class WizardFormBase : UserControl
     {
         public WizardFormBase()
         {

@@ -7,7 +7,7 @@ using Telvonex.OptimizerCommon.Util;
 
 namespace Telvonex.OptimizerCommon.UI.Controls.Wizard
 {
-    internal partial class WizardStep
+    public partial class WizardStep
     {
         /// <summary> 
         /// Required designer variable.

@@ -4,7 +4,7 @@ using Telvonex.OptimizerCommon.Tracking;
 
 namespace Telvonex.OptimizerCommon.UI.Controls.Wizard
 {
-    internal partial class WizardStep : UserControl
+    public partial class WizardStep : UserControl
     {
         private bool isValid;
         private bool preventBackAction;

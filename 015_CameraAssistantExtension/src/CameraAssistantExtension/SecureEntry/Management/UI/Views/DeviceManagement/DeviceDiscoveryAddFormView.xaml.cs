@@ -1,4 +1,3 @@
-using Telvonex.ApplicationTracking.Models;
 using CameraAssistantExtension.SecureEntry.Management.ViewModels.DeviceManagement;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,0 +1,116 @@
+using System;
+using System.IO;
+using System.Linq;
+using CameraAssistantExtension.SecureEntry.Services;
+using CameraAssistantExtension.SecureEntry.Services.DeviceManagement;
+using CameraAssistantExtension.SecureEntry.Services.License;
+using Telvonex.OptimizerCommon.RoleSettings.SecureEntry;
+using Telvonex.Stubs.VmsHost;
+using Telvonex.Tests.EventServer;
+using VideoOS.Platform;
+using Xunit;
+using EventServerHost = Telvonex.Stubs.VmsHost.EventServer;
+
+namespace Telvonex.Tests.CameraAssistant
+{
+    /// <summary>
+    /// The Secure Entry setup node's services against the access-control service stand-in, with the token from the
+    /// host's Event Server part (WelvaTec's authorization), and the licence gate of the cardholder management.
+    /// </summary>
+    [Collection("VideoOS site")]
+    public class SecureEntrySetupTests
+    {
+        public SecureEntrySetupTests()
+        {
+            SiteFile.Load(SiteFile.DefaultPath());
+        }
+
+        [Fact]
+        public void TheDevicesPageListsTheServiceDevicesWithTheTokenTheEventServerHandsOut()
+        {
+            using (var service = new SecureEntryService())
+            {
+                new SecureEntryPermissionItemManager().InitDefaultPermissions();
+                var eventServer = StartEventServer();
+                try
+                {
+                    Assert.True(eventServer.AccessControl.Single().WaitForConfiguration(TimeSpan.FromSeconds(90)), "the event server did not connect to the service");
+                    using (var connectionInfoProvider = new ConnectionInfoProvider())
+                    {
+                        var devices = new DeviceManagementService(connectionInfoProvider).GetAllAsync().Result;
+
+                        // The default and status views of a device come back as one.
+                        var device = Assert.Single(devices);
+                        Assert.Equal("Front door controller", device.Name);
+                        Assert.True(device.Online);
+                        Assert.Equal(2, device.ConfigurableDoors);
+                        Assert.Equal((string)service.State.Devices[0]["eTag"], device.DefaultViewETag);
+                    }
+                }
+                finally
+                {
+                    eventServer.Close();
+                }
+            }
+        }
+
+        [Fact]
+        public void ARefusedTokenRequestReachesTheDevicesPageAsADeviceManagementError()
+        {
+            // An event server without the access-control service's files refuses the token: not installed.
+            var emptyFolder = Path.Combine(Path.GetTempPath(), "telvonex-secureentry-none-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(emptyFolder);
+            Environment.SetEnvironmentVariable("TELVONEX_SECURE_ENTRY_DATA", emptyFolder);
+            new SecureEntryPermissionItemManager().InitDefaultPermissions();
+            var eventServer = StartEventServer();
+            try
+            {
+                using (var connectionInfoProvider = new ConnectionInfoProvider())
+                {
+                    var error = Assert.Throws<AggregateException>(() => new DeviceManagementService(connectionInfoProvider).GetAllAsync().Wait()).InnerException;
+
+                    // The devices page disables its tabs on this error instead of failing.
+                    var deviceError = Assert.IsType<SecureEntryDeviceManagementException>(error);
+                    Assert.Contains("ServerNotInstalled", deviceError.Message);
+                }
+            }
+            finally
+            {
+                eventServer.Close();
+                Environment.SetEnvironmentVariable("TELVONEX_SECURE_ENTRY_DATA", null);
+            }
+        }
+
+        [Fact]
+        public void CardholderManagementIsRefusedWhileNoDoorIsActivated()
+        {
+            var type = EnvironmentManager.Instance.EnvironmentType;
+            EnvironmentManager.Instance.EnvironmentType = EnvironmentType.SmartClient;
+            try
+            {
+                DoorLicenseHandler.Instance.Close();
+                DoorLicenseHandler.Instance.Init(new XProtectLicenseManager());
+
+                // The plug-in adds the cardholder view item and work space only for activated doors.
+                Assert.Equal(0, DoorLicenseHandler.Instance.ActivatedDoorCount);
+            }
+            finally
+            {
+                DoorLicenseHandler.Instance.Close();
+                EnvironmentManager.Instance.EnvironmentType = type;
+            }
+        }
+
+        /// <summary>The host's Event Server part with the WelvaTec assembly, as the README starts it.</summary>
+        private static EventServerHost StartEventServer()
+        {
+            var loaded = PluginLoader.Load(new[] { typeof(Telvonex.EventServer.SecureEntryPluginDefinition).Assembly.Location });
+            var eventServer = new EventServerHost(loaded);
+            eventServer.Start(new Options { Event = true });
+            // The plug-in sets up its token authorization on the configuration indication the host posts; sent
+            // here as well, that is done before a test asks for a token.
+            EnvironmentManager.Instance.SendMessage(new VideoOS.Platform.Messaging.Message(VideoOS.Platform.Messaging.MessageId.Server.ConfigurationChangedIndication, SiteFile.Current.ManagementServer.FQID));
+            return eventServer;
+        }
+    }
+}
