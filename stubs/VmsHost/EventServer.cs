@@ -159,12 +159,17 @@ namespace Telvonex.Stubs.VmsHost
         {
             Item Match(IEnumerable<Item> items) => items.FirstOrDefault(i => string.Equals(i.Name, name, StringComparison.OrdinalIgnoreCase) || i.FQID.ObjectId.ToString() == name);
             var item = Match(SiteFile.Current.AllItems) ?? Match(Configuration.Instance.GetItemsByKind(kind));
-            if (item == null)
+            // The plug-ins fill their nodes' items once they have the configuration: wait a little while none has any.
+            var nodes = plugins.Initialized.SelectMany(d => Safe(() => d.ItemNodes, d.Name + " ItemNodes")).Where(n => (n.ItemKind == kind || n.ItemKind == kind2) && n.ItemManager != null).ToList();
+            for (int wait = 0; item == null && wait < 50; wait++)
             {
-                foreach (var node in plugins.Initialized.SelectMany(d => Safe(() => d.ItemNodes, d.Name + " ItemNodes")).Where(n => (n.ItemKind == kind || n.ItemKind == kind2) && n.ItemManager != null))
+                var nodeItems = nodes.SelectMany(node => Safe(() => node.ItemManager.GetItems(), node.NodesName + " items")).ToList();
+                item = Match(nodeItems);
+                if (nodeItems.Count > 0)
                 {
-                    item = item ?? Match(Safe(() => node.ItemManager.GetItems(), node.NodesName + " items"));
+                    break;
                 }
+                System.Threading.Thread.Sleep(100);
             }
             if (item == null)
             {

@@ -48,6 +48,8 @@ namespace Telvonex.Stubs.VmsHost
             var form = new Form { Text = "Management Client (stand-in) - " + SiteFile.Current.Name, Size = new Size(1200, 800) };
             form.Controls.Add(split);
             tree.AfterSelect += (s, e) => Show(e.Node.Tag as NodeTag);
+            // The shown node's control is released before the window disposes its child controls.
+            form.FormClosing += (s, e) => Release();
 
             if (options.Node != null)
             {
@@ -197,7 +199,11 @@ namespace Telvonex.Stubs.VmsHost
             if (shownControl != null)
             {
                 detailPanel.Controls.Remove(shownControl);
-                shownControl.Dispose();
+                // A manager's ReleaseUserControl may have disposed its control already.
+                if (!shownControl.IsDisposed)
+                {
+                    shownControl.Dispose();
+                }
             }
             shownManager = null;
             shownControl = null;

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Emit;
 using VideoOS.Platform;
 
 namespace Telvonex.Stubs.VmsHost
@@ -74,9 +75,23 @@ namespace Telvonex.Stubs.VmsHost
                         return Assembly.LoadFrom(path);
                     }
                 }
-                return null;
+                return name == "PresentationFramework" && Program.UnderMono ? WpfPlaceholder.Value : null;
             };
         }
+
+        /// <summary>
+        /// Mono has no WPF, so a plug-in type overriding a member whose signature names WPF's UserControl (the definition's
+        /// GenerateAlarmPreviewWpfUserControl) could not load at all. This stands in for PresentationFramework with that one
+        /// type, abstract and with a private constructor: signatures naming it load, no WPF control can be created.
+        /// </summary>
+        private static readonly Lazy<Assembly> WpfPlaceholder = new Lazy<Assembly>(() =>
+        {
+            var assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("PresentationFramework"), AssemblyBuilderAccess.Run);
+            var userControl = assembly.DefineDynamicModule("PresentationFramework").DefineType("System.Windows.Controls.UserControl", TypeAttributes.Public | TypeAttributes.Abstract);
+            userControl.DefineDefaultConstructor(MethodAttributes.Private);
+            userControl.CreateType();
+            return assembly;
+        });
 
         /// <summary>Loads each assembly (a .dll, or every .dll of a folder) and creates the definitions in it.</summary>
         public static LoadedPlugins Load(IEnumerable<string> paths)

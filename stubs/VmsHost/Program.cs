@@ -120,7 +120,7 @@ namespace Telvonex.Stubs.VmsHost
             {
                 var text = e.GetType().FullName + " " + e.Message + " " + e.StackTrace;
                 if (text.Contains("PresentationFramework") || text.Contains("PresentationCore") || text.Contains("WindowsBase")
-                    || text.Contains("System.Windows.Controls") || text.Contains("System.Windows.Forms.Integration") || text.Contains("System.Xaml")
+                    || text.Contains("System.Windows.Controls") || text.Contains("System.Windows.Forms.Integration") || text.Contains("WindowsFormsIntegration") || text.Contains("System.Xaml")
                     || text.Contains("System.Windows.Media") || text.Contains("System.Windows.Threading"))
                 {
                     return true;

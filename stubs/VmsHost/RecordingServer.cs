@@ -1,13 +1,17 @@
 // Stand-in for the VMS's Recording Server: loads the driver definitions and carries driver commands sent
 // through the VideoOS messaging ("Control.DriverCommand" to a device) to the device: for a camera or speaker
 // over HTTP to its hardware's address with the site's credentials; the answer comes back as
-// "Control.DriverResponse". See the README.
+// "Control.DriverResponse". The audio a client sends to a speaker of a driver's hardware (push to talk) goes to
+// that driver's speaker stream. See the README.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
 using VideoOS.Platform;
+using VideoOS.Platform.Data;
+using VideoOS.Platform.DriverFramework.Data;
 using VideoOS.Platform.Messaging;
 
 namespace Telvonex.Stubs.VmsHost
@@ -15,7 +19,8 @@ namespace Telvonex.Stubs.VmsHost
     public class RecordingServer
     {
         private readonly LoadedPlugins plugins;
-        private object commandReceiver;
+        private object commandReceiver, talkReceiver;
+        private readonly Dictionary<Guid, RecorderDrivers.SpeakerTalk> talks = new Dictionary<Guid, RecorderDrivers.SpeakerTalk>();
 
         public RecordingServer(LoadedPlugins plugins)
         {
@@ -36,6 +41,7 @@ namespace Telvonex.Stubs.VmsHost
         public void Start(bool list)
         {
             commandReceiver = EnvironmentManager.Instance.RegisterReceiver(OnDriverCommand, new MessageIdFilter(MessageId.Control.DriverCommand));
+            talkReceiver = EnvironmentManager.Instance.RegisterReceiver(OnSpeakerTalk, new MessageIdFilter(OutgoingSpeakerController.TalkMessageId));
             if (!list)
             {
                 return;
@@ -60,6 +66,32 @@ namespace Telvonex.Stubs.VmsHost
                 EnvironmentManager.Instance.PostMessage(new Message(MessageId.Control.DriverResponse, response), sender, destination);
             }
             return null;
+        }
+
+        /// <summary>A client's talk to a speaker: "start" opens the driver's speaker stream, frames go to it, "stop" ends it.</summary>
+        private object OnSpeakerTalk(Message message, FQID speaker, FQID sender)
+        {
+            lock (talks)
+            {
+                talks.TryGetValue(speaker.ObjectId, out var talk);
+                if (message.Data is Tuple<AudioHeader, byte[]> frame)
+                {
+                    return talk?.Send(frame.Item1, frame.Item2);
+                }
+                if ((string)message.Data == "stop")
+                {
+                    talk?.Dispose();
+                    talks.Remove(speaker.ObjectId);
+                    return null;
+                }
+                var item = Configuration.Instance.GetItem(speaker);
+                if (talk != null || item == null || SiteFile.Current.HardwareOf(item)?.Properties.ContainsKey("Driver") != true)
+                {
+                    return null;
+                }
+                talks[speaker.ObjectId] = Drivers.OpenSpeaker(item);
+                return true;
+            }
         }
 
         /// <summary>Carries one command ("GET:path" or "POST:path", parameter) to the device and returns its answer.</summary>
@@ -144,6 +176,7 @@ namespace Telvonex.Stubs.VmsHost
         public void Close()
         {
             EnvironmentManager.Instance.UnRegisterReceiver(commandReceiver);
+            EnvironmentManager.Instance.UnRegisterReceiver(talkReceiver);
             Drivers.Close();
         }
     }

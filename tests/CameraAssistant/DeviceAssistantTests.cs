@@ -41,36 +41,40 @@ namespace Telvonex.Tests.CameraAssistant
         [Fact]
         public void TheDeviceListLoadsTheSitesCamerasAndTheApplicationsOfTheSelectedOne()
         {
-            using (var site = new DeviceAssistantSite())
-            using (var form = new Form())
+            // The control awaits on the WinForms thread.
+            WinFormsThread.Run(() =>
             {
-                var manager = new CameraAssistantItemManager();
-                var control = manager.GenerateDetailUserControl();
-                form.Controls.Add(control);
-                var browser = form.Controls[0].Controls.OfType<CameraAssistantDeviceBrowser>().Single();
-                // Applications first, so selecting a camera reads its application list.
-                browser.ShowView(CameraAssistantBrowserView.Applications);
-                form.Show();
+                using (var site = new DeviceAssistantSite())
+                using (var form = new Form())
+                {
+                    var manager = new CameraAssistantItemManager();
+                    var control = manager.GenerateDetailUserControl();
+                    form.Controls.Add(control);
+                    var browser = form.Controls[0].Controls.OfType<CameraAssistantDeviceBrowser>().Single();
+                    // Applications first, so selecting a camera reads its application list.
+                    browser.ShowView(CameraAssistantBrowserView.Applications);
+                    form.Show();
 
-                Assert.True(PumpUntil(() => browser.LoadingTask.IsCompleted && browser.SelectedDevice != null), "no device selected");
-                Assert.Equal(new[] { "Dock", "Lobby" }, browser.Devices.Select(d => d.Name).OrderBy(n => n));
+                    Assert.True(PumpUntil(() => browser.LoadingTask.IsCompleted && browser.SelectedDevice != null), "no device selected");
+                    Assert.Equal(new[] { "Dock", "Lobby" }, browser.Devices.Select(d => d.Name).OrderBy(n => n));
 
-                browser.SelectDevice(browser.Devices.Single(d => d.Name == "Lobby"));
-                Assert.True(PumpUntil(() => manager.GetAcapInstallStates()?.Any(s => s.HardwareId != null && s.AcapVersionList.Any()) == true), "no application list");
+                    browser.SelectDevice(browser.Devices.Single(d => d.Name == "Lobby"));
+                    Assert.True(PumpUntil(() => manager.GetAcapInstallStates()?.Any(s => s.HardwareId != null && s.AcapVersionList.Any()) == true), "no application list");
 
-                var state = manager.GetAcapInstallStates().Single(s => s.AcapVersionList.Any());
-                Assert.Equal("ACCC8E000501", state.DeviceSerialNumber);
-                Assert.Equal("7A101", state.HardwareId);
-                Assert.Equal("11.8.64", state.Firmware);
-                Assert.Equal(new[] { "415 2.4.1", "417 1.3.0" }, state.AcapVersionList.Select(v => v.Id + " " + v.Version).OrderBy(v => v));
+                    var state = manager.GetAcapInstallStates().Single(s => s.AcapVersionList.Any());
+                    Assert.Equal("ACCC8E000501", state.DeviceSerialNumber);
+                    Assert.Equal("7A101", state.HardwareId);
+                    Assert.Equal("11.8.64", state.Firmware);
+                    Assert.Equal(new[] { "415 2.4.1", "417 1.3.0" }, state.AcapVersionList.Select(v => v.Id + " " + v.Version).OrderBy(v => v));
 
-                // The store has newer releases of both, so the camera is offered updates.
-                Assert.True(PumpUntil(() => browser.AcapUpdateHandler.IsUpdateAvailable(new AcapVersion(415, "2.4.1"), Lobby(), true)));
+                    // The store has newer releases of both, so the camera is offered updates.
+                    Assert.True(PumpUntil(() => browser.AcapUpdateHandler.IsUpdateAvailable(new AcapVersion(415, "2.4.1"), Lobby(), true)));
 
-                // The states outlive the control.
-                manager.ReleaseUserControl();
-                Assert.Equal("7A101", manager.GetAcapInstallStates().Single(s => s.AcapVersionList.Any()).HardwareId);
-            }
+                    // The states outlive the control.
+                    manager.ReleaseUserControl();
+                    Assert.Equal("7A101", manager.GetAcapInstallStates().Single(s => s.AcapVersionList.Any()).HardwareId);
+                }
+            });
         }
 
         [Fact]
@@ -145,25 +149,29 @@ namespace Telvonex.Tests.CameraAssistant
         [Fact]
         public void ACameraThatRefusesTheCredentialsShowsAnErrorInsteadOfItsApplications()
         {
-            using (var site = new DeviceAssistantSite())
-            using (var form = new Form())
+            // The control awaits on the WinForms thread.
+            WinFormsThread.Run(() =>
             {
-                site.Camera(DeviceAssistantSite.LobbyId).Accounts.PasswordGroups(new System.Collections.Generic.Dictionary<string, string>
+                using (var site = new DeviceAssistantSite())
+                using (var form = new Form())
                 {
-                    ["action"] = "update", ["user"] = "root", ["pwd"] = "changed-on-the-camera"
-                });
-                var control = new CameraAssistantExtension.Admin.CameraAssistant.Forms.CameraAssistantConfigUserControl();
-                form.Controls.Add(control);
-                var browser = control.Controls.OfType<CameraAssistantDeviceBrowser>().Single();
-                browser.ShowView(CameraAssistantBrowserView.Applications);
-                form.Show();
-                Assert.True(PumpUntil(() => browser.LoadingTask.IsCompleted && browser.Devices.Any()));
+                    site.Camera(DeviceAssistantSite.LobbyId).Accounts.PasswordGroups(new System.Collections.Generic.Dictionary<string, string>
+                    {
+                        ["action"] = "update", ["user"] = "root", ["pwd"] = "changed-on-the-camera"
+                    });
+                    var control = new CameraAssistantExtension.Admin.CameraAssistant.Forms.CameraAssistantConfigUserControl();
+                    form.Controls.Add(control);
+                    var browser = control.Controls.OfType<CameraAssistantDeviceBrowser>().Single();
+                    browser.ShowView(CameraAssistantBrowserView.Applications);
+                    form.Show();
+                    Assert.True(PumpUntil(() => browser.LoadingTask.IsCompleted && browser.Devices.Any()));
 
-                browser.SelectDevice(browser.Devices.Single(d => d.Name == "Lobby"));
-                var label = browser.ApplicationTabControl.Controls.OfType<Label>().Single();
-                Assert.True(PumpUntil(() => label.Visible && label.Text == CameraAssistantExtension.Properties.Resources.AcapTabErrorOther), "no error shown: " + label.Text);
-                Assert.DoesNotContain(control.GetAcapInstallStates() ?? new System.Collections.Generic.List<AcapInstallState>(), s => s.DeviceSerialNumber == "ACCC8E000501");
-            }
+                    browser.SelectDevice(browser.Devices.Single(d => d.Name == "Lobby"));
+                    var label = browser.ApplicationTabControl.Controls.OfType<Label>().Single();
+                    Assert.True(PumpUntil(() => label.Visible && label.Text == CameraAssistantExtension.Properties.Resources.AcapTabErrorOther), "no error shown: " + label.Text);
+                    Assert.DoesNotContain(control.GetAcapInstallStates() ?? new System.Collections.Generic.List<AcapInstallState>(), s => s.DeviceSerialNumber == "ACCC8E000501");
+                }
+            });
         }
     }
 }

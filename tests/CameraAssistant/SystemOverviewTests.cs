@@ -69,18 +69,26 @@ namespace Telvonex.Tests.CameraAssistant
     {
         private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(60);
         private readonly CameraAssistantSite site = new CameraAssistantSite();
-        private readonly Form host = new Form();
+        private Form host;
 
         public SystemOverviewTests()
         {
-            // The browser window is started for a program that has a window open.
-            host.Show();
+            // The browser window is started for a program that has a window open. The window, and the tests that
+            // wait for the overview's awaits, are on the WinForms thread.
+            WinFormsThread.Run(() =>
+            {
+                host = new Form();
+                host.Show();
+            });
         }
 
         public void Dispose()
         {
-            WebBrowserEngine.Close();
-            host.Dispose();
+            WinFormsThread.Run(() =>
+            {
+                WebBrowserEngine.Close();
+                host.Dispose();
+            });
             site.Dispose();
         }
 
@@ -126,98 +134,107 @@ namespace Telvonex.Tests.CameraAssistant
         [Fact]
         public void TheOverviewListsTheEventServerModuleFromItsHello()
         {
-            // The module's version is the installation's (registry); a run without one gets it set here.
-            const string SettingsKey = @"SOFTWARE\Telvonex Communications\TELVONEX Optimizer for Milestone XProtect";
-            var setVersion = false;
-            using (var settings = Registry.LocalMachine.CreateSubKey(SettingsKey))
+            WinFormsThread.Run(() =>
             {
-                if (settings.GetValue("CurrentVersion") == null)
+                // The module's version is the installation's (registry); a run without one gets it set here.
+                const string SettingsKey = @"SOFTWARE\Telvonex Communications\TELVONEX Optimizer for Milestone XProtect";
+                var setVersion = false;
+                using (var settings = Registry.LocalMachine.CreateSubKey(SettingsKey))
                 {
-                    settings.SetValue("CurrentVersion", "4.5.0.0");
-                    setVersion = true;
-                }
-            }
-            var plugins = PluginLoader.Load(new[] { typeof(WelvaTecDefinition).Assembly.Location });
-            try
-            {
-                plugins.Init();
-                // The event-server plug-in starts its system manager 10 seconds after Init.
-                Assert.True(PumpUntil(() => { try { return SystemManager.Instance != null; } catch (Exception) { return false; } }));
-
-                using (var control = new SystemOverviewItemManager().GenerateDetailUserControl())
-                {
-                    Assert.NotNull(control);
-                    host.Controls.Add(control);
-
-                    Assert.True(PumpUntil(() => Find<MachineInfoPanel>(control).Any(p => p.MachineInfoWrapper.Modules.Any(m => m.Type == ModuleType.EventServer))));
-                }
-            }
-            finally
-            {
-                plugins.Close();
-                if (setVersion)
-                {
-                    using (var settings = Registry.LocalMachine.CreateSubKey(SettingsKey))
+                    if (settings.GetValue("CurrentVersion") == null)
                     {
-                        settings.DeleteValue("CurrentVersion", false);
+                        settings.SetValue("CurrentVersion", "4.5.0.0");
+                        setVersion = true;
                     }
                 }
-            }
+                var plugins = PluginLoader.Load(new[] { typeof(WelvaTecDefinition).Assembly.Location });
+                try
+                {
+                    plugins.Init();
+                    // The event-server plug-in starts its system manager 10 seconds after Init.
+                    Assert.True(PumpUntil(() => { try { return SystemManager.Instance != null; } catch (Exception) { return false; } }));
+
+                    using (var control = new SystemOverviewItemManager().GenerateDetailUserControl())
+                    {
+                        Assert.NotNull(control);
+                        host.Controls.Add(control);
+
+                        Assert.True(PumpUntil(() => Find<MachineInfoPanel>(control).Any(p => p.MachineInfoWrapper.Modules.Any(m => m.Type == ModuleType.EventServer))));
+                    }
+                }
+                finally
+                {
+                    plugins.Close();
+                    if (setVersion)
+                    {
+                        using (var settings = Registry.LocalMachine.CreateSubKey(SettingsKey))
+                        {
+                            settings.DeleteValue("CurrentVersion", false);
+                        }
+                    }
+                }
+            });
         }
 
         [Fact]
         public void ASiteControllerIsOnboardedOnItsStandIn()
         {
-            var (cloud, controller) = CloudStandIn.Start(true);
-            using (cloud)
-            using (controller)
-            using (var login = new SolmeBexLoginService())
+            WinFormsThread.Run(() =>
             {
-                var helper = SignIn(login);
+                var (cloud, controller) = CloudStandIn.Start(true);
+                using (cloud)
+                using (controller)
+                using (var login = new SolmeBexLoginService())
+                {
+                    var helper = SignIn(login);
 
-                // The recorder's site controller answers discovery, not yet provisioned.
-                var recorder = Await(helper.GetRecordingServersDataAsync(CancellationToken.None))["127.0.0.1"];
-                Assert.True(recorder.SiteControllerFound);
-                Assert.False(recorder.HasProvisionedSiteController);
+                    // The recorder's site controller answers discovery, not yet provisioned.
+                    var recorder = Await(helper.GetRecordingServersDataAsync(CancellationToken.None))["127.0.0.1"];
+                    Assert.True(recorder.SiteControllerFound);
+                    Assert.False(recorder.HasProvisionedSiteController);
 
-                // A new organization, as the sidebar's create-organization control asks for.
-                recorder.Organization.Name = "New organization";
-                Await(helper.SetupOrganizationAndGetOrgIdAndOrgCertAsync(recorder, "Recorder", "Added from the system overview", true));
+                    // A new organization, as the sidebar's create-organization control asks for.
+                    recorder.Organization.Name = "New organization";
+                    Await(helper.SetupOrganizationAndGetOrgIdAndOrgCertAsync(recorder, "Recorder", "Added from the system overview", true));
 
-                var organization = cloud.State.Organizations.Single(o => o.Name == "New organization");
-                Assert.Equal(organization.Id, controller.OrganizationId);
-                Assert.True(organization.DataCollection);
-                Assert.Equal("Recorder", organization.Sites.Single().Name);
+                    var organization = cloud.State.Organizations.Single(o => o.Name == "New organization");
+                    Assert.Equal(organization.Id, controller.OrganizationId);
+                    Assert.True(organization.DataCollection);
+                    Assert.Equal("Recorder", organization.Sites.Single().Name);
 
-                // The refresh finds it provisioned in the cloud's sites.
-                recorder = Await(helper.GetRecordingServersDataAsync(CancellationToken.None))["127.0.0.1"];
-                Assert.True(recorder.HasProvisionedSiteController);
-                Assert.Equal(organization.Id, recorder.Organization.Id);
-                Assert.Equal(controller.ApiPort, recorder.GraphQLPort);
-            }
+                    // The refresh finds it provisioned in the cloud's sites.
+                    recorder = Await(helper.GetRecordingServersDataAsync(CancellationToken.None))["127.0.0.1"];
+                    Assert.True(recorder.HasProvisionedSiteController);
+                    Assert.Equal(organization.Id, recorder.Organization.Id);
+                    Assert.Equal(controller.ApiPort, recorder.GraphQLPort);
+                }
+            });
         }
 
         [Fact]
         public void UnreachableServersLeaveTheSiteControllerNotFoundOrFailTheRefresh()
         {
-            var (cloud, controller) = CloudStandIn.Start(false);
-            using (var login = new SolmeBexLoginService())
+            WinFormsThread.Run(() =>
             {
-                SiteControllerHelper helper;
-                using (cloud)
+                var (cloud, controller) = CloudStandIn.Start(false);
+                using (var login = new SolmeBexLoginService())
                 {
-                    helper = SignIn(login);
+                    SiteControllerHelper helper;
+                    using (cloud)
+                    {
+                        helper = SignIn(login);
 
-                    // No site controller on the recorder: it is listed as not found.
-                    var recorder = Await(helper.GetRecordingServersDataAsync(CancellationToken.None))["127.0.0.1"];
-                    Assert.False(recorder.SiteControllerFound);
+                        // No site controller on the recorder: it is listed as not found.
+                        var recorder = Await(helper.GetRecordingServersDataAsync(CancellationToken.None))["127.0.0.1"];
+                        Assert.False(recorder.SiteControllerFound);
+                    }
+
+                    // The cloud gone: the refresh fails with the connection error the overview shows.
+                    var refresh = helper.GetRecordingServersDataAsync(CancellationToken.None);
+                    PumpUntil(() => refresh.IsCompleted);
+                    Assert.IsType<WebException>(refresh.Exception?.GetBaseException());
                 }
-
-                // The cloud gone: the refresh fails with the connection error the overview shows.
-                var refresh = helper.GetRecordingServersDataAsync(CancellationToken.None);
-                PumpUntil(() => refresh.IsCompleted);
-                Assert.IsType<WebException>(refresh.Exception?.GetBaseException());
-            }
+            });
         }
     }
 }

@@ -18,11 +18,13 @@ namespace Telvonex.Tests.Library
     {
         private static readonly Guid LibraryId = new Guid("00E2B621-B5EC-4BD9-A947-48DCE7CC4C66");
 
-        private readonly AlpvListService service = new AlpvListService();
+        private readonly AlpvListService service;
 
         public ListSyncTests()
         {
+            // The service talks to the site that is loaded when it is made.
             LibrarySite.Load();
+            service = new AlpvListService();
             service.RefreshCache();
             foreach (var list in service.GetLists(false))
             {

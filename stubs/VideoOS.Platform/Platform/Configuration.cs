@@ -1,5 +1,5 @@
 // Stand-in for the VMS SDK (VideoOS.*): the site's items (from the site file) and the plug-ins' stored item and
-// option configurations (kept for the run). See the README.
+// option configurations (kept for the run; the site file's "storedItems" are there from the start). See the README.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,6 +18,7 @@ namespace VideoOS.Platform
         private readonly object storeLock = new object();
         private readonly Dictionary<Guid, List<Item>> itemConfigurations = new Dictionary<Guid, List<Item>>();
         private readonly Dictionary<string, XmlNode> optionConfigurations = new Dictionary<string, XmlNode>();
+        private SiteFile storedFromSite;
 
         public static Configuration Instance => instance;
 
@@ -75,6 +76,7 @@ namespace VideoOS.Platform
             }
             lock (storeLock)
             {
+                LoadStoredFromSite();
                 result.AddRange(itemConfigurations.Values.SelectMany(l => l).Where(i => i.FQID.Kind == kind));
             }
             return result;
@@ -161,8 +163,26 @@ namespace VideoOS.Platform
             return id + (userPrivate ? "/" + (string)Site.LogonUser?["name"] : string.Empty);
         }
 
+        /// <summary>What the VMS had saved before this run: the site file's "storedItems" (plugin, kind, id, name, properties), once per site.</summary>
+        private void LoadStoredFromSite()
+        {
+            if (storedFromSite == Site)
+            {
+                return;
+            }
+            storedFromSite = Site;
+            foreach (var entry in Site.Json["storedItems"] ?? new JArray())
+            {
+                var stored = Stored((Guid)entry["plugin"]);
+                var fqid = new FQID(Site.ManagementServer.FQID.ServerId, Guid.Empty, (Guid)entry["id"], FolderType.No, (Guid)entry["kind"]);
+                stored.RemoveAll(i => i.FQID.Kind == fqid.Kind && i.FQID.ObjectId == fqid.ObjectId);
+                stored.Add(new Item(fqid, (string)entry["name"]) { Properties = ((JObject)entry["properties"] ?? new JObject()).Properties().ToDictionary(p => p.Name, p => (string)p.Value) });
+            }
+        }
+
         private List<Item> Stored(Guid pluginId)
         {
+            LoadStoredFromSite();
             if (!itemConfigurations.TryGetValue(pluginId, out var items))
             {
                 items = new List<Item>();
@@ -175,6 +195,7 @@ namespace VideoOS.Platform
         {
             lock (storeLock)
             {
+                LoadStoredFromSite();
                 return itemConfigurations.Values.SelectMany(l => l).FirstOrDefault(i => i.FQID.ObjectId == id && (kind == Guid.Empty || i.FQID.Kind == kind));
             }
         }
