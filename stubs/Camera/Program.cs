@@ -9,7 +9,7 @@ namespace Telvonex.Stubs.Camera
 {
     public static class Program
     {
-        /// <summary>Camera.exe [--site file] [--hardware name-or-id]... : serves the site's hardware until Enter or end of input.</summary>
+        /// <summary>Camera.exe [--site file] [--hardware name-or-id]... : serves the site's hardware until Enter or end of input, printing what each device does.</summary>
         public static int Main(string[] args)
         {
             var names = new List<string>();
@@ -44,7 +44,21 @@ namespace Telvonex.Stubs.Camera
             var stop = new ManualResetEvent(false);
             Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
             new Thread(() => { Console.In.ReadLine(); stop.Set(); }) { IsBackground = true }.Start();
-            stop.WaitOne();
+            // What each device did is printed as it happens.
+            var printed = new Dictionary<CameraServer, int>();
+            while (!stop.WaitOne(200))
+            {
+                foreach (var server in servers)
+                {
+                    var performed = server.Apis.Performed;
+                    printed.TryGetValue(server, out var count);
+                    for (; count < performed.Count; count++)
+                    {
+                        Console.WriteLine(server.Name + ": " + performed[count]);
+                    }
+                    printed[server] = count;
+                }
+            }
             servers.ForEach(s => s.Dispose());
             return 0;
         }

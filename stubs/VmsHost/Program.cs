@@ -125,6 +125,20 @@ namespace Telvonex.Stubs.VmsHost
                 {
                     return true;
                 }
+                // Mono names only the field's type when that type's own fields can't load: look at that type.
+                var invalid = e is TypeLoadException ? System.Text.RegularExpressions.Regex.Match(e.Message, @"^Invalid type (\S+) for instance field") : null;
+                var fieldType = invalid != null && invalid.Success ? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(invalid.Groups[1].Value)).FirstOrDefault(t => t != null) : null;
+                if (fieldType != null)
+                {
+                    try
+                    {
+                        System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(fieldType.TypeHandle);
+                    }
+                    catch (Exception inner)
+                    {
+                        return IsWpfFailure(inner);
+                    }
+                }
             }
             return false;
         }
