@@ -161,7 +161,9 @@ namespace Telvonex.Stubs.VmsHost
         {
             if (Directory.Exists(path))
             {
-                return Directory.GetFiles(path, "*.dll").Where(f => !Path.GetFileName(f).StartsWith("VideoOS.", StringComparison.OrdinalIgnoreCase)).Select(Path.GetFullPath);
+                // The build's folder holds the test assembly too: it is no plug-in of the site.
+                return Directory.GetFiles(path, "*.dll").Where(f => !Path.GetFileName(f).StartsWith("VideoOS.", StringComparison.OrdinalIgnoreCase)
+                    && !Path.GetFileName(f).EndsWith(".Tests.dll", StringComparison.OrdinalIgnoreCase)).Select(Path.GetFullPath);
             }
             if (File.Exists(path))
             {
