@@ -30,6 +30,9 @@ namespace Telvonex.Stubs.VmsHost
 
         public bool IsConnected { get; private set; }
 
+        /// <summary>The plug-in's access-control systems, as the VMS asks them (e.g. for an event's credential holders).</summary>
+        public IReadOnlyList<ACSystem> Systems => systems;
+
         /// <summary>The latest state of each element, by element id.</summary>
         public Dictionary<string, ACState> States
         {

@@ -1,5 +1,5 @@
 // Stand-in for the VMS's Smart Client: lists the view items, side panels, toolbars, work spaces, settings
-// panels and search agents the plug-ins register, opens a view item in a window, runs a search agent over a
+// panels and search agents the plug-ins register, opens a view item in a window, clicks a work space toolbar's button, runs a search agent over a
 // time span and prints its results, and answers the Smart Client's own requests. See the README.
 using System;
 using System.Collections.Generic;
@@ -37,7 +37,7 @@ namespace Telvonex.Stubs.VmsHost
             Registered("View item toolbar", d => d.ViewItemToolbarPlugins, p => p.Name, p => p.Id, p => p.Init(), p => p.Close());
             Registered("Side panel", d => d.SidePanelPlugins, p => p.Name, p => p.Id, p => p.Init(), p => p.Close());
             Registered("Work space", d => d.WorkSpacePlugins, p => p.Name + " (" + p.ViewAndLayoutItem.GetChildren().Count + " view items)", p => p.Id, p => p.Init(), p => p.Close());
-            Registered("Work space toolbar", d => d.WorkSpaceToolbarPlugins, p => p.Name, p => p.Id, p => p.Init(), p => p.Close());
+            var workSpaceToolbars = Registered("Work space toolbar", d => d.WorkSpaceToolbarPlugins, p => p.Name, p => p.Id, p => p.Init(), p => p.Close());
             Registered("Settings panel", d => d.SettingsPanelPlugins, p => p.Title, p => p.Id, p => p.Init(), p => p.Close());
             var searchAgents = Registered("Search agent", d => d.SearchAgentPlugins, p => p.Name, p => p.Id, p => p.Init(), p => p.Close());
             Registered("Search filter editor", d => d.SearchUserControlsPlugins, p => p.Name + " (" + p.FilterConfigurationType.Name + ")", p => p.Id, p => p.Init(), p => p.Close());
@@ -66,6 +66,10 @@ namespace Telvonex.Stubs.VmsHost
                         }
                     }
                 }
+            }
+            else if (options.Toolbar != null)
+            {
+                return ActivateWorkSpaceToolbar(workSpaceToolbars, options.Toolbar);
             }
             if (options.ViewItem != null)
             {
@@ -112,6 +116,33 @@ namespace Telvonex.Stubs.VmsHost
                 }
             }
             return result;
+        }
+
+        /// <summary>Clicks the work space toolbar's button as the Smart Client does; returns the window it opens, if any.</summary>
+        private Form ActivateWorkSpaceToolbar(List<WorkSpaceToolbarPlugin> toolbars, string name)
+        {
+            var toolbar = toolbars.FirstOrDefault(t => Named(name, t.Name, t.Id));
+            if (toolbar == null)
+            {
+                Console.WriteLine("No work space toolbar named " + name);
+                return null;
+            }
+            try
+            {
+                var instance = toolbar.GenerateWorkSpaceToolbarPluginInstance();
+                closers.Add(instance.Close);
+                instance.Init(ClientControl.Instance.ShownWorkSpace);
+                var before = Application.OpenForms.Cast<Form>().ToList();
+                instance.Activate();
+                var opened = Application.OpenForms.Cast<Form>().Except(before).FirstOrDefault();
+                Console.WriteLine("Work space toolbar " + toolbar.Name + " button \"" + instance.Title + "\" opens " + (opened == null ? "no window" : opened.GetType().FullName));
+                return opened;
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("Work space toolbar " + toolbar.Name + ": " + Program.Describe(ex));
+                return null;
+            }
         }
 
         /// <summary>Puts the view item in a window's view as the Smart Client does and shows its control.</summary>

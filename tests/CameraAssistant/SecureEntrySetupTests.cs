@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using CameraAssistantExtension.SecureEntry.Client.CardholderManagement;
 using CameraAssistantExtension.SecureEntry.Services;
 using CameraAssistantExtension.SecureEntry.Services.DeviceManagement;
 using CameraAssistantExtension.SecureEntry.Services.License;
@@ -84,20 +85,29 @@ namespace Telvonex.Tests.CameraAssistant
         [Fact]
         public void CardholderManagementIsRefusedWhileNoDoorIsActivated()
         {
+            // The role grants the cardholder permission: only the door licence (none activated) keeps the screens out.
+            var permissions = new SecureEntryPermissionItemManager();
+            permissions.InitDefaultPermissions();
+            Assert.True(permissions.IsGranted(SecureEntryPermissionItemManager.CardholdersRWPermissionItemId));
             var type = EnvironmentManager.Instance.EnvironmentType;
             EnvironmentManager.Instance.EnvironmentType = EnvironmentType.SmartClient;
+            Environment.SetEnvironmentVariable("TELVONEX_ONLINE_CHECK_URL", "http://127.0.0.1:9/");
+            var loaded = PluginLoader.Load(new[] { typeof(CardholderManagementViewItemPlugin).Assembly.Location });
             try
             {
-                DoorLicenseHandler.Instance.Close();
-                DoorLicenseHandler.Instance.Init(new XProtectLicenseManager());
+                loaded.Init();
+                var definition = loaded.Initialized.Single();
 
-                // The plug-in adds the cardholder view item and work space only for activated doors.
                 Assert.Equal(0, DoorLicenseHandler.Instance.ActivatedDoorCount);
+                Assert.DoesNotContain(definition.ViewItemPlugins, p => p is CardholderManagementViewItemPlugin);
+                Assert.DoesNotContain(definition.WorkSpacePlugins, p => p is CardholderManagementWorkSpacePlugin);
             }
             finally
             {
+                loaded.Close();
                 DoorLicenseHandler.Instance.Close();
                 EnvironmentManager.Instance.EnvironmentType = type;
+                Environment.SetEnvironmentVariable("TELVONEX_ONLINE_CHECK_URL", null);
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using Newtonsoft.Json.Linq;
@@ -10,6 +11,7 @@ using Telvonex.OptimizerCommon.SystemControl.Communication.SimpleMessage;
 using Telvonex.Stubs.VmsHost;
 using VideoOS.Platform;
 using VideoOS.Platform.Data;
+using VideoOS.Platform.Login;
 using VideoOS.Platform.Messaging;
 using Xunit;
 using EventServerHost = Telvonex.Stubs.VmsHost.EventServer;
@@ -88,6 +90,7 @@ namespace Telvonex.Tests.EventServer
                     var vmsEvent = received.Single();
                     Assert.Equal("Front door", vmsEvent.EventHeader.Source.Name);
                     Assert.Equal("Access granted: Alice Andersson", vmsEvent.EventHeader.Message);
+                    Assert.Equal("Alice Andersson", eventServer.AccessControl.Single().Systems.Single().CredentialHolderManager.GetCredentialHolder("ch-1").Name);
                     Assert.True(SpinWait.SpinUntil(() => { lock (service.State) { return service.State.EventBatchAcks.Contains(ackId); } }, Timeout), "batch not acknowledged");
                 }
                 finally
@@ -107,13 +110,20 @@ namespace Telvonex.Tests.EventServer
                 var eventServer = StartEventServer();
                 try
                 {
-                    var connectionInfo = new SecureConnectionClient(OptimizerMessages.SecureEntryAuth).AuthorizeAsync(KnownEndpoint.EventServer).Result;
+                    var connectionInfo = Authorize();
 
                     Assert.Equal("https://127.0.0.1:" + service.Rest.Port, connectionInfo.Address);
                     Assert.True(service.State.IsTokenValid(connectionInfo.AccessToken, "config_rw"));
                     Assert.True(service.State.IsTokenValid(connectionInfo.AccessToken, "cardholders_rw"));
                     var serviceCertificate = new System.Security.Cryptography.X509Certificates.X509Certificate2(service.ServiceCertificateFile);
                     Assert.Equal(serviceCertificate.GetPublicKeyString(), connectionInfo.PublicCertificateKey);
+
+                    // The granted user's audit session writes the service's audit entries through Telvonex.MipSdkExtensions.exe.
+                    var door = "Gate " + Guid.NewGuid().ToString("N");
+                    var login = LoginSettingsCache.GetLoginSettings(EnvironmentManager.Instance.MasterSite);
+                    var auditLog = Path.Combine(Path.GetDirectoryName(SiteFile.Current.FilePath), "audit.log");
+                    service.Server.PushAuditLogs(new[] { new JObject { ["id"] = "doorUnlocked", ["sid"] = login.UserInformation?.Sid ?? login.UserIdentity, ["timeStamp"] = DateTime.UtcNow.ToString("o"), ["parameters"] = new JObject { ["door"] = door } } });
+                    Assert.True(SpinWait.SpinUntil(() => File.Exists(auditLog) && File.ReadAllText(auditLog).Contains("Door " + door + " unlocked\""), Timeout), "no audit entry");
                 }
                 finally
                 {
@@ -132,7 +142,7 @@ namespace Telvonex.Tests.EventServer
                 var eventServer = StartEventServer();
                 try
                 {
-                    var error = Assert.Throws<AggregateException>(() => new SecureConnectionClient(OptimizerMessages.SecureEntryAuth).AuthorizeAsync(KnownEndpoint.EventServer).Wait()).InnerException;
+                    var error = Assert.Throws<AggregateException>(() => Authorize()).InnerException;
 
                     var clientError = Assert.IsType<SimpleMessageClientException>(error);
                     Assert.Equal(SecureConnectionError.ServerNotAvailable.ToString(), clientError.SourceErrors.Single().Value.ErrorCode);
@@ -141,6 +151,27 @@ namespace Telvonex.Tests.EventServer
                 finally
                 {
                     eventServer.Close();
+                }
+            }
+        }
+
+        /// <summary>
+        /// A client's token request. The plug-in starts answering once the host's configuration indication (posted
+        /// when the event server starts) has reached it; a request sent before that gets no answer and is sent again.
+        /// </summary>
+        private static ConnectionInfo Authorize()
+        {
+            for (int attempt = 1; ; attempt++)
+            {
+                using (var wait = new CancellationTokenSource(TimeSpan.FromSeconds(5)))
+                {
+                    try
+                    {
+                        return new SecureConnectionClient(OptimizerMessages.SecureEntryAuth).AuthorizeAsync(KnownEndpoint.EventServer, wait.Token).Result;
+                    }
+                    catch (AggregateException e) when (e.InnerException is OperationCanceledException && attempt < 6)
+                    {
+                    }
                 }
             }
         }

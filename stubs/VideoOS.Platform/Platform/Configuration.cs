@@ -1,5 +1,5 @@
 // Stand-in for the VMS SDK (VideoOS.*): the site's items (from the site file) and the plug-ins' stored item and
-// option configurations (kept for the run; the site file's "storedItems" are there from the start). See the README.
+// option configurations (kept for the run; the site file's "storedItems" and shared "storedOptions" are there from the start). See the README.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -141,6 +141,7 @@ namespace VideoOS.Platform
         {
             lock (storeLock)
             {
+                LoadStoredFromSite();
                 return optionConfigurations.TryGetValue(OptionsKey(id, userPrivate), out var node) ? node.CloneNode(true) : null;
             }
         }
@@ -149,6 +150,7 @@ namespace VideoOS.Platform
         {
             lock (storeLock)
             {
+                LoadStoredFromSite();
                 optionConfigurations[OptionsKey(id, userPrivate)] = node?.CloneNode(true);
             }
         }
@@ -163,7 +165,7 @@ namespace VideoOS.Platform
             return id + (userPrivate ? "/" + (string)Site.LogonUser?["name"] : string.Empty);
         }
 
-        /// <summary>What the VMS had saved before this run: the site file's "storedItems" (plugin, kind, id, name, properties), once per site.</summary>
+        /// <summary>What the VMS had saved before this run: the site file's "storedItems" (plugin, kind, id, name, properties) and "storedOptions", once per site.</summary>
         private void LoadStoredFromSite()
         {
             if (storedFromSite == Site)
@@ -177,6 +179,13 @@ namespace VideoOS.Platform
                 var fqid = new FQID(Site.ManagementServer.FQID.ServerId, Guid.Empty, (Guid)entry["id"], FolderType.No, (Guid)entry["kind"]);
                 stored.RemoveAll(i => i.FQID.Kind == fqid.Kind && i.FQID.ObjectId == fqid.ObjectId);
                 stored.Add(new Item(fqid, (string)entry["name"]) { Properties = ((JObject)entry["properties"] ?? new JObject()).Properties().ToDictionary(p => p.Name, p => (string)p.Value) });
+            }
+            // The shared options saved before (id, xml), e.g. the search agents' settings.
+            foreach (var entry in Site.Json["storedOptions"] ?? new JArray())
+            {
+                var document = new XmlDocument();
+                document.LoadXml((string)entry["xml"]);
+                optionConfigurations[OptionsKey((Guid)entry["id"], false)] = document.DocumentElement;
             }
         }
 
