@@ -34,6 +34,7 @@ namespace Telvonex.Stubs.Camera
             PlateLists = new PlateLists(State);
             DeviceAssistant = new DeviceAssistantApis(hardware.Name, State, json);
             TransformTables = new TransformTables(json);
+            AudioSite = new AudioSite(json);
             Accounts = new CameraAccounts(userName, password);
         }
 
@@ -45,6 +46,7 @@ namespace Telvonex.Stubs.Camera
         public PlateLists PlateLists { get; }
         public DeviceAssistantApis DeviceAssistant { get; }
         public TransformTables TransformTables { get; }
+        public AudioSite AudioSite { get; }
         public CameraAccounts Accounts { get; }
 
         /// <summary>Starts a server for each hardware of the site that has an address (all, or those named).</summary>
@@ -128,7 +130,8 @@ namespace Telvonex.Stubs.Camera
                         }
                         break;
                     default:
-                        body = Apis.Handle(path, query, content) ?? PlateLists.Handle(path, query) ?? DeviceAssistant.Handle(path, content);
+                        body = Apis.Handle(path, query, content) ?? PlateLists.Handle(path, query) ?? AudioSite.Handle(context.Request.HttpMethod, path, content)
+                               ?? DeviceAssistant.Handle(path, content);
                         if (body == null)
                         {
                             response.StatusCode = 404;
@@ -156,7 +159,7 @@ namespace Telvonex.Stubs.Camera
 
         private static string ReadBody(HttpListenerRequest request)
         {
-            if (request.HttpMethod != "POST" || !request.HasEntityBody)
+            if ((request.HttpMethod != "POST" && request.HttpMethod != "PATCH") || !request.HasEntityBody)
             {
                 return null;
             }

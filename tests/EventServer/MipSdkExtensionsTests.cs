@@ -122,6 +122,8 @@ namespace Telvonex.Tests.EventServer
                 Assert.Equal(Constants.CommunicationsStartedMessage, helper.StandardOutput.ReadLine());
 
                 parent.Kill();
+                // Reaped, so that the parent is gone for the helper too and not left as a zombie.
+                parent.WaitForExit();
 
                 Assert.True(helper.WaitForExit(20000));
                 Assert.Equal(Constants.ExitCodeSuccess, helper.ExitCode);

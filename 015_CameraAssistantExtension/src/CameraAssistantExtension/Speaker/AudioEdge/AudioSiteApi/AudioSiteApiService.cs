@@ -60,7 +60,7 @@ namespace CameraAssistantExtension.Speaker.AudioEdge.AudioSiteApi
             string response = string.Empty;
             try
             {
-                var deviceDriver = await DeviceCommunicationHelper.CreateDeviceDriverAsync(device);
+                var deviceDriver = await DeviceCommunicationHelper.CreateDeviceDriverAsync(device, false);
                 switch (method)
                 {
                     case GET:
@@ -131,7 +131,7 @@ namespace CameraAssistantExtension.Speaker.AudioEdge.AudioSiteApi
         /// </summary>
         public async Task<bool> RequestBatchAsync(Device device, string apiVersion, string payload, string id = null)
         {
-            var driver = await DeviceCommunicationHelper.CreateDeviceDriverAsync(device);
+            var driver = await DeviceCommunicationHelper.CreateDeviceDriverAsync(device, false);
             var path = CreateApiUrl(apiVersion);
 
             try
@@ -670,9 +670,9 @@ namespace CameraAssistantExtension.Speaker.AudioEdge.AudioSiteApi
             foreach (var speaker in serverSpeakers)
             {
                 var deviceState = deviceStates.FirstOrDefault(ds => speaker.Id == ds.Fqid.ObjectId.ToString());
-                // By operator precedence this reads as (disabled and Success) or LinkDown. Only
+                // By operator precedence this reads as (enabled and OK) or not responding. Only
                 // speakers in one of those two states are queried.
-                if (deviceState.IsDisabled && deviceState.DeviceStatus.Equals(DeviceStatus.OK) ||
+                if (!deviceState.IsDisabled && deviceState.DeviceStatus.Equals(DeviceStatus.OK) ||
                     deviceState.DeviceStatus.Equals(DeviceStatus.NotResponding))
                 {
                     filteredSpeakers.Add(speaker);

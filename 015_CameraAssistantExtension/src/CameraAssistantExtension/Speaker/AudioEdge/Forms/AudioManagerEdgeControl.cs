@@ -12,6 +12,7 @@ using CameraAssistantExtension.Properties;
 using CameraAssistantExtension.Speaker.AudioEdge.AudioTreeView;
 using CameraAssistantExtension.Speaker.AudioEdge.Forms.SelectedZone;
 using CameraAssistantExtension.Speaker.Common.Base;
+using VideoOS.Platform;
 
 namespace CameraAssistantExtension.Speaker.AudioEdge.Forms
 {
@@ -72,10 +73,24 @@ namespace CameraAssistantExtension.Speaker.AudioEdge.Forms
             selectedZoneControl.Hide();
             errorControl.Hide();
 
+            await audioEdgeTreeViewControl.LoadTreeViewAsync(await FindSpeakersAsync());
+        }
+
+        /// <summary>
+        /// The VMS speakers with their details, each known by its speaker item: the audio site service
+        /// reads a speaker's state and zone ids from the FQID in UserData and its Id.
+        /// </summary>
+        internal static async Task<List<Device>> FindSpeakersAsync()
+        {
             var devices = await Task.Run(() => new DeviceFinder(true).FindAll("/").Where(d => d.DeviceType == DeviceType.Speaker).ToList());
             await Task.WhenAll(devices.Select(d => d.RequestDeviceDetailsAsync()));
-
-            await audioEdgeTreeViewControl.LoadTreeViewAsync(devices);
+            return devices
+                .Select(d => (Device: d, Speaker: Configuration.Instance.GetItem(new Guid(d.Id), Kind.Hardware)?.GetChildren().FirstOrDefault(c => c.FQID.Kind == Kind.Speaker)))
+                .Where(s => s.Speaker != null)
+                .Select(s => new Device(s.Device.Name, s.Speaker.FQID.ObjectId.ToString(), s.Device.DeviceType, s.Device.Host, s.Device.RecordingServerHost, s.Device.Model,
+                    s.Device.FirmwareVersion, s.Device.SerialNumber, s.Device.UserName, s.Device.Password, s.Device.HttpPort, s.Device.HttpsPort,
+                    s.Device.ParentFolder, s.Device.RelatedFolders, s.Device.SecurityOptions, s.Speaker.FQID, null, true))
+                .ToList();
         }
 
         private void ShowZone(AudioEdgeZone zone, AudioSiteItem site)
