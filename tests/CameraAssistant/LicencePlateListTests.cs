@@ -4,6 +4,8 @@ using System.Linq;
 using System.Threading;
 using Telvonex.OptimizerCommon.Administration.ListManagement;
 using Telvonex.OptimizerCommon.Administration.ListManagement.LicensePlate;
+using Telvonex.OptimizerCommon.Actions.Library;
+using Telvonex.OptimizerCommon.Persistence;
 using VideoOS.Platform;
 using Xunit;
 
@@ -18,6 +20,7 @@ namespace Telvonex.Tests.CameraAssistant
     {
         private static readonly Guid EntranceCameraId = new Guid("5c2a0e00-0000-4000-8000-000000000111");
         private static readonly Guid GateCameraId = new Guid("5c2a0e00-0000-4000-8000-000000000311");
+        private static readonly Guid LibraryId = new Guid("00E2B621-B5EC-4BD9-A947-48DCE7CC4C66");
 
         private static AlpvListService EmptyService()
         {
@@ -83,6 +86,45 @@ namespace Telvonex.Tests.CameraAssistant
                 Assert.False(lists.Single(l => l.Name == "Gate").IsSynchronized);
                 Assert.True(lists.Single(l => l.Name == "Entrance").IsSynchronized);
                 Assert.Equal(new[] { "ENTR01" }, site.Camera(CameraAssistantSite.EntranceId).PlateLists.Saved("allow"));
+            }
+        }
+
+        [Fact]
+        public void ALibraryOfANewerOrAnotherMajorVersionIsNeitherReadNorOverwritten()
+        {
+            using (new CameraAssistantSite())
+            {
+                var service = EmptyService();
+                service.SaveList(List("Staff", EntranceCameraId, ("ABC123", LicensePlateListType.Allow, true)));
+                var store = new MilestoneItemStoreService<ListLibrary<LicensePlateElement>>(LibraryId, true);
+                var stored = store.Load();
+                Assert.Equal(new Version(1, 1), stored.Version);
+                try
+                {
+                    foreach (var version in new[] { new Version(1, 2), new Version(0, 9) })
+                    {
+                        stored.Version = version;
+                        store.Save(stored);
+
+                        Assert.Throws<IncompatibleLibraryVersionException>(() => service.RefreshCache());
+                        Assert.Throws<IncompatibleLibraryVersionException>(() => service.SaveList(List("New", EntranceCameraId)));
+                        Assert.Equal(version, store.Load().Version);
+                    }
+
+                    // An older library of the same major version is read, and saved at this client's version.
+                    stored.Version = new Version(1, 0);
+                    store.Save(stored);
+                    service.RefreshCache();
+                    service.SaveList(List("New", EntranceCameraId));
+                    Assert.Equal(new Version(1, 1), store.Load().Version);
+                    Assert.Equal(new[] { "New", "Staff" }, service.GetLists(false).Select(l => l.Name).OrderBy(n => n));
+                }
+                finally
+                {
+                    stored = store.Load();
+                    stored.Version = new Version(1, 1);
+                    store.Save(stored);
+                }
             }
         }
     }

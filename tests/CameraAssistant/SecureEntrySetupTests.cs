@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using CameraAssistantExtension.SecureEntry.Client.CardholderManagement;
+using CameraAssistantExtension.SecureEntry.Management;
+using CameraAssistantExtension.SecureEntry.Management.ViewModels.DeviceManagement;
 using CameraAssistantExtension.SecureEntry.Services;
 using CameraAssistantExtension.SecureEntry.Services.DeviceManagement;
 using CameraAssistantExtension.SecureEntry.Services.License;
@@ -51,6 +53,55 @@ namespace Telvonex.Tests.CameraAssistant
                 finally
                 {
                     eventServer.Close();
+                }
+            }
+        }
+
+        [Fact]
+        public void TheDoorLicenceTabReadsTheServiceDoorsAndAllocatesNoFewerLicences()
+        {
+            // The devices page's discovery tab (DiscoveryVM) needs WPF's CollectionViewSource and dispatcher: not run here.
+            using (var service = new SecureEntryService())
+            {
+                new SecureEntryPermissionItemManager().InitDefaultPermissions();
+                var type = EnvironmentManager.Instance.EnvironmentType;
+                var eventServer = StartEventServer();
+                var node = new SecureEntryItemManager();
+                try
+                {
+                    Assert.True(eventServer.AccessControl.Single().WaitForConfiguration(TimeSpan.FromSeconds(90)), "the event server did not connect to the service");
+                    // The node runs in the Management Client.
+                    EnvironmentManager.Instance.EnvironmentType = EnvironmentType.Administration;
+                    node.Init();
+                    using (var connectionInfoProvider = new ConnectionInfoProvider())
+                    using (var tab = new DoorLicensesVM(new SecureEntryLicenseService(connectionInfoProvider)) { IsEnabled = true })
+                    {
+                        // The setup screen sends the activated door count (none here) when it opens.
+                        service.State.DoorLicenses["licenseCount"] = 7;
+                        var licences = new SecureEntryLicenseService(connectionInfoProvider).UpdateDoorLicenseCountAsync(DoorLicenseHandler.Instance.ActivatedDoorCount).Result;
+                        Assert.Equal(0, licences.LicenseCount);
+                        Assert.Equal(0, (int)service.State.DoorLicenses["licenseCount"]);
+
+                        // The management tab estimated 2 doors; the service has 3.
+                        tab.InitAsync(2).Wait();
+
+                        Assert.True(tab.IsEnabled);
+                        Assert.Equal(3, tab.ExistingDoorCount);
+                        Assert.Equal(3, tab.AllocatedDoorLicenseCount);
+                        Assert.Equal(3, DoorLicenseHandler.Instance.AllocatedDoorCount);
+                        tab.DecrementLicenseAllocationCommand.Execute(null);
+                        Assert.True(tab.HasValidationError);
+                        Assert.False(tab.CanApply);
+                        tab.UserAllocatedDoorLicenseCount = 5;
+                        tab.ApplyUserAllocatedDoorLicenseCountCommand.Execute(null);
+                        Assert.Equal(5, DoorLicenseHandler.Instance.LicenseRequest.Single().Counter);
+                    }
+                }
+                finally
+                {
+                    node.Close();
+                    eventServer.Close();
+                    EnvironmentManager.Instance.EnvironmentType = type;
                 }
             }
         }

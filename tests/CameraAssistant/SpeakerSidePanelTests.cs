@@ -11,6 +11,7 @@ using Telvonex.OptimizerCommon.Persistence.Stores.AudioProConfig;
 using Telvonex.OptimizerCommon.Persistence.Stores.CommonAudioConfig;
 using Telvonex.OptimizerCommon.Services.SpeakerManager;
 using VideoOS.Platform;
+using VideoOS.Platform.Data;
 using Xunit;
 
 namespace Telvonex.Tests.CameraAssistant
@@ -49,12 +50,15 @@ namespace Telvonex.Tests.CameraAssistant
             {
                 StoreLegacyLobby(site);
                 var targets = SpeakerHelper.GetSidePanelSpeakers();
-                using (var vm = new SpeakerSidePanelVM(targets))
+                var door = Configuration.Instance.GetItem(SpeakerSite.DoorCameraId, Kind.Camera).FQID;
+                using (var vm = new SpeakerSidePanelVM(targets, door))
                 {
                     WaitFor(() => vm.IsMediaClipEnabled);
                     vm.SelectedAudioTargetClip = vm.AudioTargetClips.Single(c => c.Name == "Closing");
                     vm.PlayMediaClipCommand.Execute(null);
                     WaitFor(() => site.Lobby.Apis.Performed.Contains("mediaclip play 1 Closing"));
+                    // The played clip is bookmarked on the panel's camera.
+                    Assert.Contains(BookmarkService.Instance.Created, b => b.GetDeviceFQID.ObjectId == SpeakerSite.DoorCameraId && b.Header == "Audio clip played");
 
                     vm.StartPushToTalkCommand.Execute(null);
                     Assert.True(vm.IsPushToTalkActive);

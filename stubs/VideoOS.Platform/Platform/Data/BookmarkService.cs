@@ -12,6 +12,18 @@ namespace VideoOS.Platform.Data
 
         public static BookmarkService Instance { get; } = new BookmarkService();
 
+        /// <summary>The bookmarks made in this run, as the VMS would show them on the recordings.</summary>
+        internal List<Bookmark> Created
+        {
+            get
+            {
+                lock (bookmarks)
+                {
+                    return bookmarks.ToList();
+                }
+            }
+        }
+
         public Bookmark BookmarkCreate(FQID deviceFQID, DateTime timeBegin, DateTime timeTrigged, DateTime timeEnd, string reference, string header, string description)
         {
             if (!EnvironmentManager.Instance.ApplicationLoggedOn)

@@ -62,10 +62,14 @@ namespace CameraAssistantExtension.SecureEntry.Services.License
                     throw new InvalidOperationException("Not initialized");
                 }
 
-                // Each write is saved at once, so the count persists without a separate save call.
                 currentLicense.Counter = value;
 
-                vmsLicenseManager.SaveReservedLicenseInformation(currentLicense);
+                // Saved at once where the VMS lets a plug-in save it (the Smart Client); elsewhere the count reaches
+                // the VMS through the plug-in's licence request.
+                if (EnvironmentManager.Instance.EnvironmentType == EnvironmentType.SmartClient)
+                {
+                    vmsLicenseManager.SaveReservedLicenseInformation(currentLicense);
+                }
 
                 Log.Debug($"Allocated door count updated to {currentLicense.Counter}");
             }
