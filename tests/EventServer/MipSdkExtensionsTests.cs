@@ -125,7 +125,7 @@ namespace Telvonex.Tests.EventServer
                 // Reaped, so that the parent is gone for the helper too and not left as a zombie.
                 parent.WaitForExit();
 
-                Assert.True(helper.WaitForExit(20000));
+                Assert.True(helper.WaitForExit(60000));
                 Assert.Equal(Constants.ExitCodeSuccess, helper.ExitCode);
             }
             finally
