@@ -67,19 +67,15 @@ namespace Telvonex.Tests.EventServer
                 {
                     var folder = Path.Combine(Path.GetTempPath(), "telvonex-secureentry-certificates-" + Guid.NewGuid().ToString("N"));
                     Directory.CreateDirectory(folder);
-                    OpenSsl(folder, "req -x509 -newkey rsa:2048 -nodes -keyout service.key -out service.pem -days 2 -subj /CN=127.0.0.1 -addext subjectAltName=IP:127.0.0.1");
+                    OpenSsl(folder, "req -x509 -newkey rsa:2048 -nodes -keyout service.key -out service.pem -days 2 -subj /O=test-run-" + Guid.NewGuid().ToString("N") + "/CN=127.0.0.1 -addext subjectAltName=IP:127.0.0.1");
                     OpenSsl(folder, "req -x509 -newkey rsa:2048 -nodes -keyout client.pkcs8.key -out client.pem -days 2 -subj /CN=event-server");
                     OpenSsl(folder, "rsa -in client.pkcs8.key -out client.key -traditional");
 
                     var trust = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ".mono", "new-certs", "Trust");
                     Directory.CreateDirectory(trust);
                     var hash = OpenSsl(folder, "x509 -hash -noout -in service.pem").Trim();
-                    var index = 0;
-                    while (File.Exists(Path.Combine(trust, hash + "." + index)))
-                    {
-                        index++;
-                    }
-                    var trusted = Path.Combine(trust, hash + "." + index);
+                    // The subject is the run's own, so no certificate of an earlier run stands under its hash.
+                    var trusted = Path.Combine(trust, hash + ".0");
                     File.Copy(Path.Combine(folder, "service.pem"), trusted);
                     AppDomain.CurrentDomain.ProcessExit += (sender, e) => File.Delete(trusted);
                     AppDomain.CurrentDomain.DomainUnload += (sender, e) => File.Delete(trusted);
