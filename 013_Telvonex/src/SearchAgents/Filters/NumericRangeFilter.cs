@@ -11,9 +11,9 @@ namespace Telvonex.SearchAgents.Filters
     {
         private readonly double defaultLow;
         private readonly double defaultHigh;
-        private readonly double minValue;
-        private readonly double maxValue;
-        private readonly double stepSize;
+        protected readonly double minValue;
+        protected readonly double maxValue;
+        protected readonly double stepSize;
 
         public NumericRangeFilter(double defaultLow, double defaultHigh, double minValue, double maxValue, double stepSize)
         {

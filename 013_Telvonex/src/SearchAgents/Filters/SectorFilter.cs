@@ -1,7 +1,5 @@
-using System;
 using Telvonex.SearchAgents.UI;
 using VideoOS.Platform.Search.FilterConfigurations;
-using VideoOS.Platform.Search.FilterValues;
 
 namespace Telvonex.SearchAgents.Filters
 {
@@ -10,35 +8,11 @@ namespace Telvonex.SearchAgents.Filters
     /// of the scale when Low is above High (22 to 6 is the night). Edited by the sector filter
     /// control.
     /// </summary>
-    public class SectorFilter : CustomSearchFilter
+    public class SectorFilter : NumericRangeFilter
     {
-        private readonly double defaultFrom;
-        private readonly double defaultTo;
-        private readonly double minValue;
-        private readonly double maxValue;
-        private readonly double stepSize;
-
         public SectorFilter(double defaultFrom, double defaultTo, double minValue, double maxValue, double stepSize)
+            : base(defaultFrom, defaultTo, minValue, maxValue, stepSize)
         {
-            this.defaultFrom = defaultFrom;
-            this.defaultTo = defaultTo;
-            this.minValue = minValue;
-            this.maxValue = maxValue;
-            this.stepSize = stepSize;
-        }
-
-        public override FilterValueBase CreateValue()
-        {
-            FilterValueBase value = new DoubleRangeFilterValue();
-            ResetValue(value);
-            return value;
-        }
-
-        public override void ResetValue(FilterValueBase value)
-        {
-            var range = value as DoubleRangeFilterValue ?? throw new ArgumentException("Does not match expected type: " + typeof(DoubleRangeFilterValue).Name, nameof(value));
-            range.Low = defaultFrom;
-            range.High = defaultTo;
         }
 
         public override FilterConfigurationBase GetFilterConfiguration() =>
