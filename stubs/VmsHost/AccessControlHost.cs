@@ -1,7 +1,7 @@
 // Stand-in for the VMS's Event Server: its access-control part. Starts an access-control plug-in definition,
 // makes one access-control system per plug-in, connects it, fetches its configuration (units, event and
-// command types), keeps the states it reports, turns each of its events into a VMS event (NewEventIndication)
-// and runs commands on its elements. See the README.
+// command types), keeps the states it reports, turns each of its events into a VMS event (NewEventIndication),
+// runs commands on its elements and searches its cardholders. See the README.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -86,6 +86,29 @@ namespace Telvonex.Stubs.VmsHost
             var result = system.CommandManager.ExecuteCommand(unit?.Id ?? element, commandTypeId);
             Console.WriteLine("Command " + commandTypeId + " on " + element + ": " + (result.Success ? "done" : "failed: " + result.ErrorText));
             return result;
+        }
+
+        /// <summary>Searches the cardholders by name as the VMS's cardholder search does, and looks up each one found.</summary>
+        public List<ACCredentialHolder> SearchCredentialHolders(string text)
+        {
+            var found = new List<ACCredentialHolder>();
+            foreach (var manager in systems.Select(s => s.CredentialHolderManager).Where(m => m != null && m.CredentialHolderSearchSupported))
+            {
+                var results = manager.SearchCredentialHolders(text, 100);
+                Console.WriteLine("Cardholders matching \"" + text + "\": " + (results == null ? "search failed" : results.Results.Count.ToString()));
+                foreach (var result in results?.Results ?? new List<ACCredentialHolderSearchResult>())
+                {
+                    var holder = manager.GetCredentialHolder(result.Id);
+                    Console.WriteLine("  " + result.Name + " {" + result.Id + "}" + (holder == null ? ": not found"
+                                      : ": " + holder.Name + (holder.Properties.Any() ? ", " + string.Join(", ", holder.Properties.Select(p => p.Key + "=" + p.Value)) : string.Empty)
+                                        + (holder.Picture != null ? ", picture " + holder.Picture.Width + "x" + holder.Picture.Height : ", no picture")));
+                    if (holder != null)
+                    {
+                        found.Add(holder);
+                    }
+                }
+            }
+            return found;
         }
 
         /// <summary>Waits until a configuration was fetched.</summary>

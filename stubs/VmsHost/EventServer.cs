@@ -83,10 +83,15 @@ namespace Telvonex.Stubs.VmsHost
 
             if (options.AccessControlCommand != null)
             {
-                // "<command id>:<element name or id>", once the configuration is there.
+                // "<command id>:<element name or id>" or "cardholders:<text>", once the configuration is there.
                 var parts = options.AccessControlCommand.Split(new[] { ':' }, 2);
                 foreach (var host in AccessControl.Where(h => h.WaitForConfiguration(TimeSpan.FromSeconds(30))))
                 {
+                    if (parts[0] == "cardholders")
+                    {
+                        host.SearchCredentialHolders(parts.Length > 1 ? parts[1] : string.Empty);
+                        continue;
+                    }
                     host.ExecuteCommand(parts.Length > 1 ? parts[1] : string.Empty, parts[0]);
                 }
             }

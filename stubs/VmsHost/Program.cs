@@ -15,7 +15,7 @@ namespace Telvonex.Stubs.VmsHost
     {
         public const string Usage =
             "VmsHost.exe (--admin | --client | --event | --recorder)... [--site <site.json>] [--plugins <dll or folder>]...\n" +
-            "            [--node <name>] [--view-item <name>] [--action <name> --items <name,...>] [--ac-command <command id>:<element>]\n" +
+            "            [--node <name>] [--view-item <name>] [--action <name> --items <name,...>] [--ac-command <command id>:<element> | cardholders:<text>]\n" +
             "            [--search <name> --from <time> --to <time> [--filter <filter name>=<value>]... [--toolbar <name>]] [--toolbar <work space toolbar>]\n" +
             "            [--theme Dark|Light] [--close-after <seconds>]\n" +
             "Without --plugins the host loads the plug-ins in its own folder.";
