@@ -47,6 +47,48 @@ namespace Telvonex.Tests.Search
             Assert.Equal(new[] { 0.5, 1.0 }, progress);
         }
 
+        [Fact]
+        public void WizardAsTheToolbarRunsItKeepsEachResultsSnapshotThroughLaterResults()
+        {
+            SiteFile.Load(SiteFile.DefaultPath());
+            var entrance = SiteFile.Current.FindByName("Entrance camera");
+            var noon = new DateTime(2024, 5, 1, 12, 0, 0, DateTimeKind.Utc);
+            // The site's recording has Entrance camera frames around 12:00:10 and 12:04:04; the
+            // Parking camera has none.
+            var items = new List<VideoSearchItem>
+            {
+                new VideoSearchItem("ABC123", noon.AddSeconds(10), entrance, new Dictionary<string, string>()),
+                new VideoSearchItem("PARK42", noon.AddMinutes(5), SiteFile.Current.FindByName("Parking camera"), new Dictionary<string, string>()),
+                new VideoSearchItem("Vehicle type car", noon.AddSeconds(244), entrance, new Dictionary<string, string>())
+            };
+            VideoSearchReport report = null;
+            WinFormsThread.Run(() =>
+            {
+                // As the toolbar: the wizard is shown, its button pressed on each result, and it is
+                // disposed before the report is written.
+                using (var wizard = new CreateVideoSearchReportWizard(items))
+                using (var next = new System.Windows.Forms.Timer { Interval = 500 })
+                {
+                    next.Tick += (s, e) => ((System.Windows.Forms.Button)wizard.Controls.Find("createAndNextButton", true).Single()).PerformClick();
+                    next.Start();
+                    Assert.Equal(System.Windows.Forms.DialogResult.OK, wizard.ShowDialog());
+                    report = wizard.VideoSearchReport;
+                }
+            });
+            var stream = new MemoryStream();
+            new PdfSearchReportService().CreateAsync(report, stream).Wait();
+
+            using (var pdf = PdfDocument.Open(stream.ToArray()))
+            {
+                Assert.Equal(4, pdf.NumberOfPages);
+                Assert.Contains("ABC123", Text(pdf.GetPage(2)));
+                Assert.Single(pdf.GetPage(2).GetImages());
+                Assert.Contains("PARK42", Text(pdf.GetPage(3)));
+                Assert.Contains("Vehicle type car", Text(pdf.GetPage(4)));
+                Assert.Single(pdf.GetPage(4).GetImages());
+            }
+        }
+
         private static string Text(UglyToad.PdfPig.Content.Page page) => string.Join(" ", page.GetWords().Select(w => w.Text));
 
         private class SyncProgress : IProgress<double>

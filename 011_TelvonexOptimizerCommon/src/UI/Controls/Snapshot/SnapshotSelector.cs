@@ -41,6 +41,7 @@ namespace Telvonex.OptimizerCommon.UI.Controls.Snapshot
         private readonly FlowLayoutPanel thumbnailPanel;
         private readonly List<Snapshot> snapshots = new List<Snapshot>();
         private readonly List<int> selectedIndices = new List<int>();
+        private List<int> defaultIndices = new List<int>();
         private double minStepSizeMs;
 
         public SnapshotSelector()
@@ -85,6 +86,7 @@ namespace Telvonex.OptimizerCommon.UI.Controls.Snapshot
             {
                 selectedIndices.Clear();
                 selectedIndices.AddRange((value ?? new List<int>()).Distinct().OrderBy(i => i));
+                defaultIndices = SelectedIndices;
                 UpdateSelectionView();
             }
         }
@@ -100,12 +102,14 @@ namespace Telvonex.OptimizerCommon.UI.Controls.Snapshot
             Camera = Configuration.Instance.GetItem(cameraFqid);
             Timestamp = timestamp;
             MinStepSizeMs = stepSizeMs;
+            SelectedIndices = defaultIndices;
         }
 
         private void LoadSnapshots()
         {
             var selection = SelectedIndices;
-            snapshots.ForEach(s => s.Image.Dispose());
+            // The selected images may have been handed out as SelectedSnapshots.
+            snapshots.Where((s, i) => !selection.Contains(i)).ToList().ForEach(s => s.Image.Dispose());
             snapshots.Clear();
 
             using (var source = new JPEGVideoSource(Camera))
