@@ -43,6 +43,11 @@ namespace Telvonex.Stubs.VmsHost
             // One process plays one VMS program: the environment type is set before the plug-ins' Init.
             EnvironmentManager.Instance.EnvironmentType = options.Admin ? EnvironmentType.Administration
                 : options.Client ? EnvironmentType.SmartClient : EnvironmentType.Service;
+            if (options.Event)
+            {
+                // The Event Server carries the site's message communication between the VMS's programs.
+                VideoOS.Platform.Messaging.MessageCommunicationManager.StartEventServer();
+            }
             if (options.Theme != null)
             {
                 ClientControl.Instance.SetTheme((VideoOS.Platform.Client.ThemeType)Enum.Parse(typeof(VideoOS.Platform.Client.ThemeType), options.Theme, true));

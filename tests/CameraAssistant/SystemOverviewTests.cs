@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -7,6 +8,7 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using CameraAssistantExtension.Admin.RootNode;
 using CameraAssistantExtension.SystemOverview;
 using CameraAssistantExtension.SystemOverview.SiteController;
 using CameraAssistantExtension.SystemOverview.SiteController.Services;
@@ -16,6 +18,7 @@ using Telvonex.OptimizerCommon.SystemControl;
 using Telvonex.Stubs.CloudServices;
 using Telvonex.Stubs.VmsHost;
 using Telvonex.WebBrowser.Client;
+using VideoOS.Platform;
 using Microsoft.Win32;
 using Xunit;
 
@@ -147,12 +150,25 @@ namespace Telvonex.Tests.CameraAssistant
                         setVersion = true;
                     }
                 }
-                var plugins = PluginLoader.Load(new[] { typeof(WelvaTecDefinition).Assembly.Location });
+                // The event-server plug-in runs in the host's Event Server part, a process of its own, which carries the
+                // site's messages; this process plays the Management Client with the overview's plug-in.
+                SiteFile.Load(SiteFile.DefaultPath());
+                var eventServer = Process.Start(new ProcessStartInfo("mono", $"\"{Path.Combine(ProgramRunner.BuildFolder, "VmsHost.exe")}\" --event --site \"{SiteFile.Current.FilePath}\" --plugins \"{typeof(WelvaTecDefinition).Assembly.Location}\"")
+                {
+                    UseShellExecute = false,
+                    RedirectStandardInput = true,
+                    RedirectStandardOutput = true
+                });
+                eventServer.BeginOutputReadLine();
+                var type = EnvironmentManager.Instance.EnvironmentType;
+                EnvironmentManager.Instance.EnvironmentType = EnvironmentType.Administration;
+                Environment.SetEnvironmentVariable("TELVONEX_ONLINE_CHECK_URL", "http://127.0.0.1:9/");
+                var plugins = PluginLoader.Load(new[] { typeof(RootNodeManager).Assembly.Location });
                 try
                 {
                     plugins.Init();
                     // The event-server plug-in starts its system manager 10 seconds after Init.
-                    Assert.True(PumpUntil(() => { try { return SystemManager.Instance != null; } catch (Exception) { return false; } }));
+                    Assert.True(PumpUntil(() => SystemManager.Instance.RequestMachineListAsync(TimeSpan.FromSeconds(1)).Result.Any(m => m.ModuleList.Values.Any(x => x.Type == ModuleType.EventServer))));
 
                     using (var control = new SystemOverviewItemManager().GenerateDetailUserControl())
                     {
@@ -165,6 +181,13 @@ namespace Telvonex.Tests.CameraAssistant
                 finally
                 {
                     plugins.Close();
+                    EnvironmentManager.Instance.EnvironmentType = type;
+                    Environment.SetEnvironmentVariable("TELVONEX_ONLINE_CHECK_URL", null);
+                    eventServer.StandardInput.Close();
+                    if (!eventServer.WaitForExit(30000))
+                    {
+                        eventServer.Kill();
+                    }
                     if (setVersion)
                     {
                         using (var settings = Registry.LocalMachine.CreateSubKey(SettingsKey))

@@ -1,5 +1,6 @@
 // Stand-in for the VMS SDK (VideoOS.*): the message communication of a server: delivers transmitted messages
-// to the registered filters (in this process) and answers the server's own requests. See the README.
+// to the registered filters (in this process and, through the site's Event Server, in its other programs) and
+// answers the server's own requests. See the README.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -17,11 +18,13 @@ namespace VideoOS.Platform.Messaging
 
         private readonly List<Registration> registrations = new List<Registration>();
         private readonly ServerId serverId;
+        private readonly MessageLink link;
 
-        internal MessageCommunication(ServerId serverId)
+        internal MessageCommunication(ServerId serverId, bool eventServer)
         {
             this.serverId = serverId;
             IsConnected = true;
+            link = MessageLink.Open(this, eventServer);
         }
 
         public event EventHandler ConnectionStateChangedEvent;
@@ -48,7 +51,7 @@ namespace VideoOS.Platform.Messaging
 
         /// <summary>
         /// Hands the message to each matching filter on a worker thread, as the real bus delivers from
-        /// its connection; every party is in this process, so a destination reaches them all.
+        /// its connection, and sends it to the site's other programs; a destination reaches them all.
         /// </summary>
         public void TransmitMessage(Message message, FQID destinationEndpoint, FQID destinationObject, FQID sender)
         {
@@ -69,6 +72,7 @@ namespace VideoOS.Platform.Messaging
                 ThreadPool.QueueUserWorkItem(_ => Deliver(new Message(ProvideCurrentStateResponse, CurrentStates()), sender, null));
             }
             Deliver(message, destinationEndpoint, sender);
+            link?.Send(message, destinationEndpoint, sender);
         }
 
         /// <summary>
@@ -117,7 +121,7 @@ namespace VideoOS.Platform.Messaging
             }
         }
 
-        private void Deliver(Message message, FQID destination, FQID sender)
+        internal void Deliver(Message message, FQID destination, FQID sender)
         {
             List<Registration> matching;
             lock (registrations)
@@ -143,6 +147,7 @@ namespace VideoOS.Platform.Messaging
         public void Dispose()
         {
             IsConnected = false;
+            link?.Close();
             lock (registrations)
             {
                 registrations.Clear();
