@@ -13,7 +13,8 @@ namespace Telvonex.Tests.CameraAssistant
     /// <summary>
     /// A site for the device assistant, operator controls and metadata tests: Lobby (127.0.0.21:18196,
     /// Digest) with two applications, a disabled on-screen-control group "wiper", two metadata
-    /// producers and a metadata device; Dock (127.0.0.22:18197, Basic) with none of these. Both
+    /// producers and a metadata device; Dock (127.0.0.22:18197, Basic) with none of these; the camera
+    /// group "Cameras" holds Lobby and the sub-group "Outdoor" that holds Dock. Both
     /// cameras and the recording server that carries the driver commands run; the application
     /// store stand-in serves its shipped data on the port the setting names.
     /// </summary>
@@ -60,7 +61,10 @@ namespace Telvonex.Tests.CameraAssistant
         }
       ]
     } ]
-  }
+  },
+  ""deviceGroups"": [
+    { ""kind"": ""Camera"", ""id"": ""5c2a0e00-0000-4000-8000-000000000701"", ""name"": ""Cameras"", ""devices"": [ ""5c2a0e00-0000-4000-8000-000000000511"" ],
+      ""groups"": [ { ""id"": ""5c2a0e00-0000-4000-8000-000000000702"", ""name"": ""Outdoor"", ""devices"": [ ""5c2a0e00-0000-4000-8000-000000000611"" ] } ] } ]
 }";
 
         private readonly List<CameraServer> servers = new List<CameraServer>();

@@ -7,6 +7,7 @@ using CameraAssistantExtension.OperatorControls.Services.Library;
 using Telvonex.OptimizerCommon.DriverCommands;
 using Telvonex.OptimizerCommon.Util;
 using Telvonex.Osc.Data;
+using VideoOS.Platform;
 using Xunit;
 
 namespace Telvonex.Tests.CameraAssistant
@@ -52,6 +53,24 @@ namespace Telvonex.Tests.CameraAssistant
                 Assert.Equal(OscFeatureStatus.Enabled, Features(lobby).Single(f => f.Feature.Name == "wiper").Status);
 
                 Run(new FeatureService().DisableFeatureAsync(enabled));
+                Assert.Equal(OscFeatureStatus.Disabled, Features(lobby).Single(f => f.Feature.Name == "wiper").Status);
+            }
+        }
+
+        [Fact]
+        public void TheCameraTreeGivesTheSiteGroupsAndTheirCamerasListTheirFeatures()
+        {
+            using (var site = new DeviceAssistantSite())
+            {
+                // As the camera tree loads: the groups one level deep, then the picked group whole.
+                var finder = new DeviceTreeFinder(Kind.Camera, true);
+                var cameras = Run(finder.FindAllAsync(1, CancellationToken.None)).Single();
+                Assert.Equal("Cameras", cameras.Name);
+                Assert.True(finder.LoadFolderAsync(cameras, int.MaxValue).Wait(Timeout), "timed out");
+
+                Assert.Equal("Dock camera", cameras.FolderList.Single(f => f.Name == "Outdoor").DeviceList.Single().Name);
+                var lobby = cameras.DeviceList.Single();
+                Assert.Equal("Lobby camera", lobby.Name);
                 Assert.Equal(OscFeatureStatus.Disabled, Features(lobby).Single(f => f.Feature.Name == "wiper").Status);
             }
         }

@@ -68,6 +68,7 @@ namespace VideoOS.Platform
             Options = (Json["options"] as JObject)?.Properties().ToDictionary(p => p.Name, p => (string)p.Value) ?? new Dictionary<string, string>();
             Users = Json["users"] as JArray ?? new JArray();
             Roles = Json["roles"] as JArray ?? new JArray();
+            DeviceGroups = Json["deviceGroups"] as JArray ?? new JArray();
             foreach (var role in Roles)
             {
                 Add(new Item(new FQID(ManagementServer.FQID.ServerId, Guid.Empty, (Guid)role["id"], FolderType.No, Kind.Role), (string)role["name"]));
@@ -95,6 +96,9 @@ namespace VideoOS.Platform
         public Dictionary<string, string> Options { get; }
         public JArray Users { get; }
         public JArray Roles { get; }
+
+        /// <summary>The device groups: "kind" (Camera, Speaker or Output), "id", "name", "devices" (ids) and "groups" (sub-groups).</summary>
+        public JArray DeviceGroups { get; }
 
         /// <summary>The user the VMS programs log on with: "logonUser", else the first user.</summary>
         public JToken LogonUser

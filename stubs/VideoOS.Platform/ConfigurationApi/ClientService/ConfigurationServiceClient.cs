@@ -1,6 +1,6 @@
 // Stand-in for the VMS SDK (VideoOS.*): the management server's configuration API, answered from the site file
-// (recording servers, hardware, devices, roles; storages, time profiles, rules and streams in RecordingSetup). Saved
-// items change the site items of this process only. See the README.
+// (recording servers, hardware, devices, roles; device groups in DeviceGroups; storages, time profiles, rules and
+// streams in RecordingSetup). Saved items change the site items of this process only. See the README.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,7 +14,8 @@ namespace VideoOS.ConfigurationApi.ClientService
     {
         private static readonly string[] RootFolders =
         {
-            "RecordingServerFolder", "RoleFolder", "TimeProfileFolder", "RuleFolder", "AccessControlSystemFolder", "EventTypeGroupFolder"
+            "RecordingServerFolder", "RoleFolder", "TimeProfileFolder", "RuleFolder", "AccessControlSystemFolder", "EventTypeGroupFolder",
+            "CameraGroupFolder", "SpeakerGroupFolder", "OutputGroupFolder"
         };
 
         private static readonly Dictionary<Guid, string> DeviceTypes = new Dictionary<Guid, string>
@@ -175,7 +176,7 @@ namespace VideoOS.ConfigurationApi.ClientService
                     {
                         return new[] { Folder(path + "/EventTypeFolder", path, "EventTypeFolder", "Event types") };
                     }
-                    return FindRole(path) != null ? new[] { Folder(path + "/UserFolder", path, "UserFolder", "Users") } : null;
+                    return FindRole(path) != null ? new[] { Folder(path + "/UserFolder", path, "UserFolder", "Users") } : DeviceGroups.Folders(site, path);
                 }
                 return FolderTypesOf(item).Select(f => Folder(path + "/" + f, path, f, f));
             }
@@ -193,7 +194,7 @@ namespace VideoOS.ConfigurationApi.ClientService
                     var role = site.Roles.FirstOrDefault(r => "Role[" + (string)r["id"] + "]" == owner);
                     return role == null ? null : site.Users.Where(u => IsMember((JObject)u, (JObject)role)).Select(u => UserItem((JObject)u, owner));
                 default:
-                    var events = DeviceEvents.ChildItems(site, owner, folderType) ?? RecordingSetup.ChildItems(site, owner, folderType, ToConfigurationItem);
+                    var events = DeviceEvents.ChildItems(site, owner, folderType) ?? DeviceGroups.ChildItems(site, owner, folderType, ToConfigurationItem) ?? RecordingSetup.ChildItems(site, owner, folderType, ToConfigurationItem);
                     if (events != null)
                     {
                         return events;
