@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using CameraAssistantExtension.Speaker.Common;
@@ -50,6 +51,37 @@ namespace Telvonex.Tests.CameraAssistant
                 controller.RemoveClipOnSpeakersAsync(group, speakers, onAll.Single()).Wait();
                 Assert.Contains("mediaclip remove 0 Chime", site.Yard.Apis.Performed);
                 Assert.Empty(controller.ListClipsOnSpeakersAsync(group, speakers).Result);
+            }
+        }
+
+        [Fact]
+        public void AClipUploadedToAGroupReachesEachOfItsSpeakersAndIsRemovedAgain()
+        {
+            using (var site = new SpeakerSite())
+            {
+                var folder = Path.GetDirectoryName(site.Site.FilePath);
+                File.WriteAllBytes(Path.Combine(folder, "Doorbell.au"), new byte[] { 0x2e, 0x73, 0x6e, 0x64 });
+                var speakers = new List<FQID> { site.Fqid(SpeakerSite.LobbySpeakerId), site.Fqid(SpeakerSite.YardSpeakerId) };
+                var group = new AudioGroup { Id = speakers[0], Name = "Front", SpeakerList = speakers };
+                var controller = new AudioGroupController();
+                controller.RegisterAudioGroup(group);
+
+                // The speaker manager's screen runs the uploads on its UI thread: their continuations take turns there.
+                WinFormsThread.Run(() =>
+                {
+                    var upload = controller.UploadClipOnSpeakersAsync(group, speakers, folder, "Doorbell.au");
+                    while (!upload.IsCompleted)
+                    {
+                        System.Windows.Forms.Application.DoEvents();
+                    }
+                    upload.Wait();
+                });
+                var doorbell = controller.ListClipsOnSpeakersAsync(group, speakers).Result.Single(c => c.Name == "Doorbell");
+
+                Assert.Contains("mediaclip upload Doorbell", site.Lobby.Apis.Performed);
+                Assert.Contains("mediaclip upload Doorbell", site.Yard.Apis.Performed);
+                controller.RemoveClipOnSpeakersAsync(group, speakers, doorbell).Wait();
+                Assert.DoesNotContain("Doorbell", Parameter(site.Lobby, "MediaClip") + Parameter(site.Yard, "MediaClip"));
             }
         }
 

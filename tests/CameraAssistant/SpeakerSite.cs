@@ -16,7 +16,8 @@ using AudioManagerServer = Telvonex.Stubs.AudioManagerServer.AudioManagerServer;
 namespace Telvonex.Tests.CameraAssistant
 {
     /// <summary>
-    /// A site for the speaker tests: two network speakers (lobby on 127.0.0.21, yard on 127.0.0.22, Basic,
+    /// A site for the speaker tests, laid out as the default site (management and recording server on ports of their
+    /// own): two network speakers (lobby on 127.0.0.21, yard on 127.0.0.22, Basic,
     /// free ports) served by the camera stand-in, a door camera, and with audioManager an audio manager
     /// server (one site, a zone with a destination, two clips) served by its stand-in with its key pinned
     /// and its driver loaded in the recording server. The speaker client starts from the stored mode.
@@ -43,7 +44,7 @@ namespace Telvonex.Tests.CameraAssistant
   ""managementServer"": {
     ""kind"": ""Server"", ""id"": ""5c2a5b00-0000-4000-8000-000000000001"", ""name"": ""Management"", ""type"": ""XPCO"", ""host"": ""127.0.0.1"", ""port"": 18280,
     ""children"": [ {
-      ""kind"": ""Server"", ""id"": ""5c2a5b00-0000-4000-8000-000000000002"", ""name"": ""Recorder"", ""type"": ""XPCORS"", ""host"": ""127.0.0.1"", ""port"": 18280,
+      ""kind"": ""Server"", ""id"": ""5c2a5b00-0000-4000-8000-000000000002"", ""name"": ""Recorder"", ""type"": ""XPCORS"", ""host"": ""127.0.0.1"", ""port"": 18281,
       ""children"": [
         " + Speaker("1", "Lobby", @"""MediaClip.M0.Name"": ""Chime"", ""MediaClip.M0.Location"": ""/etc/audioclips/chime.au"", ""MediaClip.M0.Type"": ""audio"",
                      ""MediaClip.M1.Name"": ""Closing"", ""MediaClip.M1.Location"": ""/etc/audioclips/closing.au"", ""MediaClip.M1.Type"": ""audio"", ""Audio.Peers"": """"") + @",

@@ -1,4 +1,4 @@
-// Stand-in for the VMS SDK (VideoOS.*): how this program is logged on to a server of the site (user, token). See the README.
+// Stand-in for the VMS SDK (VideoOS.*): how this program is logged on to a site (its management server, user, token). See the README.
 using System;
 using System.Net;
 

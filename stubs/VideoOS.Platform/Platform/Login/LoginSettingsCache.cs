@@ -1,5 +1,5 @@
-// Stand-in for the VMS SDK (VideoOS.*): the logons of this program, one per server of the site, made with the
-// site file's logon user. See the README.
+// Stand-in for the VMS SDK (VideoOS.*): the logons of this program, one per site (the site's management server and
+// each child site's), made with the site file's logon user. See the README.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,6 +8,7 @@ namespace VideoOS.Platform.Login
 {
     public static class LoginSettingsCache
     {
+        private static readonly object sync = new object();
         private static List<LoginSettings> loginSettings;
         private static SiteFile loggedOnTo;
 
@@ -15,28 +16,31 @@ namespace VideoOS.Platform.Login
         {
             get
             {
-                var site = SiteFile.Current;
-                if (loginSettings == null || loggedOnTo != site)
+                // Read from several threads: one of them logs on to a newly loaded site while the others wait.
+                lock (sync)
                 {
-                    loggedOnTo = site;
-                    var user = site.LogonUser;
-                    loginSettings = Configuration.Instance.GetItemsByKind(Kind.Server)
-                        .Select(s => s.FQID.ServerId).Where(s => s != null).GroupBy(s => s.Id).Select(g => g.First())
-                        .Select(s => new LoginSettings
-                        {
-                            Guid = s.Id,
-                            ServerType = s.ServerType,
-                            Uri = s.Uri,
-                            UserName = (string)user?["name"],
-                            Password = (string)user?["password"],
-                            Domain = (string)user?["domain"],
-                            IsBasicUser = (bool?)user?["basic"] ?? true,
-                            UserIdentity = (string)user?["id"],
-                            Token = "TOKEN#" + Guid.NewGuid().ToString("N"),
-                            UserInformation = new UserInformation { AccountName = (string)user?["name"], DisplayName = (string)user?["displayName"] ?? (string)user?["name"], Sid = (string)user?["sid"] }
-                        }).ToList();
+                    var site = SiteFile.Current;
+                    if (loginSettings == null || loggedOnTo != site)
+                    {
+                        loggedOnTo = site;
+                        var user = site.LogonUser;
+                        loginSettings = new[] { site.ManagementServer }.Concat(site.SiteItem.GetChildren()).Select(s => s.FQID.ServerId)
+                            .Select(s => new LoginSettings
+                            {
+                                Guid = s.Id,
+                                ServerType = s.ServerType,
+                                Uri = s.Uri,
+                                UserName = (string)user?["name"],
+                                Password = (string)user?["password"],
+                                Domain = (string)user?["domain"],
+                                IsBasicUser = (bool?)user?["basic"] ?? true,
+                                UserIdentity = (string)user?["id"],
+                                Token = "TOKEN#" + Guid.NewGuid().ToString("N"),
+                                UserInformation = new UserInformation { AccountName = (string)user?["name"], DisplayName = (string)user?["displayName"] ?? (string)user?["name"], Sid = (string)user?["sid"] }
+                            }).ToList();
+                    }
+                    return loginSettings;
                 }
-                return loginSettings;
             }
         }
 
@@ -45,9 +49,18 @@ namespace VideoOS.Platform.Login
             return serverId == null ? null : GetLoginSettings(serverId.Id);
         }
 
+        /// <summary>The logon of the site the server belongs to: every server of a site answers with the site's.</summary>
         public static LoginSettings GetLoginSettings(Guid serverGuid)
         {
-            return LoginSettings.FirstOrDefault(l => l.Guid == serverGuid);
+            for (var item = SiteFile.Current.Find(serverGuid, Guid.Empty); item != null; item = item.GetParent())
+            {
+                var login = LoginSettings.FirstOrDefault(l => l.Guid == item.FQID.ObjectId);
+                if (login != null)
+                {
+                    return login;
+                }
+            }
+            return null;
         }
 
         public static LoginSettings GetLoginSettings(FQID fqid)
