@@ -385,16 +385,26 @@ namespace VideoOS.ConfigurationApi.ClientService
             return role != null ? RoleItem((JObject)role) : null;
         }
 
+        /// <summary>The management server's overall rights the plug-ins ask a role for ("namespace/right").</summary>
+        private static readonly string[] ManagementServerRights = { "Management Server/GENERIC_READ" };
+
+        /// <summary>An administrators role ("administrator": true) holds every right, whatever its permissions say.</summary>
         private static ConfigurationItem RoleItem(JObject role)
         {
             var path = "Role[" + (string)role["id"] + "]";
+            var properties = ScalarProperties(role);
+            if ((bool?)role["administrator"] == true)
+            {
+                properties = properties.Where(p => !ManagementServerRights.Contains(p.Key))
+                    .Concat(ManagementServerRights.Select(r => new Property { Key = r, Value = "True", DisplayName = r })).ToArray();
+            }
             return new ConfigurationItem
             {
                 Path = path,
                 ParentPath = "/RoleFolder",
                 ItemType = "Role",
                 DisplayName = (string)role["name"],
-                Properties = ScalarProperties(role)
+                Properties = properties
             };
         }
 
