@@ -66,6 +66,7 @@ namespace CameraAssistantExtension.OperatorControls.UI
             foreach (var input in new[] { nameInput, infoInput, urlInput })
             {
                 input.ValidationChanged += (s, e) => UpdateSaveButton();
+                input.TextChangedByUser += (s, e) => UpdateSaveButton();
             }
 
             ShowContent(welcomePage);
