@@ -180,6 +180,9 @@ namespace CameraAssistantExtension.ListManagement.LicensePlate.UI
         private void ShowElements()
         {
             filter.SearchString = searchBox.Text;
+            // The new row is taken away while the rows are replaced: under Mono a grid reset with its new
+            // row current adds a row the list doesn't have and ends the program.
+            grid.AllowUserToAddRows = false;
             shownElements.RaiseListChangedEvents = false;
             shownElements.Clear();
             foreach (var element in currentList?.Elements.Where(filter.IsMatch) ?? Enumerable.Empty<LicensePlateElement>())
@@ -188,6 +191,13 @@ namespace CameraAssistantExtension.ListManagement.LicensePlate.UI
             }
             shownElements.RaiseListChangedEvents = true;
             shownElements.ResetBindings();
+            grid.AllowUserToAddRows = true;
+            // Under Mono a grid that had begun a new row shows none after the reset: an empty row stands in
+            // for it, and joins the list like a new row once it is given a value.
+            if (grid.IsHandleCreated && grid.Rows.Count == shownElements.Count)
+            {
+                shownElements.Add(new LicensePlateElement { ListType = filter.ListType });
+            }
         }
 
         private async Task SynchronizeAsync()
@@ -244,6 +254,8 @@ namespace CameraAssistantExtension.ListManagement.LicensePlate.UI
                     }
                 }
 
+                // ShowList shows the list's name: the name typed so far goes with the list.
+                currentList.Name = nameBox.Text;
                 currentList.Devices = devices;
                 ShowList(currentList);
             }
@@ -414,15 +426,18 @@ namespace CameraAssistantExtension.ListManagement.LicensePlate.UI
             searchBox.TextChanged += (o, e) => ShowElements();
             shownElements.AddingNew += (o, e) =>
             {
-                var element = new LicensePlateElement { ListType = filter.ListType };
-                currentList.Elements.Add(element);
-                e.NewObject = element;
+                e.NewObject = new LicensePlateElement { ListType = filter.ListType };
             };
             grid.CellValueChanged += (o, e) =>
             {
                 if (e.RowIndex >= 0 && e.RowIndex < shownElements.Count)
                 {
                     shownElements[e.RowIndex].LastChanged = DateTime.UtcNow;
+                    // A new row joins the list with its first value, so a new row left empty leaves nothing.
+                    if (!currentList.Elements.Any(el => el.Id == shownElements[e.RowIndex].Id))
+                    {
+                        currentList.Elements.Add(shownElements[e.RowIndex]);
+                    }
                 }
             };
             grid.UserDeletingRow += (o, e) =>
@@ -439,6 +454,17 @@ namespace CameraAssistantExtension.ListManagement.LicensePlate.UI
                     column.ReadOnly = column.DataPropertyName == nameof(LicensePlateElement.LastChangedLocalTime)
                                       || column.DataPropertyName == nameof(LicensePlateElement.ActiveIcon);
                     column.Visible = column.DataPropertyName != nameof(LicensePlateElement.Selected);
+                }
+            };
+            grid.CellPainting += (o, e) =>
+            {
+                // Under Mono the grid makes a text column for the active icon, which would show the image's
+                // type name: the icon is drawn.
+                if (e.RowIndex >= 0 && e.Value is Image icon)
+                {
+                    e.Paint(e.ClipBounds, DataGridViewPaintParts.All & ~DataGridViewPaintParts.ContentForeground);
+                    e.Graphics.DrawImage(icon, e.CellBounds.X + (e.CellBounds.Width - icon.Width) / 2, e.CellBounds.Y + (e.CellBounds.Height - icon.Height) / 2);
+                    e.Handled = true;
                 }
             };
             grid.CellContentClick += (o, e) =>
