@@ -40,13 +40,15 @@ namespace Telvonex.Stubs.VmsHost
 
             var save = new Button { Text = "Save", Dock = DockStyle.Bottom };
             save.Click += (s, e) => Save();
-            var split = new SplitContainer { Dock = DockStyle.Fill, SplitterDistance = 300 };
+            var split = new SplitContainer { Dock = DockStyle.Fill };
             split.Panel1.Controls.Add(tree);
             split.Panel2.Controls.Add(detailPanel);
             split.Panel2.Controls.Add(save);
             split.Panel2.Controls.Add(status);
             var form = new Form { Text = "Management Client (stand-in) - " + SiteFile.Current.Name, Size = new Size(1200, 800) };
             form.Controls.Add(split);
+            // The splitter keeps its distance only once the window has its size.
+            form.Load += (s, e) => split.SplitterDistance = 300;
             tree.AfterSelect += (s, e) => Show(e.Node.Tag as NodeTag);
             // The shown node's control is released before the window disposes its child controls.
             form.FormClosing += (s, e) => Release();
