@@ -387,6 +387,8 @@ namespace CameraAssistantExtension.DeviceBrowser.CameraAssistant
             deviceTreeView.Dock = DockStyle.Fill;
             splitContainer.Dock = DockStyle.Fill;
             splitContainer.FixedPanel = FixedPanel.Panel1;
+            // A new container is 150 px wide and would clamp the distance: it gets a width first.
+            splitContainer.Width = 1000;
             splitContainer.SplitterDistance = 220;
             splitContainer.Panel1.Controls.Add(deviceTreeView);
             splitContainer.Panel1.Controls.Add(searchBox);

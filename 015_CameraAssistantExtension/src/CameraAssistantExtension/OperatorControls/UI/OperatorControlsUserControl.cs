@@ -304,6 +304,8 @@ namespace CameraAssistantExtension.OperatorControls.UI
             deviceTree.Dock = DockStyle.Fill;
             splitContainer.Dock = DockStyle.Fill;
             splitContainer.FixedPanel = FixedPanel.Panel1;
+            // A new container is 150 px wide and would clamp the distance: it gets a width first.
+            splitContainer.Width = 1000;
             splitContainer.SplitterDistance = 240;
             splitContainer.Panel1.Controls.Add(deviceTree);
 
