@@ -20,6 +20,7 @@ namespace VideoOS.Platform.Messaging
     {
         private readonly MessageCommunication communication;
         private readonly List<NetworkStream> peers = new List<NetworkStream>();
+        private readonly List<TcpClient> clients = new List<TcpClient>();
         private TcpListener listener;
         private volatile bool closed;
 
@@ -37,6 +38,8 @@ namespace VideoOS.Platform.Messaging
                 return null;
             }
             var link = new MessageLink(communication);
+            // Mono waits at exit for a thread blocked in a receive: the link is closed first.
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => link.Close();
             if (eventServer)
             {
                 link.listener = new TcpListener(Dns.GetHostAddresses(address.ServerHostname).First(), address.Serverport);
@@ -141,6 +144,7 @@ namespace VideoOS.Platform.Messaging
             lock (peers)
             {
                 peers.Add(stream);
+                clients.Add(client);
             }
             try
             {
@@ -164,6 +168,7 @@ namespace VideoOS.Platform.Messaging
                 lock (peers)
                 {
                     peers.Remove(stream);
+                    clients.Remove(client);
                 }
                 client.Close();
             }
@@ -188,7 +193,8 @@ namespace VideoOS.Platform.Messaging
             listener?.Stop();
             lock (peers)
             {
-                peers.ForEach(p => p.Close());
+                // A shutdown ends the receive that a reader is blocked in; closing alone doesn't.
+                clients.ForEach(c => c.Client.Shutdown(SocketShutdown.Both));
             }
         }
     }
