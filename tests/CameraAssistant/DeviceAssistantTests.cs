@@ -164,7 +164,8 @@ namespace Telvonex.Tests.CameraAssistant
                     var browser = control.Controls.OfType<CameraAssistantDeviceBrowser>().Single();
                     browser.ShowView(CameraAssistantBrowserView.Applications);
                     form.Show();
-                    Assert.True(PumpUntil(() => browser.LoadingTask.IsCompleted && browser.Devices.Any()));
+                    // The list selects its first device once it shows its rows; a device can be picked only then.
+                    Assert.True(PumpUntil(() => browser.LoadingTask.IsCompleted && browser.SelectedDevice != null), "no device selected");
 
                     browser.SelectDevice(browser.Devices.Single(d => d.Name == "Lobby"));
                     var label = browser.ApplicationTabControl.Controls.OfType<Label>().Single();
