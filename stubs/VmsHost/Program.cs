@@ -84,7 +84,19 @@ namespace Telvonex.Stubs.VmsHost
                 if (options.CloseAfter.HasValue)
                 {
                     var timer = new System.Windows.Forms.Timer { Interval = (int)(options.CloseAfter.Value * 1000) };
-                    timer.Tick += (s, e) => { timer.Stop(); window.Close(); };
+                    timer.Tick += (s, e) =>
+                    {
+                        // A plug-in's modal window keeps the main window disabled, and Mono does not close a disabled
+                        // window: the modal windows are closed first and the main window on a later tick.
+                        var modal = Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList();
+                        timer.Interval = 100;
+                        if (modal.Count == 0)
+                        {
+                            timer.Stop();
+                            window.Close();
+                        }
+                        modal.ForEach(f => f.Close());
+                    };
                     timer.Start();
                 }
                 Application.Run(window);
