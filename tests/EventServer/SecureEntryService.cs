@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Telvonex.Stubs.AccessControlService;
 
 namespace Telvonex.Tests.EventServer
@@ -68,8 +69,17 @@ namespace Telvonex.Tests.EventServer
                     var folder = Path.Combine(Path.GetTempPath(), "telvonex-secureentry-certificates-" + Guid.NewGuid().ToString("N"));
                     Directory.CreateDirectory(folder);
                     OpenSsl(folder, "req -x509 -newkey rsa:2048 -nodes -keyout service.key -out service.pem -days 2 -subj /O=test-run-" + Guid.NewGuid().ToString("N") + "/CN=127.0.0.1 -addext subjectAltName=IP:127.0.0.1");
-                    OpenSsl(folder, "req -x509 -newkey rsa:2048 -nodes -keyout client.pkcs8.key -out client.pem -days 2 -subj /CN=event-server");
-                    OpenSsl(folder, "rsa -in client.pkcs8.key -out client.key -traditional");
+                    // Mono hands the plug-in's client key to its TLS library (BoringSSL) with each private part padded to
+                    // full length: a part more than 8 bits shorter becomes a DER integer with a zero byte too many, which
+                    // BoringSSL refuses, and the handshake fails. Such a key (about one in fifteen) is made again.
+                    Org.BouncyCastle.Crypto.Parameters.RsaPrivateCrtKeyParameters key;
+                    do
+                    {
+                        OpenSsl(folder, "req -x509 -newkey rsa:2048 -nodes -keyout client.pkcs8.key -out client.pem -days 2 -subj /CN=event-server");
+                        OpenSsl(folder, "rsa -in client.pkcs8.key -out client.key -traditional");
+                        key = (Org.BouncyCastle.Crypto.Parameters.RsaPrivateCrtKeyParameters)((Org.BouncyCastle.Crypto.AsymmetricCipherKeyPair)new Org.BouncyCastle.OpenSsl.PemReader(new StringReader(File.ReadAllText(Path.Combine(folder, "client.key")))).ReadObject()).Private;
+                    }
+                    while (key.Exponent.BitLength < 2040 || new[] { key.DP, key.DQ, key.QInv }.Any(part => part.BitLength < 1016));
 
                     var trust = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ".mono", "new-certs", "Trust");
                     Directory.CreateDirectory(trust);
