@@ -117,6 +117,8 @@ namespace Telvonex.Tests.CameraAssistant
             var eventServer = StartEventServer();
             try
             {
+                // Refused once the plug-in has set up its authorization (see StartEventServer).
+                Assert.Throws<AggregateException>(() => SecureEntryTests.Authorize());
                 using (var connectionInfoProvider = new ConnectionInfoProvider())
                 {
                     var error = Assert.Throws<AggregateException>(() => new DeviceManagementService(connectionInfoProvider).GetAllAsync().Wait()).InnerException;
@@ -169,7 +171,8 @@ namespace Telvonex.Tests.CameraAssistant
             var eventServer = new EventServerHost(loaded);
             eventServer.Start(new Options { Event = true });
             // The plug-in sets up its token authorization on the configuration indication the host posts; sent
-            // here as well, that is done before a test asks for a token.
+            // here as well, that is done before a test asks for a token, unless the host's is still doing it (this
+            // one then returns at once).
             EnvironmentManager.Instance.SendMessage(new VideoOS.Platform.Messaging.Message(VideoOS.Platform.Messaging.MessageId.Server.ConfigurationChangedIndication, SiteFile.Current.ManagementServer.FQID));
             return eventServer;
         }

@@ -159,7 +159,7 @@ namespace Telvonex.Tests.EventServer
         /// A client's token request. The plug-in starts answering once the host's configuration indication (posted
         /// when the event server starts) has reached it; a request sent before that gets no answer and is sent again.
         /// </summary>
-        private static ConnectionInfo Authorize()
+        internal static ConnectionInfo Authorize()
         {
             for (int attempt = 1; ; attempt++)
             {
