@@ -89,9 +89,8 @@ namespace Telvonex.Stubs.VmsHost
         }
 
         /// <summary>Searches the cardholders by name as the VMS's cardholder search does, and looks up each one found.</summary>
-        public List<ACCredentialHolder> SearchCredentialHolders(string text)
+        public void SearchCredentialHolders(string text)
         {
-            var found = new List<ACCredentialHolder>();
             foreach (var manager in systems.Select(s => s.CredentialHolderManager).Where(m => m != null && m.CredentialHolderSearchSupported))
             {
                 var results = manager.SearchCredentialHolders(text, 100);
@@ -102,13 +101,8 @@ namespace Telvonex.Stubs.VmsHost
                     Console.WriteLine("  " + result.Name + " {" + result.Id + "}" + (holder == null ? ": not found"
                                       : ": " + holder.Name + (holder.Properties.Any() ? ", " + string.Join(", ", holder.Properties.Select(p => p.Key + "=" + p.Value)) : string.Empty)
                                         + (holder.Picture != null ? ", picture " + holder.Picture.Width + "x" + holder.Picture.Height : ", no picture")));
-                    if (holder != null)
-                    {
-                        found.Add(holder);
-                    }
                 }
             }
-            return found;
         }
 
         /// <summary>Waits until a configuration was fetched.</summary>

@@ -176,7 +176,7 @@ namespace VideoOS.ConfigurationApi.ClientService
                     {
                         return new[] { Folder(path + "/EventTypeFolder", path, "EventTypeFolder", "Event types") };
                     }
-                    return FindRole(path) != null ? new[] { Folder(path + "/UserFolder", path, "UserFolder", "Users") } : DeviceGroups.Folders(site, path);
+                    return FindRole(path) != null ? new[] { Folder(path + "/UserFolder", path, "UserFolder", "Users") } : DeviceGroups.FolderTypes(site, path)?.Select(f => Folder(path + "/" + f, path, f, f));
                 }
                 return FolderTypesOf(item).Select(f => Folder(path + "/" + f, path, f, f));
             }

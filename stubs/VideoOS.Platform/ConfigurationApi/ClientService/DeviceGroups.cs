@@ -19,16 +19,11 @@ namespace VideoOS.ConfigurationApi.ClientService
             { "Camera", Kind.Camera }, { "Speaker", Kind.Speaker }, { "Output", Kind.Output }
         };
 
-        /// <summary>The two folders of a group ("CameraGroup[id]"); null for other paths.</summary>
-        public static IEnumerable<ConfigurationItem> Folders(SiteFile site, string path)
+        /// <summary>The types of the two folders of a group ("CameraGroup[id]"); null for other paths.</summary>
+        public static IEnumerable<string> FolderTypes(SiteFile site, string path)
         {
             var kind = All(site).FirstOrDefault(g => PathOf(g.Key, g.Value) == path).Value;
-            if (kind == null)
-            {
-                return null;
-            }
-            return new[] { kind + "GroupFolder", kind + "Folder" }
-                .Select(f => new ConfigurationItem { Path = path + "/" + f, ParentPath = path, ItemType = f, DisplayName = f });
+            return kind == null ? null : new[] { kind + "GroupFolder", kind + "Folder" };
         }
 
         /// <summary>The groups of "/CameraGroupFolder" or of a group's group folder, the devices of a group's device folder; null for other folders.</summary>
