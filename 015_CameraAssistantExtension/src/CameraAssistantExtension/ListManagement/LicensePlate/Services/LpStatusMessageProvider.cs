@@ -36,7 +36,7 @@ namespace CameraAssistantExtension.ListManagement.LicensePlate.Services
             switch (syncStatus)
             {
                 case SyncStatus.Error:
-                    return new LinkArea(Properties.Resources.SyncStatusError.Length, Properties.Resources.SyncStatusErrorLink.Length);
+                    return new LinkArea(Properties.Resources.SyncStatusError.Length + 1, Properties.Resources.SyncStatusErrorLink.Length);
                 case SyncStatus.WaitingForSync:
                     // The whole waiting text is the link.
                     return new LinkArea(0, Properties.Resources.SyncStatusWaiting.Length);
