@@ -75,6 +75,8 @@ namespace Telvonex.Tests.Search
                     report = wizard.VideoSearchReport;
                 }
             });
+            // ABC123 has one earlier frame (12:00:09.8): the default pick is still its own frame.
+            Assert.Equal(noon.AddSeconds(10), report.VideoSearchItems[0].Timestamp);
             var stream = new MemoryStream();
             new PdfSearchReportService().CreateAsync(report, stream).Wait();
 
@@ -82,6 +84,7 @@ namespace Telvonex.Tests.Search
             {
                 Assert.Equal(4, pdf.NumberOfPages);
                 Assert.Contains("ABC123", Text(pdf.GetPage(2)));
+                Assert.Contains(noon.AddSeconds(10).ToLocalTime().ToString("yyyy'-'MM'-'dd HH':'mm':'ss"), Text(pdf.GetPage(2)));
                 Assert.Single(pdf.GetPage(2).GetImages());
                 Assert.Contains("PARK42", Text(pdf.GetPage(3)));
                 Assert.Contains("Vehicle type car", Text(pdf.GetPage(4)));

@@ -17,8 +17,9 @@ namespace Telvonex.OptimizerCommon.UI.Controls.Snapshot
     /// Shows SnapshotCount recorded frames of a camera around a time, as thumbnails the user picks
     /// from. The frame at (or else just before) the time is in the middle, (SnapshotCount - 1) / 2
     /// earlier frames before it and the rest after it; neighbouring frames are at least
-    /// MinStepSizeMs apart (0 takes every frame). Clicking a thumbnail selects or deselects it;
-    /// with IsSingleSelection a click selects only that one.
+    /// MinStepSizeMs apart (0 takes every frame). Positions count as if all those earlier frames
+    /// were there, so the middle one is at (SnapshotCount - 1) / 2 however many exist. Clicking a
+    /// thumbnail selects or deselects it; with IsSingleSelection a click selects only that one.
     /// </summary>
     public class SnapshotSelector : UserControl
     {
@@ -43,6 +44,8 @@ namespace Telvonex.OptimizerCommon.UI.Controls.Snapshot
         private readonly List<int> selectedIndices = new List<int>();
         private List<int> defaultIndices = new List<int>();
         private double minStepSizeMs;
+        // Position of the first frame shown: the earlier frames missing before the middle one.
+        private int offset;
 
         public SnapshotSelector()
         {
@@ -95,7 +98,7 @@ namespace Telvonex.OptimizerCommon.UI.Controls.Snapshot
         /// The selected frames in time order.
         /// </summary>
         [Browsable(false)]
-        public List<Snapshot> SelectedSnapshots => selectedIndices.Where(i => i < snapshots.Count).Select(i => snapshots[i]).ToList();
+        public List<Snapshot> SelectedSnapshots => selectedIndices.Select(i => i - offset).Where(i => i >= 0 && i < snapshots.Count).Select(i => snapshots[i]).ToList();
 
         public void Init(FQID cameraFqid, DateTime timestamp, double stepSizeMs)
         {
@@ -109,7 +112,7 @@ namespace Telvonex.OptimizerCommon.UI.Controls.Snapshot
         {
             var selection = SelectedIndices;
             // The selected images may have been handed out as SelectedSnapshots.
-            snapshots.Where((s, i) => !selection.Contains(i)).ToList().ForEach(s => s.Image.Dispose());
+            snapshots.Where((s, i) => !selection.Contains(i + offset)).ToList().ForEach(s => s.Image.Dispose());
             snapshots.Clear();
 
             using (var source = new JPEGVideoSource(Camera))
@@ -121,12 +124,13 @@ namespace Telvonex.OptimizerCommon.UI.Controls.Snapshot
                     var earlier = TakeFrames(source, middle, (SnapshotCount - 1) / 2, s => s.GetPrevious(), -1);
                     var later = TakeFrames(source, middle, SnapshotCount - 1 - earlier.Count, s => s.GetNext(), 1);
                     earlier.Reverse();
+                    offset = (SnapshotCount - 1) / 2 - earlier.Count;
                     snapshots.AddRange(earlier.Concat(new[] { middle }).Concat(later).Select(ToSnapshot));
                 }
             }
 
             selectedIndices.Clear();
-            selectedIndices.AddRange(selection.Where(i => i >= 0 && i < snapshots.Count));
+            selectedIndices.AddRange(selection.Where(i => i - offset >= 0 && i - offset < snapshots.Count));
             ShowThumbnails();
         }
 
@@ -173,7 +177,7 @@ namespace Telvonex.OptimizerCommon.UI.Controls.Snapshot
             }
             for (int i = 0; i < snapshots.Count; i++)
             {
-                var index = i;
+                var index = i + offset;
                 var thumbnail = new PictureBox
                 {
                     Image = snapshots[i].Image,
@@ -223,7 +227,7 @@ namespace Telvonex.OptimizerCommon.UI.Controls.Snapshot
         {
             for (int i = 0; i < thumbnailPanel.Controls.Count; i++)
             {
-                thumbnailPanel.Controls[i].BackColor = selectedIndices.Contains(i) ? DraraDex.Blue4 : Color.Transparent;
+                thumbnailPanel.Controls[i].BackColor = selectedIndices.Contains(i + offset) ? DraraDex.Blue4 : Color.Transparent;
             }
         }
     }
