@@ -257,18 +257,20 @@ namespace Telvonex.DeviceBrowser.UI.Chrome
         }
 
         /// <summary>
-        /// Blocks until some visitor reports a session-id. If no such cookie exists the wait never
-        /// ends. Any visitor's hit releases it, so the returned value can still be null.
+        /// Blocks until its own visitor reports a session-id. If no such cookie exists the wait never
+        /// ends. Only this visitor's hit releases it.
         /// </summary>
         private string GetSessionId()
         {
             var visitor = new CookieVisitor();
+            var found = new ManualResetEventSlim(false);
 
             visitor.FoundSessionId += AVisitor_FoundSessionId;
+            visitor.FoundSessionId += (s, args) => found.Set();
             Cef.GetGlobalCookieManager().VisitAllCookies(visitor);
 
             //Wait for a Signal
-            sessionEvent.WaitOne();
+            found.Wait();
 
             return visitor.SessionId;
         }
@@ -440,8 +442,8 @@ namespace Telvonex.DeviceBrowser.UI.Chrome
         {
             try
             {
-                // Signaled before raising the event so a waiting GetSessionId is released even if
-                // a handler throws.
+                // Signaled before raising the event so the signal is given even if a handler
+                // throws.
                 sessionEvent.Set();
 
                 if (FoundSessionId != null)
