@@ -314,7 +314,7 @@ namespace MineNo.UpgradeTasks
                     try
                     {
                         Log("Restoring Secure Entry service running state after failure...");
-                        StartSecureEntryService(ct);
+                        StartSecureEntryService(CancellationToken.None);
                         Log("done");
                     }
                     catch (Exception ex)
