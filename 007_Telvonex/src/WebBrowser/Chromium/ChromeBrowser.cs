@@ -380,10 +380,10 @@ namespace Telvonex.WebBrowser.Chromium
                 if (this.retriveSessionId)
                 {
                     var visitor = new CookieVisitor(this.tracker);
-                    Cef.GetGlobalCookieManager().VisitAllCookies(visitor);
-                    // The handler is attached after the visit starts; a visit that completes first
-                    // can report before it is attached.
+                    // The handler is attached before the visit starts, so a visit that completes
+                    // quickly still reports to it.
                     visitor.FoundSessionId += this.AVisitor_FoundSessionId;
+                    Cef.GetGlobalCookieManager().VisitAllCookies(visitor);
                 }
             }
         }
@@ -391,8 +391,9 @@ namespace Telvonex.WebBrowser.Chromium
         private string GetSessionId()
         {
             var visitor = new CookieVisitor(this.tracker);
-            Cef.GetGlobalCookieManager().VisitAllCookies(visitor);
+            this.sessionEvent.Reset();
             visitor.FoundSessionId += this.AVisitor_FoundSessionId;
+            Cef.GetGlobalCookieManager().VisitAllCookies(visitor);
 
             // Waits without a timeout; if no session cookie is reported, this thread stays
             // blocked.
@@ -443,6 +444,11 @@ namespace Telvonex.WebBrowser.Chromium
         {
             try
             {
+                if (!args.Frame.IsMain)
+                {
+                    return;
+                }
+
                 var message = string.Empty;
 
                 switch (args.ErrorCode)
