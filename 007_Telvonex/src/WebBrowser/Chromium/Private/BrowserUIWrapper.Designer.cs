@@ -363,6 +363,8 @@ namespace Telvonex.WebBrowser.Chromium.Private
 
 			if (authenticationBar != null)
 			{
+				callback.Cancel();
+				callback.Dispose();
 				return;
 			}
 
