@@ -20,10 +20,15 @@ namespace Telvonex.WebBrowser
         public static extern long SetParent(IntPtr hWndChild, IntPtr hWndNewParent);
 
         /// <summary>
-        /// The ANSI entry point is declared with a long style value.
+        /// Takes the style as a long; the ANSI entry point takes and returns a 32-bit value.
         /// </summary>
+        public static long SetWindowLong(IntPtr hwnd, int nIndex, long dwNewLong)
+        {
+            return SetWindowLongNative(hwnd, nIndex, unchecked((int)dwNewLong));
+        }
+
         [DllImport("user32.dll", EntryPoint = "SetWindowLongA", SetLastError = true)]
-        public static extern long SetWindowLong(IntPtr hwnd, int nIndex, long dwNewLong);
+        private static extern int SetWindowLongNative(IntPtr hwnd, int nIndex, int dwNewLong);
 
         [DllImport("user32.dll", EntryPoint = "MoveWindow", SetLastError = true)]
         public static extern bool MoveWindow(IntPtr hwnd, int x, int y, int cx, int cy, bool repaint);
