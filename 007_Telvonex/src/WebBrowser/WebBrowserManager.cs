@@ -26,6 +26,7 @@ namespace Telvonex.WebBrowser
         /// </summary>
         private readonly Thread mainThread = Thread.CurrentThread;
         private readonly object invokeLocker = new object();
+        private readonly object poolLocker = new object();
 
         /// <summary>
         /// Keyed by ids from nextId. Ids start at 1 and are never reused within the process.
@@ -95,6 +96,14 @@ namespace Telvonex.WebBrowser
             return Invoke(method, null);
         }
 
+        private BrowserWindow GetBrowser(int id)
+        {
+            lock (this.poolLocker)
+            {
+                return this.webBrowserPool[id];
+            }
+        }
+
         #region IWebBrowserManager
 
         /// <summary>
@@ -117,7 +126,10 @@ namespace Telvonex.WebBrowser
             webBrowser.Show();
 
             int id = Interlocked.Increment(ref this.nextId);
-            webBrowserPool.Add(id, webBrowser);
+            lock (this.poolLocker)
+            {
+                webBrowserPool.Add(id, webBrowser);
+            }
             return id;
         }
 
@@ -131,7 +143,10 @@ namespace Telvonex.WebBrowser
 
             // An unknown id throws KeyNotFoundException, which reaches the client over remoting.
             webBrowserPool[id].Close();
-            webBrowserPool.Remove(id);
+            lock (this.poolLocker)
+            {
+                webBrowserPool.Remove(id);
+            }
         }
 
         /// <summary>
@@ -139,12 +154,12 @@ namespace Telvonex.WebBrowser
         /// </summary>
         public void Abort(int id)
         {
-            this.webBrowserPool[id].Abort();
+            this.GetBrowser(id).Abort();
         }
 
         public void ApplyTheme(int id, bool useDarkTheme)
         {
-            this.webBrowserPool[id].ApplyTheme(useDarkTheme);
+            this.GetBrowser(id).ApplyTheme(useDarkTheme);
         }
 
         public Task<object> ExecuteScriptAsync(int id, string code)
@@ -196,42 +211,42 @@ namespace Telvonex.WebBrowser
 
         public double GetZoomLevelPercent(int id)
         {
-            return this.webBrowserPool[id].ZoomLevelPercent;
+            return this.GetBrowser(id).ZoomLevelPercent;
         }
 
         public void SetZoomLevelPercent(int id, double value)
         {
-            this.webBrowserPool[id].ZoomLevelPercent = value;
+            this.GetBrowser(id).ZoomLevelPercent = value;
         }
 
         public IReadOnlyDictionary<string, string> GetLocalStorage(int id)
         {
-            return this.webBrowserPool[id].LocalStorage;
+            return this.GetBrowser(id).LocalStorage;
         }
 
         public void SetLocalStorage(int id, IReadOnlyDictionary<string, string> value)
         {
-            this.webBrowserPool[id].LocalStorage = value;
+            this.GetBrowser(id).LocalStorage = value;
         }
 
         public BrowserSecurityOptions GetSecurityOptions(int id)
         {
-            return this.webBrowserPool[id].SecurityOptions;
+            return this.GetBrowser(id).SecurityOptions;
         }
 
         public void SetSecurityOptions(int id, BrowserSecurityOptions value)
         {
-            this.webBrowserPool[id].SecurityOptions = value;
+            this.GetBrowser(id).SecurityOptions = value;
         }
 
         public void SetUserCameraAccess(int id, string host)
         {
-            this.webBrowserPool[id].SetUserCameraAccess(host);
+            this.GetBrowser(id).SetUserCameraAccess(host);
         }
 
         public void LoadPage(int id, string url)
         {
-            this.webBrowserPool[id].LoadPage(url);
+            this.GetBrowser(id).LoadPage(url);
         }
 
         /// <summary>
@@ -240,32 +255,32 @@ namespace Telvonex.WebBrowser
         public string FindWebFrame(int id, string url, string frameUrlMatch)
         {
             // Synchronously wait for async call. It is assumed that this method is called from within a Task.Run method at the control level
-            return this.webBrowserPool[id].FindWebFrameAsync(url, frameUrlMatch).Result;
+            return this.GetBrowser(id).FindWebFrameAsync(url, frameUrlMatch).Result;
         }
 
         public void ReloadPage(int id)
         {
-            this.webBrowserPool[id].ReloadPage();
+            this.GetBrowser(id).ReloadPage();
         }
 
         public void SetCredentials(int id, Credentials credentials)
         {
-            this.webBrowserPool[id].SetCredentials(credentials);
+            this.GetBrowser(id).SetCredentials(credentials);
         }
 
         public void PinServerCertificate(int id, string publicKey)
         {
-            this.webBrowserPool[id].PinServerCertificate(publicKey);
+            this.GetBrowser(id).PinServerCertificate(publicKey);
         }
 
         public void ShowError(int id, string message, string caption)
         {
-            this.webBrowserPool[id].ShowError(message, caption);
+            this.GetBrowser(id).ShowError(message, caption);
         }
 
         public int GetCefPageError(int id)
         {
-            return this.webBrowserPool[id].CefPageError;
+            return this.GetBrowser(id).CefPageError;
         }
         #endregion
     }
