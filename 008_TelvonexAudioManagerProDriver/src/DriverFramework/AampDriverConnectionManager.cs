@@ -30,9 +30,9 @@ namespace Telvonex.AudioManagerProDriver.DriverFramework
 
 		/// <summary>
 		/// Hardware with no settings reports connected without checking the monitor; otherwise
-		/// Connect must have run, since the monitor is dereferenced unchecked.
+		/// the monitor's state is reported, and not connected while no monitor is running.
 		/// </summary>
-		public override bool IsConnected => !isConfiguredHardware || connectivityMonitor!.IsConnected;
+		public override bool IsConnected => !isConfiguredHardware || (connectivityMonitor?.IsConnected ?? false);
 
 		public string MacAddress { get; private set; } = null!;
 		public string SerialNumber { get; private set; } = null!;
