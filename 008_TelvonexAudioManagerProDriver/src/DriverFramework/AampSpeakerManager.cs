@@ -159,6 +159,13 @@ namespace Telvonex.AudioManagerProDriver.DriverFramework
 
 				await speakerStream.AudioStreamingClient.StartStreamingAsync(default);
 
+				// The stream may have been destroyed while setup was running; release what was created.
+				if (!activeSpeakerStreams.Values.Contains(speakerStream))
+				{
+					CleanUpAudioSessionInitializationError(speakerStream);
+					return;
+				}
+
 				speakerStream.AampAudioSessionStatus = AampAudioSessionStatus.Ready;
 			}
 			catch (Exception ex)
