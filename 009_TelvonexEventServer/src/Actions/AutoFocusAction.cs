@@ -120,6 +120,10 @@ namespace Telvonex.EventServer.Actions
             {
                 Log.Error("Failed to query new optics API for " + this.GetDeviceName() + ": " + e.Message);
             }
+            catch (Newtonsoft.Json.JsonReaderException e)
+            {
+                Log.Error("Failed to parse optics capabilities for " + this.GetDeviceName() + ": " + e.Message);
+            }
 
             return false;
         }
