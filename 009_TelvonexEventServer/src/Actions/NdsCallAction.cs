@@ -24,7 +24,14 @@ namespace Telvonex.EventServer.Actions
                 IDeviceDriver deviceDriver = new DriverCommandSender(ActionItemFqid);
                 // Both requests are sent to every device in sequence; the first must not fail with
                 // an unexpected error, or the second is never sent.
-                await SendGetAsync(deviceDriver, path, request);
+                try
+                {
+                    await SendGetAsync(deviceDriver, path, request);
+                }
+                catch (Exception ex) when (IsExpectedDriverCommandException(ex))
+                {
+                }
+
                 await SendGetAsync(deviceDriver, pathA8207, requestA8207);
                 return true;
             }
