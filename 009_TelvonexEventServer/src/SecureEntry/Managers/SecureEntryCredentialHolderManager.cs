@@ -144,8 +144,8 @@ namespace Telvonex.EventServer.SecureEntry.Managers
                                 continue;
                             }
 
-                            // Throws if the new holder has a null picture string.
-                            if (!newCardHolder.PictureBase64Encoded.Equals(oldCardHolder.PictureBase64Encoded))
+                            // A null picture string compares equal only to another null one.
+                            if (!string.Equals(newCardHolder.PictureBase64Encoded, oldCardHolder.PictureBase64Encoded))
                             {
                                 addToReloadList.Add(newCardHolder);
                                 continue;
