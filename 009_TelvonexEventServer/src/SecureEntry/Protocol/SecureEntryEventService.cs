@@ -46,8 +46,11 @@ namespace Telvonex.EventServer.SecureEntry.Protocol
             // arrival order.
             add
             {
-                eventsReceivedEventHandler += value;
-                FlushEventCache();
+                lock (cachedEventBatches)
+                {
+                    eventsReceivedEventHandler += value;
+                    FlushEventCache();
+                }
             }
             remove
             {
@@ -63,8 +66,11 @@ namespace Telvonex.EventServer.SecureEntry.Protocol
             // Replays queued state batches in arrival order as soon as the first handler attaches.
             add
             {
-                statesReceivedEventHandler += value;
-                FlushStateCache();
+                lock (cachedStateBatches)
+                {
+                    statesReceivedEventHandler += value;
+                    FlushStateCache();
+                }
             }
             remove
             {
@@ -148,15 +154,18 @@ namespace Telvonex.EventServer.SecureEntry.Protocol
         /// </summary>
         private void HandleEventBatch(EventBatchData eventBatchData, string connectionContext)
         {
-            if (eventsReceivedEventHandler != null)
+            lock (cachedEventBatches)
             {
-                Log.Debug($"Processing event batch ({GetBatchInfo(eventBatchData)})");
-                eventsReceivedEventHandler?.Invoke(this, new SecureEntryEventsReceivedArgs(eventBatchData));
-            }
-            else
-            {
-                cachedEventBatches.Enqueue(eventBatchData);
-                Log.Warn($"Caching received event batch ({GetBatchInfo(eventBatchData)})");
+                if (eventsReceivedEventHandler != null)
+                {
+                    Log.Debug($"Processing event batch ({GetBatchInfo(eventBatchData)})");
+                    eventsReceivedEventHandler?.Invoke(this, new SecureEntryEventsReceivedArgs(eventBatchData));
+                }
+                else
+                {
+                    cachedEventBatches.Enqueue(eventBatchData);
+                    Log.Warn($"Caching received event batch ({GetBatchInfo(eventBatchData)})");
+                }
             }
             // Throughput counts events, not batches.
             eventThroughputTracker.Add(eventBatchData.Events.Count);
@@ -165,15 +174,18 @@ namespace Telvonex.EventServer.SecureEntry.Protocol
 
         private void HandleStateBatch(DoorStateEventBatchData stateBatchData, string connectionContext)
         {
-            if (statesReceivedEventHandler != null)
+            lock (cachedStateBatches)
             {
-                Log.Debug($"Processing state batch ({GetBatchInfo(stateBatchData)})");
-                statesReceivedEventHandler?.Invoke(this, new SecureEntryEventsReceivedArgs(stateBatchData));
-            }
-            else
-            {
-                cachedStateBatches.Enqueue(stateBatchData);
-                Log.Warn($"Caching received state batch ({GetBatchInfo(stateBatchData)})");
+                if (statesReceivedEventHandler != null)
+                {
+                    Log.Debug($"Processing state batch ({GetBatchInfo(stateBatchData)})");
+                    statesReceivedEventHandler?.Invoke(this, new SecureEntryEventsReceivedArgs(stateBatchData));
+                }
+                else
+                {
+                    cachedStateBatches.Enqueue(stateBatchData);
+                    Log.Warn($"Caching received state batch ({GetBatchInfo(stateBatchData)})");
+                }
             }
 
             stateThroughputTracker.Add(stateBatchData.States.Count);
@@ -181,8 +193,8 @@ namespace Telvonex.EventServer.SecureEntry.Protocol
         }
 
         /// <summary>
-        /// The queue is not locked; this runs on the subscribing thread and can interleave with the
-        /// receive thread. If a handler throws, the rest of the queue stays cached and the error is
+        /// The caller holds the queue lock, so this cannot interleave with the receive thread.
+        /// If a handler throws, the rest of the queue stays cached and the error is
         /// only tracked.
         /// </summary>
         private void FlushEventCache()
