@@ -213,6 +213,10 @@ namespace Telvonex.EventServer.SecureEntry.Protocol
             {
                 throw new TimeoutException();
             }
+            finally
+            {
+                pendingRequests.TryRemove(context, out _);
+            }
         }
 
         #region Private methods
@@ -317,16 +321,17 @@ namespace Telvonex.EventServer.SecureEntry.Protocol
             //https://learn.microsoft.com/en-us/dotnet/api/system.net.websockets.clientwebsocket?view=net-7.0
             try
             {
-                // Fragments are decoded separately, so a multi-byte UTF-8 character split at a
-                // 1024-byte boundary is decoded in two pieces.
+                // Fragments are collected as bytes and decoded once the whole message has arrived.
                 var responseMessage = string.Empty;
+                using var responseBytes = new MemoryStream();
                 var receiveBuffer = new ArraySegment<byte>(new byte[ReceiveBufferSize]);
                 WebSocketReceiveResult webSocketResponse;
                 do
                 {
                     webSocketResponse = await ws!.ReceiveAsync(receiveBuffer, ct);
-                    responseMessage += Encoding.UTF8.GetString(receiveBuffer.Array!, 0, webSocketResponse.Count);
+                    responseBytes.Write(receiveBuffer.Array!, 0, webSocketResponse.Count);
                 } while (!webSocketResponse.EndOfMessage);
+                responseMessage = Encoding.UTF8.GetString(responseBytes.ToArray());
 
                 // A close frame ends this read; the loop then stops because the state is no longer
                 // Open.
@@ -339,11 +344,11 @@ namespace Telvonex.EventServer.SecureEntry.Protocol
                 if (pendingRequests.TryRemove(wsMessage.Context ?? string.Empty, out var pendingRequest))
                 {
                     if (Data.MessageCodes.IsSuccess(wsMessage.Code))
-                        pendingRequest.SetResult(wsMessage);
+                        pendingRequest.TrySetResult(wsMessage);
                     else
                     {
                         var errorMsg = "The server returned an error for the request. Error code: " + wsMessage.Code;
-                        pendingRequest.SetException(new SecureEntryWsException(errorMsg));
+                        pendingRequest.TrySetException(new SecureEntryWsException(errorMsg));
                     }
                 }
                 else
