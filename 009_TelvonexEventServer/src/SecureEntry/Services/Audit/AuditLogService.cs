@@ -105,9 +105,9 @@ namespace Telvonex.EventServer.SecureEntry.Services.Audit
                         // Blocks on the async init because this runs synchronously inside the
                         // event handler.
                         var mipSdkInstance = MipSdkExtensionsProxy.InitAsync(auditLog.Sid).Result;
-                        // Not awaited, so the registration below and the retried entry can run
-                        // before the connect finishes.
-                        ConnectSecureAsync(mipSdkInstance, auditLog.Sid);
+                        // Waited on so the registration below and the retried entry run only
+                        // after the connect finishes.
+                        ConnectSecureAsync(mipSdkInstance, auditLog.Sid).GetAwaiter().GetResult();
                         RegisterAuditDefinitions(mipSdkInstance);
                     }
                     else
@@ -312,9 +312,17 @@ namespace Telvonex.EventServer.SecureEntry.Services.Audit
         {
             foreach (var auditLog in e.AuditLogBatchData.AuditLogs)
             {
-                // A validation failure is outside the try, so it is not sent to the backup path;
-                // it ends the handler and the rest of the batch is not processed.
-                ValidateAuditLog(auditLog);
+                // A record that fails validation is not sent to the backup path; it is logged and
+                // skipped, and the rest of the batch is still processed.
+                try
+                {
+                    ValidateAuditLog(auditLog);
+                }
+                catch (ArgumentException ex)
+                {
+                    LoggerRegistryConfig.Log.Warn($"Invalid audit log (id:{auditLog.Id}) for user: {auditLog.Sid}. {ex.Message}");
+                    continue;
+                }
                 try
                 {
                     CreateAuditEntry(auditLog, secureEntryItem);
