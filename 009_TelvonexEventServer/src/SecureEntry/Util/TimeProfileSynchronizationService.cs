@@ -78,7 +78,13 @@ namespace Telvonex.EventServer.SecureEntry.Util
 			}
 			catch (SecureEntryWsException exception)
 			{
+				isTimeProfilesDirty = true;
 				Log.Error("Time profiles couldn't be synchronized to Secure Entry. " + exception.Message);
+			}
+			catch (TimeoutException)
+			{
+				isTimeProfilesDirty = true;
+				throw;
 			}
 		}
 
@@ -89,7 +95,7 @@ namespace Telvonex.EventServer.SecureEntry.Util
 			if (SecureEntryWsClient.Instance.IsConnected)
 			{
 				// This throws TimeoutException after about 60 seconds, and SynchronizeVmsDataAsync
-				// does not catch it.
+				// marks the profiles dirty and passes it on.
 				await WaitForEnvironmentLoggedOnAsync(TimeSpan.FromSeconds(60));
 
 				IConfigApiUtilityService utilityService = new ConfigApiUtilityService();
