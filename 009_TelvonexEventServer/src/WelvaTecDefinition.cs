@@ -328,7 +328,18 @@ namespace Telvonex.EventServer
                 {
                     // A default save date means the library is not loaded yet, so the flag is
                     // reset and the next indication tries again.
-                    if (libraryService.GetLatestSaveDate() == default(DateTime))
+                    DateTime latestDate;
+                    try
+                    {
+                        latestDate = libraryService.GetLatestSaveDate();
+                    }
+                    catch
+                    {
+                        isConnected = 0;
+                        throw;
+                    }
+
+                    if (latestDate == default(DateTime))
                     {
                         isConnected = 0;
 
