@@ -12,7 +12,7 @@ namespace Telvonex.OptimizerCommon.Metadata.VideoObjectSearch
         /// Json.NET builds the object through this constructor because the property has no setter.
         /// </summary>
         [JsonConstructor]
-        public AbsoluteMovement(Measurement speedMetersPerSecond)
+        public AbsoluteMovement([JsonProperty("Speed")] Measurement speedMetersPerSecond)
         {
             // The speed is in metres per second and is serialized under the name "Speed".
             SpeedMetersPerSecond = speedMetersPerSecond;
