@@ -11,7 +11,7 @@ namespace Telvonex.OptimizerCommon.Metadata.VideoObjectSearch
     public class ColorDescriptor
     {
         [JsonConstructor]
-        public ColorDescriptor(SafeEnum<KnownColor> knownColor)
+        public ColorDescriptor([JsonProperty("Color"), JsonConverter(typeof(SafeEnumConverter<KnownColor>))] SafeEnum<KnownColor> knownColor)
         {
             KnownColor = knownColor;
         }
