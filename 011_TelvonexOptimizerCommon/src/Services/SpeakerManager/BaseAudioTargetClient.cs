@@ -63,10 +63,10 @@ namespace Telvonex.OptimizerCommon.Services.SpeakerManager
 
             // TransmitStart is run on the thread pool for each speaker so one slow device does not
             // delay the others.
-            await Task.WhenAll(connectedControllers.Select(osc => Task.Run(() => osc.TransmitStart())));
-
             try
             {
+                await Task.WhenAll(connectedControllers.Select(osc => Task.Run(() => osc.TransmitStart())));
+
                 // Talk stays open until the token is cancelled; with a token that can never be
                 // cancelled this await never completes.
                 var tcs = new TaskCompletionSource<bool>();
@@ -75,10 +75,14 @@ namespace Telvonex.OptimizerCommon.Services.SpeakerManager
             }
             finally
             {
-                // Stopping and disposing run even if the wait throws, so speakers are never left
-                // transmitting.
+                // Stopping runs even if the start or the wait throws, so speakers are never left
+                // transmitting; disposing is skipped when a newer session already replaced them.
                 await Task.WhenAll(connectedControllers.Select(osc => Task.Run(() => osc.TransmitStop())));
-                DisposeControllers();
+                lock (controllersLock)
+                {
+                    if (ReferenceEquals(activeControllers, speakerControllerDictionary))
+                        DisposeControllers();
+                }
             }
         }
 
