@@ -33,7 +33,7 @@ namespace Telvonex.OptimizerCommon.Services.SpeakerManager.Edge
                 FqidState state = DeviceStateService.Instance.GetStatesForFqids(fqids.ToList())
                     .FirstOrDefault(ds => item.FQID.ObjectId == ds.Fqid.ObjectId);
 
-                if (!state.IsDisabled && state.DeviceStatus.Equals(DeviceStatus.OK))
+                if (state != null && !state.IsDisabled && state.DeviceStatus.Equals(DeviceStatus.OK))
                     return true;
             }
             return false;
