@@ -163,10 +163,10 @@ namespace CameraAssistantExtension.Common
                         audioConfiguration = audioConfigurationService.Load();
                     }
 
-                    // Cleanup runs on the groups gathered from earlier sites before this site's
-                    // groups are appended, so the last site's groups are never cleaned here.
-                    CleanUpAudioConfiguration(speakerList);
-                    speakerList.AddRange(audioConfiguration.FolderToAudioGroupMap.Values.ToList());
+                    // Cleanup runs on this site's groups before they are appended.
+                    var siteSpeakerList = audioConfiguration.FolderToAudioGroupMap.Values.ToList();
+                    CleanUpAudioConfiguration(siteSpeakerList);
+                    speakerList.AddRange(siteSpeakerList);
                 }
                 catch (VideoOS.Platform.MIPException ex)
                 {
@@ -191,7 +191,7 @@ namespace CameraAssistantExtension.Common
         {
             // A single group with no Id is treated as an empty configuration and cleared, not
             // reported as corruption.
-            if (audioGroups.Count == 1 && audioGroups[0].Id == null)
+            if (audioGroups.Count == 1 && audioGroups[0]?.Id == null)
             {
                 audioGroups.Clear();
             }

@@ -67,11 +67,11 @@ namespace Telvonex.OptimizerCommon.Services.SpeakerManager.Legacy
                         audioConfiguration = new AudioConfigurationServiceReadOnly(siteData.SiteId).Load();
                     }
 
-                    // Runs on the groups gathered from earlier sites, before this site's groups
-                    // are appended.
-                    CleanUpAudioConfiguration(audioGroups);
+                    // Runs on this site's freshly loaded groups, before they are appended.
+                    var siteAudioGroups = audioConfiguration.FolderToAudioGroupMap.Values.ToList();
+                    CleanUpAudioConfiguration(siteAudioGroups);
 
-                    audioGroups.AddRange(audioConfiguration.FolderToAudioGroupMap.Values.ToList());
+                    audioGroups.AddRange(siteAudioGroups);
                 }
                 catch (MIPException e)
                 {
@@ -102,7 +102,7 @@ namespace Telvonex.OptimizerCommon.Services.SpeakerManager.Legacy
         /// </summary>
         private static void CleanUpAudioConfiguration(List<AudioGroup> audioGroups)
         {
-            if (audioGroups.Count == 1 && audioGroups[0].Id == null)
+            if (audioGroups.Count == 1 && audioGroups[0]?.Id == null)
             {
                 audioGroups.Clear();
             }
