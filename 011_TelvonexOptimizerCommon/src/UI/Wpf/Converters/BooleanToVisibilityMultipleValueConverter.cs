@@ -27,9 +27,9 @@ namespace Telvonex.OptimizerCommon.UI.Wpf.Converters
             // lets the binding fall back.
             if (targetType == typeof(Visibility) && values.OfType<bool>().Any(x => true))
             {
-                // Cast throws if any value is not a bool, so every binding in the group must
-                // supply a bool.
-                if (values.Cast<bool>().All(x => x))
+                // Any value that is not a bool counts as false, so every binding in the group must
+                // supply true to give TrueValue.
+                if (values.All(x => x is bool && (bool)x))
                     return TrueValue;
                 return FalseValue;
             }
