@@ -38,12 +38,12 @@ namespace Telvonex.OptimizerCommon.Util
         #endregion
 
         /// <summary>
-        /// Checks only the product-name prefix from the version resource. A null ProductName throws
-        /// here.
+        /// Checks only the product-name prefix from the version resource. A null ProductName counts
+        /// as not valid.
         /// </summary>
         public bool IsOptimizerSetup(string file, out string error)
         {
-            if(FileVersionInfo.GetVersionInfo(file).ProductName.StartsWith(Definitions.TelvonexProductName))
+            if(FileVersionInfo.GetVersionInfo(file).ProductName?.StartsWith(Definitions.TelvonexProductName) == true)
             {
                 error = string.Empty;
                 return true;
