@@ -113,7 +113,11 @@ namespace Telvonex.SearchAgents.Lpv
                 if (!this.bestGuesses[source.FQID].ContainsKey(ffGroupId) ||
                     this.bestGuesses[source.FQID][ffGroupId].SimpleEvent.Timestamp < simpleEvent.Timestamp)
                 {
+                    var firstSeen = this.bestGuesses[source.FQID].ContainsKey(ffGroupId)
+                        ? this.bestGuesses[source.FQID][ffGroupId].SimpleEvent.Timestamp
+                        : simpleEvent.Timestamp;
                     this.bestGuesses[source.FQID][ffGroupId] = item;
+                    item.SimpleEvent.Timestamp = firstSeen;
                 }
 
                 // Keeps the group's timestamp at the earliest reading while its data comes from
