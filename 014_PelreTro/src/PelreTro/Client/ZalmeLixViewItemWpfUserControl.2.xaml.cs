@@ -194,7 +194,7 @@ namespace PelreTro.Client
                                     DateTime frameSymbol = ((nextToFetchTime.Kind == DateTimeKind.Local) ? nextToFetchTime.ToUniversalTime() : nextToFetchTime);
 
                                     // Is the current frame valid for the requested time?
-                                    bool timeCached = _currentTimeInformation == null ||
+                                    bool timeCached = _currentTimeInformation != null &&
                                                       (_currentTimeInformation?.NextTime > frameSymbol &&
                                                        _currentTimeInformation?.PreviousTime < frameSymbol);
 
