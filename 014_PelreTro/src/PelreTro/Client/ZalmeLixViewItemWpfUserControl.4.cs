@@ -41,6 +41,7 @@ namespace PelreTro.Client
         private static Regex quadSettings = new Regex(@"QuadSettings:(-*\d*\.*\d*);(-*\d*\.*\d*);-*\d*\.*\d*;-*\d*\.*\d*;(-*\d*\.*\d*);(-*\d*\.*\d*);-*\d*\.*\d*;-*\d*\.*\d*;(-*\d*\.*\d*);(-*\d*\.*\d*);-*\d*\.*\d*;-*\d*\.*\d*;(-*\d*\.*\d*);(-*\d*\.*\d*);-*\d*\.*\d*;-*\d*\.*\d*;");
         private static bool useInitSnapshot = true;
         private static bool showOutputFramerate = false;
+        private int _loadedTransformCount;
         #endregion Private fields
 
         #region Private methods
@@ -109,6 +110,7 @@ namespace PelreTro.Client
                     }
 
                     _transforms.ExpectedTransformCount = tableDescriptionList.Count();
+                    _loadedTransformCount = 0;
                     foreach (TableDescription prop in tableDescriptionList)
                     {
                         Log.Info($"Loading transform table: {prop.Description} (id: {prop.Id})");
@@ -130,7 +132,7 @@ namespace PelreTro.Client
                     var dataBase64 = getTableResponse.Data.TableDataBase64;
                     var vectors = _transforms[getTableResponse.Data.Id];
                     _transforms[getTableResponse.Data.Id] = new Tuple<string, string>(dataBase64,vectors.Item2);
-                    if (_transforms.Count == _transforms.ExpectedTransformCount)
+                    if (++_loadedTransformCount == _transforms.ExpectedTransformCount)
                     {
                         SaveCustomTransform();
                         InitCustomTransform(true);
