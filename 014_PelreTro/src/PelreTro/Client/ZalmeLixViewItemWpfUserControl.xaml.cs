@@ -398,9 +398,6 @@ namespace PelreTro.Client
             catch (Exception e)
             {
                 Tracker.Instance.TrackEvent("Setup Text Overlay Exclude Failed!","Error", e.Message);
-                // The failure is tracked and then thrown again, so the caller still sees the
-                // exception.
-                throw;
             }
         }
 
