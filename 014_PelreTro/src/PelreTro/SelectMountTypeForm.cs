@@ -30,6 +30,10 @@ namespace PelreTro
         {
             // SelectedIndex is -1 when nothing is chosen, and -1 casts to a DeviceMount with no
             // name.
+            if (MountTypeComboBox.SelectedIndex < 0)
+            {
+                return;
+            }
             var selectedMountType = (DeviceMount)MountTypeComboBox.SelectedIndex;
             MountType = CameraMountDescription.AsString(selectedMountType);
 
