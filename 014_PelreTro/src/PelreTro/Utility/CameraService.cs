@@ -53,8 +53,8 @@ namespace PelreTro.Utility
                     Log.Error("Could not get camera properties! Too old client (<2014) or management server could not be reached or no access for current user," + ((string.IsNullOrEmpty(ModelName) ? " trying to get model from nice name instead. " : " ") + ex.Message));
                 }
             }
-            // This also runs when selectedCamera is null, and the fallback then dereferences it.
-            if (string.IsNullOrEmpty(ModelName))
+            // The name-based fallback runs only when a camera was given.
+            if (selectedCamera != null && string.IsNullOrEmpty(ModelName))
             {
                 nameSetFromNiceName = PopulateCameraNameFromNiceName(selectedCamera);
             }
