@@ -610,7 +610,7 @@ namespace PelreTro.Client
                         Marshal.Copy(ptr, snap, 0, length);
                         // The pixels are copied into a managed array first, so the bitmap does not
                         // depend on the unmanaged buffer freed below.
-                        bm = new System.Drawing.Bitmap(snapshotService.CreateBitmap(snap));
+                        bm = snapshotService.CreateBitmap(snap);
                         if(darken)
                             snapshotService.DarkenImage(bm);
                     }

@@ -124,14 +124,15 @@ namespace PelreTro.Utility
 
                 // Wraps the frame's pixel memory without copying, so it must be saved before
                 // bitmapContent is released.
-                var bitmap = new Bitmap(
+                using (var bitmap = new Bitmap(
                 bitmapContent.GetPlaneWidth(0),
                 bitmapContent.GetPlaneHeight(0),
                 bitmapContent.GetPlaneStride(0),
                 pixelFormat,
-                bitmapContent.GetPlanePointer(0));
-
-                bitmap.Save(file, ImageFormat.Jpeg);
+                bitmapContent.GetPlanePointer(0)))
+                {
+                    bitmap.Save(file, ImageFormat.Jpeg);
+                }
             }
             finally
             {
@@ -173,8 +174,9 @@ namespace PelreTro.Utility
                     // after loading.
                     var imagedata = File.ReadAllBytes(url);
                     using (var ms = new MemoryStream(imagedata))
+                    using (var loaded = new Bitmap(ms))
                     {
-                        bitmap = new Bitmap(ms);
+                        bitmap = new Bitmap(loaded);
                     }
                 }
                 finally
@@ -217,9 +219,14 @@ namespace PelreTro.Utility
                 writer.Write(bmpFileHeaderSize + pixelsOffset);
                 writer.Write(data);
 
-                // The stream is disposed on return while GDI+ images from streams need the stream
-                // kept open, so the Bitmap may fail on later use.
-                return (Bitmap)Image.FromStream(mem);
+                // The decoded image is copied so the returned Bitmap does not depend on the stream,
+                // which is disposed on return.
+                writer.Flush();
+                mem.Position = 0;
+                using (var image = Image.FromStream(mem))
+                {
+                    return new Bitmap(image);
+                }
             }
         }
 
