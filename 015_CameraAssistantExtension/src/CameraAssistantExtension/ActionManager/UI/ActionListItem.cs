@@ -94,10 +94,11 @@ namespace CameraAssistantExtension.ActionManager.UI
             string paragraphEnd = @"\par }";
             string paragraphSplit = paragraphEnd + paragraphStart;
 
-            // The text goes into the RTF as it is, so backslashes or braces in the description are
-            // read as RTF control text.
+            // Backslashes and braces in the description are escaped before the markup is turned
+            // into RTF.
             description.Rtf = @"{\rtf1\pc " + paragraphStart +
-                              text.Replace("[", @"\b ").Replace("]", @"\b0 ")
+                              text.Replace(@"\", @"\\").Replace("{", @"\{").Replace("}", @"\}")
+                              .Replace("[", @"\b ").Replace("]", @"\b0 ")
                               .Replace("|", paragraphSplit) +
                               paragraphEnd + "}";
 
