@@ -175,6 +175,7 @@ namespace CameraAssistantExtension.ActionManager.UI.Parameters
                     // The selection changes only on OK. Cancel keeps the current list and raises
                     // no event.
                     SelectedDevices = devicePicker.SelectedItems;
+                    CheckForMissingDevices();
                     DevicesSelected?.Invoke(this, EventArgs.Empty);
                 }
             }
