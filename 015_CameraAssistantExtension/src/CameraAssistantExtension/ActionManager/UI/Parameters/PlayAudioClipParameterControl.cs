@@ -50,6 +50,7 @@ namespace CameraAssistantExtension.ActionManager.UI.Parameters
             {
                 // Any value that is not a PlayAudioClipParameter leaves parameter null.
                 parameter = value as PlayAudioClipParameter;
+                control.SelectedParamValue = parameter?.ClipName;
             }
         }
 
