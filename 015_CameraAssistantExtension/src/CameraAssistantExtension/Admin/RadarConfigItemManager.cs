@@ -256,9 +256,9 @@ namespace CameraAssistantExtension.Admin
                     newNode.ImageIndex = newNode.SelectedImageIndex = UI.Util.BuiltInItemToImageIndex(itemF);
                     newNode.Tag = itemF;
 
-                    // A node is only added when the item does not report children; the "..." child
+                    // A node is only added when the item reports children; the "..." child
                     // is a placeholder so the node still shows an expand marker.
-                    if (itemF.HasChildren != HasChildren.Yes)
+                    if (itemF.HasChildren == HasChildren.Yes)
                     {
                         newNode.Nodes.Add("...");
                         treeNodeCollection.Add(newNode);
