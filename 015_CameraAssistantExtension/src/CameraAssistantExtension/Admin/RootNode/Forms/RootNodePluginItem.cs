@@ -41,7 +41,7 @@ namespace CameraAssistantExtension.Admin.RootNode.Forms
                 richTextBox.SelectionFont = new Font(font, FontStyle.Bold);
                 richTextBox.SelectedText = groups[2].Value;
                 richTextBox.SelectionFont = font;
-                richTextBox.SelectedText = groups[3].Value;
+                richTextBox.SelectedText = groups[3].Value + text.Substring(result[0].Index + result[0].Length);
                 richTextBox.ReadOnly = true;
             }
             else
