@@ -170,8 +170,8 @@ namespace CameraAssistantExtension.DeviceBrowser.AcapStore
     private bool IsVersionForgotten(AcapVersion acapVersion)
     {
       // Forgetting a version also hides any update with the same Id whose version is not greater.
-      // This comparison is on the version strings, not on parsed versions.
-      return settings.ForgottenVersions.Any(v => v.Id == acapVersion.Id && !(v.Version.CompareTo(acapVersion.Version) < 0));
+      // This comparison is on parsed versions, not on the version strings.
+      return settings.ForgottenVersions.Any(v => v.Id == acapVersion.Id && !IsVersionLowerThanLatest(v.Version, acapVersion.Version));
     }
 
     [System.ComponentModel.Localizable(false)]
