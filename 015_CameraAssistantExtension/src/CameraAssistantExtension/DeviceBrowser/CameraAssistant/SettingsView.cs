@@ -100,11 +100,18 @@ namespace CameraAssistantExtension.DeviceBrowser.CameraAssistant
       if (webBrowserControl != null && !webBrowserControl.IsInitialized)
       {
         // Set to null to create a new one.
+        WebBrowserControl staleBrowser = webBrowserControl;
         webBrowserControl = null;
 
-        // Dispose the oldest browser.
-        if (webBrowserCache.Count > 0)
-          webBrowserCache.Dequeue().Value.Dispose();
+        // Remove the stale browser from the cache, keeping the order of the others, and dispose it.
+        int cachedCount = webBrowserCache.Count;
+        for (int i = 0; i < cachedCount; i++)
+        {
+          KeyValuePair<Device, WebBrowserControl> entry = webBrowserCache.Dequeue();
+          if (entry.Value != staleBrowser)
+            webBrowserCache.Enqueue(entry);
+        }
+        staleBrowser.Dispose();
       }
 
       if (webBrowserControl == null)
