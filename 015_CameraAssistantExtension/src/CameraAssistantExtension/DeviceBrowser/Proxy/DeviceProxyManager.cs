@@ -87,7 +87,7 @@ namespace CameraAssistantExtension.DeviceBrowser.Proxy
 		{
 			// Devices are matched by reference, so an equal but distinct Device instance finds no
 			// tunnel.
-			configuration = tunnelQueue.FirstOrDefault(t => t.Key == device).Value;
+			configuration = tunnelQueue.LastOrDefault(t => t.Key == device).Value;
 
 			if (configuration != null)
 			{
