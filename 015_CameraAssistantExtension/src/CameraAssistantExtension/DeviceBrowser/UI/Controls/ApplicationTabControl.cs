@@ -121,6 +121,13 @@ namespace CameraAssistantExtension.DeviceBrowser.UI.Controls
                 // unload changes uiState or device and makes this result stale.
                 if (uiState == UiState.Loading && deviceToLoad == this.device)
                 {
+                    if (lastError != null)
+                    {
+                        uiState = UiState.Error;
+                        UpdateUI();
+                        return;
+                    }
+
                     uiState = applicationInfoList.Any() ? UiState.Loaded : UiState.NoApplications;
                     UpdateUI();
 
