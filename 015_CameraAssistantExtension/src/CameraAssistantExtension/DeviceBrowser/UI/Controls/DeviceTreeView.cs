@@ -300,10 +300,9 @@ namespace CameraAssistantExtension.DeviceBrowser.UI.Controls
                     // null, so all devices fall into one unnamed group.
                     folderGroupList = filteredDeviceList.GroupBy(d => d.Device.RelatedFolders.FirstOrDefault(f => !string.IsNullOrEmpty(textFilter.Text) && f.Name.ToLower().Contains(textFilter.Text.ToLower())))
                         .ToList();
-                    // Null-keyed groups sort after named ones. Only the left key is checked for
-                    // null, so a named key compared against a null one is handed to CompareTo with
-                    // a null argument.
-                    folderGroupList.Sort((IGrouping<FolderData, DeviceControl> a, IGrouping<FolderData, DeviceControl> b) => { return a.Key == null ? 1 : a.Key.CompareTo(b.Key); });
+                    // Null-keyed groups sort after named ones. Both keys are checked for null, so
+                    // CompareTo is only called with two named keys.
+                    folderGroupList.Sort((IGrouping<FolderData, DeviceControl> a, IGrouping<FolderData, DeviceControl> b) => { return a.Key == null ? (b.Key == null ? 0 : 1) : (b.Key == null ? -1 : a.Key.CompareTo(b.Key)); });
                 },
                 CancellationToken.None,
                 TaskCreationOptions.LongRunning,
