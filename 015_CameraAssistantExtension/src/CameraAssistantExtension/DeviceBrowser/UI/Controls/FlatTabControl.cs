@@ -18,6 +18,8 @@ namespace CameraAssistantExtension.DeviceBrowser.UI.Controls
         /// </summary>
         private Theme theme = new Theme();
 
+        private readonly HashSet<FlatTabControlButton> hiddenButtons = new HashSet<FlatTabControlButton>();
+
         public FlatTabControl()
         {
             InitializeComponent();
@@ -164,12 +166,14 @@ namespace CameraAssistantExtension.DeviceBrowser.UI.Controls
             // shown again later.
             contentPanel.Controls.Clear();
             buttonFlowLayoutPanel.Controls.Clear();
+            hiddenButtons.Clear();
         }
 
         public void ShowPage(FlatTabPage page)
         {
             FlatTabControlButton button = this.FindButton(page);
             button.Show();
+            hiddenButtons.Remove(button);
         }
 
         /// <summary>
@@ -181,12 +185,13 @@ namespace CameraAssistantExtension.DeviceBrowser.UI.Controls
         {
             FlatTabControlButton button = this.FindButton(page);
             button.Hide();
+            hiddenButtons.Add(button);
             if (button.IsSelected)
             {
                 FlatTabControlButton newButton = null;
                 foreach (FlatTabControlButton b in buttonFlowLayoutPanel.Controls)
                 {
-                    if (!b.Visible)
+                    if (b == button || hiddenButtons.Contains(b))
                         continue;
 
                     if (b.TabIndex == button.TabIndex - 1)
