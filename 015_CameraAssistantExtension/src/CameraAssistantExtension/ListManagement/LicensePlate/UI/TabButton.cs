@@ -40,9 +40,7 @@ namespace CameraAssistantExtension.ListManagement.LicensePlate.UI {
         public Image Icon {
             get => icon.Image;
             set {
-                if (value != null) {
-                    icon.Image = value;
-                }
+                icon.Image = value;
                 icon.Visible = value != null;
                 UpdateUi();
             }
