@@ -125,10 +125,10 @@ namespace CameraAssistantExtension.OperatorControls.Services
                                      .Select(@group =>
                                      {
                                          // The first device's state object becomes the merged
-                                         // state, and every device in the group has its status
-                                         // copied into it.
+                                         // state, and every device in the group has the status
+                                         // from its own state copied into it.
                                          var state = @group.First().Item1;
-                                         @group.Select(tuple => tuple.Item2).ToList().ForEach(oscDevice => state.SaveFeatureStatusAsDeviceState(oscDevice));
+                                         @group.ToList().ForEach(tuple => state.SetStatus(tuple.Item2, tuple.Item1.Feature.Status));
 
                                          return state;
                                      })
