@@ -138,8 +138,10 @@ namespace CameraAssistantExtension.OperatorControls.Services
                         GetParameters(c, ref parameters, out var childitems);
                         var childitemsAsCommaSeparatedString = string.Join(",", childitems);
 
-                        // Array elements are concatenated without commas, giving "[{2}{3}]" for
+                        // Array elements are separated by commas, giving "[{2},{3}]" for
                         // two elements.
+                        if (!templateitem.EndsWith("["))
+                            templateitem += ",";
                         templateitem += "{" + childitemsAsCommaSeparatedString + "}";
                     }
 
