@@ -38,7 +38,7 @@ namespace CameraAssistantExtension.PasswordManagement
 
             // E.g. admin="live-stats,media,operator,admin,PTZ Administrator",live-view="live-stats,operator"
             string quote = "\\\"";
-            string commaOrLetter = "[\\,\\w]*"; // This captures what could be there before and after the accountName
+            string commaOrLetter = "[\\,\\w\\- ]*"; // This captures what could be there before and after the accountName
             // The account name goes into the pattern unescaped, so it must not contain regex
             // metacharacters for the match to hold.
             return Regex.IsMatch(result, "admin=" + quote + commaOrLetter + "(" + accountName + ")" + commaOrLetter + quote);
