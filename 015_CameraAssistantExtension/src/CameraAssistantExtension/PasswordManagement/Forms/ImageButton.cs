@@ -80,8 +80,8 @@ namespace CameraAssistantExtension.PasswordManagement.Forms
                 // The border is drawn only while enabled, in the current ForeColor.
                 if (Enabled)
                 {
-                    Graphics g = this.CreateGraphics();
-                    Pen p = new Pen(ForeColor);
+                    Graphics g = e.Graphics;
+                    using (Pen p = new Pen(ForeColor))
                     // Width - 1 and Height - 1 keep the right and bottom edges of the border
                     // inside the client area.
                     g.DrawRectangle(p, 0, 0, Width - 1, Height - 1);
@@ -95,6 +95,7 @@ namespace CameraAssistantExtension.PasswordManagement.Forms
 
         protected override void OnEnabledChanged(EventArgs e)
         {
+            base.OnEnabledChanged(e);
             try
             {
                 if (!Enabled)
