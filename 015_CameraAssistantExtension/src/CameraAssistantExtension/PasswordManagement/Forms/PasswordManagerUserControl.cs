@@ -246,6 +246,7 @@ namespace CameraAssistantExtension.PasswordManagement.Forms
 						Tracker.Instance.TrackError("Account Management Init Devices Error", ex);
 					}
 					devices = new List<Device>();
+					deviceListManager = new DeviceListManager(devices);
 				}
 			});
 		}
