@@ -130,7 +130,7 @@ namespace CameraAssistantExtension.SecureEntry.Management.ViewModels.DeviceManag
 
                 // One failing device does not stop the others; it only marks the whole run as
                 // unsuccessful.
-                foreach (var deviceModel in DevicesToAdd)
+                foreach (var deviceModel in DevicesToAdd.Where(dta => dta.IsSelected))
                 {
                     try
                     {
