@@ -418,7 +418,7 @@ namespace CameraAssistantExtension.SecureEntry.Management.ViewModels.DeviceManag
 
         private bool IsMatchingValidModels(DiscoveredDeviceModel deviceModel)
         {
-            return DeviceManagementDefinitions.SupportedDeviceModels.Any(m => deviceModel.DeviceInfo.NiceName.StartsWith(m));
+            return deviceModel.DeviceInfo.NiceName != null && DeviceManagementDefinitions.SupportedDeviceModels.Any(m => deviceModel.DeviceInfo.NiceName.StartsWith(m));
         }
 
         /// <summary>
