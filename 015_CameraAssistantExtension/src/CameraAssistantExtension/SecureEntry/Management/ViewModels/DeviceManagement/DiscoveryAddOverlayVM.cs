@@ -101,6 +101,12 @@ namespace CameraAssistantExtension.SecureEntry.Management.ViewModels.DeviceManag
             {
                 Tracker.Instance.TrackEvent("Secure Entry Add Discovered Devices", "DeviceCount", DevicesToAdd.Count);
 
+                ValidateAllProperties();
+                if (HasErrors)
+                {
+                    return;
+                }
+
                 IsLoading = true;
 
                 // The overlay closes only when every device was added; on any failure it stays

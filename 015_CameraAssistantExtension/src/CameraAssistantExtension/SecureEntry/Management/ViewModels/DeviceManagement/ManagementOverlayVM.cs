@@ -114,6 +114,12 @@ namespace CameraAssistantExtension.SecureEntry.Management.ViewModels.DeviceManag
                 {
                     Tracker.Instance.TrackEvent("Secure Entry Add Device");
 
+                    ValidateAllProperties();
+                    if (HasErrors)
+                    {
+                        return;
+                    }
+
                     IsLoading = true;
 
                     // Overlay closes only on success; on failure it stays open with the entered
@@ -142,6 +148,12 @@ namespace CameraAssistantExtension.SecureEntry.Management.ViewModels.DeviceManag
                 try
                 {
                     Tracker.Instance.TrackEvent("Secure Entry Update Device");
+
+                    ValidateAllProperties();
+                    if (HasErrors)
+                    {
+                        return;
+                    }
 
                     IsLoading = true;
 
