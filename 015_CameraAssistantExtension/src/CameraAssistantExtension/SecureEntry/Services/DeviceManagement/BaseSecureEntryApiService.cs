@@ -112,29 +112,32 @@ namespace CameraAssistantExtension.SecureEntry.Services.DeviceManagement
 
             // A new handler and client are built per request, since the pinned key comes from the
             // current connection info.
-            var httpClient = new HttpClient(httpClientHandler);
-            var request = new HttpRequestMessage(method, requestUri)
+            using (var httpClient = new HttpClient(httpClientHandler))
+            using (var request = new HttpRequestMessage(method, requestUri)
             {
                 Content = (requestData == null) ?
                             null :
                             new StringContent(JsonConvert.SerializeObject(requestData))
-            };
-
-            // The ETag is sent as If-Match only on PUT, so the server can reject an update made
-            // against a stale version.
-            if (method == HttpMethod.Put && !string.IsNullOrEmpty(etag))
+            })
             {
-                request.Headers.TryAddWithoutValidation("If-Match", etag);
+                // The ETag is sent as If-Match only on PUT, so the server can reject an update made
+                // against a stale version.
+                if (method == HttpMethod.Put && !string.IsNullOrEmpty(etag))
+                {
+                    request.Headers.TryAddWithoutValidation("If-Match", etag);
+                }
+
+                request.Headers.Authorization = new AuthenticationHeaderValue("Basic", authenticationString);
+                using (var response = await httpClient.SendAsync(request, ct))
+                {
+                    // Any non-success status becomes HttpRequestException, which HandleKnownException then
+                    // wraps.
+                    response.EnsureSuccessStatusCode();
+
+                    var responseString = await response.Content.ReadAsStringAsync();
+                    return responseString;
+                }
             }
-
-            request.Headers.Authorization = new AuthenticationHeaderValue("Basic", authenticationString);
-            var response = await httpClient.SendAsync(request, ct);
-            // Any non-success status becomes HttpRequestException, which HandleKnownException then
-            // wraps.
-            response.EnsureSuccessStatusCode();
-
-            var responseString = await response.Content.ReadAsStringAsync();
-            return responseString;
         }
 
         /// <summary>
