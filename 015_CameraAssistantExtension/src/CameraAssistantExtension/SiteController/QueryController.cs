@@ -185,12 +185,14 @@ namespace CameraAssistantExtension.SiteController
             {
                 // Five seconds, in milliseconds; a timeout lands in the catch and is only logged.
                 request.Timeout = 5000;
-                WebResponse response = request.GetResponse();
-                Stream dataStream = response.GetResponseStream();
-                StreamReader reader = new StreamReader(dataStream, Encoding.UTF8);
-                string certificateData = reader.ReadToEnd();
-                AddText(new string[] { "Certificates received:" });
-                AddText(new string[] { certificateData });
+                using (WebResponse response = request.GetResponse())
+                using (Stream dataStream = response.GetResponseStream())
+                using (StreamReader reader = new StreamReader(dataStream, Encoding.UTF8))
+                {
+                    string certificateData = reader.ReadToEnd();
+                    AddText(new string[] { "Certificates received:" });
+                    AddText(new string[] { certificateData });
+                }
             }
             catch (Exception e)
             {
