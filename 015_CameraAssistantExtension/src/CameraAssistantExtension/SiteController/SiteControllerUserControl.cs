@@ -71,8 +71,8 @@ namespace CameraAssistantExtension.SiteController
         {
             // content must be a JSON object with an access_token field. If that field is missing,
             // accessToken stays null.
-            var data = JsonConvert.DeserializeObject<Token>(content);
-            accessToken = data.access_token;
+            var data = string.IsNullOrWhiteSpace(content) ? null : JsonConvert.DeserializeObject<Token>(content);
+            accessToken = data?.access_token;
             queryController.SetUrlAndData(accessToken, telvonexQueryUrl);
         }
 
