@@ -53,9 +53,9 @@ namespace CameraAssistantExtension.SiteDesigner.Api
         {
             var hashCode = 1071133583;
             hashCode = hashCode * -1521134295 + this.Fps.GetHashCode();
-            // SdResolution does not override GetHashCode, so this is a reference hash. Two equal
-            // settings holding separate SdResolution instances can hash differently.
-            hashCode = hashCode * -1521134295 + EqualityComparer<SdResolution>.Default.GetHashCode(this.Resolution);
+            // Resolutions are hashed by their dimensions, matching Equals.
+            hashCode = hashCode * -1521134295 + (this.Resolution == null ? 0 : this.Resolution.Horizontal.GetHashCode());
+            hashCode = hashCode * -1521134295 + (this.Resolution == null ? 0 : this.Resolution.Vertical.GetHashCode());
             hashCode = hashCode * -1521134295 + this.Compression.GetHashCode();
             hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(this.ScheduleId);
             hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(this.VideoEncoding);
