@@ -54,10 +54,10 @@ namespace CameraAssistantExtension.SiteDesigner.Services.Private
             }
 
             var ruleAction = new RuleAction(actionName, actionType);
-            // This is a prefix match, so the action "Foo" also picks up the parameters of
-            // "FooBar".
+            // The prefix includes the trailing dot, so the action "Foo" does not pick up the
+            // parameters of "FooBar".
             var parameters = rule.Properties.Where(p =>
-                p.Key.StartsWith($"{actionType}.{actionName}"));
+                p.Key.StartsWith($"{actionType}.{actionName}."));
             foreach (var parameter in parameters)
             {
                 // Takes the third dotted segment. For "Start.Foo.Bar.Baz" the key is "Bar", and a
