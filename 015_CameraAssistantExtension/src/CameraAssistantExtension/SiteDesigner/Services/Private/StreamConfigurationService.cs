@@ -187,8 +187,8 @@ namespace CameraAssistantExtension.SiteDesigner.Services.Private
         }
 
         /// <summary>
-        /// Marks the selected stream and clears every other stream in the folder. Streams with a
-        /// Record property get true or false. Streams with RecordTo get the option named "Primary
+        /// Marks the selected stream and clears every other stream in the folder. Streams with the
+        /// stream type property get true or false. For Record, streams with RecordTo get the option named "Primary
         /// recording" or "No recording" and the matching default playback flag. Everything is saved
         /// through a single validation of the folder.
         /// </summary>
@@ -212,16 +212,16 @@ namespace CameraAssistantExtension.SiteDesigner.Services.Private
 
             foreach (var stream in streamFolder.Children)
             {
-                // Whatever the stream type key passed in, the Record and RecordTo properties are
-                // the ones written here.
+                // The stream type key passed in is written, and RecordTo only when that key is
+                // Record.
                 bool isRecordingStream = stream.DisplayName == selectedStream.DisplayName;
-                var isLiveInUse = stream.GetProperty(VideoStreamProperties.Record);
-                var selectedLive = stream.GetProperty(VideoStreamProperties.RecordTo);
+                var isLiveInUse = stream.GetProperty(streamTypePropertyKey);
+                var selectedLive = streamTypePropertyKey == VideoStreamProperties.Record ? stream.GetProperty(VideoStreamProperties.RecordTo) : null;
 
                 if (isLiveInUse != null)
                 {
-                    stream.SetPropertyNoServerValidation(VideoStreamProperties.Record, isRecordingStream.ToString());
-                    propertyToValidate = isLiveInUse;
+                    stream.SetPropertyNoServerValidation(streamTypePropertyKey, isRecordingStream.ToString());
+                    propertyToValidate = isRecordingStream ? isLiveInUse : propertyToValidate;
                 }
                 else if (selectedLive != null)
                 {
@@ -231,10 +231,10 @@ namespace CameraAssistantExtension.SiteDesigner.Services.Private
                         .FirstOrDefault(vt => vt.Name.Equals(isRecordingStream ? "Primary recording" : "No recording"))?.Value;
                     stream.SetPropertyNoServerValidation(VideoStreamProperties.IsDefaultPlayBack, isRecordingStream.ToString());
                     stream.SetPropertyNoServerValidation(VideoStreamProperties.RecordTo, desiredValue);
-                    propertyToValidate = selectedLive;
+                    propertyToValidate = isRecordingStream ? selectedLive : propertyToValidate;
                 }
             }
-            // Only the property of the last stream handled is checked, compared with the value of
+            // Only the property of the selected stream is checked, compared with the value of
             // the selected stream.
             ValidateSelectedStreams(streamFolder, selectedStream, propertyToValidate);
         }
