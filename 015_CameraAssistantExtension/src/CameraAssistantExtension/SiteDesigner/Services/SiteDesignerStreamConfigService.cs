@@ -175,9 +175,8 @@ namespace CameraAssistantExtension.SiteDesigner.Services
                 for (var i = 0; i < multiChannelCamera.Cameras.Count(); i++)
                 {
                     cameraResult.Children.AddRange(SetupStreamSettingsForCamera(hardwareSubItems, designCameras[i], i));
-                    // Microphone settings always come from the first design camera, while the
-                    // channel index still advances with i.
-                    microphoneResult.Children.AddRange(SetupStreamSettingsForCameraMicrophone(hardwareSubItems, designCameras[0], i));
+                    // Microphone settings come from the design camera of the same channel.
+                    microphoneResult.Children.AddRange(SetupStreamSettingsForCameraMicrophone(hardwareSubItems, designCameras[i], i));
                     metadataResult.Children.AddRange(SetupStreamSettingsForCameraMetadata(hardwareSubItems, i));
                 }
             }
