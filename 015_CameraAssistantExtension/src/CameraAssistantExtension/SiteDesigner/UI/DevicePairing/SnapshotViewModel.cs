@@ -130,6 +130,8 @@ namespace CameraAssistantExtension.SiteDesigner.UI.DevicePairing
 
         private void InitVideoSource()
         {
+            this.StopSnapshotRetrieving();
+            this.Loading = true;
             var cameraItem = this.GetCameraItem(this.Camera);
             if (cameraItem != null)
             {
@@ -164,8 +166,9 @@ namespace CameraAssistantExtension.SiteDesigner.UI.DevicePairing
                     if (args.LiveContent?.Content != null)
                     {
                         using (var stream = new MemoryStream(args.LiveContent.Content))
+                        using (var image = Image.FromStream(stream))
                         {
-                            this.UpdateUI(true, Image.FromStream(stream) as Bitmap);
+                            this.UpdateUI(true, new Bitmap(image));
                         }
                     }
                 }
@@ -183,11 +186,13 @@ namespace CameraAssistantExtension.SiteDesigner.UI.DevicePairing
                 // The handler is unsubscribed before Close so no further frames reach UpdateUI.
                 this.source.LiveContentEvent -= new System.EventHandler(this.Source_LiveContentEvent);
                 this.source.Close();
+                this.source = null;
             }
 
             if (this.timer != null)
             {
                 this.timer.Dispose();
+                this.timer = null;
             }
 
             this.Loading = false;
@@ -210,10 +215,16 @@ namespace CameraAssistantExtension.SiteDesigner.UI.DevicePairing
             {
                 if (Application.Current != null)
                 {
+                    var currentSource = this.source;
                     // Snapshot and Loading are bound in XAML, so they are set on the dispatcher
                     // thread. Without a WPF Application nothing is updated.
                     Application.Current.Dispatcher.BeginInvoke(new System.Action(() =>
                     {
+                        if (currentSource != this.source)
+                        {
+                            return;
+                        }
+
                         this.SnapshotRetrieved = snapshotWasRetrieved;
                         this.Snapshot = snapshotImage?.ToImageSource();
                         this.StopSnapshotRetrieving();
