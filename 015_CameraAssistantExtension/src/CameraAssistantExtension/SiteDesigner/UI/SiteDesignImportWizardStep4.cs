@@ -53,7 +53,7 @@ namespace CameraAssistantExtension.SiteDesigner.UI
             base.OnDeactivated();
             // Stops a running apply when the user leaves the page. The results gathered so far
             // still go to step 5.
-            cts.Cancel();
+            cts?.Cancel();
             sharedData.ImportResults = applyDesignOnVms1.ViewModel.Results;
             applyDesignOnVms1.MainContent.IsEnabled = false;
         }
