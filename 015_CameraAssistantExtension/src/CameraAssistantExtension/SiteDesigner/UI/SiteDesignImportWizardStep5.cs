@@ -54,7 +54,7 @@ namespace CameraAssistantExtension.SiteDesigner.UI
             else
             {
                 importResultsWpfControl.ViewModel.ProjectName = sharedData.SiteDesign.Settings.Name;
-                results = sharedData.ImportResults;
+                results = sharedData.ImportResults.ToList();
                 // Written before the warnings node is inserted, so the cache holds only the
                 // import's own results.
                 ExportResultsToCache();
