@@ -131,6 +131,10 @@ namespace CameraAssistantExtension.Speaker.Admin.Forms
                             activeAudioGroup.GroupWideVolume = true;
                             this.FolderVolumeCheckbox.Visible = false;
                         }
+                        else
+                        {
+                            this.FolderVolumeCheckbox.Visible = true;
+                        }
 
                         SetFolderMode();
                     }
@@ -152,6 +156,8 @@ namespace CameraAssistantExtension.Speaker.Admin.Forms
                         {
                             int volume = await audioGroupController.GetCurrentVolumeAsync(activeAudioGroup);
                             selectedAudioGroupBarControl1.Initialize(activeAudioGroup, volume);
+                            selectedAudioGroupBarControl1.VolumeSlider.IsEnabled = true;
+                            selectedAudioGroupBarControl1.VolumeTextBox.IsEnabled = true;
                         }
                     }
 
