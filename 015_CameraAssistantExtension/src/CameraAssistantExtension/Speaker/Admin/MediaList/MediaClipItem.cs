@@ -217,6 +217,6 @@ namespace CameraAssistantExtension.Speaker.Admin.MediaList
             => obj is MediaClipItem item ? item.Name == this.Name : false;
 
         public override int GetHashCode()
-            => base.GetHashCode();
+            => name == null ? 0 : Name.GetHashCode();
     }
 }

@@ -289,7 +289,7 @@ namespace CameraAssistantExtension.Speaker.Common.MediaList
             return false;
         }
 
-        public override int GetHashCode() => base.GetHashCode();
+        public override int GetHashCode() => name == null ? 0 : Name.GetHashCode();
 
 		#endregion Public methods
 	}
