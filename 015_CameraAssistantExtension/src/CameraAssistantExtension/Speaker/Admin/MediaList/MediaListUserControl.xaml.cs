@@ -71,10 +71,10 @@ namespace CameraAssistantExtension.Speaker.Admin.MediaList
                 // list is left as it was.
                 if (mediaInDirectory == null) return false;  // Failed to get media items in the media directory
 
-                // This can be null when the device query fails. CheckClipsAgainstSpeaker then
-                // throws, and the catch below returns false after the list was already cleared and
-                // refilled with local clips only.
+                // This can be null when the device query fails. The failure was already tracked,
+                // so the list is left as it was.
                 MediaClip[] mediaOnDevice = await this.GetMediaItemsOnDeviceAsync(audioGroupControllerIn);
+                if (mediaOnDevice == null) return false;
 
 
                 this.allClipsInList.Clear();
@@ -285,10 +285,9 @@ namespace CameraAssistantExtension.Speaker.Admin.MediaList
             
                 List<FQID> speakers = new List<FQID>(this.audioGroup.SpeakerList);
                 speakers = speakers.Where(speaker => {
-                    // Speakers whose first recorded exception is Disconnected are skipped. The
-                    // indexer throws if the speaker is not in FolderToAudioGroupMap, unlike the
-                    // upload path, which checks ContainsKey.
-                    if (this.audioConfiguration.FolderToAudioGroupMap[speaker.ObjectId].AudioExceptions.Count > 0)
+                    // Speakers whose first recorded exception is Disconnected are skipped. Speakers
+                    // missing from FolderToAudioGroupMap are kept, as in the upload path.
+                    if (this.audioConfiguration.FolderToAudioGroupMap.ContainsKey(speaker.ObjectId) && this.audioConfiguration.FolderToAudioGroupMap[speaker.ObjectId].AudioExceptions.Count > 0)
                     {
                         // FirstOrDefault() -> First() -> Error. MS Analysis throws a warning (6602) because it thinks that it could return null. This is a false positive. 
                         ErrorTypes? error = this.audioConfiguration.FolderToAudioGroupMap[speaker.ObjectId].AudioExceptions.FirstOrDefault()?.Error;  
@@ -449,7 +448,7 @@ namespace CameraAssistantExtension.Speaker.Admin.MediaList
             {
                 List<FQID> speakers = new List<FQID>(this.audioGroup.SpeakerList);
                 speakers = speakers.Where(speaker => {
-                    if (this.audioConfiguration.FolderToAudioGroupMap[speaker.ObjectId].AudioExceptions.Count > 0)
+                    if (this.audioConfiguration.FolderToAudioGroupMap.ContainsKey(speaker.ObjectId) && this.audioConfiguration.FolderToAudioGroupMap[speaker.ObjectId].AudioExceptions.Count > 0)
                     {
                         // FirstOrDefault() -> First() -> Error. MS Analysis throws a warning (6602) because it thinks that it could return null. This is a false positive. 
                         ErrorTypes? error = this.audioConfiguration.FolderToAudioGroupMap[speaker.ObjectId].AudioExceptions.FirstOrDefault()?.Error;
@@ -499,8 +498,8 @@ namespace CameraAssistantExtension.Speaker.Admin.MediaList
             {
                 List<FQID> speakers = new List<FQID>(this.audioGroup.SpeakerList);
                 speakers = speakers.Where(speaker => {
-                    // Unlike the list and remove paths, speakers missing from the map are logged
-                    // and still targeted instead of throwing.
+                    // As in the list and remove paths, speakers missing from the map are still
+                    // targeted instead of throwing; here they are also logged.
                     if (this.audioConfiguration.FolderToAudioGroupMap.ContainsKey(speaker.ObjectId))
                     {
                         if (this.audioConfiguration.FolderToAudioGroupMap[speaker.ObjectId].AudioExceptions.Count > 0)
