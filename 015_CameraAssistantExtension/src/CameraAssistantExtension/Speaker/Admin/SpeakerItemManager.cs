@@ -138,15 +138,21 @@ namespace CameraAssistantExtension.Speaker.Admin
                 }
                 catch (Exception e)
                 {
-                    // Only a save conflict caused by another client's newer setting is shown to
-                    // the user; all other save errors are swallowed.
+                    // A save conflict caused by another client's newer setting is shown to the
+                    // user; all other save errors are tracked, shown and reported as a failure.
                     if (e.Message.Contains("A newer version of the custom setting exists on the server."))
                     {
                         MessageBox.Show(Properties.Resources.ValidateAndSaveUserControl, Properties.Resources.SimultaneousUsage, MessageBoxButtons.OK);
                     }
+                    else
+                    {
+                        Tracker.Instance.TrackError("Speaker Config Save Failed", e);
+                        MessageBox.Show(e.Message);
+                        return false;
+                    }
                 }
             }
-            // This always reports success, so a failed save never blocks the caller.
+            // Success is reported unless a save error other than a conflict occurred.
             return true;
         }
 
