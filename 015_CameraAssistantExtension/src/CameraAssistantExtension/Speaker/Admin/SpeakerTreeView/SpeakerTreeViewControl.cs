@@ -30,6 +30,11 @@ namespace CameraAssistantExtension.Speaker.Admin.SpeakerTreeView
         private readonly Dictionary<FQID, int> duplicateSpeakersDictionary = new Dictionary<FQID, int>();
 
         /// <summary>
+        /// Set once the tree has been built completely during the current refresh.
+        /// </summary>
+        private bool treeViewPopulated;
+
+        /// <summary>
         /// These indices must match the image order set in the designer (0 and 1 folder, 2 speaker,
         /// 3 speaker group, 4 disconnected, 5 group error, 6 lock, 7 speaker error).
         /// </summary>
@@ -426,6 +431,7 @@ namespace CameraAssistantExtension.Speaker.Admin.SpeakerTreeView
                 // This runs after all folders are built, so top-level speaker lists reflect the
                 // final tree.
                 AddAllSpeakersDownwards(root);
+                treeViewPopulated = true;
 
                 if (IsHandleCreated)
                     BeginInvoke(new Action(() =>
@@ -456,6 +462,7 @@ namespace CameraAssistantExtension.Speaker.Admin.SpeakerTreeView
             try
             {
                 List<Folder> folderList = null;
+                treeViewPopulated = false;
 
                 Task.Run(() =>
                     {
@@ -483,7 +490,7 @@ namespace CameraAssistantExtension.Speaker.Admin.SpeakerTreeView
                         // IsFaulted refers to the tree-building stage, not to the speaker search.
                         if (a.IsFaulted)
                             Tracker.Instance.TrackError("Populate Speakers", a.Exception.InnerException);
-                        else if (IsHandleCreated)
+                        else if (treeViewPopulated && IsHandleCreated)
                         {
                             BeginInvoke(new Action(() =>
                             {

@@ -448,7 +448,7 @@ namespace CameraAssistantExtension.Speaker.Legacy.SpeakerTreeView
             this.textBox1.Text = string.Empty;
         }
 
-        private void PopulateSpeakerTreeView(TreeView treeView, IEnumerable<Folder> folderList)
+        private bool PopulateSpeakerTreeView(TreeView treeView, IEnumerable<Folder> folderList)
         {
             try
             {
@@ -495,10 +495,12 @@ namespace CameraAssistantExtension.Speaker.Legacy.SpeakerTreeView
 
                 // The sender passed to listeners is the AudioConfiguration, not this control.
                 this.ConfigurationChangedByUser?.Invoke(audioConfiguration, EventArgs.Empty);
+                return true;
             }
             catch (Exception exception)
             {
                 Tracker.Instance.TrackException(exception);
+                return false;
             }
         }
 
@@ -619,7 +621,7 @@ namespace CameraAssistantExtension.Speaker.Legacy.SpeakerTreeView
                 var nodesToLoad = CalculateNodeCount(folderList);
                 loadingUserControl1.Init(nodesToLoad);
                 loadingUserControl1.Start();
-                PopulateSpeakerTreeView(speakersTreeView, folderList);
+                bool treeViewPopulated = PopulateSpeakerTreeView(speakersTreeView, folderList);
                 WizardHelper.ShowIntroWizardWindow(false);
                 this.Enabled = false;
                 this.Enabled = true;
@@ -630,7 +632,8 @@ namespace CameraAssistantExtension.Speaker.Legacy.SpeakerTreeView
                 var duplicates = this.duplicateSpeakersDictionary.Where(keyValue => keyValue.Value > 1).Select(p => p.Key).ToList();
 
                 // When duplicates are present, the configuration is not saved and device states
-                // are not checked. The tree stays disabled.
+                // are not checked. The tree stays disabled. A tree that failed to build is not
+                // saved either.
                 if (duplicates.Count() > 0)
                 {
                     speakersTreeView.Enabled = false;
@@ -641,7 +644,7 @@ namespace CameraAssistantExtension.Speaker.Legacy.SpeakerTreeView
                     }
                     MessageBox.Show(errorMessage, Resources.SpeakerDuplicatesCaption, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
-                else
+                else if (treeViewPopulated)
                 {
                     try { audioConfigurationService.Save(audioConfiguration); }
                     catch (Exception ex) 
