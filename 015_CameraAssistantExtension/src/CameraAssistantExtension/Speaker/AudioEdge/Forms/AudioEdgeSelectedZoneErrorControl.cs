@@ -134,8 +134,10 @@ namespace CameraAssistantExtension.Speaker.AudioEdge.Forms
             }
             catch (Exception ex)
             {
-                // Errors are recorded but the UI is left as it is.
+                // Errors are recorded and shown as a failure if the same zone is still active.
                 Tracker.Instance.TrackError("Setting Up Paging Sources Failed", ex);
+                if (activeZone == zone)
+                    SetUI(AudioEdgeZoneState.SetupFailed);
             }
             finally
             {
