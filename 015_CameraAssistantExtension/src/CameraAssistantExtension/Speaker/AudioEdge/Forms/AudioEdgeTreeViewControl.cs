@@ -273,12 +273,12 @@ namespace CameraAssistantExtension.Speaker.AudioEdge.Forms
                 case NodeType.UnassignedDevices:
                     // Device states are looked up from the FQIDs stored in each Device's UserData.
                     // Standalone speakers whose matching state is disabled are left out of the
-                    // tree.
+                    // tree; a speaker without a matching state stays.
                     var deviceStates = DeviceStateService.Instance.GetStatesForFqids(DeviceList.Select(d => d.UserData as VideoOS.Platform.FQID).ToList());
-                    // Site.Devices may be null, and then zones becomes null here. The lookup also
+                    // Site.Devices may be null, and then zones becomes an empty list. The lookup also
                     // takes the first state whose ObjectId string equals the zone Id, so ids must
                     // be formatted the same way on both sides.
-                    zones = site.Devices?.Where(d => !deviceStates.FirstOrDefault(ds => d.Id == ds.Fqid.ObjectId.ToString()).IsDisabled).ToList();
+                    zones = site.Devices?.Where(d => deviceStates.FirstOrDefault(ds => d.Id == ds.Fqid.ObjectId.ToString())?.IsDisabled != true).ToList() ?? new List<AudioEdgeZone>();
                     break;
                 default:
                     break;
