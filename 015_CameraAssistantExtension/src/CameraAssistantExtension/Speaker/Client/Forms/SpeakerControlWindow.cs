@@ -406,14 +406,14 @@ namespace CameraAssistantExtension.Speaker.Client.Forms
 
         #region Disposable
         /// <summary>
-        /// The controller is disposed only when components is non-null, which the designer creates
-        /// only when the form has components to manage.
+        /// The controller is disposed whenever the form is disposed, whether or not the designer
+        /// created components to manage.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            if(disposing && (components != null))
+            if(disposing)
             {
-                components.Dispose();
+                components?.Dispose();
                 audioGroupController?.Dispose();
 
             }
