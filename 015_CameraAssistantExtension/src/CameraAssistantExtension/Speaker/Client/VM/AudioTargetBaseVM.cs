@@ -123,12 +123,14 @@ namespace CameraAssistantExtension.Speaker.Client.VM
 
                     if (listClipsOnSpeakersCancellationTokenSource != null)
                     {
+                        listClipsOnSpeakersCancellationTokenSource.Cancel();
                         listClipsOnSpeakersCancellationTokenSource.Dispose();
                         listClipsOnSpeakersCancellationTokenSource = null;
                     }
 
                     if (talkCancellationTokenSource != null)
                     {
+                        talkCancellationTokenSource.Cancel();
                         talkCancellationTokenSource.Dispose();
                         talkCancellationTokenSource = null;
                     }
