@@ -278,7 +278,7 @@ namespace CameraAssistantExtension.Speaker.Common
                     return;
                 }
 
-                bool clipAlreadyUploaded = clipsOnSpeaker.Any(c => c.Name == clipName);
+                bool clipAlreadyUploaded = clipsOnSpeaker.Any(c => c.Name == Path.GetFileNameWithoutExtension(clipName));
                 if (clipAlreadyUploaded)
                 {
                     return;
@@ -287,8 +287,8 @@ namespace CameraAssistantExtension.Speaker.Common
                 byte[] data = GetByteDataFromMediaClip(directory, clipName);
                 DeviceDriver deviceDriver = new DeviceDriver(NetworkDeviceFactory.Create(id));
                 var clipNameWithoutExtension = Path.GetFileNameWithoutExtension(clipName);
-                // Upload is addressed by the name without extension, while the duplicate check
-                // above compares the full clipName against listed names.
+                // Upload is addressed by the name without extension, which the duplicate check
+                // above also compares against listed names.
                 string response = await deviceDriver.SendPostCommandAsync(this.mediaclipCgiPath, string.Format(this.uploadClipPath, clipNameWithoutExtension), data, this.formContentType);
                 if (string.IsNullOrEmpty(response))
                 {
