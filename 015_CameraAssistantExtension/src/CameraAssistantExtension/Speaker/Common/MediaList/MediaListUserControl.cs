@@ -55,6 +55,11 @@ public partial class MediaListUserControl : System.Windows.Controls.UserControl
                 return false;
             }
             Telvonex.OptimizerCommon.Services.SpeakerManager.MediaClip[] mediaOnDevice = await this.GetMediaItemsOnDeviceAsync(audioGroupControllerIn);
+            // Null means the speakers could not be listed. The list is left as it was.
+            if ((mediaOnDevice == null))
+            {
+                return false;
+            }
             this.allClipsInList.Clear();
             mediaInDirectory.ForEach(new System.Action<CameraAssistantExtension.Speaker.Common.MediaList.LocalMediaClip>((CameraAssistantExtension.Speaker.Common.MediaList.LocalMediaClip localMedia) =>
             {
@@ -282,8 +287,7 @@ public partial class MediaListUserControl : System.Windows.Controls.UserControl
             {
                 System.Collections.Generic.List<VideoOS.Platform.FQID> speakers = new System.Collections.Generic.List<VideoOS.Platform.FQID>(this.audioGroup.SpeakerList);
                 // Only the group's own speakers are filtered. Zone leaders are added afterwards
-                // without the filter. Every group speaker needs an entry in FolderToAudioGroupMap;
-                // a missing one throws and the listing returns null.
+                // without the filter. A group speaker missing from FolderToAudioGroupMap is kept.
                 speakers = speakers.Where(speaker => this.IsSpeakerAvailableForListing(speaker)).ToList();
                 this.audioGroup.ZoneList.ForEach(new System.Action<Telvonex.OptimizerCommon.Persistence.Stores.AudioLegacyConfig.Zone>((Telvonex.OptimizerCommon.Persistence.Stores.AudioLegacyConfig.Zone z) =>
                 {
@@ -513,12 +517,12 @@ public partial class MediaListUserControl : System.Windows.Controls.UserControl
     
     /// <summary>
     /// Only the first recorded exception decides. A speaker is excluded only when that exception is
-    /// Unreachable; other errors leave it in. A speaker with no map entry throws
-    /// KeyNotFoundException.
+    /// Unreachable; other errors leave it in. A speaker with no map entry is kept, as for uploads.
     /// </summary>
     private bool IsSpeakerAvailableForListing(VideoOS.Platform.FQID speaker)
     {
-        if ((this.audioConfiguration.FolderToAudioGroupMap[speaker.ObjectId].AudioExceptions.Count > 0))
+        if (this.audioConfiguration.FolderToAudioGroupMap.ContainsKey(speaker.ObjectId)
+                    && (this.audioConfiguration.FolderToAudioGroupMap[speaker.ObjectId].AudioExceptions.Count > 0))
         {
             Telvonex.OptimizerCommon.Services.SpeakerManager.AudioException firstException = this.audioConfiguration.FolderToAudioGroupMap[speaker.ObjectId].AudioExceptions.FirstOrDefault();
             if ((firstException != null)
@@ -532,7 +536,8 @@ public partial class MediaListUserControl : System.Windows.Controls.UserControl
     
     private bool IsSpeakerAvailableForRemoval(VideoOS.Platform.FQID speaker)
     {
-        if ((this.audioConfiguration.FolderToAudioGroupMap[speaker.ObjectId].AudioExceptions.Count > 0))
+        if (this.audioConfiguration.FolderToAudioGroupMap.ContainsKey(speaker.ObjectId)
+                    && (this.audioConfiguration.FolderToAudioGroupMap[speaker.ObjectId].AudioExceptions.Count > 0))
         {
             Telvonex.OptimizerCommon.Services.SpeakerManager.AudioException firstException = this.audioConfiguration.FolderToAudioGroupMap[speaker.ObjectId].AudioExceptions.FirstOrDefault();
             if ((firstException != null)
@@ -545,8 +550,8 @@ public partial class MediaListUserControl : System.Windows.Controls.UserControl
     }
     
     /// <summary>
-    /// Unlike the listing and removal checks, a speaker missing from the map is logged and kept,
-    /// not thrown on.
+    /// As in the listing and removal checks, a speaker missing from the map is kept; here it is
+    /// also logged.
     /// </summary>
     private bool IsSpeakerAvailableForUpload(VideoOS.Platform.FQID speaker)
     {
