@@ -22,7 +22,7 @@ namespace CameraAssistantExtension.Speaker.Common
         {
             get
             {
-                return Convert.ToInt32(((double)LevelList.IndexOf(DB) / (LevelList.Count - 1)) * 100);
+                return Convert.ToInt32(((double)LevelList.IndexOf(DB) / (LevelList.Count == 1 ? 1 : LevelList.Count - 1)) * 100);
             }
             set
             {
