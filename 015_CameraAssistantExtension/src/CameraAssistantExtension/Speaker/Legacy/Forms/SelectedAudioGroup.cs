@@ -147,6 +147,10 @@ namespace CameraAssistantExtension.Speaker.Legacy.Forms
                             activeAudioGroup.GroupWideVolume = true;
                             FolderVolumeCheckbox.Visible = false;
                         }
+                        else
+                        {
+                            FolderVolumeCheckbox.Visible = true;
+                        }
 
                         SetFolderMode();
                     }
@@ -166,10 +170,13 @@ namespace CameraAssistantExtension.Speaker.Legacy.Forms
                         }
                         else
                         {
-                            // Unlike RefreshAsync, this branch leaves the slider's enabled state
-                            // as it was, so it depends on the state set by the previous group.
+                            // As in RefreshAsync, the slider is unlocked for a speaker without
+                            // group-wide volume.
                             var volume = await audioGroupController.GetCurrentVolumeAsync(activeAudioGroup);
                             selectedAudioGroupBarControl1.Initialize(activeAudioGroup, volume);
+
+                            selectedAudioGroupBarControl1.VolumeSlider.IsEnabled = true;
+                            selectedAudioGroupBarControl1.VolumeTextBox.IsEnabled = true;
                         }
                     }
 
