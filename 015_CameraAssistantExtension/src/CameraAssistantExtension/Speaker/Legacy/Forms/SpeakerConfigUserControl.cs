@@ -375,7 +375,7 @@ namespace CameraAssistantExtension.Speaker.Legacy.Forms
                                                 this.loaderAudioGroup.Hide();
                                                 // The zone notice is set after setup, once the
                                                 // node's audio control exists.
-                                                deviceNode.AudioUserControl.SetNoticeMessage(Resources.SpeakerIsPartOfZone);
+                                                deviceNode.AudioUserControl?.SetNoticeMessage(Resources.SpeakerIsPartOfZone);
                                             }));
                                         }
                                     }
