@@ -28,14 +28,23 @@ namespace CameraAssistantExtension.Speaker.Pro.ViewModels.ServerManagement
 
         /// <summary>
         /// A new command on each read. DeleteServer runs off the UI thread; if it throws, the
-        /// overlay keeps loading and Success is not raised.
+        /// error is tracked, the overlay stops loading, stays shown and Success is not raised.
         /// </summary>
         public ICommand ConfirmCommand => new AsyncRelayCommand(async () =>
         {
             Tracker.Instance.TrackEvent("Audio Manager Pro Server Delete");
 
             IsLoading = true;
-            await Task.Run(() => aampServerManagementService.DeleteServer(site.Id));
+            try
+            {
+                await Task.Run(() => aampServerManagementService.DeleteServer(site.Id));
+            }
+            catch (Exception ex)
+            {
+                Tracker.Instance.TrackException(ex, "Audio Manager Pro Server Delete");
+                IsLoading = false;
+                return;
+            }
 
             IsLoading = false;
             Show = false;
