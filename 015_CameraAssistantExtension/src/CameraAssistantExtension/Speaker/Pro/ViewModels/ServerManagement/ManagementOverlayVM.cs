@@ -151,7 +151,12 @@ namespace CameraAssistantExtension.Speaker.Pro.ViewModels.ServerManagement
 
         public ICommand DecideCertificateTrustCommand => new RelayCommand<bool>(accept => CompleteCertificateDecision(accept));
 
-        public void InitForm() => InitForm(true);
+        public void InitForm()
+        {
+            id = default;
+            trustedPublicKey = null;
+            InitForm(true);
+        }
 
         /// <summary>
         /// Edit path: fills fields from the stored server; password is not kept and must be entered
