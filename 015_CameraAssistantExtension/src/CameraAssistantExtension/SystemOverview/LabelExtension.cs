@@ -14,8 +14,7 @@ namespace CameraAssistantExtension.SystemOverview
         private static readonly PrivateFontCollection PrivateFontCollection = new PrivateFontCollection();
 
         /// <summary>
-        /// Each call adds the font again; the label always gets the first family in the collection,
-        /// not necessarily the one just passed.
+        /// Each call adds the font again; the label gets the family of the font just passed.
         /// </summary>
         public static void SetCustomizedFont(
             this Label label,
@@ -29,8 +28,25 @@ namespace CameraAssistantExtension.SystemOverview
             Marshal.Copy(fontData, 0, pointer, dataLength);
             PrivateFontCollection.AddMemoryFont(pointer, dataLength);
 
+            string familyName;
+            using (var passedFonts = new PrivateFontCollection())
+            {
+                passedFonts.AddMemoryFont(pointer, dataLength);
+                familyName = passedFonts.Families[0].Name;
+            }
+
+            var family = PrivateFontCollection.Families[0];
+            foreach (var candidate in PrivateFontCollection.Families)
+            {
+                if (candidate.Name == familyName)
+                {
+                    family = candidate;
+                    break;
+                }
+            }
+
             label.Font = new Font(
-                PrivateFontCollection.Families[0],
+                family,
                 label.Font.Size,
                 style);
         }
