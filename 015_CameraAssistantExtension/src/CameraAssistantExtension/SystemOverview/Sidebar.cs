@@ -85,7 +85,7 @@ namespace CameraAssistantExtension.SystemOverview
             foreach (var kvp in SiteControllers) {
                 // Entries without a full organization/sites chain are skipped so the Hostname read
                 // below cannot throw on a missing link.
-                if (kvp.Value?.Organization?.Sites?.Sites == null)
+                if (kvp.Value?.Organization?.Sites?.Sites == null || kvp.Value.Organization.Sites.Hostname == null)
                     continue;
 
                 if (kvp.Value.Organization.Sites.Hostname.ToLowerInvariant().Equals(hostName)) {
@@ -255,9 +255,9 @@ namespace CameraAssistantExtension.SystemOverview
                 if (t == typeof(Session)) {
                     var session = obj as Session;
                     // Standalone and Service sessions are left out; a null type passes this
-                    // filter, but the GetSessionType call below would then throw on the null.
+                    // filter and is shown as an empty type.
                     if (this.ShowSession(session?.Type)) {
-                        this.AddSubLabel(session?.User, this.GetSessionType(session?.Type));
+                        this.AddSubLabel(session?.User, this.GetSessionType(session?.Type ?? string.Empty));
                         panelHasAddedRow = true;
                     }
                 }
