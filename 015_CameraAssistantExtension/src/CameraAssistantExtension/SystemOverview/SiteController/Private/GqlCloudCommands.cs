@@ -79,7 +79,7 @@ namespace CameraAssistantExtension.SystemOverview.SiteController.Private
         /// </summary>
         internal static string GetSignedCertificate(string orgId, string siteId, string server_csr, string mqtt_csr, string server_ca_csr)
         {
-            return "{ \"query\": \"mutation { provisionSite(input: { organizationId: \\\"" + GqlValue(orgId) + "\\\" id: \\\"" + GqlValue(siteId) + "\\\" scServerCertCsr: { pem: \\\"" + server_csr + "\\\" } scMqttCertCsr: { pem: \\\"" + mqtt_csr + "\\\" } scCaCertCsr: { pem: \\\"" + server_ca_csr + "\\\" } }) { scServerCert { pem } scMqttCert { pem } scCaCert { pem } } }\" }";
+            return "{ \"query\": \"mutation { provisionSite(input: { organizationId: \\\"" + GqlValue(orgId) + "\\\" id: \\\"" + GqlValue(siteId) + "\\\" scServerCertCsr: { pem: \\\"" + GqlValue(server_csr) + "\\\" } scMqttCertCsr: { pem: \\\"" + GqlValue(mqtt_csr) + "\\\" } scCaCertCsr: { pem: \\\"" + GqlValue(server_ca_csr) + "\\\" } }) { scServerCert { pem } scMqttCert { pem } scCaCert { pem } } }\" }";
         }
 
         // Provision SC
@@ -87,7 +87,7 @@ namespace CameraAssistantExtension.SystemOverview.SiteController.Private
         {
             // This is a plain JSON object with PascalCase keys, not a GraphQL request, so the name
             // only needs one level of JSON escaping.
-            return "{ \"OrgName\": \"" + JsonValue(orgName) + "\", \"OrgCaCertPem\": \"" + org_ca + "\", \"ScServerCertPem\": \"" + server_cert + "\", \"ScMqttCertPem\": \"" + mqtt_cert + "\", \"ScCaCertPem\": \"" + server_ca_cert + "\" }";
+            return "{ \"OrgName\": \"" + JsonValue(orgName) + "\", \"OrgCaCertPem\": \"" + JsonValue(org_ca) + "\", \"ScServerCertPem\": \"" + JsonValue(server_cert) + "\", \"ScMqttCertPem\": \"" + JsonValue(mqtt_cert) + "\", \"ScCaCertPem\": \"" + JsonValue(server_ca_cert) + "\" }";
         }
         #endregion//  Create Org & Site Commands and SC Provisioning
 
