@@ -41,7 +41,7 @@ namespace CameraAssistantExtension.SystemOverview.SiteController.Services
         private bool isAbort;
 
         private DateTimeOffset accessTokenExpireTime;
-        private static readonly Mutex AccessTokenMutex = new Mutex();
+        private static readonly SemaphoreSlim AccessTokenSemaphore = new SemaphoreSlim(1, 1);
 
         /// <inheritdoc />
         public string UserEmail { get; private set; }
@@ -93,10 +93,9 @@ namespace CameraAssistantExtension.SystemOverview.SiteController.Services
         /// <returns>The current access token.</returns>
         public async Task<string> GetTokenAsync()
         {
+            await AccessTokenSemaphore.WaitAsync();
             try
             {
-                AccessTokenMutex.WaitOne();
-
                 double delta = (this.accessTokenExpireTime - DateTime.Now).TotalSeconds;
 
                 if (delta < 10)
@@ -106,7 +105,7 @@ namespace CameraAssistantExtension.SystemOverview.SiteController.Services
             }
             finally
             {
-                AccessTokenMutex.ReleaseMutex();
+                AccessTokenSemaphore.Release();
             }
 
             return this.accessToken;
