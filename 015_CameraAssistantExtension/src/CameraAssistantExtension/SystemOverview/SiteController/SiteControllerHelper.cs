@@ -293,6 +293,12 @@ namespace CameraAssistantExtension.SystemOverview.SiteController
                         return new List<DeviceCloud>();
                     }
                 }
+                else
+                {
+                    Log.Error("Couldn't read device info from site", ex);
+                    rec.Unreachable = true;
+                    return new List<DeviceCloud>();
+                }
             }
             catch (HttpRequestException ex)
             {
