@@ -486,9 +486,12 @@ namespace CameraAssistantExtension.SystemOverview.SiteController
                 else
                 {
                     authzToken = await RequestAuthTokenAsync(orgId);
-                    // An empty token from a failed request is cached too, and is then reused for
-                    // the full lifespan.
-                    authzTokenDictionary[orgId] = (authzToken, DateTime.Now);
+                    // An empty token from a failed request is not cached, so the next call asks
+                    // again.
+                    if (!string.IsNullOrEmpty(authzToken))
+                    {
+                        authzTokenDictionary[orgId] = (authzToken, DateTime.Now);
+                    }
                 }
             }
             else
@@ -496,7 +499,10 @@ namespace CameraAssistantExtension.SystemOverview.SiteController
                 authzToken = await RequestAuthTokenAsync(orgId);
                 // AddOrUpdate rather than TryAdd, because another caller may have inserted this
                 // org while the request was awaited; both branches store the value just fetched.
-                authzTokenDictionary.AddOrUpdate(orgId, (authzToken, DateTime.Now), (string k, (string authTocken, DateTime dateTime) v) => (authzToken, DateTime.Now));
+                if (!string.IsNullOrEmpty(authzToken))
+                {
+                    authzTokenDictionary.AddOrUpdate(orgId, (authzToken, DateTime.Now), (string k, (string authTocken, DateTime dateTime) v) => (authzToken, DateTime.Now));
+                }
             }
 
             return authzToken;
