@@ -61,8 +61,8 @@ namespace CameraAssistantExtension.SystemOverview.SiteController.UI
         }
 
         /// <summary>
-        /// Once signed in, the sign-in item is disabled and is never re-enabled here, so signing
-        /// out later leaves it disabled.
+        /// Once signed in, the sign-in item is disabled; it is enabled again while the user is
+        /// signed out.
         /// </summary>
         private void ShowMenu()
         {
@@ -72,6 +72,7 @@ namespace CameraAssistantExtension.SystemOverview.SiteController.UI
             }
             else
             {
+                signInToolStripMenuItem.Enabled = true;
                 signInToolStripMenuItem.Text = Properties.Resources.SignIn;
             }
             // Anchored at the icon's bottom-right corner, 3 pixels lower, and opening down and to
