@@ -424,13 +424,15 @@ namespace CameraAssistantExtension.SystemOverview
             FilterThroughDevices();
 
             // Panels are rebuilt on every refresh, so the old selection is matched by panel Name
-            // on the new panels. If no new panel has that name, Find returns null and the cast in
-            // ChangeCurrentlySelectedPanel gives null.
+            // on the new panels. If no new panel has that name, the first panel is selected, or
+            // nothing when the list is empty.
             if (currentlySelectedPanel != null)
             {
                 var machinePanel =
-                    machineInfoPanels.Find(p => p.Name == currentlySelectedPanel.Name);
-                ChangeCurrentlySelectedPanel(machinePanel);
+                    machineInfoPanels.Find(p => p.Name == currentlySelectedPanel.Name)
+                    ?? machineInfoPanels.FirstOrDefault();
+                if (machinePanel != null) ChangeCurrentlySelectedPanel(machinePanel);
+                else currentlySelectedPanel = null;
             }
             else
             {
@@ -649,25 +651,24 @@ namespace CameraAssistantExtension.SystemOverview
                     siteControllers = GetRecordingServersDataAsync();
 
                 var machines = await SystemManager.Instance.RequestMachineListAsync(requestTimespan);
-                // The old panels are removed only after the new machine list has arrived. If the
-                // request throws, the previous panels stay on screen.
-                serversGroup.ClearPanels();
-                clientMachineGroupGroup.ClearPanels();
-                miscGroup.ClearPanels();
+                var siteControllersAwaited = new Dictionary<string, RecServerScData>();
 
                 if (siteControllers != null)
                 {
-                    var siteControllersAwaited = await siteControllers;
+                    siteControllersAwaited = await siteControllers;
                     sidebar.SiteControllers = siteControllersAwaited;
                     // Device info is updated before the panels are built, so the panels show fresh
                     // site controller data.
                     await UpdateAllSCInfoAsync(siteControllersAwaited);
-                    SetupPanels(machines, siteControllersAwaited);
                 }
-                else
-                {
-                    SetupPanels(machines, new Dictionary<string, RecServerScData>());
-                }
+
+                // The old panels are removed only after the new data has arrived. If a request
+                // throws, the previous panels stay on screen.
+                serversGroup.ClearPanels();
+                clientMachineGroupGroup.ClearPanels();
+                miscGroup.ClearPanels();
+
+                SetupPanels(machines, siteControllersAwaited);
 
                 isEventServerError = SystemManager.Instance.ConnectionCount == 0;
 
