@@ -58,9 +58,12 @@ namespace Telvonex.OptimizerCommon.Administration
             {
                 if (IsInterconnected)
                 {
-                    if (!string.IsNullOrEmpty(lastInterconnectedConfigApiClientsKey) && InterconnectedConfigApiClients.ContainsKey(lastInterconnectedConfigApiClientsKey))
+                    lock (InterconnectedConfigApiClients)
                     {
-                        return Utility.GetPassword(HardwareConfigurationItem, InterconnectedConfigApiClients[lastInterconnectedConfigApiClientsKey]);
+                        if (!string.IsNullOrEmpty(lastInterconnectedConfigApiClientsKey) && InterconnectedConfigApiClients.ContainsKey(lastInterconnectedConfigApiClientsKey))
+                        {
+                            return Utility.GetPassword(HardwareConfigurationItem, InterconnectedConfigApiClients[lastInterconnectedConfigApiClientsKey]);
+                        }
                     }
                 }
                 else if (!string.IsNullOrEmpty(lastConfigApiClientsKey) && ConfigApiClients.ContainsKey(lastConfigApiClientsKey))
@@ -216,14 +219,17 @@ namespace Telvonex.OptimizerCommon.Administration
                 lastInterconnectedConfigApiClientsKey = interconnectedHost + ":" + interconnectedPort;
                 ConfigApiClient interconnectedConfigApiClient;
 
-                if (InterconnectedConfigApiClients.ContainsKey(lastInterconnectedConfigApiClientsKey))
+                lock (InterconnectedConfigApiClients)
                 {
-                    interconnectedConfigApiClient = InterconnectedConfigApiClients[lastInterconnectedConfigApiClientsKey];
-                }
-                else
-                {
-                    interconnectedConfigApiClient = CreateConfigApiClient(interconnectedHost, interconnectedPort);
-                    InterconnectedConfigApiClients.Add(lastInterconnectedConfigApiClientsKey, interconnectedConfigApiClient);
+                    if (InterconnectedConfigApiClients.ContainsKey(lastInterconnectedConfigApiClientsKey))
+                    {
+                        interconnectedConfigApiClient = InterconnectedConfigApiClients[lastInterconnectedConfigApiClientsKey];
+                    }
+                    else
+                    {
+                        interconnectedConfigApiClient = CreateConfigApiClient(interconnectedHost, interconnectedPort);
+                        InterconnectedConfigApiClients.Add(lastInterconnectedConfigApiClientsKey, interconnectedConfigApiClient);
+                    }
                 }
 
                 ConfigurationItem ConfigurationItem = interconnectedConfigApiClient.GetItem(kind + "[" + interconnectedDeviceId + "]");
