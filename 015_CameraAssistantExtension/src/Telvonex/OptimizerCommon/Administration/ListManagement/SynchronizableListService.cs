@@ -142,13 +142,14 @@ namespace Telvonex.OptimizerCommon.Administration.ListManagement
 
         public async Task<List<DeviceState>> SynchronizeAllAsync(CancellationToken ct)
         {
-            // Reads the lists before taking the lock, so a list saved while another sync is
-            // running is not picked up by this pass.
-            List<SynchronizableList<T>> unsyncLists = GetListsFromDb().Where(l => !l.IsSynchronized).ToList();
+            // Reads the lists after taking the lock, so lists saved while another sync was
+            // running are picked up by this pass.
+            List<SynchronizableList<T>> unsyncLists;
 
             await syncLock[libraryId].WaitAsync();
             try
             {
+                unsyncLists = GetListsFromDb().Where(l => !l.IsSynchronized).ToList();
                 if (ct.IsCancellationRequested)
                 {
                     return new List<DeviceState>();
@@ -157,15 +158,27 @@ namespace Telvonex.OptimizerCommon.Administration.ListManagement
                 // Each device is pushed to only once, even if several unsynchronized lists name
                 // it.
                 var devices = unsyncLists.SelectMany(d => d.Devices).Distinct().ToList();
+                // SaveList replaces a list's cached copy, so a list saved during the push has
+                // another copy afterwards.
+                var pushedCopies = cachedLists[libraryId].ToList();
                 List<DeviceState> results = await SynchronizeToDevicesAsync(devices);
                 var faultyDevices = results.Where(r => !r.Success).Select(r => r.Device).ToList();
 
                 foreach (var list in unsyncLists)
                 {
-                    // A list counts as synchronized only if none of its devices failed. For
-                    // example, a list on devices A and B with B failing stays unsynchronized.
-                    list.IsSynchronized = !list.Devices.Any(d => faultyDevices.Contains(d));
-                    SaveList(list);
+                    // Starts from the current cached copy so edits saved during the push are kept.
+                    var current = cachedLists[libraryId].FirstOrDefault(l => l.Equals(list));
+                    if (current == null)
+                    {
+                        continue;
+                    }
+
+                    var updatedList = CloneList(current);
+                    // A list counts as synchronized only if none of its devices failed and it was
+                    // not saved again during the push. For example, a list on devices A and B with
+                    // B failing stays unsynchronized.
+                    updatedList.IsSynchronized = pushedCopies.Any(l => ReferenceEquals(l, current)) && !updatedList.Devices.Any(d => faultyDevices.Contains(d) || !devices.Contains(d));
+                    SaveList(updatedList);
                 }
 
                 // SaveList puts the caller's objects into the cache. Reading the sync flags back
