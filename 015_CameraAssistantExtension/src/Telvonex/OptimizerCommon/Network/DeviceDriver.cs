@@ -192,7 +192,11 @@ namespace Telvonex.OptimizerCommon.Network
 
                     using (HttpWebResponse response = (HttpWebResponse)await httpWebRequest.GetResponseAsync())
                     {
-                        if (response.StatusCode == HttpStatusCode.Found)
+                        if (response.StatusCode == HttpStatusCode.Found
+                            || response.StatusCode == HttpStatusCode.Moved
+                            || response.StatusCode == HttpStatusCode.SeeOther
+                            || response.StatusCode == HttpStatusCode.TemporaryRedirect
+                            || (int)response.StatusCode == 308)
                         {
                             // Redirect detected. Handle failure here
                             throw new RedirectionException("Redirection not allowed.");
