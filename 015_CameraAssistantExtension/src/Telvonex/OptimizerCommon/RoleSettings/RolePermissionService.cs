@@ -50,8 +50,8 @@ namespace Telvonex.OptimizerCommon.RoleSettings
             catch (Exception ex)
             {
                 Tracker.Instance.TrackError("IsFeatureEnabled Check Error ", ex);
-                // If something goes horribly wrong, like can't read setting file, return true
-                return true;
+                // If something goes horribly wrong, like can't read setting file, return false
+                return false;
             }
         }
 
