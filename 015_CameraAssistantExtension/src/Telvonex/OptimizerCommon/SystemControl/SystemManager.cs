@@ -258,10 +258,12 @@ namespace Telvonex.OptimizerCommon.SystemControl
             }
             catch (MIPException)
             {
-                // Only the v1 hello ids are tolerated; a failure while sending any other message,
-                // including v2 hellos, is rethrown.
+                // Only the hello ids of the registered protocol versions are tolerated; a failure
+                // while sending any other message is rethrown.
                 if (message.MessageId == OptimizerMessages.HelloRequest
-                    || message.MessageId == OptimizerMessages.HelloResponse)
+                    || message.MessageId == OptimizerMessages.HelloResponse
+                    || helloMessageServiceList.Any(service => message.MessageId == service.RequestMessageId
+                        || message.MessageId == service.ResponseMessageId))
                 {
                     //This is allowed only for Hello messages for making backwards compatible requests 
                     //Swallow exception, ignore error
