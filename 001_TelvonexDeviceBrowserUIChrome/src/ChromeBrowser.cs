@@ -311,6 +311,11 @@ namespace Telvonex.DeviceBrowser.UI.Chrome
         {
             try
             {
+                if (!args.Frame.IsMain)
+                {
+                    return;
+                }
+
                 //The `args.ErrorCode` enum can be found here: https://cs.chromium.org/chromium/src/net/base/net_error_list.h
                 //`-3` aborted
                 //`-118` couldn't contact devices

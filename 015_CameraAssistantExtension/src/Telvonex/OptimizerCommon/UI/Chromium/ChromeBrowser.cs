@@ -215,9 +215,8 @@ namespace Telvonex.OptimizerCommon.UI.Chromium
         }
 
         /// <summary>
-        /// GetSessionId blocks on sessionEvent until a cookie visitor reports a session id, so it
-        /// runs on a pool thread. If no visitor ever raises FoundSessionId, the task never
-        /// completes.
+        /// GetSessionId blocks until its own cookie visitor reports a session id, so it runs on a
+        /// pool thread. If that visitor never raises FoundSessionId, the task never completes.
         /// </summary>
         public Task<string> GetSessionIdAsync()
         {
@@ -291,10 +290,10 @@ namespace Telvonex.OptimizerCommon.UI.Chromium
                 if (retriveSessionId)
                 {
                     CookieVisitor visitor = new CookieVisitor(tracker);
-                    Cef.GetGlobalCookieManager().VisitAllCookies(visitor);
-                    // The handler is attached after the cookie visit has started. A visitor that
-                    // reports before this line would have its event missed.
+                    // The handler is attached before the cookie visit starts, so an early report
+                    // is not missed.
                     visitor.FoundSessionId += AVisitor_FoundSessionId;
+                    Cef.GetGlobalCookieManager().VisitAllCookies(visitor);
                 }
             }
         }
@@ -302,12 +301,15 @@ namespace Telvonex.OptimizerCommon.UI.Chromium
         private string GetSessionId()
         {
             CookieVisitor visitor = new CookieVisitor(tracker);
-            Cef.GetGlobalCookieManager().VisitAllCookies(visitor);
+            // Not disposed: the visit goes on after the wait and may report again.
+            var visitorDone = new ManualResetEventSlim(false);
+            visitor.FoundSessionId += (s, e) => visitorDone.Set();
             visitor.FoundSessionId += AVisitor_FoundSessionId;
+            Cef.GetGlobalCookieManager().VisitAllCookies(visitor);
 
-            // The event is an AutoResetEvent that any visitor can set, including one started by
-            // InternalLoadPage. One Set releases only a single waiting call.
-            sessionEvent.WaitOne();
+            // The wait uses an event that only this visitor sets, so reports from other
+            // visitors, including one started by InternalLoadPage, do not release it.
+            visitorDone.Wait();
             return visitor.SessionId;
         }
 
@@ -336,6 +338,9 @@ namespace Telvonex.OptimizerCommon.UI.Chromium
         {
             try
             {
+                if (!args.Frame.IsMain)
+                    return;
+
                 // Aborted errors come from Stop and from navigating away, for example through
                 // Abort. They are logged only, so the error view does not appear.
                 if (args.ErrorCode == CefErrorCode.Aborted)
@@ -460,8 +465,8 @@ namespace Telvonex.OptimizerCommon.UI.Chromium
         {
             try
             {
-                // The waiter is released before subscribers run, so an exception from a
-                // FoundSessionId handler cannot leave GetSessionId blocked.
+                // Signaled before raising the event so the signal is given even if a handler
+                // throws.
                 sessionEvent.Set();
 
                 FoundSessionId?.Invoke(this, e);
