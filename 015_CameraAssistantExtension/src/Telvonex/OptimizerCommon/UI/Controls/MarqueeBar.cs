@@ -44,6 +44,9 @@ namespace Telvonex.OptimizerCommon.UI.Controls
 		/// </summary>
 		public void Start ()
 		{
+			if (timer != null) {
+				timer.Dispose();
+			}
 			timer = new Timer();
 			timer.Interval = 10;
 			timer.Tick += (s, a) => {
