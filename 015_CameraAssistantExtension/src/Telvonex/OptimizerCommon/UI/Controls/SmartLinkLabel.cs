@@ -60,7 +60,7 @@ namespace Telvonex.OptimizerCommon.UI.Controls
         private void UpdateLinkLabel()
         {
             this.Links.Clear();
-            var allLinks = this.linkPatternRegex.Matches(this.markupText);
+            var allLinks = this.linkPatternRegex.Matches(this.markupText ?? string.Empty);
 
             var index = 0;
             foreach (Match link in allLinks)
@@ -83,7 +83,7 @@ namespace Telvonex.OptimizerCommon.UI.Controls
 
             // Every bracket is stripped, including unmatched ones, so stray brackets outside a
             // pair would shift the link positions computed above.
-            this.Text = this.linkMarkupSymbolsRegex.Replace(this.markupText, string.Empty);
+            this.Text = this.linkMarkupSymbolsRegex.Replace(this.markupText ?? string.Empty, string.Empty);
         }
     }
 }
