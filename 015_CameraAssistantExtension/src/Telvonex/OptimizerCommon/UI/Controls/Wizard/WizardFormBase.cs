@@ -173,7 +173,7 @@ namespace Telvonex.OptimizerCommon.UI.Controls.Wizard
 
         private void NewWizardStep_BackEnabledChanged(object sender, EventArgs e)
         {
-            this.backBtn.Enabled = false;
+            this.backBtn.Enabled = !this.steps[this.currentStepIndex].PreventBackAction;
         }
         #endregion
     }
