@@ -85,12 +85,27 @@ namespace Telvonex.OptimizerCommon.Util
             {
                 try
                 {
-                    // The item passed in is a group, so the result holds exactly that one folder.
-                    var updated = GetFoldersAndDevices(folderConfigurationItem, depth, folder, ct).First();
+                    // The item passed in is a group, so its children are read here and attached to
+                    // this folder directly.
+                    ct.ThrowIfCancellationRequested();
+                    var folderList = folder.FolderList;
+                    var deviceList = folder.DeviceList;
 
-                    folder.FolderList = updated.FolderList;
-                    folder.DeviceList = updated.DeviceList;
-                    folder.IsLoaded = updated.IsLoaded;
+                    foreach (var child in GetItemChildren(folderConfigurationItem))
+                    {
+                        if (IsGroupFolder(child.ItemType))
+                        {
+                            folderList = GetFoldersAndDevices(child, depth, folder, ct);
+                        }
+                        else if (IsDeviceFolder(child.ItemType))
+                        {
+                            deviceList = GetDevices(child, folder, ct);
+                        }
+                    }
+
+                    folder.FolderList = folderList;
+                    folder.DeviceList = deviceList;
+                    folder.IsLoaded = depth > 0;
                 }
                 catch (ObjectDisposedException)
                 {
