@@ -23,6 +23,7 @@ namespace Telvonex.Tests.WebBrowser
         private const string LogName = "TelvonexXProtectPlugins";
         private readonly HttpListener listener = new HttpListener();
         private readonly object[] previousLogSettings;
+        private int signInChallenges;
 
         public WebBrowserFixture()
         {
@@ -54,6 +55,11 @@ namespace Telvonex.Tests.WebBrowser
         public string LogFile { get; }
 
         public Form Form { get; }
+
+        /// <summary>
+        /// How often /secret has answered 401 for want of credentials.
+        /// </summary>
+        public int SignInChallenges => Volatile.Read(ref signInChallenges);
 
         public string ReadLog()
         {
@@ -113,6 +119,7 @@ namespace Telvonex.Tests.WebBrowser
                     case "/secret":
                         if (context.Request.Headers["Authorization"] != "Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("operator:s3cret")))
                         {
+                            Interlocked.Increment(ref signInChallenges);
                             response.StatusCode = 401;
                             response.AddHeader("WWW-Authenticate", "Basic realm=\"camera\"");
                             body = "Sign in first";
@@ -185,6 +192,35 @@ namespace Telvonex.Tests.WebBrowser
                 var text = Find(browser, fixture.BaseUrl + "secret", "/secret");
 
                 Assert.Equal("Signed in as operator", text);
+            }
+        }
+
+        [Fact]
+        public void ASecondSignInRequestWhileTheSignInBarIsShownEndsWithItsStatusInsteadOfHanging()
+        {
+            using (var browser = WebBrowserEngine.CreateNew())
+            {
+                // Without credentials for the host the first load shows the sign-in bar and waits.
+                var challenges = fixture.SignInChallenges;
+                browser.LoadPage(fixture.BaseUrl + "secret");
+                var deadline = DateTime.Now + Timeout;
+                while (fixture.SignInChallenges == challenges && DateTime.Now < deadline)
+                {
+                    Thread.Sleep(100);
+                }
+
+                Thread.Sleep(1000);
+
+                // Loading again asks for credentials while the bar is still shown.
+                browser.LoadPage(fixture.BaseUrl + "secret");
+
+                string shown;
+                while (!(shown = AfterLast(fixture.ReadLog(), "HTTP status code 401 returned when loading the main frame")).Contains("Browser state: Error") && DateTime.Now < deadline)
+                {
+                    Thread.Sleep(100);
+                }
+
+                Assert.Contains("Browser state: Error", shown);
             }
         }
 
