@@ -184,7 +184,7 @@ namespace Telvonex.OptimizerCommon.Metadata.EventSearch.Acap
                 if (!oldQueueItem.SimpleEvent.Topic.StartsWith(NewLprEventTopicRoot))
                 {
                     // An old-topic guess is replaced by a new-topic item, or by an item whose own
-                    // time is earlier.
+                    // time is later.
                     if (queueItem.SimpleEvent.Topic.StartsWith(NewLprEventTopicRoot) ||
                         queueItem.SimpleEvent.DeviceUtcTime != newDateTime)
                     {
