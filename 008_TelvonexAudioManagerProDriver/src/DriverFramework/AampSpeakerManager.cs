@@ -39,7 +39,7 @@ namespace Telvonex.AudioManagerProDriver.DriverFramework
 					throw new MIPDriverException("Cannot create multiple streams for same speaker.");
 				}
 
-				var (speakerStreamId, reservation) = GetSpeakerReservation(deviceId);
+				var (reservationId, reservation) = GetSpeakerReservation(deviceId);
 				var speakerStream = new SpeakerStream(deviceId, reservation);
 				var speakerStreamInstance = Guid.NewGuid();
 				activeSpeakerStreams.TryAdd(speakerStreamInstance, speakerStream);
@@ -215,7 +215,7 @@ namespace Telvonex.AudioManagerProDriver.DriverFramework
 		/// The device ID maps to a channel by its position in Definitions.Speakers, and the
 		/// reservation is looked up by that channel.
 		/// </summary>
-		private (Guid speakerId, SpeakerReservation? speakerReservation) GetSpeakerReservation(string deviceId)
+		private (Guid reservationId, SpeakerReservation? speakerReservation) GetSpeakerReservation(string deviceId)
 		{
 			var deviceChannel = Definitions.Speakers.ToList().FindIndex(s => s.ToString() == deviceId);
 			if (deviceChannel == -1)
