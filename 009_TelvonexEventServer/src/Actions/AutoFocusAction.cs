@@ -111,7 +111,7 @@ namespace Telvonex.EventServer.Actions
                 var capabilities = jObj.SelectToken("data.optics[0].capabilities")?.Values<string>();
                 if (capabilities != null)
                 {
-                    return capabilities.ToList().Any(category => category.StartsWith("calibrateFocus"));
+                    return capabilities.Any(category => category.StartsWith("calibrateFocus"));
                 }
 
                 Log.Error("Camera error when querying optics capabilities: " + jObj.SelectToken("error.message")?.ToString());
@@ -132,8 +132,8 @@ namespace Telvonex.EventServer.Actions
         {
             try
             {
-                string allParameterGroupName = "Properties.ImageSource.OpticsSetup";
-                string parameters = await deviceDriver.SendGetCommandAsync("telvonex-cgi/view/param.cgi", "action=list&group=" + allParameterGroupName);
+                string opticsSetupGroupName = "Properties.ImageSource.OpticsSetup";
+                string parameters = await deviceDriver.SendGetCommandAsync("telvonex-cgi/view/param.cgi", "action=list&group=" + opticsSetupGroupName);
 
                 // Either a manual focus or an electronic focus flag set to yes counts as old API
                 // support.
