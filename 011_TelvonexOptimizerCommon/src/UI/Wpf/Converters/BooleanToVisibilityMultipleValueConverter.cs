@@ -25,7 +25,7 @@ namespace Telvonex.OptimizerCommon.UI.Wpf.Converters
         {
             // Only handles Visibility targets that have at least one bool; otherwise UnsetValue
             // lets the binding fall back.
-            if (targetType == typeof(Visibility) && values.OfType<bool>().Any(x => true))
+            if (targetType == typeof(Visibility) && values.OfType<bool>().Any())
             {
                 // Any value that is not a bool counts as false, so every binding in the group must
                 // supply true to give TrueValue.
