@@ -133,6 +133,48 @@ namespace Telvonex.Tests.EventServer
         }
 
         [Fact]
+        public void AnEventMessageLongerThanOneReceiveBufferKeepsItsMultiByteCharacters()
+        {
+            using (var service = new SecureEntryService())
+            {
+                var received = new List<BaseEvent>();
+                var receiver = EnvironmentManager.Instance.RegisterReceiver((message, destination, sender) =>
+                {
+                    lock (received)
+                    {
+                        received.Add((BaseEvent)message.Data);
+                    }
+                    return null;
+                }, new MessageIdFilter(MessageId.Server.NewEventIndication));
+                var eventServer = StartEventServer();
+                try
+                {
+                    Assert.True(eventServer.AccessControl.Single().WaitForConfiguration(Timeout), "no configuration fetched");
+
+                    // Three bytes per character in UTF-8, over several kilobytes: the message arrives in pieces
+                    // that end inside a character.
+                    var text = string.Concat(Enumerable.Repeat("入口のドアが開きました。", 150));
+                    service.Server.PushEvents(new[]
+                    {
+                        new JObject
+                        {
+                            ["id"] = "ev-2", ["eventTypeId"] = "accessGranted", ["sourceOperationInstanceId"] = "door-1",
+                            ["timeStamp"] = DateTime.UtcNow.ToString("o"), ["message"] = text, ["relatedCredentialHolders"] = new JArray("ch-1")
+                        }
+                    });
+
+                    Assert.True(SpinWait.SpinUntil(() => { lock (received) { return received.Any(); } }, Timeout), "no VMS event");
+                    Assert.Equal("Access granted: " + text, received.Single().EventHeader.Message);
+                }
+                finally
+                {
+                    eventServer.Close();
+                    EnvironmentManager.Instance.UnRegisterReceiver(receiver);
+                }
+            }
+        }
+
+        [Fact]
         public void TokenRequestWhileTheServiceIsNotReachableIsRefusedAsServerNotAvailable()
         {
             using (var service = new SecureEntryService())
