@@ -175,6 +175,35 @@ namespace Telvonex.Tests.EventServer
         }
 
         [Fact]
+        public void AnAuditRecordWithAnUnknownIdDoesNotStopTheRestOfItsBatch()
+        {
+            using (var service = new SecureEntryService())
+            {
+                new SecureEntryPermissionItemManager().InitDefaultPermissions();
+                var eventServer = StartEventServer();
+                try
+                {
+                    Authorize();
+
+                    var door = "Gate " + Guid.NewGuid().ToString("N");
+                    var login = LoginSettingsCache.GetLoginSettings(EnvironmentManager.Instance.MasterSite);
+                    var sid = login.UserInformation?.Sid ?? login.UserIdentity;
+                    var auditLog = Path.Combine(Path.GetDirectoryName(SiteFile.Current.FilePath), "audit.log");
+                    service.Server.PushAuditLogs(new[]
+                    {
+                        new JObject { ["id"] = "doorRemoved", ["sid"] = sid, ["timeStamp"] = DateTime.UtcNow.ToString("o"), ["parameters"] = new JObject { ["door"] = door } },
+                        new JObject { ["id"] = "doorUnlocked", ["sid"] = sid, ["timeStamp"] = DateTime.UtcNow.ToString("o"), ["parameters"] = new JObject { ["door"] = door } }
+                    });
+                    Assert.True(SpinWait.SpinUntil(() => File.Exists(auditLog) && File.ReadAllText(auditLog).Contains("Door " + door + " unlocked\""), Timeout), "no audit entry");
+                }
+                finally
+                {
+                    eventServer.Close();
+                }
+            }
+        }
+
+        [Fact]
         public void TokenRequestWhileTheServiceIsNotReachableIsRefusedAsServerNotAvailable()
         {
             using (var service = new SecureEntryService())
