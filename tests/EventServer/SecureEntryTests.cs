@@ -8,6 +8,7 @@ using Telvonex.OptimizerCommon.RoleSettings.SecureEntry;
 using Telvonex.OptimizerCommon.SystemControl.Communication;
 using Telvonex.OptimizerCommon.SystemControl.Communication.SecureConnection;
 using Telvonex.OptimizerCommon.SystemControl.Communication.SimpleMessage;
+using Telvonex.Stubs.AccessControlService;
 using Telvonex.Stubs.VmsHost;
 using VideoOS.Platform;
 using VideoOS.Platform.Data;
@@ -199,6 +200,40 @@ namespace Telvonex.Tests.EventServer
                 finally
                 {
                     eventServer.Close();
+                }
+            }
+        }
+
+        [Fact]
+        public void TimeProfilesReachTheServiceAsSchedulesWhenItBecomesReachableAfterTheStart()
+        {
+            using (var service = new SecureEntryService())
+            {
+                new SecureEntryPermissionItemManager().InitDefaultPermissions();
+                var port = service.Server.Port;
+                service.Server.Dispose();
+                var eventServer = StartEventServer();
+                AccessControlServer restarted = null;
+                try
+                {
+                    // Answered once the plug-in has its services; their first synchronization finds no service.
+                    Assert.Throws<AggregateException>(() => Authorize());
+                    Thread.Sleep(TimeSpan.FromSeconds(2));
+                    Assert.Empty(service.State.GetCollection("mxp/schedules"));
+
+                    var certificates = Path.GetDirectoryName(service.ServiceCertificateFile);
+                    restarted = new AccessControlServer(service.State, Certificates.Load(service.ServiceCertificateFile, Path.Combine(certificates, "service.key")), port,
+                        new System.Security.Cryptography.X509Certificates.X509Certificate2(Path.Combine(certificates, "client.pem")));
+                    restarted.RestPort = service.Rest.Port;
+                    restarted.Start();
+
+                    Assert.True(SpinWait.SpinUntil(() => service.State.GetCollection("mxp/schedules").Count == 2, Timeout), "no schedules imported");
+                    Assert.Contains(service.State.GetCollection("mxp/schedules"), s => (string)s["id"] == "7b0f3a10-0000-4000-8000-000000000701" && ((string)s["iCal"]).Contains("BEGIN:VCALENDAR"));
+                }
+                finally
+                {
+                    eventServer.Close();
+                    restarted?.Dispose();
                 }
             }
         }
