@@ -29,7 +29,7 @@ namespace CameraAssistantExtension.SecureEntry.Management.ViewModels.DeviceManag
         /// Default port for a new device, matching the one restored by InitForm when no model is
         /// given.
         /// </summary>
-        int port = 443;
+        int port = DeviceManagementDefinitions.DefaultPort;
 
         public ManagementOverlayVM() : this(new NullDeviceManagementService())
         {
@@ -68,7 +68,7 @@ namespace CameraAssistantExtension.SecureEntry.Management.ViewModels.DeviceManag
         }
 
         [Required]
-        [StringLength(255)]
+        [StringLength(DeviceManagementDefinitions.MaxHostLength)]
         [HostNameValidation]
         public string Host
         {
@@ -76,14 +76,14 @@ namespace CameraAssistantExtension.SecureEntry.Management.ViewModels.DeviceManag
             set => SetProperty(ref host, value, true);
         }
 
-        [Range(1, 65535)]
+        [Range(1, DeviceManagementDefinitions.MaxPort)]
         public int Port
         {
             get => port;
             set => SetProperty(ref port, value, true);
         }
 
-        [StringLength(100)]
+        [StringLength(DeviceManagementDefinitions.MaxNameLength)]
         public string Name
         {
             get => name;
@@ -91,7 +91,7 @@ namespace CameraAssistantExtension.SecureEntry.Management.ViewModels.DeviceManag
         }
 
         [Required]
-        [StringLength(14, MinimumLength = 1)]
+        [StringLength(DeviceManagementDefinitions.MaxUserLength, MinimumLength = 1)]
         public string Username
         {
             get => username;
@@ -99,7 +99,7 @@ namespace CameraAssistantExtension.SecureEntry.Management.ViewModels.DeviceManag
         }
 
         [Required]
-        [StringLength(64, MinimumLength = 1)]
+        [StringLength(DeviceManagementDefinitions.MaxPasswordLength, MinimumLength = 1)]
         public string Password
         {
             get => password;
@@ -185,7 +185,7 @@ namespace CameraAssistantExtension.SecureEntry.Management.ViewModels.DeviceManag
             Name = deviceModel?.Name;
             Username = deviceModel?.User;
             Host = deviceModel?.Host;
-            Port = deviceModel == null ? 443 : deviceModel.Port;
+            Port = deviceModel == null ? DeviceManagementDefinitions.DefaultPort : deviceModel.Port;
 
             InitForm(deviceModel == null);
         }
