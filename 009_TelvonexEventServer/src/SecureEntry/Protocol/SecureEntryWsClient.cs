@@ -282,10 +282,10 @@ namespace Telvonex.EventServer.SecureEntry.Protocol
         /// </summary>
         private X509Certificate LoadClientCertificate()
         {
-            var publicSeCert = new X509Certificate2(OptimizerPublicCertificatePemFile);
+            var optimizerPublicCert = new X509Certificate2(OptimizerPublicCertificatePemFile);
             var privateKey = File.ReadAllText(OptimizerPrivateCertificateKeyPemFile);
 
-            return CertificateHelper.CreateWithPrivateKeyFromPem(publicSeCert, privateKey);
+            return CertificateHelper.CreateWithPrivateKeyFromPem(optimizerPublicCert, privateKey);
         }
 
         private async Task RunReceiveProcedureAsync(CancellationToken ct)
