@@ -104,7 +104,7 @@ namespace CameraAssistantExtension.SecureEntry.Services.DeviceManagement
             var httpClientHandler = new HttpClientHandler
             {
                 ServerCertificateCustomValidationCallback = (HttpRequestMessage httpRequestMessage, System.Security.Cryptography.X509Certificates.X509Certificate2 cert,
-                    System.Security.Cryptography.X509Certificates.X509Chain cetChain, System.Net.Security.SslPolicyErrors policyErrors) => {
+                    System.Security.Cryptography.X509Certificates.X509Chain certChain, System.Net.Security.SslPolicyErrors policyErrors) => {
                         // to match public certificate key
                         return cert.GetPublicKeyString() == connectionInfo.PublicCertificateKey;
                     }
