@@ -64,7 +64,7 @@ namespace Telvonex.EventServer.SecureEntry.Managers
                 // Matching is a case-insensitive substring test, so an empty or whitespace-only
                 // search string returns every cached cardholder.
                 var lowerCaseSearchString = searchString.ToLowerInvariant().Trim();
-                var results = cardHolders.Where(cr => cr.Name.ToLowerInvariant().Contains(lowerCaseSearchString))
+                var results = cardHolders.Where(ch => ch.Name.ToLowerInvariant().Contains(lowerCaseSearchString))
                     .Select(ch => new ACCredentialHolderSearchResult(ch.Id, ch.Name, new List<string>()));
                 // searchLimit is not applied here, and every result carries an empty list of
                 // credential types.
@@ -226,8 +226,7 @@ namespace Telvonex.EventServer.SecureEntry.Managers
 
             // Throws on a malformed base64 string or image bytes; callers turn that into a null
             // result.
-            var pic = (Bitmap)new ImageConverter().ConvertFrom(Convert.FromBase64String(base64String));
-            return pic;
+            return (Bitmap)new ImageConverter().ConvertFrom(Convert.FromBase64String(base64String));
         }
     }
 }
