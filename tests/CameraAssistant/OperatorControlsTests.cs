@@ -7,6 +7,8 @@ using CameraAssistantExtension.OperatorControls.Services.Library;
 using Telvonex.OptimizerCommon.DriverCommands;
 using Telvonex.OptimizerCommon.Util;
 using Telvonex.Osc.Data;
+using Telvonex.Stubs.Camera;
+using Newtonsoft.Json.Linq;
 using VideoOS.Platform;
 using Xunit;
 
@@ -131,6 +133,30 @@ namespace Telvonex.Tests.CameraAssistant
                 // The wiper is Lobby's alone, so it is not a feature of both cameras.
                 Assert.DoesNotContain(features, f => f.Feature.Name == "wiper");
                 Assert.Empty(Features(dock));
+            }
+        }
+
+        [Fact]
+        public void AFeatureEnabledOnOneOfTwoCamerasIsShownMixedAndEnablingTurnsItOnWhereItWasOff()
+        {
+            using (var site = new DeviceAssistantSite())
+            {
+                // Dock is started again with Lobby's on-screen controls, its wiper enabled.
+                var dockJson = (JObject)site.Site.JsonOf(DeviceAssistantSite.DockId).DeepClone();
+                dockJson["camera"] = new JObject { ["onScreenControls"] = site.Site.JsonOf(DeviceAssistantSite.LobbyId)["camera"]["onScreenControls"].DeepClone() };
+                dockJson["camera"]["onScreenControls"]["en-us"]["featureGroups"][0]["status"] = "enabled";
+                site.Camera(DeviceAssistantSite.DockId).Dispose();
+                using (CameraServer.Start(site.Site.Find(DeviceAssistantSite.DockId, Kind.Hardware), dockJson))
+                {
+                    var lobby = CameraDevice(site, DeviceAssistantSite.LobbyCameraId, "Lobby camera");
+                    var dock = CameraDevice(site, DeviceAssistantSite.DockCameraId, "Dock camera");
+
+                    var wiper = Features(lobby, dock).Single(f => f.Feature.Name == "wiper");
+
+                    Assert.Equal(OscFeatureStatus.Undetermined, wiper.Status);
+                    Assert.Equal(OscFeatureStatus.Enabled, Run(new FeatureService().EnableFeatureAsync(wiper)).Status);
+                    Assert.Contains("osc enabled wiper", site.Camera(DeviceAssistantSite.LobbyId).Apis.Performed);
+                }
             }
         }
 
