@@ -120,7 +120,6 @@ namespace PelreTro.Client
                     _myMenu.Items.AddRange(new ToolStripItem[] { MenuViewType, new ToolStripSeparator(), MenuGotoHomePosition, new ToolStripSeparator(), MenuViewType_ResetView, MenuViewType_EditView });
             }
             // Option for F-Series Cameras
-            //Added the Condition for MSC-54661
             else if (isFasettConfigEnabled)
             {
                 var nonetoolStripMenuitem = CreateMenuItem("None", null, _viewItemManager.SelectedTransform == "None", null);
