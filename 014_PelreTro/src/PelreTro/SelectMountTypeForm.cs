@@ -51,8 +51,8 @@ namespace PelreTro
         {
             if (!string.IsNullOrEmpty(mountType))
             {
-                DeviceMount devicemountTyepevariable = (DeviceMount)Enum.Parse(typeof(DeviceMount), mountType);
-                this.MountTypeComboBox.SelectedIndex = (int)devicemountTyepevariable;
+                DeviceMount deviceMount = (DeviceMount)Enum.Parse(typeof(DeviceMount), mountType);
+                this.MountTypeComboBox.SelectedIndex = (int)deviceMount;
             }
         }
 

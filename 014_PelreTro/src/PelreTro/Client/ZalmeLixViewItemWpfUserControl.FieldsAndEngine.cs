@@ -84,7 +84,7 @@ namespace PelreTro.Client
         private DriverCommandService driverCommandService;
         private TextOverlay textOverlay;
         private readonly TransformCollection _transforms = new TransformCollection();
-        private SelectMountTypeForm aform;
+        private SelectMountTypeForm mountTypeForm;
         private HorizonCalibration horizonCalibrationForm;
         private ProgressDisplay progressDisplay;
         private SetViewItemToolbarPluginInstance recordingButton;
@@ -229,7 +229,7 @@ namespace PelreTro.Client
 
                 CreateRenderSurface();
                 CreateMenuItems();
-                aform = new SelectMountTypeForm();
+                mountTypeForm = new SelectMountTypeForm();
 
                 SetupDewarpPosition();
                 InitiateDriverCommand();

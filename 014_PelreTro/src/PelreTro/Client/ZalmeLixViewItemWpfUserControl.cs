@@ -27,8 +27,8 @@ namespace PelreTro.Client
         /// <param name="newCamera">Dialog shown because of new camera -> current position not set.</param>
         private void ShowSelectMountDialog(bool newCamera)
         {
-            // aform is a dialog that lets users select camera mount type manually, if the camera data file can not be found from AG
-            if (_viewItemManager == null || aform == null)
+            // mountTypeForm is a dialog that lets users select camera mount type manually, if the camera data file can not be found from AG
+            if (_viewItemManager == null || mountTypeForm == null)
             {
                 Tracker.Instance.TrackError(_viewItemManager == null ? "_viewItemManager" : "aform was null!");
                 return;
@@ -38,34 +38,34 @@ namespace PelreTro.Client
             {
                 // Manual start position is needed, or WinForms ignores Location and places the
                 // dialog itself.
-                aform.StartPosition = FormStartPosition.Manual;
+                mountTypeForm.StartPosition = FormStartPosition.Manual;
                 var screenPosition = PointToScreen(new System.Windows.Point(0, 0));
                 // PointToScreen gives device pixels while ActualWidth and ActualHeight are WPF
                 // units, so the size is converted before centering. For example, an 800 px wide
                 // view at screen X 100 with a 300 px wide dialog puts the dialog at X 100 + 400 −
                 // 150 = 350.
                 var size = Converter.WpfUnitsToPixels(ActualWidth, ActualHeight);
-                double x = screenPosition.X + size.Width / 2.0 - aform.Width / 2.0;
-                double y = screenPosition.Y + size.Height / 2.0 - aform.Height / 2.0;
-                aform.Location = new System.Drawing.Point((int)x, (int)y);
+                double x = screenPosition.X + size.Width / 2.0 - mountTypeForm.Width / 2.0;
+                double y = screenPosition.Y + size.Height / 2.0 - mountTypeForm.Height / 2.0;
+                mountTypeForm.Location = new System.Drawing.Point((int)x, (int)y);
 
                 // A new camera has no stored mount, so the dialog starts on Ceiling.
                 if (newCamera)
                 {
-                    aform.SetValue(Data.CameraMountDescription.AsString(Data.DeviceMount.Ceiling));
+                    mountTypeForm.SetValue(Data.CameraMountDescription.AsString(Data.DeviceMount.Ceiling));
                 }
                 else
                 {
-                    aform.SetValue(_viewItemManager.CameraMount);
+                    mountTypeForm.SetValue(_viewItemManager.CameraMount);
                 }
 
-                aform.ShowDialog();
+                mountTypeForm.ShowDialog();
 
-                if (aform.DialogResult == System.Windows.Forms.DialogResult.OK)
+                if (mountTypeForm.DialogResult == System.Windows.Forms.DialogResult.OK)
                 {
                     string oldValue = _viewItemManager.CameraMount;
 
-                    _viewItemManager.CameraMount = aform?.MountType;
+                    _viewItemManager.CameraMount = mountTypeForm?.MountType;
                     transform?.SetCameraMount(_viewItemManager?.CameraMount);
 
                     // Quad view is not offered for wall mounts, so switching to Wall from Quad
@@ -79,7 +79,7 @@ namespace PelreTro.Client
 
                     // A different mount invalidates the current dewarp position, so the transform
                     // is reset. Confirming the same mount keeps the position.
-                    if (oldValue != aform?.MountType)
+                    if (oldValue != mountTypeForm?.MountType)
                     {
                         transform?.SetDewarpPosition("reset");
                     }
@@ -89,7 +89,7 @@ namespace PelreTro.Client
             {
                 // This only labels which field was null for tracking. "Something" means both were
                 // present and the null came from elsewhere.
-                var obj = this._viewItemManager == null ? "_viewItemManager" : (aform == null) ? "aform" : "Something";
+                var obj = this._viewItemManager == null ? "_viewItemManager" : (mountTypeForm == null) ? "aform" : "Something";
                 Tracker.Instance.TrackError(obj + " was null! Error:" + ex.Message);
             }
         }
