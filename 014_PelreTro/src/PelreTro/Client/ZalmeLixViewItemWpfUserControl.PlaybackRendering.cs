@@ -191,12 +191,12 @@ namespace PelreTro.Client
                                     // Recorded frame times are compared in UTC, so a local
                                     // requested time is converted first; other kinds are used as
                                     // they stand.
-                                    DateTime frameSymbol = ((nextToFetchTime.Kind == DateTimeKind.Local) ? nextToFetchTime.ToUniversalTime() : nextToFetchTime);
+                                    DateTime requestedTime = ((nextToFetchTime.Kind == DateTimeKind.Local) ? nextToFetchTime.ToUniversalTime() : nextToFetchTime);
 
                                     // Is the current frame valid for the requested time?
                                     bool timeCached = _currentTimeInformation != null &&
-                                                      (_currentTimeInformation?.NextTime > frameSymbol &&
-                                                       _currentTimeInformation?.PreviousTime < frameSymbol);
+                                                      (_currentTimeInformation?.NextTime > requestedTime &&
+                                                       _currentTimeInformation?.PreviousTime < requestedTime);
 
                                     _nextToFetchTime = DateTime.MinValue;
                                     if (_currentTimeInformation != null)
@@ -205,9 +205,9 @@ namespace PelreTro.Client
                                         // shown, or a step back that would land after it, is
                                         // dropped. The requested time was already cleared above,
                                         // so nothing is fetched for it.
-                                        if (_currentTimeInformation.CurrentTime > frameSymbol &&
+                                        if (_currentTimeInformation.CurrentTime > requestedTime &&
                                             myCommand == MyPlayCommand.NextFrame ||
-                                            _currentTimeInformation.CurrentTime < frameSymbol &&
+                                            _currentTimeInformation.CurrentTime < requestedTime &&
                                             myCommand == MyPlayCommand.PrevFrame)
                                         {
                                             // Don't show a frame in wrong direction
@@ -222,8 +222,8 @@ namespace PelreTro.Client
                                     // it. That is a gap in the recording, such as previous
                                     // 10:00:00, next 10:00:05, requested 10:00:01.
                                     if (_currentTimeInformation == null ||
-                                        (_currentTimeInformation?.NextTime > frameSymbol.AddSeconds(2) &&
-                                         _currentTimeInformation?.PreviousTime < frameSymbol))
+                                        (_currentTimeInformation?.NextTime > requestedTime.AddSeconds(2) &&
+                                         _currentTimeInformation?.PreviousTime < requestedTime))
                                     {
                                         makeGrey = true;
                                         // The first grey frame always forces a redraw. After that,
@@ -272,10 +272,10 @@ namespace PelreTro.Client
                                             // In Stop mode, the source is first positioned at the
                                             // requested time, running in reverse, before the frame
                                             // at or before that time is fetched.
-                                            _bitmapVideoSource.GoTo(frameSymbol, "Reverse");
+                                            _bitmapVideoSource.GoTo(requestedTime, "Reverse");
                                         }
                                         BitmapData bitmap =
-                                            _bitmapVideoSource.GetAtOrBefore(frameSymbol) as BitmapData;
+                                            _bitmapVideoSource.GetAtOrBefore(requestedTime) as BitmapData;
                                         // When the source reports no previous frame, a previous
                                         // time is set just before the requested time, 10 ms
                                         // earlier, but never after the frame itself. This keeps
@@ -283,9 +283,9 @@ namespace PelreTro.Client
                                         // ShowBitmap and the timeCached check treat it as covered.
                                         if (bitmap != null && bitmap.IsPreviousAvailable == false)
                                         {
-                                            if (frameSymbol - TimeSpan.FromMilliseconds(10) < bitmap.DateTime)
+                                            if (requestedTime - TimeSpan.FromMilliseconds(10) < bitmap.DateTime)
                                             {
-                                                bitmap.PreviousDateTime = frameSymbol - TimeSpan.FromMilliseconds(10);
+                                                bitmap.PreviousDateTime = requestedTime - TimeSpan.FromMilliseconds(10);
                                             }
                                             else
                                             {
@@ -297,8 +297,8 @@ namespace PelreTro.Client
                                         {
                                             if (_currentTimeInformation == null)
                                             {
-                                                if (bitmap.NextDateTime > frameSymbol.AddSeconds(2) &&
-                                                    bitmap != null && bitmap.PreviousDateTime < frameSymbol)
+                                                if (bitmap.NextDateTime > requestedTime.AddSeconds(2) &&
+                                                    bitmap != null && bitmap.PreviousDateTime < requestedTime)
                                                 {
                                                     makeGrey = true;
                                                 }
