@@ -150,29 +150,29 @@ namespace PelreTro.Utility
         {
             try
             {
-                var url = thumbnailFolder;
+                var file = thumbnailFolder;
                 if (isOverview)
                 {
                     // Overview paths prepend homePosition, while SaveOverviewThumbnail writes
                     // without it; they match only when homePosition is empty.
-                    url += cameraFolder + @"\" + homePosition + overviewThumbnailName;
+                    file += cameraFolder + @"\" + homePosition + overviewThumbnailName;
                 }
                 else
                 {
-                    url += cameraFolder + @"\" + viewId + homePosition + thumbnailName;
+                    file += cameraFolder + @"\" + viewId + homePosition + thumbnailName;
                 }
 
                 try
                 {
                     thumbnailMutex.WaitOne();
 
-                    if (!File.Exists(url))
+                    if (!File.Exists(file))
                     {
                         return null;
                     }
                     // The file is read into memory first so the Bitmap holds no lock on the file
                     // after loading.
-                    var imagedata = File.ReadAllBytes(url);
+                    var imagedata = File.ReadAllBytes(file);
                     using (var ms = new MemoryStream(imagedata))
                     using (var loaded = new Bitmap(ms))
                     {
