@@ -291,15 +291,14 @@ namespace CameraAssistantExtension.Admin
                             hardwareGuid[1]));
                         // Only the first child of the driver settings item is searched for the
                         // model name property.
-                        foreach (Property var in hardwareDriver.Children[0].Properties)
+                        foreach (Property property in hardwareDriver.Children[0].Properties)
                         {
-                            if (var.DisplayName == "Model name")
+                            if (property.DisplayName == "Model name")
                             {
-                                string s = var.Value;
                                 // Lowercasing makes the model-family test case-insensitive, and it
                                 // is a substring match, so any model name containing the text
                                 // qualifies.
-                                if (var.Value.ToLower().Contains("telvonex d"))
+                                if (property.Value.ToLower().Contains("telvonex d"))
                                 {
                                     var newNode = new TreeNode(hardware.DisplayName);
                                     // This renames the camera item itself to the hardware display
