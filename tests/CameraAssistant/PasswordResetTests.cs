@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using CameraAssistantExtension.PasswordManagement;
@@ -38,6 +39,29 @@ namespace Telvonex.Tests.CameraAssistant
                 Assert.Equal(ProgressStatus.Done, again.ProgressDataList.Single(p => p.Name == hardware.Name).ProgressStatus);
                 Assert.NotEqual(firstPassword, hardware.Properties["Password"]);
                 Assert.Equal(hardware.Properties["Password"], site.Camera(CameraAssistantSite.EntranceId).Accounts.PasswordOf(DeviceListManager.AccountName));
+            }
+        }
+
+        [Fact]
+        public void AnAccountListedAfterAnAdministratorWithAHyphenIsFoundAndChanged()
+        {
+            using (var site = new CameraAssistantSite(CameraAssistantSite.EntranceId))
+            {
+                var hardware = site.HardwareItem(CameraAssistantSite.EntranceId);
+                var accounts = site.Camera(CameraAssistantSite.EntranceId).Accounts;
+                // The camera lists its administrators as admin="root,site-admin,xprotect".
+                foreach (var user in new[] { "site-admin", DeviceListManager.AccountName })
+                {
+                    accounts.PasswordGroups(new Dictionary<string, string> { { "action", "add" }, { "user", user }, { "pwd", "before-" + user }, { "sgrp", "admin" } });
+                }
+                var manager = FindDevices();
+
+                manager.ResetPasswordsAsync(CancellationToken.None).Wait();
+
+                var entrance = manager.ProgressDataList.Single(p => p.Name == hardware.Name);
+                Assert.Equal(ProgressStatus.Done, entrance.ProgressStatus);
+                Assert.NotEqual("before-" + DeviceListManager.AccountName, accounts.PasswordOf(DeviceListManager.AccountName));
+                Assert.Equal(hardware.Properties["Password"], accounts.PasswordOf(DeviceListManager.AccountName));
             }
         }
 
