@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Telvonex.OptimizerCommon.Administration.ListManagement;
 using Telvonex.OptimizerCommon.Administration.ListManagement.LicensePlate;
 using Telvonex.OptimizerCommon.Actions.Library;
@@ -90,6 +91,34 @@ namespace Telvonex.Tests.CameraAssistant
         }
 
         [Fact]
+        public void AListSavedWhileTheListsArePushedKeepsTheEditAndStaysToBeSynchronised()
+        {
+            using (var site = new CameraAssistantSite(CameraAssistantSite.EntranceId))
+            {
+                var service = EmptyService();
+                Guid id = service.SaveList(List("Staff", EntranceCameraId, ("ABC123", LicensePlateListType.Allow, true)));
+                var syncing = new ListServiceSavingDuringPush(() =>
+                {
+                    var mine = service.GetLists(false).Single(l => l.Id == id);
+                    mine.Name = "Staff and visitors";
+                    mine.Elements.Add(new LicensePlateElement { LicensePlate = "VIS456", ListType = LicensePlateListType.Allow, LastChanged = DateTime.UtcNow.AddMinutes(1) });
+                    mine.IsSynchronized = false;
+                    service.SaveList(mine);
+                });
+
+                var states = syncing.SynchronizeAllAsync(CancellationToken.None).Result;
+
+                Assert.True(states.Single().Success);
+                service.RefreshCache();
+                var saved = service.GetLists(false).Single(l => l.Id == id);
+                Assert.Equal("Staff and visitors", saved.Name);
+                Assert.Equal(new[] { "ABC123", "VIS456" }, saved.Elements.Select(e => e.LicensePlate).OrderBy(p => p));
+                // The camera got the list as it was before the edit, so the edit is still to be pushed.
+                Assert.False(saved.IsSynchronized);
+            }
+        }
+
+        [Fact]
         public void ALibraryOfANewerOrAnotherMajorVersionIsNeitherReadNorOverwritten()
         {
             using (new CameraAssistantSite())
@@ -125,6 +154,24 @@ namespace Telvonex.Tests.CameraAssistant
                     stored.Version = new Version(1, 1);
                     store.Save(stored);
                 }
+            }
+        }
+
+        /// <summary>The list service of a client whose user saves a list while the lists are pushed.</summary>
+        private sealed class ListServiceSavingDuringPush : AlpvListService
+        {
+            private readonly Action saveDuringPush;
+
+            public ListServiceSavingDuringPush(Action saveDuringPush)
+            {
+                this.saveDuringPush = saveDuringPush;
+            }
+
+            protected override async Task<List<DeviceState>> SynchronizeToDevicesAsync(List<FQID> devices)
+            {
+                var states = await base.SynchronizeToDevicesAsync(devices);
+                saveDuringPush();
+                return states;
             }
         }
     }
