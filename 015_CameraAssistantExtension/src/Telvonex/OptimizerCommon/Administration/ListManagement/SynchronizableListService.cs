@@ -258,7 +258,7 @@ namespace Telvonex.OptimizerCommon.Administration.ListManagement
             else
             {
                 // Admin must be able to see all license plate lists on their device, while non-admin may
-                // have lp lists before a clearance level feature was available (ZLIQ-95363). Legacy accounts
+                // have lp lists before a clearance level feature was available. Legacy accounts
                 // are primarily to be found within the WES client. To maintain compatibility, a conversion
                 // from lp list id + user role ids into standard MIP permissions must be done. If an admin
                 // edits (=saves) a legacy list, it will automatically be upgraded at that time.
@@ -374,7 +374,7 @@ namespace Telvonex.OptimizerCommon.Administration.ListManagement
             var library = LoadLibrary();
 
             // Mark all devices as unsynchronized since deleting a list undermines the previous device sync state,
-            // independent of overlapping list devices. PM-483-1
+            // independent of overlapping list devices.
             var unsyncDevices = list.Devices;
             // Any list that shares a device with the deleted list is flagged for a new sync.
             foreach (var l in library.Lists.Where(l => l.Devices.Any(d => unsyncDevices.Contains(d))))
