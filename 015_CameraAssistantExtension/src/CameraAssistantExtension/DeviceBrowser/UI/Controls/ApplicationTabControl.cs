@@ -181,7 +181,7 @@ namespace CameraAssistantExtension.DeviceBrowser.UI.Controls
         {
             // Throws if no page is selected, because the null-conditional covers only
             // flatTabControl.
-            var browserInfo = browserCache.FirstOrDefault(bi => bi.Browser == flatTabControl?.SelectededPage.GetContent());
+            var browserInfo = browserCache.FirstOrDefault(bi => bi.Browser == flatTabControl?.SelectedPage.GetContent());
             browserInfo?.Browser.ReloadPage();
         }
 
@@ -444,7 +444,7 @@ namespace CameraAssistantExtension.DeviceBrowser.UI.Controls
 
                     if (defaultPage != null)
                     {
-                        flatTabControl.SelectededPage = defaultPage;
+                        flatTabControl.SelectedPage = defaultPage;
                     }
                 }
             }
@@ -615,7 +615,7 @@ private void PictureBox_Click(object sender, EventArgs e)
 
 private void FlatTabControl_OnTabSelected(object sender, EventArgs e)
 {
-    WebBrowserControl wb = (WebBrowserControl)flatTabControl.SelectededPage.GetContent();
+    WebBrowserControl wb = (WebBrowserControl)flatTabControl.SelectedPage.GetContent();
     // An uninitialized browser means the engine lost its state; all cached browsers are disposed
     // and every page's content cleared so they are recreated on demand.
     if(!wb.IsInitialized)

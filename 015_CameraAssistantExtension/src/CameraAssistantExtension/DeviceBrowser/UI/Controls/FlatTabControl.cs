@@ -42,7 +42,7 @@ namespace CameraAssistantExtension.DeviceBrowser.UI.Controls
         /// Assigning always deselects every other button, reloads the content area and raises
         /// OnTabSelected, even if the page was already selected.
         /// </summary>
-        public FlatTabPage SelectededPage
+        public FlatTabPage SelectedPage
         {
             get
             {
@@ -139,7 +139,7 @@ namespace CameraAssistantExtension.DeviceBrowser.UI.Controls
                 button.Height = buttonFlowLayoutPanel.Height;
                 buttonFlowLayoutPanel.Controls.Add(button);
                 if (buttonFlowLayoutPanel.Controls.Count == 1)
-                    this.SelectededPage = page;
+                    this.SelectedPage = page;
             }
         }
 
@@ -205,7 +205,7 @@ namespace CameraAssistantExtension.DeviceBrowser.UI.Controls
                 }
 
                 if (newButton != null)
-                    SelectededPage = newButton.Tag as FlatTabPage;
+                    SelectedPage = newButton.Tag as FlatTabPage;
             }
         }
 
@@ -293,7 +293,7 @@ namespace CameraAssistantExtension.DeviceBrowser.UI.Controls
             try
             {
                 FlatTabControlButton button = sender as FlatTabControlButton;
-                this.SelectededPage = button.Tag as FlatTabPage;
+                this.SelectedPage = button.Tag as FlatTabPage;
             }
             catch (Exception exception)
             {
