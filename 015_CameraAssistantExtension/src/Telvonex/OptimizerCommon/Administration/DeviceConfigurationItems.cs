@@ -200,7 +200,7 @@ namespace Telvonex.OptimizerCommon.Administration
             // it only when a port is present.
             int port = 80;
             string address = HardwareConfigurationItem.Properties.FirstOrDefault(p => p.Key == "Address")?.Value;
-            string interconnectedHost = DeviceHelper.GetHostFromAddress(address, ref port); ;
+            string interconnectedHost = DeviceHelper.GetHostFromAddress(address, ref port);
 
             ConfigurationItem interconnectedDeviceDriverSettings = client.GetItem("DeviceDriverSettings[" + device + "]");
             // The device id on the linked server is read from the first child's "DeviceID"
@@ -232,8 +232,8 @@ namespace Telvonex.OptimizerCommon.Administration
                     }
                 }
 
-                ConfigurationItem ConfigurationItem = interconnectedConfigApiClient.GetItem(kind + "[" + interconnectedDeviceId + "]");
-                string[] parentPathArray = ConfigurationItem.ParentPath.Split(new[] { '[', ']' });
+                ConfigurationItem interconnectedDeviceItem = interconnectedConfigApiClient.GetItem(kind + "[" + interconnectedDeviceId + "]");
+                string[] parentPathArray = interconnectedDeviceItem.ParentPath.Split(new[] { '[', ']' });
                 // Replaces the local placeholder hardware item with the real one from the linked
                 // server.
                 HardwareConfigurationItem = interconnectedConfigApiClient.GetItem("Hardware[" + parentPathArray[1] + "]");
