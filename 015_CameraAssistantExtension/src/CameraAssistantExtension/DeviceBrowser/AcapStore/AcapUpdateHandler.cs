@@ -118,8 +118,7 @@ namespace CameraAssistantExtension.DeviceBrowser.AcapStore
     /// <returns>An awaitable Task returning the release notes.</returns>
     public async Task<string> DownloadAcapRelNotesAsync(AcapRelease acapRelease)
     {
-      string relnotes = await apiService.DownloadRelNotesAsync(acapRelease: acapRelease);
-      return relnotes;
+      return await apiService.DownloadRelNotesAsync(acapRelease: acapRelease);
     }
 
     public void AddForgottenVersion(AcapRelease acapRelease)

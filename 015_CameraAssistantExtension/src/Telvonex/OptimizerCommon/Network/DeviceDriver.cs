@@ -52,8 +52,7 @@ namespace Telvonex.OptimizerCommon.Network
 
             uriBuilder.Path = path;
             uriBuilder.Query = query;
-            string result = await DownloadStringAsync(uriBuilder.Uri, credentials, networkDevice.SecurityOptions, ct);
-            return result;
+            return await DownloadStringAsync(uriBuilder.Uri, credentials, networkDevice.SecurityOptions, ct);
         }
 
         public async Task<string> SendPostCommandAsync(string path, string postData, CancellationToken ct = default)
@@ -67,8 +66,7 @@ namespace Telvonex.OptimizerCommon.Network
 
             uriBuilder.Path = path;
             byte[] postDataBytes = Encoding.UTF8.GetBytes(postData);
-            string result = await DownloadStringAsync(uriBuilder.Uri, credentials, networkDevice.SecurityOptions, ct, postDataBytes);
-            return result;
+            return await DownloadStringAsync(uriBuilder.Uri, credentials, networkDevice.SecurityOptions, ct, postDataBytes);
         }
 
         public async Task<string> SendPostCommandAsync(string path, string query, byte[] postData, string contentType = null, CancellationToken ct = default)
@@ -83,8 +81,7 @@ namespace Telvonex.OptimizerCommon.Network
             uriBuilder.Path = path;
             uriBuilder.Query = query;
 
-            string result = await DownloadStringAsync(uriBuilder.Uri, credentials, networkDevice.SecurityOptions, ct, postData, contentType);
-            return result;
+            return await DownloadStringAsync(uriBuilder.Uri, credentials, networkDevice.SecurityOptions, ct, postData, contentType);
         }
 
         public async Task<string> SendCustomCommandAsync(string path, string query, string postData, string method, string contentType = null, CancellationToken ct = default)
@@ -99,8 +96,7 @@ namespace Telvonex.OptimizerCommon.Network
             uriBuilder.Path = path;
             uriBuilder.Query = query;
             byte[] postDataBytes = Encoding.UTF8.GetBytes(postData);
-            string result = await DownloadStringAsync(uriBuilder.Uri, credentials, networkDevice.SecurityOptions, ct, postDataBytes, contentType, method);
-            return result;
+            return await DownloadStringAsync(uriBuilder.Uri, credentials, networkDevice.SecurityOptions, ct, postDataBytes, contentType, method);
         }
 
         private UriBuilder GetUriBuilder(out ICredentials credentials)
