@@ -21,7 +21,7 @@ namespace Telvonex.Tests.CameraAssistant
         public static readonly Guid YardId = new Guid("5c2a0e00-0000-4000-8000-000000000201");
         public static readonly Guid GateId = new Guid("5c2a0e00-0000-4000-8000-000000000301");
 
-        private static readonly string SiteText = @"{
+        private static string SiteText(string moreHardware) => @"{
   ""name"": ""Camera assistant test site"",
   ""options"": { ""CompanyNameFolder"": ""Telvonex"" },
   ""managementServer"": {
@@ -35,7 +35,7 @@ namespace Telvonex.Tests.CameraAssistant
             { ""Name"": ""objectanalytics"", ""NiceName"": ""Object analytics"", ""Vendor"": ""Telvonex"", ""Version"": ""1.3.0"", ""ApplicationID"": ""417"", ""Status"": ""Stopped"", ""License"": ""None"" } ] }") + @",
         " + Hardware("201", "Yard", 18191, "TELVONEX M3245", "Basic", "10.12.199", "armv7hf", string.Empty) + @",
         " + Hardware("301", "Gate", 18192, "TELVONEX Q1615", "Digest", "11.2.0", "aarch64", string.Empty) + @",
-        " + Hardware("401", "Other maker", 18193, "Brand X 100", "Basic", "1.0", "x86", string.Empty) + @"
+        " + Hardware("401", "Other maker", 18193, "Brand X 100", "Basic", "1.0", "x86", string.Empty) + moreHardware + @"
       ]
     } ]
   }
@@ -45,11 +45,16 @@ namespace Telvonex.Tests.CameraAssistant
         private readonly RecordingServer recorder;
 
         /// <summary>Loads the site and starts the camera stand-ins of the hardware ids given.</summary>
-        public CameraAssistantSite(params Guid[] online)
+        public CameraAssistantSite(params Guid[] online) : this(string.Empty, online)
+        {
+        }
+
+        /// <summary>The site with more hardware on its recorder (site-file objects, each after a comma).</summary>
+        public CameraAssistantSite(string moreHardware, params Guid[] online)
         {
             var folder = Path.Combine(Path.GetTempPath(), "telvonex-camera-assistant-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "site.json"), SiteText);
+            File.WriteAllText(Path.Combine(folder, "site.json"), SiteText(moreHardware));
             Site = SiteFile.Load(Path.Combine(folder, "site.json"));
             DeviceStateService.Close();
             foreach (var id in online)

@@ -13,6 +13,7 @@ using CameraAssistantExtension.SiteDesigner.UI.DevicePairing;
 using CameraAssistantExtension.SiteDesigner.UI.Step2;
 using Newtonsoft.Json.Linq;
 using Telvonex.Stubs.DesignServer;
+using VideoOS.Platform;
 using Xunit;
 
 namespace Telvonex.Tests.CameraAssistant
@@ -112,6 +113,61 @@ namespace Telvonex.Tests.CameraAssistant
                 {
                     Environment.SetEnvironmentVariable("TELVONEX_SITE_DESIGNER_URL", null);
                 }
+            }
+        }
+
+        [Fact]
+        public void EachChannelOfAMainUnitSetsItsOwnMicrophoneFromItsDesignCamera()
+        {
+            // A main unit with two channels; the microphone of the first is on, that of the second off.
+            const string MainUnit = @",
+        {
+          ""kind"": ""Hardware"", ""id"": ""5c2a0e00-0000-4000-8000-000000000501"", ""name"": ""Main unit hardware"",
+          ""properties"": { ""Address"": ""http://127.0.0.15:18194/"", ""UserName"": ""root"", ""Password"": ""pass-501"", ""AuthenticationType"": ""Digest"",
+                          ""Model"": ""TELVONEX F9114"", ""MacAddress"": ""AC:CC:8E:00:05:01"", ""FirmwareVersion"": ""11.8.64"", ""Architecture"": ""aarch64"", ""HardwareID"": ""7A501"" },
+          ""children"": [
+            { ""kind"": ""Camera"", ""id"": ""5c2a0e00-0000-4000-8000-000000000511"", ""name"": ""Main unit camera 1"", ""properties"": { ""Channel"": ""0"" } },
+            { ""kind"": ""Camera"", ""id"": ""5c2a0e00-0000-4000-8000-000000000512"", ""name"": ""Main unit camera 2"", ""properties"": { ""Channel"": ""1"" } },
+            { ""kind"": ""Microphone"", ""id"": ""5c2a0e00-0000-4000-8000-000000000513"", ""name"": ""Main unit microphone 1"", ""properties"": { ""Channel"": ""0"" } },
+            { ""kind"": ""Microphone"", ""id"": ""5c2a0e00-0000-4000-8000-000000000514"", ""name"": ""Main unit microphone 2"", ""properties"": { ""Channel"": ""1"" }, ""enabled"": false }
+          ]
+        }";
+            using (var site = new CameraAssistantSite(MainUnit))
+            {
+                // The design's main unit: its first sensor unit has no audio, its second records audio.
+                var design = JObject.Parse(File.ReadAllText(Path.Combine(DesignsFolder, AccessCode + ".asds")));
+                var items = (JObject)design["settings"]["items"];
+                var first = (JObject)items["cameras"][0].DeepClone();
+                var second = (JObject)items["cameras"][0].DeepClone();
+                first["id"] = "sensor-1";
+                second["id"] = "sensor-2";
+                second["recording"]["audio"]["liveViewEnabled"] = true;
+                second["recording"]["audio"]["recordingEnabled"] = true;
+                items["mainUnits"] = new JArray(new JObject
+                {
+                    ["id"] = "main-unit", ["revision"] = "1", ["description"] = "Dock doors", ["name"] = "Main unit", ["quantity"] = 1,
+                    ["modelName"] = "TELVONEX F9114", ["productVariantName"] = "F9114", ["modelShortName"] = "F9114", ["piaId"] = 9114,
+                    ["sensorUnits"] = new JArray(first, second), ["analogCameras"] = new JArray(),
+                });
+                var data = new SiteDesignImportWizardData { SiteDesignerFileContent = design.ToString() };
+                var overview = new ProjectOverviewViewModel();
+                overview.LoadAsync(data, CancellationToken.None).Wait();
+                Assert.True(overview.IsValid, overview.DesignErrorToolTip + overview.VmsErrorToolTip);
+                data.PairedDevices = data.VmsDevices
+                    .Where(v => DevicePairingHelper.GetShortModel(v.Model) == "f9114")
+                    .Select(v => new PairedDevice(v, data.SiteDesign.Settings.Items.Devices.Single(d => d.Name == "Main unit")))
+                    .ToList();
+                Assert.Single(data.PairedDevices);
+
+                var results = new List<ISiteDesignerConfigurationService>
+                {
+                    new SiteDesignerStorageConfigService(data.PairedDevices),
+                    new SiteDesignerStreamConfigService(data.PairedDevices),
+                }.Select(s => s.Run(CancellationToken.None, null)).ToList();
+
+                Assert.Empty(Flatten(results).Where(r => r.Type != ResultType.Success).Select(r => r.Title + ": " + r.Description));
+                Assert.False(site.Site.Find(new Guid("5c2a0e00-0000-4000-8000-000000000513"), Kind.Microphone).Enabled);
+                Assert.True(site.Site.Find(new Guid("5c2a0e00-0000-4000-8000-000000000514"), Kind.Microphone).Enabled);
             }
         }
 
