@@ -214,24 +214,24 @@ namespace CameraAssistantExtension.SiteDesigner.Services.Private
             {
                 // The stream type key passed in is written, and RecordTo only when that key is
                 // Record.
-                bool isRecordingStream = stream.DisplayName == selectedStream.DisplayName;
-                var isLiveInUse = stream.GetProperty(streamTypePropertyKey);
-                var selectedLive = streamTypePropertyKey == VideoStreamProperties.Record ? stream.GetProperty(VideoStreamProperties.RecordTo) : null;
+                bool isSelectedStream = stream.DisplayName == selectedStream.DisplayName;
+                var streamTypeProperty = stream.GetProperty(streamTypePropertyKey);
+                var recordToProperty = streamTypePropertyKey == VideoStreamProperties.Record ? stream.GetProperty(VideoStreamProperties.RecordTo) : null;
 
-                if (isLiveInUse != null)
+                if (streamTypeProperty != null)
                 {
-                    stream.SetPropertyNoServerValidation(streamTypePropertyKey, isRecordingStream.ToString());
-                    propertyToValidate = isRecordingStream ? isLiveInUse : propertyToValidate;
+                    stream.SetPropertyNoServerValidation(streamTypePropertyKey, isSelectedStream.ToString());
+                    propertyToValidate = isSelectedStream ? streamTypeProperty : propertyToValidate;
                 }
-                else if (selectedLive != null)
+                else if (recordToProperty != null)
                 {
                     // An option name that is not found yields null, and that null is what gets
                     // written.
-                    string desiredValue = selectedLive.ValueTypeInfos
-                        .FirstOrDefault(vt => vt.Name.Equals(isRecordingStream ? "Primary recording" : "No recording"))?.Value;
-                    stream.SetPropertyNoServerValidation(VideoStreamProperties.IsDefaultPlayBack, isRecordingStream.ToString());
+                    string desiredValue = recordToProperty.ValueTypeInfos
+                        .FirstOrDefault(vt => vt.Name.Equals(isSelectedStream ? "Primary recording" : "No recording"))?.Value;
+                    stream.SetPropertyNoServerValidation(VideoStreamProperties.IsDefaultPlayBack, isSelectedStream.ToString());
                     stream.SetPropertyNoServerValidation(VideoStreamProperties.RecordTo, desiredValue);
-                    propertyToValidate = isRecordingStream ? selectedLive : propertyToValidate;
+                    propertyToValidate = isSelectedStream ? recordToProperty : propertyToValidate;
                 }
             }
             // Only the property of the selected stream is checked, compared with the value of
