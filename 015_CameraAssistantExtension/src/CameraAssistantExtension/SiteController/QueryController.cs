@@ -58,7 +58,7 @@ namespace CameraAssistantExtension.SiteController
             string response = ExecuteGqlTowardsCloud(url, queryString, "POST");
             // An empty response, as on a failed request, leaves organizationData null, so the
             // later steps then throw on access.
-            SaveOrganizationDAta(response);
+            SaveOrganizationData(response);
         }
 
         public void CreateSiteOnCloud()
@@ -245,7 +245,7 @@ namespace CameraAssistantExtension.SiteController
             return true;
         }
 
-        private void SaveOrganizationDAta(string data)
+        private void SaveOrganizationData(string data)
         {
             organizationData = GetDeserializedData(data);
         }
