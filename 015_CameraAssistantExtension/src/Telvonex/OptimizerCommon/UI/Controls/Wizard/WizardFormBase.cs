@@ -92,7 +92,7 @@ namespace Telvonex.OptimizerCommon.UI.Controls.Wizard
             if (newWizardStep != null)
             {
                 newWizardStep.ValidChanged += this.NewWizardStep_ValidChanged;
-                newWizardStep.PreventBackActionChanged += this.NewWizardStep_BackEnabledChanged;
+                newWizardStep.PreventBackActionChanged += this.NewWizardStep_PreventBackActionChanged;
                 newWizardStep.Dock = DockStyle.Fill;
 
                 this.steps.Add(newWizardStep);
@@ -171,7 +171,7 @@ namespace Telvonex.OptimizerCommon.UI.Controls.Wizard
             this.nextBtn.Enabled = this.steps[this.currentStepIndex].IsValid;
         }
 
-        private void NewWizardStep_BackEnabledChanged(object sender, EventArgs e)
+        private void NewWizardStep_PreventBackActionChanged(object sender, EventArgs e)
         {
             this.backBtn.Enabled = !this.steps[this.currentStepIndex].PreventBackAction;
         }
