@@ -207,7 +207,7 @@ namespace CameraAssistantExtension.SiteDesigner.UI.DevicePairing
         /// <summary>
         /// Leaving Snapshot null makes the view fall back to its vector icon.
         /// </summary>
-        private void OnTimerElapsed(object source) => this.UpdateUI(false);
+        private void OnTimerElapsed(object state) => this.UpdateUI(false);
 
         private void UpdateUI(bool snapshotWasRetrieved, Bitmap snapshotImage = null)
         {
