@@ -54,8 +54,7 @@ namespace CameraAssistantExtension.SiteController
             AddText(new string[] { "[Execute] Setup Organization \"" + orgName + "\"" });
 
             string queryString = GqlCommands.SetupOrganization(orgName);
-            string url = cloudUrl;
-            string response = ExecuteGqlTowardsCloud(url, queryString, "POST");
+            string response = ExecuteGqlTowardsCloud(cloudUrl, queryString, "POST");
             // An empty response, as on a failed request, leaves organizationData null, so the
             // later steps then throw on access.
             SaveOrganizationData(response);
@@ -70,8 +69,7 @@ namespace CameraAssistantExtension.SiteController
             string organizationId = organizationData.Data.OrganizationSetup.OrganizationId;
             string orgName = "Solleno";
             var gqlCommand = GqlCommands.CreateSite(organizationId, orgName);
-            string cloudUrl = this.cloudUrl;
-            var response = this.ExecuteGqlTowardsCloud(cloudUrl, gqlCommand, "POST");
+            var response = this.ExecuteGqlTowardsCloud(this.cloudUrl, gqlCommand, "POST");
         }
 
         public void ProvisionOrganization()
@@ -81,8 +79,7 @@ namespace CameraAssistantExtension.SiteController
 
             string organizationId = organizationData.Data.OrganizationSetup.OrganizationId;
             var gqlCommand = GqlCommands.ProvisionOrganization(organizationId);
-            string cloudUrl = this.cloudUrl;
-            var response = this.ExecuteGqlTowardsCloud(cloudUrl, gqlCommand, "POST");
+            var response = this.ExecuteGqlTowardsCloud(this.cloudUrl, gqlCommand, "POST");
         }
 
         public void SetUrlAndData(string token, string telvonexQueryUrl)
@@ -110,8 +107,7 @@ namespace CameraAssistantExtension.SiteController
 
             string organizationId = organizationData.Data.OrganizationSetup.OrganizationId;
             var gqlCommand = GqlCommands.GetOrganization(organizationId);
-            string cloudUrl = this.cloudUrl;
-            var response = this.ExecuteGqlTowardsCloud(cloudUrl, gqlCommand, "POST");
+            var response = this.ExecuteGqlTowardsCloud(this.cloudUrl, gqlCommand, "POST");
         }
 
         /// <summary>
