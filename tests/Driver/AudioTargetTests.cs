@@ -77,6 +77,44 @@ namespace Telvonex.Tests.Driver
             }
         }
 
+        [Fact]
+        public void AnEarlierTalkEndingLeavesTheTalkThatReplacedItStreaming()
+        {
+            using (var rig = new AudioManagerRig())
+            using (new ProAudioSetup(rig))
+            using (var first = new CancellationTokenSource())
+            using (var second = new CancellationTokenSource())
+            {
+                var client = AudioTargetClientManager.Instance;
+                var zone = client.GetAllAudioTargets().Single(t => t.Id == "zone-1");
+                var firstTalk = client.TalkAsync(zone, null, first.Token);
+                WaitFor(() => rig.Server.State.Sessions.Count == 1 && rig.Server.State.Sessions[0].Frames > 0);
+                var secondTalk = client.TalkAsync(zone, null, second.Token);
+                WaitFor(() => rig.Server.State.Sessions.Count == 2 && rig.Server.State.Sessions[1].Frames > 0);
+
+                first.Cancel();
+                firstTalk.Wait();
+                var secondSession = rig.Server.State.Sessions[1];
+                int frames = secondSession.Frames;
+                WaitFor(() => secondSession.Frames > frames + 10);
+
+                Assert.False(secondSession.Deleted);
+                second.Cancel();
+                secondTalk.Wait();
+                Assert.True(secondSession.Deleted);
+            }
+        }
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition() && watch.Elapsed < TimeSpan.FromSeconds(20))
+            {
+                Thread.Sleep(50);
+            }
+            Assert.True(condition());
+        }
+
         /// <summary>What the Management Client saves once the audio manager is set up; undone at the end.</summary>
         private sealed class ProAudioSetup : IDisposable
         {
