@@ -73,6 +73,27 @@ namespace Telvonex.Tests.CameraAssistant
         }
 
         [Fact]
+        public void AStoredGroupWithAnEmptyCameraEntryIsStillFoundForItsCamera()
+        {
+            using (var site = new SpeakerSite())
+            {
+                var lobby = site.Fqid(SpeakerSite.LobbySpeakerId);
+                var configuration = new AudioConfiguration { FolderToAudioGroupMap = new Dictionary<Guid, AudioGroup>() };
+                configuration.FolderToAudioGroupMap[lobby.ObjectId] = new AudioGroup
+                {
+                    Id = lobby, Name = "Lobby", SpeakerList = new List<FQID> { lobby }, CameraList = new List<FQID> { null, site.Fqid(SpeakerSite.DoorCameraId) }
+                };
+                new AudioConfigurationService().Save(configuration);
+                new CommonAudioConfigurationService().AudioManagementMode = AudioManagementMode.Legacy;
+                AudioTargetClientManager.Refresh();
+
+                var targets = AudioTargetClientManager.Instance.GetAudioTargetsForCamera(SpeakerSite.DoorCameraId);
+
+                Assert.Equal("Lobby", Assert.Single(targets).Name);
+            }
+        }
+
+        [Fact]
         public void TheToolbarButtonShowsOnlyOnACameraWithASpeaker()
         {
             using (var site = new SpeakerSite())
