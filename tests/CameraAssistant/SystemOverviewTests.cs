@@ -200,6 +200,68 @@ namespace Telvonex.Tests.CameraAssistant
         }
 
         [Fact]
+        public void ARefreshThatCannotReachTheCloudKeepsTheMachinesOnTheOverview()
+        {
+            WinFormsThread.Run(() =>
+            {
+                // The overview needs the installed version (registry); a run without one gets it set here.
+                const string SettingsKey = @"SOFTWARE\Telvonex Communications\TELVONEX Optimizer for Milestone XProtect";
+                var setVersion = false;
+                using (var settings = Registry.LocalMachine.CreateSubKey(SettingsKey))
+                {
+                    if (settings.GetValue("CurrentVersion") == null)
+                    {
+                        settings.SetValue("CurrentVersion", "4.5.0.0");
+                        setVersion = true;
+                    }
+                }
+                SiteFile.Load(SiteFile.DefaultPath());
+                var type = EnvironmentManager.Instance.EnvironmentType;
+                EnvironmentManager.Instance.EnvironmentType = EnvironmentType.Administration;
+                Environment.SetEnvironmentVariable("TELVONEX_ONLINE_CHECK_URL", "http://127.0.0.1:9/");
+                var plugins = PluginLoader.Load(new[] { typeof(RootNodeManager).Assembly.Location });
+                var (cloud, _) = CloudStandIn.Start(false);
+                try
+                {
+                    plugins.Init();
+                    using (var login = new SolmeBexLoginService())
+                    using (var control = new SystemOverviewItemManager().GenerateDetailUserControl())
+                    {
+                        host.Controls.Add(control);
+                        Assert.True(PumpUntil(() => Find<MachineInfoPanel>(control).Any()));
+
+                        // Signed in, as the overview's account link does it.
+                        var helper = (SiteControllerHelper)control.GetType().GetField("siteControllerHelper", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(control);
+                        Assert.True(Await(login.LoginAsync()));
+                        helper.SetAccessToken(login);
+
+                        // The cloud gone, the refresh fails with a connection error; the machines stay listed.
+                        cloud.Dispose();
+                        var refresh = Find<Button>(control).Single(b => b.Name == "buttonRefresh");
+                        refresh.PerformClick();
+                        Assert.False(refresh.Enabled);
+                        Assert.True(PumpUntil(() => refresh.Enabled));
+                        Assert.NotEmpty(Find<MachineInfoPanel>(control));
+                    }
+                }
+                finally
+                {
+                    cloud.Dispose();
+                    plugins.Close();
+                    EnvironmentManager.Instance.EnvironmentType = type;
+                    Environment.SetEnvironmentVariable("TELVONEX_ONLINE_CHECK_URL", null);
+                    if (setVersion)
+                    {
+                        using (var settings = Registry.LocalMachine.CreateSubKey(SettingsKey))
+                        {
+                            settings.DeleteValue("CurrentVersion", false);
+                        }
+                    }
+                }
+            });
+        }
+
+        [Fact]
         public void ASiteControllerIsOnboardedOnItsStandIn()
         {
             WinFormsThread.Run(() =>
