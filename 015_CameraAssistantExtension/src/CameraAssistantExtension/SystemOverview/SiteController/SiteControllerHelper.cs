@@ -205,8 +205,7 @@ namespace CameraAssistantExtension.SystemOverview.SiteController
 
         private async Task<List<DeviceCloud>> GetDevicesAsync(RecServerScData rec, CancellationToken ct)
         {
-            var devices = await siteControllerQueries.DevicesPartOfSiteCloudAsync(rec);
-            return devices;
+            return await siteControllerQueries.DevicesPartOfSiteCloudAsync(rec);
         }
 
         private bool SiteControllerHasReadDevices(RecServerScData rec, int milestoneDevicesPartOfSite)

@@ -396,8 +396,7 @@ namespace CameraAssistantExtension.SystemOverview.SiteController
             var uri = string.Format("http://{0}:{1}/discovery", recServerScData.HostName, recServerScData.DiscoveryPort);
 
             var answer = await siteControllerService.SendGetRequestAsync(uri, ct);
-            var siteControllerData = JsonConvert.DeserializeObject<SiteControllerData>(answer);
-            return siteControllerData;
+            return JsonConvert.DeserializeObject<SiteControllerData>(answer);
         }
 
         /// <summary>
