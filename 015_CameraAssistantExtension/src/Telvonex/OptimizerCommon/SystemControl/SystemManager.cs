@@ -182,8 +182,7 @@ namespace Telvonex.OptimizerCommon.SystemControl
 
                 // Returns the live values snapshot; machines keep their concurrent inner lists,
                 // which late callbacks may still touch.
-                var onlineMachines = machineList.Values;
-                return onlineMachines;
+                return machineList.Values;
             });
 
         }
