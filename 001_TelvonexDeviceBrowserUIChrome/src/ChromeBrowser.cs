@@ -30,7 +30,7 @@ namespace Telvonex.DeviceBrowser.UI.Chrome
         /// <summary>
         /// When set, each load also starts a cookie scan that raises FoundSessionId.
         /// </summary>
-        private bool retriveSessionId;
+        private bool retrieveSessionId;
         //Used to accept the SessionId
         private AutoResetEvent sessionEvent = new AutoResetEvent(false);
 
@@ -112,14 +112,14 @@ namespace Telvonex.DeviceBrowser.UI.Chrome
         /// Resets the state flags so a new load is not treated as aborted or failed from an earlier
         /// one.
         /// </summary>
-        public void LoadPage(string url, bool retriveSessionId = false)
+        public void LoadPage(string url, bool retrieveSessionId = false)
         {
             isAborting = false;
             isShowingError = false;
             isLoadingUrl = false;
 
             this.url = url;
-            this.retriveSessionId = retriveSessionId;
+            this.retrieveSessionId = retrieveSessionId;
 
             // If the browser is not yet initialized or not visible, nothing loads now; the
             // initialized or visible events retry later.
@@ -246,7 +246,7 @@ namespace Telvonex.DeviceBrowser.UI.Chrome
 
                 // The scan starts right after Load is called, so it may see cookies from before
                 // this page answers.
-                if (retriveSessionId)
+                if (retrieveSessionId)
                 {
                     var visitor = new CookieVisitor();
 
