@@ -476,21 +476,21 @@ namespace MineNo.UpgradeTasks
 
         public static void ConfigureServiceRecovery(string serviceName)
         {
-            var iisProc = new Process();
-            iisProc.StartInfo.FileName = "sc";
-            iisProc.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+            var scProcess = new Process();
+            scProcess.StartInfo.FileName = "sc";
+            scProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
             // "reset= 0" is the failure-count reset period in seconds. "restart/10000" restarts
             // the service 10 000 ms (10 s) after a failure.
-            iisProc.StartInfo.Arguments = $"failure \"{serviceName}\" reset= 0 actions= restart/10000";
-            iisProc.Start();
-            iisProc.WaitForExit();
-            if (iisProc.ExitCode != 0)
+            scProcess.StartInfo.Arguments = $"failure \"{serviceName}\" reset= 0 actions= restart/10000";
+            scProcess.Start();
+            scProcess.WaitForExit();
+            if (scProcess.ExitCode != 0)
             {
                 // sc returns 5 (ERROR_ACCESS_DENIED) when it lacks rights to change the service.
-                if (iisProc.ExitCode == 5)
+                if (scProcess.ExitCode == 5)
                     throw new Exception($"Failed to configure service recovery (access denied)");
 
-                throw new Exception($"Failed to configure service recovery (exit code: {iisProc.ExitCode})");
+                throw new Exception($"Failed to configure service recovery (exit code: {scProcess.ExitCode})");
             }
         }
 
