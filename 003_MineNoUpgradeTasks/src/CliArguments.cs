@@ -23,10 +23,10 @@ namespace MineNo.UpgradeTasks
             return !string.IsNullOrEmpty(argument);
         }
 
-        public bool HasArgument(string v)
+        public bool HasArgument(string argument)
         {
             // This is an exact, case-sensitive match, so "/Silent" does not count as "/silent".
-            return args.Any(a => a.Equals(v));
+            return args.Any(a => a.Equals(argument));
         }
 
         public string GetNamedValueOrDefault(string name, string defaultValue = null)
