@@ -450,7 +450,7 @@ namespace Telvonex.Osc.Api
             {
                 string response = await deviceDriver.SendPostCommandAsync(currentStateInfo.Url, currentStateInfo.Body);
 
-                if (response != null && FindStateFromRespose(response, currentStateInfo.States, out var foundState))
+                if (response != null && FindStateFromResponse(response, currentStateInfo.States, out var foundState))
                 {
                     return foundState;
                 }
@@ -460,7 +460,7 @@ namespace Telvonex.Osc.Api
                 FindPathAndQuery(currentStateInfo.Url, out string path, out string query);
                 string response = await deviceDriver.SendGetCommandAsync(path, query);
 
-                if (response != null && FindStateFromRespose(response, currentStateInfo.States, out var foundState))
+                if (response != null && FindStateFromResponse(response, currentStateInfo.States, out var foundState))
                 {
                     return foundState;
                 }
@@ -471,7 +471,7 @@ namespace Telvonex.Osc.Api
             }
             throw new Exception("Failed to match current state from response");
         }
-        private bool FindStateFromRespose(string response, List<ParameterState> states, out ParameterState foundState)
+        private bool FindStateFromResponse(string response, List<ParameterState> states, out ParameterState foundState)
         {
             /* Find the state which matches the response from the polled current state endpoint. If all of the states contain 
              * Path (it's a JSON response) parse the JSON to check for the correct property, otherwise just search for the match string.
