@@ -44,7 +44,7 @@ namespace Telvonex.Osc.Api
         {
             if (info == null)
                 throw new ArgumentNullException(nameof(info));
-            info.AddValue(nameof(ErrorCode), (object)this.ErrorCode);
+            info.AddValue(nameof(ErrorCode), this.ErrorCode);
             base.GetObjectData(info, context);
         }
     }

@@ -120,12 +120,12 @@ namespace Telvonex.Osc.Data
             // Name is ignored by the default serializer, so here it becomes the property name that
             // wraps each parameter object.
             writer.WriteStartObject();
-            foreach (Telvonex.Osc.Data.Parameter param in (List<Telvonex.Osc.Data.Parameter>)value)
+            foreach (Telvonex.Osc.Data.Parameter param in value)
             {
                 // A null or duplicate Name gives an invalid or ambiguous JSON object, so every
                 // parameter needs a unique Name before writing.
                 writer.WritePropertyName(param.Name);
-                serializer.Serialize(writer, (object)param);
+                serializer.Serialize(writer, param);
             }
             writer.WriteEndObject();
         }
@@ -153,7 +153,7 @@ namespace Telvonex.Osc.Data
                         list.Add(parameter);
                         continue;
                     case JsonToken.PropertyName:
-                        key = ((object)reader.Value).ToString();
+                        key = reader.Value.ToString();
                         continue;
                     // The first other token, usually the outer EndObject, ends the list. An empty
                     // object gives an empty list.
