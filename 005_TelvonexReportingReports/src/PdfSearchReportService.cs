@@ -117,7 +117,7 @@ namespace Telvonex.Reporting.Reports
             {
                 // The snapshot may use at most half of the content height; the rest holds the
                 // title and fields.
-                contentRect = DrawImageUnstreteched(gfx, page, image, contentRect, contentRect.Height / 2);
+                contentRect = DrawImageUnstretched(gfx, page, image, contentRect, contentRect.Height / 2);
             }
 
             contentRect = AddSpace(contentRect, 8);
@@ -173,11 +173,11 @@ namespace Telvonex.Reporting.Reports
             return AddSpace(rect, font.GetHeight());
         }
 
-        private XRect DrawImageUnstreteched(XGraphics gfx, PdfPage page, Image image, XRect rect, double maxHeight = 0)
+        private XRect DrawImageUnstretched(XGraphics gfx, PdfPage page, Image image, XRect rect, double maxHeight = 0)
         {
-            var document = PdfSharp.Drawing.XImage.FromStream(ToPngStream(image));
+            var pdfImage = PdfSharp.Drawing.XImage.FromStream(ToPngStream(image));
             // Ratio of width to height; a 1920x1080 image gives about 1.78.
-            var ar = document.PointWidth / document.PointHeight; // aspect ratio
+            var ar = pdfImage.PointWidth / pdfImage.PointHeight; // aspect ratio
             var targetAr = rect.Width / rect.Height;
 
             XRect destRect;
@@ -201,7 +201,7 @@ namespace Telvonex.Reporting.Reports
                 destRect = new XRect(rect.TopLeft, new XVector(maxHeight * ar, maxHeight));
             }
 
-            gfx.DrawImage(document, destRect);
+            gfx.DrawImage(pdfImage, destRect);
 
             return AddSpace(rect, destRect.Height);
         }
