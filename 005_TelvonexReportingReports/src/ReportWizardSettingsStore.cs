@@ -25,10 +25,10 @@ namespace Telvonex.Reporting.Reports
         {
             // Every call reloads the whole record, so there is no cached state to go stale.
             ReportWizardSettings settings = Load();
-            string fqidId = GetDeviceId(fqid);
-            if (settings.DeviceSettings.ContainsKey(fqidId))
+            string deviceId = GetDeviceId(fqid);
+            if (settings.DeviceSettings.ContainsKey(deviceId))
             {
-                return settings.DeviceSettings[fqidId];
+                return settings.DeviceSettings[deviceId];
             }
 
             // An unknown device gets a fresh default of 100 ms step and 0 offset, which is not
@@ -41,9 +41,9 @@ namespace Telvonex.Reporting.Reports
             // This is load, modify, save of the whole record, so two writers that interleave can
             // lose one of the changes.
             ReportWizardSettings wizardSettings = Load();
-            string fqidId = GetDeviceId(fqid);
+            string deviceId = GetDeviceId(fqid);
 
-            wizardSettings.DeviceSettings[fqidId] = settings;
+            wizardSettings.DeviceSettings[deviceId] = settings;
 
             Save(wizardSettings);
         }
