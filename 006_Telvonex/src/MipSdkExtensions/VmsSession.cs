@@ -119,13 +119,13 @@ namespace Telvonex.MipSdkExtensions
             var clientId = new Guid("F982CC24-E83B-4381-9F3C-C4DF9E75B5DF");
             var clientName = OptimizerCommon.Definitions.TelvonexProductName;
             var clientVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
-            var displayLanguage = "Telvonex Communications AB";
+            var manufacturerName = "Telvonex Communications AB";
 
             // Registers the server with the token cache as its credential source; it must come
             // before Login.
             Environment.AddServerOAuth(LoginInfo.SecureOnly, LoginInfo.ServerUri, tokenCache, true);
 
-            Environment.Login(LoginInfo.ServerUri, clientId, clientName, clientVersion, displayLanguage, true);
+            Environment.Login(LoginInfo.ServerUri, clientId, clientName, clientVersion, manufacturerName, true);
         }
     }
 }
