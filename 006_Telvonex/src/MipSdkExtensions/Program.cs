@@ -91,8 +91,8 @@ namespace Telvonex.MipSdkExtensions
 
         private static void SetupCommunication(string communicationPort)
         {
-            var ipHelper = new MipSdkExtensionsIpcCommunicator(communicationPort);
-            ipHelper.SetupServer(mipSdkExtensions);
+            var communicator = new MipSdkExtensionsIpcCommunicator(communicationPort);
+            communicator.SetupServer(mipSdkExtensions);
             Log.Debug("Communication channel initialized");
         }
 
