@@ -89,9 +89,9 @@ namespace Telvonex.OptimizerCommon.Util.Service {
         /// </summary>
         private IChannel CreateSecuredChannel(System.Collections.Hashtable properties, IServerChannelSinkProvider serverSinkProvider,
                                               bool restrictToCurrentUser) {
-            var networkSid = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
+            var everyoneSid = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
             var currentUser = WindowsIdentity.GetCurrent().User;
-            var sid = restrictToCurrentUser ? currentUser : networkSid;
+            var sid = restrictToCurrentUser ? currentUser : everyoneSid;
             CommonSecurityDescriptor securityDescriptor = CreateSecurityDescriptorFromSid(sid);
             return new IpcChannel(properties, null, serverSinkProvider, securityDescriptor);
         }
