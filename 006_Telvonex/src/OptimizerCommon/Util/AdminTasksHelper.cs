@@ -23,8 +23,8 @@ namespace Telvonex.OptimizerCommon.Util
             {
                 // CodeBase is a URI, so the path is unescaped to handle spaces; AdminTasks.exe is
                 // expected next to this assembly.
-                var path = new UriBuilder(Assembly.GetExecutingAssembly().CodeBase);
-                return new FileInfo(Path.GetDirectoryName(Uri.UnescapeDataString(path.Path)) + @"\AdminTasks.exe");
+                var codeBaseUri = new UriBuilder(Assembly.GetExecutingAssembly().CodeBase);
+                return new FileInfo(Path.GetDirectoryName(Uri.UnescapeDataString(codeBaseUri.Path)) + @"\AdminTasks.exe");
             }
         }
 
