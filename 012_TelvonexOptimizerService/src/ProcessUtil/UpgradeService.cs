@@ -169,8 +169,7 @@ namespace Telvonex.OptimizerService.ProcessUtil
 
 						var errorRow = logContent.Substring(errorPos, logContent.Length - errorPos);
 						var rows = errorRow.Split('\n');
-						var errorMessage = string.Join(" ", rows.Take(2).Select(l => l.Trim()));
-						return errorMessage;
+						return string.Join(" ", rows.Take(2).Select(l => l.Trim()));
 					}
 				}
 			}
