@@ -29,8 +29,8 @@ namespace Telvonex.OptimizerService.ProcessUtil
 			get
 			{
 				var clientProc = Process.GetProcessesByName("Client");
-				var gcProc = Process.GetProcessesByName("VideoOS.Administration");
-				return clientProc.Count() + gcProc.Count();
+				var adminProc = Process.GetProcessesByName("VideoOS.Administration");
+				return clientProc.Count() + adminProc.Count();
 			}
 		}
 
