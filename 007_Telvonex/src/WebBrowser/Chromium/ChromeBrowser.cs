@@ -226,7 +226,7 @@ namespace Telvonex.WebBrowser.Chromium
             }
             catch (ObjectDisposedException)
             {
-                // Ignore: BNUF-5304
+                // Ignore
             }
         }
 
@@ -290,7 +290,7 @@ namespace Telvonex.WebBrowser.Chromium
             }
             catch (ObjectDisposedException)
             {
-                // Ignore: BNUF-5304
+                // Ignore
             }
         }
 

@@ -84,7 +84,7 @@ namespace Telvonex.WebBrowser.Client
             }
             catch (RemotingException)
             {
-                // Ignore remoting exceptions (WEBBROW-25)
+                // Ignore remoting exceptions
             }
             catch (Exception e)
             {
