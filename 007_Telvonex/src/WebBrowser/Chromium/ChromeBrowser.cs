@@ -41,7 +41,7 @@ namespace Telvonex.WebBrowser.Chromium
         private readonly AutoResetEvent sessionEvent = new AutoResetEvent(false);
         private readonly ManualResetEvent getFrameEvent = new ManualResetEvent(false);
         private CefErrorCode lastErrorCode;
-        private bool retriveSessionId;
+        private bool retrieveSessionId;
 
         private bool isDevToolsOpen;
 
@@ -201,7 +201,7 @@ namespace Telvonex.WebBrowser.Chromium
             this.browserUIWrapper.PinServerCertificate(publicKey);
         }
 
-        public void LoadPage(string url, bool retriveSessionId = false)
+        public void LoadPage(string url, bool retrieveSessionId = false)
         {
             Log.Debug("Browser: LoadPage - " + url);
 
@@ -220,7 +220,7 @@ namespace Telvonex.WebBrowser.Chromium
                 this.frameUrlMatch = null;
 
                 this.url = url;
-                this.retriveSessionId = retriveSessionId;
+                this.retrieveSessionId = retrieveSessionId;
 
                 this.InternalLoadPage();
             }
@@ -377,12 +377,12 @@ namespace Telvonex.WebBrowser.Chromium
                 this.chromeBrowser.Load(this.url);
                 this.browserUIWrapper.SetState(BrowserState.Loading, null);
 
-                if (this.retriveSessionId)
+                if (this.retrieveSessionId)
                 {
                     var visitor = new CookieVisitor(this.tracker);
                     // The handler is attached before the visit starts, so a visit that completes
                     // quickly still reports to it.
-                    visitor.FoundSessionId += this.AVisitor_FoundSessionId;
+                    visitor.FoundSessionId += this.Visitor_FoundSessionId;
                     Cef.GetGlobalCookieManager().VisitAllCookies(visitor);
                 }
             }
@@ -392,7 +392,7 @@ namespace Telvonex.WebBrowser.Chromium
         {
             var visitor = new CookieVisitor(this.tracker);
             this.sessionEvent.Reset();
-            visitor.FoundSessionId += this.AVisitor_FoundSessionId;
+            visitor.FoundSessionId += this.Visitor_FoundSessionId;
             Cef.GetGlobalCookieManager().VisitAllCookies(visitor);
 
             // Waits without a timeout; if no session cookie is reported, this thread stays
@@ -647,7 +647,7 @@ namespace Telvonex.WebBrowser.Chromium
             this.getFrameEvent.Set();
         }
 
-        private void AVisitor_FoundSessionId(object sender, SessionIdArgs e)
+        private void Visitor_FoundSessionId(object sender, SessionIdArgs e)
         {
             try
             {
