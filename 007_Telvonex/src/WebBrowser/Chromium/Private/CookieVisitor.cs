@@ -113,7 +113,7 @@ namespace Telvonex.WebBrowser.Chromium.Private
 			try
 			{
 				// The subscriber is called on whatever thread delivers the cookie visit.
-				FoundSessionId?.Invoke((object) this, sessionID);
+				FoundSessionId?.Invoke(this, sessionID);
 			}
 			catch (Exception e)
 			{
