@@ -24,11 +24,11 @@ namespace Telvonex.AudioManagerProDriver.DriverFramework
                 var driverInfo = GetDriverContainer().Definition.DriverInfo;
                 // The driver info lists exactly one product, so First takes that one; an empty
                 // list would throw here.
-                var productId = driverInfo.SupportedProducts.First();
+                var product = driverInfo.SupportedProducts.First();
                 return new ProductInformation
                 {
-                    ProductId = productId.Id,
-                    ProductName = productId.Name,
+                    ProductId = product.Id,
+                    ProductName = product.Name,
                     ProductVersion = driverInfo.Version,
                     MacAddress = GetDriverContainer().ConnectionManager.MacAddress,
                     FirmwareVersion = Definitions.DriverFirmwareVersion,
