@@ -132,8 +132,7 @@ namespace Telvonex.AudioManagerProDriver.DriverFramework
 			// Clearing bit 0 makes the address unicast and setting bit 1 marks it locally
 			// administered, e.g. a first byte of 0xFF becomes 0xFE.
 			randMac[0] = (byte)((randMac[0] & 0b11111110) | 0b00000010);
-			string address = string.Join(":", randMac.Select(b => b.ToString("X2")));
-			return address;
+			return string.Join(":", randMac.Select(b => b.ToString("X2")));
 		}
 
 		private static string GenerateGuidString() => Guid.NewGuid().ToString().ToLower();
