@@ -94,13 +94,13 @@ namespace Telvonex.AudioManagerProDriver.DriverFramework.DriverCommands
         private void RemoveExpiredReservations() {
             ConcurrentDictionary<Guid, SpeakerReservation> speakerReservations = container.SpeakerReservations;
 
-            var expiredSpeakers = speakerReservations
+            var expiredReservationIds = speakerReservations
                 .Where(s => s.Value.IsExpired)
                 .Select(s => s.Key)
                 .ToList();
-            expiredSpeakers.ForEach(key =>
+            expiredReservationIds.ForEach(key =>
             {
-                speakerReservations.TryRemove(key, out var oldSpeaker);
+                speakerReservations.TryRemove(key, out _);
             });
         }
 
@@ -110,14 +110,14 @@ namespace Telvonex.AudioManagerProDriver.DriverFramework.DriverCommands
 
             // Deferred query: it is re-evaluated against the live dictionary on every Contains
             // call inside the loop.
-            var reservedSpeakers = container.SpeakerReservations.Values
+            var reservedChannels = container.SpeakerReservations.Values
                 .Select(v => v.Channel);
             // Returns the lowest channel index from 0 to Speakers.Count()-1 not held by any
             // reservation, e.g. with channels 0 and 2 taken and three speakers, channel 1 is
             // chosen.
             for (int i = 0; i < Definitions.Speakers.Count(); i++)
             {
-                if (!reservedSpeakers.Contains(i))
+                if (!reservedChannels.Contains(i))
                 {
                     channel = i;
                     break;
