@@ -65,7 +65,7 @@ namespace Telvonex.EventServer
 
             try
             {
-                var taskList = actionService.ExcecuteActionOnAllItems(actionDefinition, actionItems, actionItems2);
+                var taskList = actionService.ExecuteActionOnAllItems(actionDefinition, actionItems, actionItems2);
                 var tasks = taskList.ToArray();
 
                 // Blocks the rule until every device has finished; a faulted task surfaces as an

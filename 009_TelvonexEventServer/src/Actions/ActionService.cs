@@ -29,7 +29,7 @@ namespace Telvonex.EventServer.Actions
             return actionDefinitions;
         }
 
-        public List<Task<bool>> ExcecuteActionOnAllItems(ActionDefinition actionDefinition, Collection<FQID> actionItems, Collection<FQID> actionItems2)
+        public List<Task<bool>> ExecuteActionOnAllItems(ActionDefinition actionDefinition, Collection<FQID> actionItems, Collection<FQID> actionItems2)
         {
             // Matches the platform's action id against the repository; an id with no matching
             // definition throws instead of running nothing.

@@ -13,6 +13,6 @@ namespace Telvonex.EventServer.Actions
         /// The second collection carries a second set of action items. One task is returned per
         /// executed action.
         /// </summary>
-        List<Task<bool>> ExcecuteActionOnAllItems(ActionDefinition actionDefinition, Collection<FQID> actionItems, Collection<FQID> actionItems2);
+        List<Task<bool>> ExecuteActionOnAllItems(ActionDefinition actionDefinition, Collection<FQID> actionItems, Collection<FQID> actionItems2);
     }
 }
