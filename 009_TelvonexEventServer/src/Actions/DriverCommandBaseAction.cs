@@ -120,14 +120,12 @@ namespace Telvonex.EventServer.Actions
 
 		protected async Task<string> SendGetAsync(IDeviceDriver deviceDriver, string path, string request)
 		{
-			var response = await deviceDriver.SendGetCommandAsync(path, request);
-			return response;
+			return await deviceDriver.SendGetCommandAsync(path, request);
 		}
 
 		protected async Task<string> SendPostAsync(IDeviceDriver deviceDriver, string path, string postData)
 		{
-			var response = await deviceDriver.SendPostCommandAsync(path, postData);
-			return response;
+			return await deviceDriver.SendPostCommandAsync(path, postData);
 		}
 	}
 }
