@@ -101,9 +101,9 @@ namespace Telvonex.EventServer.Actions
 					}
 					// A child without a Channel property yields null here, which never equals "0",
 					// so it is skipped.
-					var parentCam = client.GetChildItems(cam.ParentPath)
-						.FirstOrDefault(c => c.Properties.FirstOrDefault(id => id.Key.Equals("Channel"))?.Value == "0");
-					var cameraId = parentCam?.Properties?.FirstOrDefault(id => id.Key.Equals("Id"))?.Value;
+					var channelZeroCamera = client.GetChildItems(cam.ParentPath)
+						.FirstOrDefault(c => c.Properties.FirstOrDefault(p => p.Key.Equals("Channel"))?.Value == "0");
+					var cameraId = channelZeroCamera?.Properties?.FirstOrDefault(p => p.Key.Equals("Id"))?.Value;
 					if (string.IsNullOrEmpty(cameraId))
 						throw new DeviceDriverException("Could not find camera 1");
 
