@@ -23,7 +23,7 @@ namespace Telvonex.EventServer.Actions
         public ToggleActionItemManager()
         {
             // Items get the same kind as the toggle action element so rules can match them.
-            itemKind = ((CustomActionElement)new ToggleActionElement()).Kind;
+            itemKind = new ToggleActionElement().Kind;
         }
 
 		/// <param name="itemId">Id of the toggle on or off action item</param>
