@@ -263,9 +263,9 @@ namespace Telvonex.EventServer
                 {
                     latestSave = latestDate;
 
-                    foreach(var itemPreset in GetItemPresetManagers())
+                    foreach(var presetItemManager in GetItemPresetManagers())
                     {
-                        itemPreset.UpdateItems();
+                        presetItemManager.UpdateItems();
                     }
 
                     LogLog.Debug("Custom item list was updated");
