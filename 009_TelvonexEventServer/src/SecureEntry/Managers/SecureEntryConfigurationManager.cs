@@ -214,10 +214,10 @@ namespace Telvonex.EventServer.SecureEntry.Managers
                 .Where(aet => aet.SourceType.Equals(SecureEntrySourceTypes.Door))
                 .Select(aet => aet.Id);
 
-            var ctList = constantService.GetAllCommandTypes();
+            var commandTypes = constantService.GetAllCommandTypes();
 
             allElements.Add(ACElementTypes.CreateDoorControllerType(doorControllerEvents));
-            allElements.Add(ACElementTypes.CreateDoorType(doorEvents, ctList.Select(ct => ct.Id)));
+            allElements.Add(ACElementTypes.CreateDoorType(doorEvents, commandTypes.Select(c => c.Id)));
             // Access points are created with no supported events.
             allElements.Add(ACElementTypes.CreateAccessPointType(new List<string>()));
 
@@ -226,14 +226,14 @@ namespace Telvonex.EventServer.SecureEntry.Managers
 
             foreach(var door in fetchedDoors)
             {
-                allElements.AddRange(AcConfigHelper.GetSecureEntryDoorElementsAsACUnits(door, ctList));
+                allElements.AddRange(AcConfigHelper.GetSecureEntryDoorElementsAsACUnits(door, commandTypes));
             }
 
             allElements.AddRange(AcConfigHelper.GetSecureEntryEventsAsACEventTypes(
                 constantService.GetAllEventTypes(),
                 constantService.GetAllEventCategories()));
 
-            allElements.AddRange(AcConfigHelper.GetSecureEntryCommandsAsACCommandTypes(ctList));
+            allElements.AddRange(AcConfigHelper.GetSecureEntryCommandsAsACCommandTypes(commandTypes));
 
             // Server is by convention always last
             allElements.Add(AcConfigHelper.CreateACServer(serverIdString));
