@@ -238,10 +238,8 @@ namespace Telvonex.EventServer.SecureEntry.Managers
             // Server is by convention always last
             allElements.Add(AcConfigHelper.CreateACServer(serverIdString));
 
-            ACConfiguration configuration = VideoOS.Platform.AccessControl.Plugin.ACConfiguration
+            return VideoOS.Platform.AccessControl.Plugin.ACConfiguration
                 .CreateACConfiguration(DateTime.UtcNow, allElements);
-
-            return configuration;
         }
 
         private void UpdateStatus(double progress, string message)
