@@ -94,7 +94,7 @@ namespace Telvonex.EventServer.SecureEntry.Security
             return permissions;
         }
 
-        private async Task<ConnectionInfo> RequestConnectionFromSecureEntryAsync(AuthorizationRequest e, List<string> permissions)
+        private async Task<ConnectionInfo> RequestConnectionFromSecureEntryAsync(AuthorizationRequest authorizationRequest, List<string> permissions)
         {
             // Thrown as a SecureConnectionException directly, so RequestAsync passes it through
             // unchanged.
@@ -105,8 +105,8 @@ namespace Telvonex.EventServer.SecureEntry.Security
 
             var request = new CreateAcApiAuthTokenRequestData(
                 permissions,
-                e.UserSid,
-                e.ExpireTimeUtc
+                authorizationRequest.UserSid,
+                authorizationRequest.ExpireTimeUtc
             );
 
             var response = await SecureEntryWsClient.Instance.RequestAsync<CreateAcApiAuthTokenRequestData>(
@@ -127,11 +127,11 @@ namespace Telvonex.EventServer.SecureEntry.Security
 
         private string GetHost()
         {
-            var obj = Configuration.Instance.GetRegisteredServiceUriInfo(Configuration.MAPServiceId,
+            var serviceUriInfos = Configuration.Instance.GetRegisteredServiceUriInfo(Configuration.MAPServiceId,
                 EnvironmentManager.Instance.MasterSite.ServerId);
             // Uses the first address of the first registration; an empty registration list throws
             // here.
-            return new Uri(obj[0].UriArray[0]).Host;
+            return new Uri(serviceUriInfos[0].UriArray[0]).Host;
         }
 
         private void LogAccessRequest(AuthorizationRequest request, bool isGranted,
