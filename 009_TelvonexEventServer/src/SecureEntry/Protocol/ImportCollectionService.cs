@@ -51,21 +51,21 @@ namespace Telvonex.EventServer.SecureEntry.Protocol
                 // The ack id counts items from zero and is sent as a string; item n must be
                 // acknowledged with id "n" or the import stops.
                 int ackId = 0;
-                foreach (T d in collection)
+                foreach (T item in collection)
                 {
-                    await wsClient.SendMessageAsync("collection.streamingImport.resources", new CollectionResourcesData<T>(new List<T> { d }, ackId.ToString()), context, null, ct);
+                    await wsClient.SendMessageAsync("collection.streamingImport.resources", new CollectionResourcesData<T>(new List<T> { item }, ackId.ToString()), context, null, ct);
                     // Message must be received before continuing with sending the next resource message.
-                    SecureEntryWsEnvelope e = await messageQueue.DequeueAsync(ct);
-                    if (e.Type != "collection.streamingImport.resourcesAck")
+                    SecureEntryWsEnvelope envelope = await messageQueue.DequeueAsync(ct);
+                    if (envelope.Type != "collection.streamingImport.resourcesAck")
                     {
-                        throw new InvalidOperationException($"The server returned an unexpected message type ({e.Type}) for this context");
+                        throw new InvalidOperationException($"The server returned an unexpected message type ({envelope.Type}) for this context");
                     }
 
-                    if (!MessageCodes.IsSuccess(e.Code))
+                    if (!MessageCodes.IsSuccess(envelope.Code))
                     {
-                        throw new SecureEntryWsException($"The server returned an error. Error code: {e.Code}");
+                        throw new SecureEntryWsException($"The server returned an error. Error code: {envelope.Code}");
                     }
-                    Response response = new Response(e.Data, e.Code);
+                    Response response = new Response(envelope.Data, envelope.Code);
                     // A missing or unparsable ack payload yields null here and counts as a
                     // mismatch.
                     if (response.GetData<CollectionResourcesAckData>()?.Id != ackId.ToString())
