@@ -259,12 +259,11 @@ namespace Telvonex.EventServer.SecureEntry.Services.Audit
         private SerializableDictionary<string, SerializableLogMessage>
             BuildLogMessagesDictionaryForCulture(string culture)
         {
-            var serializableDictionary =
+            return
                 new SerializableDictionary<string, SerializableLogMessage>(auditDefinitions.ToDictionary(d => d.Id,
                     d => new SerializableLogMessage(d.Id, Category,
                         d.Message[culture], "Audit", "Info", GetStatus(d.Status),
                         Kind.Server)));
-            return serializableDictionary;
         }
 
         private Dictionary<string, LogMessage>
@@ -272,7 +271,7 @@ namespace Telvonex.EventServer.SecureEntry.Services.Audit
         {
             // Both the key and the Id get the backup suffix, for example "X" becomes "X_bkp", so
             // they match the id CreateBackupAuditEntry writes.
-            var logMessageDictionary = new Dictionary<string, LogMessage>(auditDefinitions.ToDictionary(d => CreateBackupMessageId(d.Id),
+            return new Dictionary<string, LogMessage>(auditDefinitions.ToDictionary(d => CreateBackupMessageId(d.Id),
                 d => new LogMessage
                 {
                     Id = CreateBackupMessageId(d.Id),
@@ -283,7 +282,6 @@ namespace Telvonex.EventServer.SecureEntry.Services.Audit
                     Status = GetStatus(d.Status),
                     RelatedObjectKind = Kind.Server
                 }));
-            return logMessageDictionary;
         }
 
         private string CreateBackupMessageId(string id)
