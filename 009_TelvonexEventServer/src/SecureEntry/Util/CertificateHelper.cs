@@ -29,9 +29,7 @@ namespace Telvonex.EventServer.SecureEntry.Util
             var privateKey = LoadRsaPrivateKeyFromPem(pemText);
             // CopyWithPrivateKey returns a new instance, so the certificate passed in is not
             // changed.
-            certificate = certificate.CopyWithPrivateKey(privateKey);
-
-            return certificate;
+            return certificate.CopyWithPrivateKey(privateKey);
         }
 
         private static RSA LoadRsaPrivateKeyFromPem(string privateKeyPem) 
