@@ -22,7 +22,7 @@ namespace Telvonex.EventServer.SecureEntry.Util
 		private const string RecurrencePatternTypeExplicit = "Explicit"; // e.g. 'The 13rd of the month'.
 
 		private const string RecurrenceLimitNone = "NoLimit";
-		private const string RecurrenceLimitByOcurrences = "LimitByNumberOfOccurrences";
+		private const string RecurrenceLimitByOccurrences = "LimitByNumberOfOccurrences";
 		private const string RecurrenceLimitByDate = "LimitByDate";
 
 		// ISO 8601 - Time of day value without time zone qualifier, see https://en.wikipedia.org/wiki/ISO_8601
@@ -198,7 +198,7 @@ namespace Telvonex.EventServer.SecureEntry.Util
 				case RecurrenceLimitNone:
 					return string.Empty;
 
-				case RecurrenceLimitByOcurrences:
+				case RecurrenceLimitByOccurrences:
 					return $"COUNT={recurringEvent.RecurrenceRangeMaxOccurrences}";
 
 				case RecurrenceLimitByDate:
@@ -294,8 +294,8 @@ namespace Telvonex.EventServer.SecureEntry.Util
 
 		private static string GetWeekNumberValueOfMonth(TimeProfileAppointmentRecurChildItem recurringEvent)
 		{
-			var weekOfYearValue = recurringEvent.RecurrencePatternOccurrenceOfDayInMonth;
-			switch (weekOfYearValue)
+			var occurrenceInMonth = recurringEvent.RecurrencePatternOccurrenceOfDayInMonth;
+			switch (occurrenceInMonth)
 			{
 				case "First":
 					return "1";
@@ -314,7 +314,7 @@ namespace Telvonex.EventServer.SecureEntry.Util
 					return "-1";
 
 				default:
-					throw new TimeProfileFormatException($"Unsupported week number: {weekOfYearValue}");
+					throw new TimeProfileFormatException($"Unsupported week number: {occurrenceInMonth}");
 			}
 		}
 
