@@ -378,7 +378,7 @@ namespace Telvonex.EventServer.SecureEntry.Util
 		private static bool IsBitmaskAllWeek(int daysOfWeekAsBitmask)
 		{
 			// 127 means all seven weekday bits are set.
-			return daysOfWeekAsBitmask == 1 + 2 + 4 + 8 + 16 + 32 + 64;
+			return daysOfWeekAsBitmask == (int)TimeProfileWeekdays.AllDays;
 		}
 
 		/// <summary>
