@@ -69,7 +69,7 @@ namespace Telvonex.EventServer.SecureEntry.Util
 		{
 			var sb = new StringBuilder();
 			var eventIndex = 0;
-			var checkEvents = true;
+			var allEventsConverted = true;
 
 			if (!CanConvert(timeProfile))
 			{
@@ -89,14 +89,14 @@ namespace Telvonex.EventServer.SecureEntry.Util
 				// within the profile in the form "<profile id>-<index>".
 				if(!TryAppendRecurringEvent(sb, recurringEvent, GetEventIdValue(timeProfile, eventIndex++)))
 				{
-					checkEvents = false;
+					allEventsConverted = false;
 					break;
 				}
 			}
 
 			// A single unsupported recurring event makes the whole profile return empty, and
 			// callers drop empty calendars, so one bad appointment excludes the whole schedule.
-			if (!checkEvents)
+			if (!allEventsConverted)
 			{
 				// If conversion of a time profile event failed, stop converting the schedule.
 				return string.Empty;
