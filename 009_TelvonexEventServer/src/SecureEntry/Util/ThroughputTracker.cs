@@ -74,12 +74,12 @@ namespace Telvonex.EventServer.SecureEntry.Util
             if (avgCalcCount >= trackingCountThreshold && totalCount / trackingCountThreshold != totalCountBeforeAdd / trackingCountThreshold)
             {
                 // Calulate the time elapsed since the start of the average window
-                var timeSinceLastUpdate = DateTime.Now - avgCalcWindowStartTime;
+                var timeSinceWindowStart = DateTime.Now - avgCalcWindowStartTime;
 
                 // Log data throughput
                 Tracker.Instance.TrackEvent(dataUnitName + "s Processed", null, new Dictionary<string, double>() {
                         { "Total" + dataUnitName + "Count", totalCount },
-                        { "Avg" + dataUnitName + "sPerMinute", avgCalcCount / timeSinceLastUpdate.TotalMinutes }
+                        { "Avg" + dataUnitName + "sPerMinute", avgCalcCount / timeSinceWindowStart.TotalMinutes }
                 });
             }
         }
