@@ -157,11 +157,11 @@ namespace Telvonex.EventServer.SecureEntry.Managers
                     // of one holder for another does not report.
                     if (cachedCardHolders.Count != oldCachedCardHolders.Count)
                     {
-                        var eventProperties = new Dictionary<string, double>
+                        var eventMetrics = new Dictionary<string, double>
                         {
                             { "CardholderCount", cachedCardHolders.Count}
                         };
-                        Tracker.Instance.TrackEvent("Cardholder List Update", properties: null, metrics: eventProperties);
+                        Tracker.Instance.TrackEvent("Cardholder List Update", properties: null, metrics: eventMetrics);
                     }
 
                     if (addToReloadList.Any())
