@@ -145,20 +145,20 @@ namespace Telvonex.EventServer.SecureEntry.Util
             // Null and empty categories are skipped rather than rejected.
             foreach (var c in commandCategories.Where(c => !string.IsNullOrEmpty(c)))
             {
-                string mappedCommand = null;
+                string mappedCategory = null;
                 switch (c)
                 {
                     case "AccessRequest":
-                        mappedCommand = ACBuiltInCommandTypeCategories.AccessRequest;
+                        mappedCategory = ACBuiltInCommandTypeCategories.AccessRequest;
                         break;
                     case "GrantAccess":
-                        mappedCommand = ACBuiltInCommandTypeCategories.GrantAccess;
+                        mappedCategory = ACBuiltInCommandTypeCategories.GrantAccess;
                         break;
                     default:
                         // XProtect currently supports only these two built-in command categories, all others are to be defined by the plugin developer themselves.
                         throw new System.NotImplementedException("Not a built-in category in XProtect");
                 }
-                mappedCommandCategories.Add(mappedCommand);
+                mappedCommandCategories.Add(mappedCategory);
             }
 
             return mappedCommandCategories;
