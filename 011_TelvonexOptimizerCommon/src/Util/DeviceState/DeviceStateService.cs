@@ -601,12 +601,12 @@ namespace Telvonex.OptimizerCommon.Util.DeviceState
                     foreach (var previousState in previousStates)
                     {
                         var deviceObjectId = previousState.Key;
-                        var previousChachedState = previousState.Value;
+                        var previousCachedState = previousState.Value;
                         // A device missing from a full response is reset to Undefined. TryUpdate
                         // skips it if a live event changed it in the meantime.
                         if (!receivedStateIds.Contains(deviceObjectId) &&
-                            !previousChachedState.Equals(CachedDeviceState.Undefined) &&
-                            deviceStateCache.TryUpdate(deviceObjectId, CachedDeviceState.Undefined, previousChachedState))
+                            !previousCachedState.Equals(CachedDeviceState.Undefined) &&
+                            deviceStateCache.TryUpdate(deviceObjectId, CachedDeviceState.Undefined, previousCachedState))
                         {
                             updateCount++;
                             if (initialCacheUpdateCompleted) // Normal update while running
