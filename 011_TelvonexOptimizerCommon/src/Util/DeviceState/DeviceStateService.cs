@@ -260,13 +260,13 @@ namespace Telvonex.OptimizerCommon.Util.DeviceState
             {
                 if (isClosed) { return; }
 
-                var isNewInitialize = Initialize();
+                var listenersRecreated = Initialize();
                 // A query already in flight is joined rather than started again.
                 if (pendingQueryCompletion == null || pendingQueryCompletion.Task.IsCompleted)
                 {
                     // Without one of these reasons the cache is taken as current and the call
                     // returns without waiting.
-                    if (forceRefresh || isNewInitialize || queryRefreshNeeded)
+                    if (forceRefresh || listenersRecreated || queryRefreshNeeded)
                     {
                         pendingQueryCompletion = new TaskCompletionSource<bool>();
                         queryRefreshNeeded = false;
