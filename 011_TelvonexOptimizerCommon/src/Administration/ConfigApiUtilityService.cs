@@ -220,8 +220,8 @@ namespace Telvonex.OptimizerCommon.Administration
             {
                 // This uses the fixed path rather than a lookup from the root as
                 // GetAllRecordingServers does.
-                var list1 = client.GetChildItems("/RecordingServerFolder");
-                foreach (var item in list1)
+                var recordingServers = client.GetChildItems("/RecordingServerFolder");
+                foreach (var item in recordingServers)
                 {
                     list.AddRange(client.GetChildItems(item.Path + "/HardwareFolder"));
                 }
