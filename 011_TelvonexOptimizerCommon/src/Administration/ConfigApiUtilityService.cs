@@ -169,10 +169,8 @@ namespace Telvonex.OptimizerCommon.Administration
             ConfigurationItem folderItem = (client.GetChildItems(parentItem.Path) ?? Enumerable.Empty<ConfigurationItem>())
                 .FirstOrDefault(f => f.ItemType == folderItemType);
 
-            ConfigurationItem foldersItems = (client.GetChildItems(folderItem.Path) ?? Enumerable.Empty<ConfigurationItem>())
+            return (client.GetChildItems(folderItem.Path) ?? Enumerable.Empty<ConfigurationItem>())
                 .FirstOrDefault();
-
-            return foldersItems;
         }
 
         public List<ConfigurationItem> GetAllAccessControlSystems()
@@ -238,8 +236,7 @@ namespace Telvonex.OptimizerCommon.Administration
         {
             var hardwareId = ConfigApiHelper.GetProperty(hardware, "Id").Value;
             // Driver settings are addressed by the hardware's "Id" property, not by its path.
-            var item = client.GetItem($"HardwareDriverSettings[{hardwareId}]");
-            return item;
+            return client.GetItem($"HardwareDriverSettings[{hardwareId}]");
         }
 
         public List<ConfigurationItem> GetRecordingServerStorages(ConfigurationItem recordingServer)
@@ -252,20 +249,16 @@ namespace Telvonex.OptimizerCommon.Administration
             var storageFolder = client.GetChildItems(recordingServer.Path).ToList()
                 .FirstOrDefault(c => c.ItemType == "StorageFolder");
             
-            var storage = client.GetChildItems(storageFolder.Path)
+            return client.GetChildItems(storageFolder.Path)
                 .ToList();
-
-            return storage;
         }
         
         public ConfigurationItem GetServerSubFolderByItemType(string itemType)
         {
             var root = client.GetItem("/") ?? throw new Exception("Could not get configuration root.");
 
-            var serverSubFolder = client.GetChildItems(root.Path)
+            return client.GetChildItems(root.Path)
                 .FirstOrDefault(c => c.ItemType == itemType);
-
-            return serverSubFolder;
         }
 
         public List<ConfigurationItem> GetAllTimeProfiles()
