@@ -131,12 +131,10 @@ namespace Telvonex.OptimizerCommon.Services.SpeakerManager
         /// </summary>
         protected List<Item> GetAccessibleSpeakerItems(IAudioTarget audioTarget)
         {
-            var speakerItems = audioTarget.Speakers
+            return audioTarget.Speakers
                 .Select(s => Configuration.Instance.GetItem(s))
                 .Where(i => i != null)
                 .ToList();
-
-            return speakerItems;
         }
 
         [Localizable(false)]
