@@ -16,7 +16,7 @@ namespace PelreTro.Utility
         private PerformanceCounter availableMemoryKBPerformanceCounter;
 
         private float criticalProcessorTimeLimit = 85;
-        private DateTime lastMeasurment;
+        private DateTime lastMeasurement;
         private TimeSpan normalLogInterval = TimeSpan.FromMinutes(60);
         private TimeSpan criticalLogInterval = TimeSpan.FromSeconds(5);
         private bool logClientProcess = true;
@@ -61,7 +61,7 @@ namespace PelreTro.Utility
 
             try
             {
-                float currentProccCPU = processorTimePerformanceCounter.NextValue();
+                float currentProcessorTime = processorTimePerformanceCounter.NextValue();
                 // Kilobytes divided by 1000 are logged as MB.
                 float currentAvailableKMemory = availableMemoryKBPerformanceCounter.NextValue() / 1000;
                 float currentClientCpu = -1;
@@ -88,8 +88,8 @@ namespace PelreTro.Utility
                     }
                 }
 
-                TimeSpan timeSinceLastMeasurement = DateTime.Now - lastMeasurment;
-                bool cpuLimitReached = (currentProccCPU > criticalProcessorTimeLimit);
+                TimeSpan timeSinceLastMeasurement = DateTime.Now - lastMeasurement;
+                bool cpuLimitReached = (currentProcessorTime > criticalProcessorTimeLimit);
 
                 // Returns early unless an hour has passed, or CPU is over the limit and at least 5
                 // seconds have passed.
@@ -98,9 +98,9 @@ namespace PelreTro.Utility
                     return;
                 }
 
-                lastMeasurment = DateTime.Now;
+                lastMeasurement = DateTime.Now;
 
-                var logMessage = $"ProcessorTime: {currentProccCPU:0} % " +
+                var logMessage = $"ProcessorTime: {currentProcessorTime:0} % " +
                     (cpuLimitReached ? "[CPU overloaded] " : "") +
                     $"Application: {currentClientCpu:0} %) " +
                     $"AvailableMemory: {currentAvailableKMemory:0} MB";
@@ -118,7 +118,7 @@ namespace PelreTro.Utility
             catch (Exception e)
             {
                 //Avoid spamming the log
-                lastMeasurment = DateTime.Now;
+                lastMeasurement = DateTime.Now;
                 Log.Error("Failed to log performance metrics", e);
             }
         }
