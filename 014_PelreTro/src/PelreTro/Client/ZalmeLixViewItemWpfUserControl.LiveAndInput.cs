@@ -188,7 +188,7 @@ namespace PelreTro.Client
                             {
                                 string.Format(cameraService.ModelName);
                                 ChangeWFHVisibility(false);
-                                ShowCameraDiconnectedText();
+                                ShowCameraDisconnectedText();
                                // Flags the player for a restart, because the camera went
                                // unavailable.
                                isAMVRestartRequired = true;

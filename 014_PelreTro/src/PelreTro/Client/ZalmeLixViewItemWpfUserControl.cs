@@ -216,7 +216,7 @@ namespace PelreTro.Client
                         });
                     }
 
-                    SetCheckMenueViewType(true);
+                    SetCheckMenuViewType(true);
                 }
             }
 
@@ -236,7 +236,7 @@ namespace PelreTro.Client
         /// Updates menu item check marks according to selected view type.
         /// </summary>
         /// <param name="onlyExpand">Only expand the menu to show available view modes.</param>
-        private void SetCheckMenueViewType(bool onlyExpand = false)
+        private void SetCheckMenuViewType(bool onlyExpand = false)
         {
             if (_viewItemManager != null)
             {
@@ -473,7 +473,7 @@ namespace PelreTro.Client
             transform?.SetViewMode(_viewItemManager.CameraView);
             _viewItemManager.CameraViewCheckBox = false;
             transform?.SetOverviewMode(_viewItemManager.CameraViewCheckBox);
-            SetCheckMenueViewType(false);
+            SetCheckMenuViewType(false);
         }
 
         private void MenuViewType_NormalOverview_Click(object sender, EventArgs e)
@@ -483,7 +483,7 @@ namespace PelreTro.Client
             transform?.SetViewMode(_viewItemManager.CameraView);
             _viewItemManager.CameraViewCheckBox = true;
             transform?.SetOverviewMode(_viewItemManager.CameraViewCheckBox);
-            SetCheckMenueViewType(false);
+            SetCheckMenuViewType(false);
         }
 
         private void MenuViewType_Quad_Click(object sender, EventArgs e)
@@ -494,7 +494,7 @@ namespace PelreTro.Client
             Tracker.Instance.TrackEvent("Change View Type", "ViewType", Data.ViewTypeDescription.AsString(Data.ViewType.Quad));
             _viewItemManager.CameraView = Data.ViewTypeDescription.AsString(Data.ViewType.Quad);
             transform?.SetViewMode(_viewItemManager.CameraView);
-            SetCheckMenueViewType(false);
+            SetCheckMenuViewType(false);
         }
 
         private void MenuViewType_Panorama_Click(object sender, EventArgs e)
@@ -503,7 +503,7 @@ namespace PelreTro.Client
             Tracker.Instance.TrackEvent("Change View Type", "ViewType", Data.ViewTypeDescription.AsString(Data.ViewType.Panorama));
             _viewItemManager.CameraView = Data.ViewTypeDescription.AsString(Data.ViewType.Panorama);
             transform?.SetViewMode(_viewItemManager.CameraView);
-            SetCheckMenueViewType(false);
+            SetCheckMenuViewType(false);
         }
 
         /// <summary>

@@ -775,7 +775,7 @@ namespace PelreTro.Client
             ShowText(Resources.DewarpNiceName, sourceResolutionInfo);
         }
 
-        private void ShowCameraDiconnectedText()
+        private void ShowCameraDisconnectedText()
         {
             string text = string.Format(cameraService.ModelName);
             text += string.Format("\n" + Resources.DewarpCameraDisconnected);
