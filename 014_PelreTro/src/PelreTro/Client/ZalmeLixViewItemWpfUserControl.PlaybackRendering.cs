@@ -563,12 +563,12 @@ namespace PelreTro.Client
             attributes.SetColorMatrix(colorMatrix);
 
             double originalImageAspectRatio = (double)image.Width / image.Height;
-            int imageWith = (int)Math.Round(g.VisibleClipBounds.Height * originalImageAspectRatio);
+            int imageWidth = (int)Math.Round(g.VisibleClipBounds.Height * originalImageAspectRatio);
             int imageHeight = (int)g.VisibleClipBounds.Height;
             // A picture wider than the target gives a negative X, so it is cropped equally on both
             // sides.
-            int imageX = (int)((g.VisibleClipBounds.Width - imageWith) / 2);
-            Rectangle rect = new Rectangle(imageX, 0, imageWith, imageHeight);
+            int imageX = (int)((g.VisibleClipBounds.Width - imageWidth) / 2);
+            Rectangle rect = new Rectangle(imageX, 0, imageWidth, imageHeight);
 
             g.FillRectangle(new SolidBrush(Color.Black), g.VisibleClipBounds);
             g.DrawImage(image, rect, 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, attributes);
