@@ -542,7 +542,7 @@ namespace PelreTro.Client
         }
 
         /// <summary>Playback: the fetched recorded frame goes to the engine.</summary>
-        private void ShowBitmap2(BitmapData bitmapData)
+        private void RenderPlaybackFrame(BitmapData bitmapData)
         {
             try
             {

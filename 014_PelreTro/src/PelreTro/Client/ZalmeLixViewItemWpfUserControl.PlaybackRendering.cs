@@ -628,7 +628,7 @@ namespace PelreTro.Client
             // This is set before the frame is handed on. While it stays true, the fetch loop
             // issues no new commands or fetches, so only one frame is in flight at a time.
             _requestInProgress = true;
-            ShowBitmap2(bitmapData);
+            RenderPlaybackFrame(bitmapData);
         }
 
         private Task UpdateRendering(int theInputWidth, int theInputHeight, int theOutputWidth, int theOutputHeight, long theAvgTimePerFrame)
