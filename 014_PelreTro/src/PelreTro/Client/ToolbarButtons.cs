@@ -53,13 +53,13 @@ namespace PelreTro.Client
         /// <summary>
         /// Returns null and logs when the resource is absent, so callers must handle a null image.
         /// </summary>
-        private static System.Drawing.Image LoadImage(Stream configStreamTools)
+        private static System.Drawing.Image LoadImage(Stream imageStream)
         {
             System.Drawing.Image img = null;
 
-            if (configStreamTools != null)
+            if (imageStream != null)
             {
-                img = System.Drawing.Image.FromStream(configStreamTools);
+                img = System.Drawing.Image.FromStream(imageStream);
                 // Tinted for the client theme read at first load; a later theme change does not
                 // recolour these cached images.
                 img = ImageManipulator.Colorize(img, VideoOS.Platform.ClientControl.Instance.Theme.ThemeType == ThemeType.Light ? DraraDex.Grey2 : DraraDex.Grey7);
