@@ -121,7 +121,7 @@ namespace PelreTro.Client
         private readonly object openLiveSessionLock = new object();
         private readonly object openPlaybackSessionLock = new object();
         private readonly object _bitmapVideoSourceNextLock = new object();
-        private readonly object queLock = new object();
+        private readonly object queueLock = new object();
         private readonly CancellationTokenSource closeCancellation = new CancellationTokenSource();
         private readonly AutoResetEvent waitForFrame = new AutoResetEvent(false);
         private readonly Queue<LiveSourceBitmapContent> queue = new Queue<LiveSourceBitmapContent>();
@@ -589,7 +589,7 @@ namespace PelreTro.Client
                     }
 
                     LiveSourceBitmapContent liveContent;
-                    lock (queLock)
+                    lock (queueLock)
                     {
                         if (queue.Count == 0)
                         {
@@ -614,7 +614,7 @@ namespace PelreTro.Client
             }
             finally
             {
-                lock (queLock)
+                lock (queueLock)
                 {
                     while (queue.Count > 0)
                     {

@@ -224,7 +224,7 @@ namespace PelreTro.Client
                             // delay.
                             liveContent.CustomData = DateTime.Now;
 
-                            lock (queLock)
+                            lock (queueLock)
                             {
                                 // The queue has a maximum length to control any delay that may occur in the system.
                                 if (queue.Count < 10)

@@ -698,7 +698,7 @@ namespace PelreTro.Client
             _stopLive = true;
             previousGlobalShowOverlay = false;
             waitForFrame.Set();
-            lock (queLock)
+            lock (queueLock)
             {
                 queue.Clear();
             }
