@@ -87,7 +87,7 @@ namespace PelreTro.Client
                 }
                 else
                 {
-                    var timeOffsetDev1 = (long)deviationAdjuster.GetOffset();
+                    var averageRenderMargin = (long)deviationAdjuster.GetOffset();
                     var stdDev = (long)deviationAdjuster.StdDev();
 
                     // Once the margin deviation is under 20 ms, calibration slows to every 10
@@ -100,13 +100,13 @@ namespace PelreTro.Client
                     // holdTimes is in milliseconds while the other terms are in ticks, hence the
                     // factor of 10000. Example: target 100 ms, average margin 60 ms and hold 10 ms
                     // give 30 ms, which is more than 20 ms, so it is added.
-                    var timeOffsetDev = renderMarginTarget - timeOffsetDev1 - (long)holdTimes.GetOffset() * 10000;
+                    var timeOffsetDev = renderMarginTarget - averageRenderMargin - (long)holdTimes.GetOffset() * 10000;
 
                     if (Math.Abs(timeOffsetDev) > 20 * TimeSpan.TicksPerMillisecond)
                     {
                         // A margin under 10 ms while frames are still queued means the renderer is
                         // falling behind, so the measurements would skew the correction.
-                        if (timeOffsetDev1 < 10 * TimeSpan.TicksPerMillisecond &&
+                        if (averageRenderMargin < 10 * TimeSpan.TicksPerMillisecond &&
                             queue.Count > 0)
                         {
                             // Keep current value, the renderer is starving. We lack measurements.
@@ -115,11 +115,11 @@ namespace PelreTro.Client
                         {
                             // Fine tune the position of the renderer horizontal line.
                             totalTimeOffsetDev += timeOffsetDev;
-                            Log.Info("timeOffsetDev updated to: {0} timeOffsetDev1:{1}", ToMS(totalTimeOffsetDev), ToMS(timeOffsetDev1));
+                            Log.Info("timeOffsetDev updated to: {0} timeOffsetDev1:{1}", ToMS(totalTimeOffsetDev), ToMS(averageRenderMargin));
                         }
                     }
 
-                    if (timeOffsetDev1 < 10 * TimeSpan.TicksPerMillisecond &&
+                    if (averageRenderMargin < 10 * TimeSpan.TicksPerMillisecond &&
                             queue.Count > 0)
                     {
                         Log.Info("Renderer is starving...");
@@ -129,7 +129,7 @@ namespace PelreTro.Client
                     Log.Info($"Total timestamp offset:{ToMS(totalTimeOffsetDev)} ms, stdDev:{ToMS(stdDev)}, " +
                         $"timeSinceLastFrame:{(timestamp.Ticks - lastTimeStamp)}({myAvgTimePerFrame})," +
                         $" frames in que:{queue.Count}, renderingTotalTime:{renderingTotalTimes.Last()}({renderingTotalTimes.GetOffset()})" +
-                        $", current render margin:{ToMS(renderMargin)} (avg:{ToMS(timeOffsetDev1)}), avg hold time:{holdTimes.GetOffset()}");
+                        $", current render margin:{ToMS(renderMargin)} (avg:{ToMS(averageRenderMargin)}), avg hold time:{holdTimes.GetOffset()}");
                     // Hold times are cleared only after the log line, because that line reports
                     // their average.
                     holdTimes.ClearSafe();
