@@ -100,7 +100,7 @@ namespace PelreTro.Client
                     // holdTimes is in milliseconds while the other terms are in ticks, hence the
                     // factor of 10000. Example: target 100 ms, average margin 60 ms and hold 10 ms
                     // give 30 ms, which is more than 20 ms, so it is added.
-                    var timeOffsetDev = renderMarginTarget - averageRenderMargin - (long)holdTimes.GetOffset() * 10000;
+                    var timeOffsetDev = renderMarginTarget - averageRenderMargin - (long)holdTimes.GetOffset() * TimeSpan.TicksPerMillisecond;
 
                     if (Math.Abs(timeOffsetDev) > 20 * TimeSpan.TicksPerMillisecond)
                     {
@@ -914,7 +914,7 @@ namespace PelreTro.Client
                 {
                     // The sample count covers about one second of frames. For example, 400000
                     // ticks per frame (25 fps) gives 26.
-                    samples = 10000000 / myAvgTimePerFrame + 1;
+                    samples = TimeSpan.TicksPerSecond / myAvgTimePerFrame + 1;
                 }
                 numFramesRendered++;
                 // Frame gaps are divided by the playback speed, so the figure shows the stream

@@ -507,7 +507,7 @@ namespace PelreTro.Client
                         // Converts frames per second into 100 ns ticks per frame. For example, 25
                         // fps gives 400000. The test reads myFrameRate, but the divisor is
                         // cameraService.Framerate.
-                        myAvgTimePerFrame = (long)(10000000 / cameraService.Framerate);
+                        myAvgTimePerFrame = (long)(TimeSpan.TicksPerSecond / cameraService.Framerate);
                     }
                     UpdateLabelName(_selectedItem.Name);
 
@@ -621,7 +621,7 @@ namespace PelreTro.Client
                     if (myFrameRate > 0)
                     {
                         Log.Info("Framerate:{0}", myFrameRate);
-                        myAvgTimePerFrame = (long) (10000000 / (cameraService.Framerate));
+                        myAvgTimePerFrame = (long) (TimeSpan.TicksPerSecond / (cameraService.Framerate));
                     }
 
                     _bitmapLiveSource = new BitmapLiveSource(_selectedItem, isYV12 ? BitmapFormat.YV12 : BitmapFormat.BGR24);

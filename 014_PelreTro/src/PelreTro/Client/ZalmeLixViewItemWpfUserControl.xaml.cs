@@ -409,7 +409,7 @@ namespace PelreTro.Client
                 // 10,000,000 is the number of 100-nanosecond units in one second, so this gives
                 // the frame duration in those units; e.g. 25 fps gives 400000. The guard above
                 // keeps the division from running with a zero or negative framerate.
-                myAvgTimePerFrame = (long)(10000000 / cameraService.Framerate);
+                myAvgTimePerFrame = (long)(TimeSpan.TicksPerSecond / cameraService.Framerate);
                 Log.Info("Framerate:{0}", myFrameRate);
             }
         }
