@@ -38,7 +38,7 @@ namespace CameraAssistantExtension.Speaker.Pro.ViewModels.ServerManagement
         /// <summary>
         /// HTTPS default port for new servers.
         /// </summary>
-        private int port = 443;
+        private int port = ServerManagementDefinitions.DefaultPort;
         private string username;
         private string password;
         private bool isNewServer;
@@ -69,7 +69,7 @@ namespace CameraAssistantExtension.Speaker.Pro.ViewModels.ServerManagement
         }
 
         [Required]
-        [StringLength(255)]
+        [StringLength(ServerManagementDefinitions.MaxHostLength)]
         [HostNameValidation]
         public string Host
         {
@@ -77,7 +77,7 @@ namespace CameraAssistantExtension.Speaker.Pro.ViewModels.ServerManagement
             set => SetProperty(ref host, value, true);
         }
 
-        [Range(1, 65535)]
+        [Range(1, ServerManagementDefinitions.MaxPort)]
         public int Port
         {
             get => port;
@@ -85,7 +85,7 @@ namespace CameraAssistantExtension.Speaker.Pro.ViewModels.ServerManagement
         }
 
         [Required]
-        [StringLength(14, MinimumLength = 1)]
+        [StringLength(ServerManagementDefinitions.MaxUserLength, MinimumLength = 1)]
         public string Username
         {
             get => username;
@@ -93,7 +93,7 @@ namespace CameraAssistantExtension.Speaker.Pro.ViewModels.ServerManagement
         }
 
         [Required]
-        [StringLength(64, MinimumLength = 1)]
+        [StringLength(ServerManagementDefinitions.MaxPasswordLength, MinimumLength = 1)]
         public string Password
         {
             get => password;
