@@ -5,6 +5,7 @@ using Telvonex.OptimizerCommon.Administration;
 using Telvonex.OptimizerCommon.Persistence.Stores.AudioProConfig;
 using Telvonex.OptimizerCommon.Services.SpeakerManager.Pro.AampApiService.Json;
 using CameraAssistantExtension.Speaker.Pro.Models;
+using CameraAssistantExtension.Speaker.Pro.ViewModels.ServerManagement;
 using VideoOS.ConfigurationAPI;
 
 namespace CameraAssistantExtension.Speaker.Pro.ViewModels
@@ -108,7 +109,7 @@ namespace CameraAssistantExtension.Speaker.Pro.ViewModels
         {
             IConfigApiUtilityService configApiUtilityService = new ConfigApiUtilityService();
             return configApiUtilityService.GetHardwareItems(null)
-                .Where(hw => ConfigApiHelper.TryGetProperty(hw, "HardwareDriverPath", out Property hdw) && hdw.Value.Contains("3CA038B4-1E4C-4B65-BBA3-616AE6C55535".ToLower()));
+                .Where(hw => ConfigApiHelper.TryGetProperty(hw, "HardwareDriverPath", out Property hdw) && hdw.Value.Contains(ServerManagementDefinitions.AampDriverId.ToLower()));
         }
     }
 }

@@ -3,6 +3,7 @@ using Telvonex.OptimizerCommon.DriverCommands;
 using Telvonex.OptimizerCommon.DriverCommands.Aamp;
 using Telvonex.OptimizerCommon.Persistence.Stores.AudioProConfig;
 using Telvonex.OptimizerCommon.Util.Data;
+using CameraAssistantExtension.Speaker.Pro.ViewModels.ServerManagement;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -56,7 +57,7 @@ namespace CameraAssistantExtension.Speaker.Pro.Services.ServerManagement
 				{
 					// The driver is looked up by a fixed id; without it no hardware can be added,
 					// so this fails with NoDriver.
-					var driver = recordingServerConfigService.TryGetHardwareDriverById(recordingServer, "3CA038B4-1E4C-4B65-BBA3-616AE6C55535",
+					var driver = recordingServerConfigService.TryGetHardwareDriverById(recordingServer, ServerManagementDefinitions.AampDriverId,
 																					   out var hardwareDriver);
 					if (!driver)
 					{
