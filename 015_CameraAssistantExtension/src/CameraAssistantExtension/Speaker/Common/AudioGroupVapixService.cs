@@ -175,8 +175,7 @@ namespace CameraAssistantExtension.Speaker.Common
                 }
             }
 
-            Task task = Task.WhenAll(removeClipOnSpeakersTasks);
-            return task;
+            return Task.WhenAll(removeClipOnSpeakersTasks);
         }
 
         public Task UploadClipOnSpeakersAsync(string directory, string clipName, List<FQID> speakers)

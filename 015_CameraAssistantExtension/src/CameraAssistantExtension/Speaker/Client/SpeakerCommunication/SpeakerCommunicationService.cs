@@ -67,8 +67,7 @@ namespace CameraAssistantExtension.Speaker.Client.SpeakerCommunication
 
             // An empty list here, from no match, a missing paging source or a store exception,
             // makes this return null.
-            var audioGroup = CreateAudioGroupsFromEdgeZones(audioEdgeZones).FirstOrDefault();
-            return audioGroup;
+            return CreateAudioGroupsFromEdgeZones(audioEdgeZones).FirstOrDefault();
         }
 
         /// <summary>

@@ -37,9 +37,7 @@ namespace CameraAssistantExtension.Speaker.AudioEdge.Forms.SelectedZone
 
             // The single zone goes through the list-based converter, so at most one group comes
             // back.
-            AudioGroup edgeZone = CreateAudioGroupsFromEdgeZones(zones).FirstOrDefault();
-
-            return edgeZone;
+            return CreateAudioGroupsFromEdgeZones(zones).FirstOrDefault();
         }
 
         private static List<AudioGroup> CreateAudioGroupsFromEdgeZones(IList<AudioEdgeZone> zones)
