@@ -22,8 +22,8 @@ namespace CameraAssistantExtension.Speaker.AudioEdge.Forms.SelectedZone
 
             try
             {
-                IAudioEdgeConfigurationService database = new AudioEdgeConfigurationService();
-                AudioEdgeZone zone = database.GetAllZones().FirstOrDefault(z => z.Id == zoneId);
+                IAudioEdgeConfigurationService configurationService = new AudioEdgeConfigurationService();
+                AudioEdgeZone zone = configurationService.GetAllZones().FirstOrDefault(z => z.Id == zoneId);
 
                 if (zone != null)
                 {
@@ -42,7 +42,7 @@ namespace CameraAssistantExtension.Speaker.AudioEdge.Forms.SelectedZone
 
         private static List<AudioGroup> CreateAudioGroupsFromEdgeZones(IList<AudioEdgeZone> zones)
         {
-            IAudioEdgeConfigurationService edgeServise = new AudioEdgeConfigurationService();
+            IAudioEdgeConfigurationService edgeService = new AudioEdgeConfigurationService();
             List<AudioGroup> edgeZones = new List<AudioGroup>();
 
             try
@@ -59,7 +59,7 @@ namespace CameraAssistantExtension.Speaker.AudioEdge.Forms.SelectedZone
                     // Cameras whose id no longer resolves in the configuration are dropped
                     // silently; a malformed id makes Guid.Parse throw FormatException, which is
                     // not caught here.
-                    foreach (string cameraId in edgeServise.GetCamerasForZone(zone))
+                    foreach (string cameraId in edgeService.GetCamerasForZone(zone))
                     {
                         Item item = Configuration.Instance.GetItem(Guid.Parse(cameraId), Kind.Camera);
                         if (item != null)
