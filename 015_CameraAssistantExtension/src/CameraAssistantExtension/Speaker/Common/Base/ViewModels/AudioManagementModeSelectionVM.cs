@@ -94,10 +94,10 @@ namespace CameraAssistantExtension.Speaker.Common.Base.ViewModels
 
             // When the requested mode is not in the list, nothing starts selected and SelectedMode
             // is null.
-            AudioManagementModeVM vmrSelected = Modes.FirstOrDefault(m => m.Mode == selectedAudioManagementMode);
-            if (vmrSelected != null)
+            AudioManagementModeVM modeToSelect = Modes.FirstOrDefault(m => m.Mode == selectedAudioManagementMode);
+            if (modeToSelect != null)
             {
-                vmrSelected.IsSelected = true;
+                modeToSelect.IsSelected = true;
                 OnPropertyChanged("SelectedMode");
             }
 
