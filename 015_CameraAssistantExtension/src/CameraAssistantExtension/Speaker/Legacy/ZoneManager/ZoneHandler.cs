@@ -39,8 +39,8 @@ namespace CameraAssistantExtension.Speaker.Legacy.ZoneManager
         {
             AudioGroupController audioGroupController = new AudioGroupController();
             audioGroupController.RegisterAudioGroup(selectedZone);
-            var del = audioGroupController.RemoveAllPeersAsync(selectedZone);
-            del.Wait();
+            var peerRemoval = audioGroupController.RemoveAllPeersAsync(selectedZone);
+            peerRemoval.Wait();
         }
 
         /// <summary>
