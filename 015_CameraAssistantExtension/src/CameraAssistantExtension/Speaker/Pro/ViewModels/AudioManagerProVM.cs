@@ -368,20 +368,20 @@ namespace CameraAssistantExtension.Speaker.Pro.ViewModels
                 siteNode.Children.Clear();
 
                 // Built after the Clear, so this root holds only the two group nodes added next.
-                var rt = new AudioProTreeViewItemModel(siteNode, null)
+                var displayedRoot = new AudioProTreeViewItemModel(siteNode, null)
                 {
                     IsExpanded = true,
                     IsSelected = true
                 };
 
-                rt.Children.Add(destinationGroupNode);
-                rt.Children.Add(zoneGroupNode);
+                displayedRoot.Children.Add(destinationGroupNode);
+                displayedRoot.Children.Add(zoneGroupNode);
 
                 // Populate the UI TreeView
-                Targets.Add(rt);
+                Targets.Add(displayedRoot);
 
                 // Opens the server's web page as the first view once the tree exists.
-                SelectView(rt);
+                SelectView(displayedRoot);
 
                 // Counts come from the flat target list using the server's type strings, not from
                 // the tree nodes.
