@@ -259,9 +259,9 @@ namespace CameraAssistantExtension.Speaker.Pro.ViewModels.ServerManagement
             // Clears any shown certificate so the prompt does not stay after a failure.
             RemoteCertificateInfo = new CertificateInfo();
 
-            if (ex is AampServerManagementException mmServerManagementException)
+            if (ex is AampServerManagementException serverManagementException)
             {
-                ErrorMessage = mmServerManagementException.ErrorType switch
+                ErrorMessage = serverManagementException.ErrorType switch
                 {
                     AampServerManagementErrorType.NoDriver => Resources.AudioProServerNoDriverError,
                     AampServerManagementErrorType.AampNoConnection => Resources.AudioProServerUnreachableError,
