@@ -46,7 +46,7 @@ namespace CameraAssistantExtension.Speaker.Client.Forms
 
             ThemeControls();
 
-            audioGroupController.OnErrorOccured += AudioGroupController_OnErrorOccured;
+            audioGroupController.OnErrorOccurred += AudioGroupController_OnErrorOccurred;
             audioGroupController.OnAudioMeterChanged += SpeakerController_OnAudioMeterChanged;
 
             InitializeAudioGroupControls(audioGroups, cameraFQID);
@@ -158,7 +158,7 @@ namespace CameraAssistantExtension.Speaker.Client.Forms
         }
 
         [System.ComponentModel.Localizable(false)]
-        private void AudioGroupController_OnErrorOccured(object sender, EventArgs e)
+        private void AudioGroupController_OnErrorOccurred(object sender, EventArgs e)
         {
             // The controller passes the AudioException as the sender, not through the event args.
             var audioException = sender as AudioException;

@@ -66,7 +66,7 @@ namespace CameraAssistantExtension.Speaker.Client.Forms
             errorLabel.Tag = noTheme;
 
             controller.OnAudioMeterChanged += SpeakerController_OnAudioMeterChanged;
-            controller.OnErrorOccured += SpeakerController_OnErrorOccured;
+            controller.OnErrorOccurred += SpeakerController_OnErrorOccurred;
 
             // Register for ThemeChanged event
             themeChangedReceiver = EnvironmentManager.Instance.RegisterReceiver(ThemeChangedIndicationHandler, new MessageIdFilter(MessageId.SmartClient.ThemeChangedIndication));
@@ -433,7 +433,7 @@ namespace CameraAssistantExtension.Speaker.Client.Forms
             }
         }
 
-        private void SpeakerController_OnErrorOccured(object sender, EventArgs e)
+        private void SpeakerController_OnErrorOccurred(object sender, EventArgs e)
         {
             var audioException = sender as AudioException;
             if (audioException != null)
