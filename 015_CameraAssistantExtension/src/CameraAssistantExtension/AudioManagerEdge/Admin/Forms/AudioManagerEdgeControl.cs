@@ -33,7 +33,7 @@ namespace CameraAssistantExtension.AudioManagerEdge.Admin.Forms
             // This creates the tree control, which starts loading its sites.
             InitializeComponent();
 
-            RefreshView();
+            SubscribeToNodeSelection();
 
             // Gives each XProtect user a separate browser cache. For example, a basic user
             // "operator" gets ApplicationDataPath + "WebView\basic\operator". Throws if no
@@ -51,7 +51,7 @@ namespace CameraAssistantExtension.AudioManagerEdge.Admin.Forms
         /// Subscribes to node selection
         /// in the audio site tree.
         /// </summary>
-        private void RefreshView()
+        private void SubscribeToNodeSelection()
         {
             audioEdgeTreeViewControl.OnNodeSelected += AudioEdgeTreeView_AfterSelect;
         }
