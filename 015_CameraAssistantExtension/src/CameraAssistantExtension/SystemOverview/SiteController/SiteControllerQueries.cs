@@ -60,7 +60,7 @@ namespace CameraAssistantExtension.SystemOverview.SiteController
         /// <summary>
         /// Keyed by organization id; value is the token and the local time it was fetched.
         /// </summary>
-        private ConcurrentDictionary<string, (string authTocken, DateTime dateTime)> authzTokenDictionary = new ConcurrentDictionary<string, (string authTocken, DateTime dateTime)>();
+        private ConcurrentDictionary<string, (string authToken, DateTime dateTime)> authzTokenDictionary = new ConcurrentDictionary<string, (string authToken, DateTime dateTime)>();
         
         /// <summary>
         /// Enables the IDD data collection
@@ -480,7 +480,7 @@ namespace CameraAssistantExtension.SystemOverview.SiteController
                 // at 10:15 re-requests.
                 if ((DateTime.Now - item.dateTime).TotalMinutes < authzTokenTimeLifeSpan)
                 {
-                    authzToken = item.authTocken;
+                    authzToken = item.authToken;
                 }
                 else
                 {
@@ -500,7 +500,7 @@ namespace CameraAssistantExtension.SystemOverview.SiteController
                 // org while the request was awaited; both branches store the value just fetched.
                 if (!string.IsNullOrEmpty(authzToken))
                 {
-                    authzTokenDictionary.AddOrUpdate(orgId, (authzToken, DateTime.Now), (string k, (string authTocken, DateTime dateTime) v) => (authzToken, DateTime.Now));
+                    authzTokenDictionary.AddOrUpdate(orgId, (authzToken, DateTime.Now), (string k, (string authToken, DateTime dateTime) v) => (authzToken, DateTime.Now));
                 }
             }
 
