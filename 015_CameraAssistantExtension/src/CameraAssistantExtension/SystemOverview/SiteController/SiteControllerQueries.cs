@@ -436,9 +436,7 @@ namespace CameraAssistantExtension.SystemOverview.SiteController
             var answer = await cloudRequestService.SendPostToCloudAsync(cloudUrl, parameter, await solmeBexLoginService.GetTokenAsync(), ct, authzToken);
             // May be null for an empty answer, which ProvisionSiteControllerAsync then
             // dereferences.
-            var provCerts = JsonConvert.DeserializeObject<ProvisionRoot>(answer);
-
-            return provCerts;
+            return JsonConvert.DeserializeObject<ProvisionRoot>(answer);
         }
 
         [Localizable(false)]
