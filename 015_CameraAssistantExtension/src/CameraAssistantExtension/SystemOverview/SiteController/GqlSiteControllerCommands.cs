@@ -20,19 +20,19 @@ namespace CameraAssistantExtension.SystemOverview.SiteController
         #endregion
 
         #region mutations
-        internal static string AddDevices(IList<Device> notAddedDeviceIds)
+        internal static string AddDevices(IList<Device> notAddedDevices)
         {
             // Each value is first quoted as a GraphQL string literal, and the whole fragment is
             // then escaped again for JSON. For example, a"b becomes "a\"b", which is sent as
             // \"a\\\"b\".
-            string createSite = notAddedDeviceIds
+            string content = notAddedDevices
                         .Aggregate(string.Empty, (current, device) =>
                             current + "{" + $@"serialNumber: {JsonConvert.ToString(device.SerialNumber)}ip: {JsonConvert.ToString(device.Host)} username: {JsonConvert.ToString(device.UserName)} password: {JsonConvert.ToString(device.Password)} niceName: {JsonConvert.ToString(device.Name)}" + " },");
             // Drops the separator after the last device. An empty list gives listOfDevices: [].
-            createSite = createSite.TrimEnd(',');
-            createSite = EscapeString(createSite);
-            createSite = $@"{{ ""query"": ""mutation {{ discoverAndAddDevices(input: {{ listOfDevices: [{createSite}] }} ) {{ groupId }} }}"" }}";
-            return createSite;
+            content = content.TrimEnd(',');
+            content = EscapeString(content);
+            content = $@"{{ ""query"": ""mutation {{ discoverAndAddDevices(input: {{ listOfDevices: [{content}] }} ) {{ groupId }} }}"" }}";
+            return content;
         }
 
         internal static string UpdateDevice(string serialNumber, string name, string comment)
