@@ -124,9 +124,9 @@ namespace CameraAssistantExtension.SystemOverview
             LatestVersionTasks.Clear();
         }
 
-        public void SetIcon(MachineType typeType)
+        public void SetIcon(MachineType machineType)
         {
-            switch (typeType)
+            switch (machineType)
             {
                 case MachineType.RecordingServer:
                     machineTypeIcon.Image = Resources.iconRecordingServer;
