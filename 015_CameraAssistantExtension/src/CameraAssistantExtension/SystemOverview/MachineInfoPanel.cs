@@ -485,17 +485,17 @@ namespace CameraAssistantExtension.SystemOverview
         /// System.Version ordering applies: 2.5 &lt; 2.10, and 2.5 &lt; 2.5.0 because unset
         /// components count lower.
         /// </summary>
-        private ModuleVersionStatus GetVersionStatus(Version currentVersion, Version lastestVersion)
+        private ModuleVersionStatus GetVersionStatus(Version currentVersion, Version latestVersion)
         {
-            if (currentVersion.Major == 0 || lastestVersion.Major == 0)
+            if (currentVersion.Major == 0 || latestVersion.Major == 0)
             {
                 return ModuleVersionStatus.Unknown;
             }
-            else if (currentVersion < lastestVersion)
+            else if (currentVersion < latestVersion)
             {
                 return ModuleVersionStatus.Behind;
             }
-            else if (currentVersion > lastestVersion)
+            else if (currentVersion > latestVersion)
             {
                 return ModuleVersionStatus.Ahead;
             }
@@ -527,7 +527,7 @@ namespace CameraAssistantExtension.SystemOverview
                 {
                     WebClient client = new WebClient { Proxy = WebRequest.GetSystemWebProxy() };
                     string text = client.DownloadString(url);
-                    return Version.TryParse(text, out Version lastestVersion) ? lastestVersion : new Version();
+                    return Version.TryParse(text, out Version latestVersion) ? latestVersion : new Version();
                 }
                 catch (Exception)
                 {
