@@ -734,12 +734,12 @@ namespace CameraAssistantExtension.SystemOverview
         /// IsSelectedChanged.
         /// </summary>
         /// <param name="machine">the info used to fill the machines in to the panel</param>
-        /// <param name="recordingsServers">the rec servers that are in a d</param>
+        /// <param name="recordingServers">the rec servers that are in a d</param>
         /// <returns>returns a filled in MachineInfoPanel</returns>
         private MachineInfoPanel AddNewMachinePanel(Machine machine,
-            Dictionary<string, RecServerScData> recordingsServers)
+            Dictionary<string, RecServerScData> recordingServers)
         {
-            MachineInfoPanel machinePanel = new(machine, recordingsServers, siteControllerHelper.IsLoggedIn);
+            MachineInfoPanel machinePanel = new(machine, recordingServers, siteControllerHelper.IsLoggedIn);
             machinePanel.OnChanged += MachineInfoPanel_OnChanged;
 
             // Only the first machine type decides the group. Recording and master servers go to
