@@ -485,9 +485,9 @@ namespace CameraAssistantExtension.SystemOverview
             try
             {
                 var machineTypes = machineInfoPanels
-                    .Where(l => l.MachineTypeForTracking != default)
-                    .GroupBy(l => l.MachineTypeForTracking)
-                    .Select(g => new TypeWithCount<string, int>(g.Key, g.Select(l => l.MachineTypeForTracking).Count()));
+                    .Where(panel => panel.MachineTypeForTracking != default)
+                    .GroupBy(panel => panel.MachineTypeForTracking)
+                    .Select(g => new TypeWithCount<string, int>(g.Key, g.Select(panel => panel.MachineTypeForTracking).Count()));
 
                 Dictionary<string, string> machineTypeAttributes = new();
                 Dictionary<string, double>
