@@ -456,9 +456,9 @@ namespace CameraAssistantExtension.SystemOverview.SiteController
 
         private Dictionary<string, RecServerScData> CreateRecServerScDatas(List<Data.Json.Sites.Organization> organizations)
         {
-            var ms = new ManagementServer(VideoOS.Platform.EnvironmentManager.Instance.MasterSite);
+            var managementServer = new ManagementServer(VideoOS.Platform.EnvironmentManager.Instance.MasterSite);
             var recServerScDatas = new Dictionary<string, RecServerScData>();
-            foreach (var recordingServer in ms.RecordingServerFolder.RecordingServers)
+            foreach (var recordingServer in managementServer.RecordingServerFolder.RecordingServers)
             {
                 if (recordingServer.Path == null)
                 {
