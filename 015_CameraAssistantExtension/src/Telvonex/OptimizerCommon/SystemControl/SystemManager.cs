@@ -236,11 +236,11 @@ namespace Telvonex.OptimizerCommon.SystemControl
             }
 
             //The Management Server does not ad itself to the recording server list (bug from VMS?)
-            var machineMS = AddOrGetMachine(managementServer.ComputerName, managementServer.DisplayName);
-            var masterService = new Service(managementServer.Id, managementServer.ServerId.ServerType, machineMS.IpAddresses.FirstOrDefault()?.ToString() ?? string.Empty);
+            var managementServerMachine = AddOrGetMachine(managementServer.ComputerName, managementServer.DisplayName);
+            var masterService = new Service(managementServer.Id, managementServer.ServerId.ServerType, managementServerMachine.IpAddresses.FirstOrDefault()?.ToString() ?? string.Empty);
             // TryAdd keeps an existing entry with the same id rather than replacing it, unlike the
             // recorder services above.
-            machineMS.ServiceList.TryAdd(masterService.Id, masterService);
+            managementServerMachine.ServiceList.TryAdd(masterService.Id, masterService);
         }
 
         /// <summary>
