@@ -22,10 +22,9 @@ namespace CameraAssistantExtension.SystemOverview
             FontStyle style = FontStyle.Regular)
         {
             var dataLength = fontFromResources.Length;
-            var fontData = fontFromResources;
             // The unmanaged copy is not freed here, so it stays alive for the collection to read.
             var pointer = Marshal.AllocCoTaskMem(dataLength);
-            Marshal.Copy(fontData, 0, pointer, dataLength);
+            Marshal.Copy(fontFromResources, 0, pointer, dataLength);
             PrivateFontCollection.AddMemoryFont(pointer, dataLength);
 
             string familyName;
