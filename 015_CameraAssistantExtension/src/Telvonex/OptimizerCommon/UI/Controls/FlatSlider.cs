@@ -187,7 +187,7 @@ namespace Telvonex.OptimizerCommon.UI.Controls
 			// A negative inflate shrinks the height to ChannelThickness around the centre;
 			// Math.Min keeps a control thinner than that from being grown. Example: height 20
 			// gives (3 - 20) / 2 = -8.5 per side, leaving 3.
-			backRect.Inflate(0, Math.Min(0, (float)(ChannelThickness - backRect.Height) / 2));
+			backRect.Inflate(0, Math.Min(0, (ChannelThickness - backRect.Height) / 2));
 
 			// fill rectangle with same height but potentially adjusted width
 			RectangleF fillRect = backRect;
