@@ -30,7 +30,7 @@ namespace Telvonex.OptimizerCommon.UI.Chromium
         private AutoResetEvent sessionEvent = new AutoResetEvent (false);
 
         private string url;
-        private bool retriveSessionId = false;
+        private bool retrieveSessionId = false;
         private bool isLoadingUrl;
         private bool isAborting;
         private bool isShowingError;
@@ -155,8 +155,8 @@ namespace Telvonex.OptimizerCommon.UI.Chromium
 
         /// <summary>Starts loading the supplied URL.</summary>
         /// <param name="url">The URL to load.</param>
-        /// <param name="retriveSessionId">True to retrieve session id, otherwise false.</param>
-		public void LoadPage(string url, bool retriveSessionId = false)
+        /// <param name="retrieveSessionId">True to retrieve session id, otherwise false.</param>
+		public void LoadPage(string url, bool retrieveSessionId = false)
         {
             // The flags are cleared first so that FrameLoadStart and FrameLoadEnd no longer
             // suppress updates left over from an earlier abort or error.
@@ -164,7 +164,7 @@ namespace Telvonex.OptimizerCommon.UI.Chromium
             isShowingError = false;
             isLoadingUrl = false;
             this.url = url;
-            this.retriveSessionId = retriveSessionId;
+            this.retrieveSessionId = retrieveSessionId;
             // If the browser is not yet initialized or not visible, nothing loads here. The stored
             // url is loaded later by the IsBrowserInitializedChanged or VisibleChanged handler.
             InternalLoadPage();
@@ -176,7 +176,7 @@ namespace Telvonex.OptimizerCommon.UI.Chromium
             if (chromeBrowser.IsBrowserInitialized)
             {
                 Abort();
-                // The reload always passes false for retriveSessionId, so a page first loaded with
+                // The reload always passes false for retrieveSessionId, so a page first loaded with
                 // session retrieval loses that setting after a reload.
                 LoadPage(url);
             }
@@ -287,7 +287,7 @@ namespace Telvonex.OptimizerCommon.UI.Chromium
             {
                 isLoadingUrl = true;
                 chromeBrowser.Load(url);
-                if (retriveSessionId)
+                if (retrieveSessionId)
                 {
                     CookieVisitor visitor = new CookieVisitor(tracker);
                     // The handler is attached before the cookie visit starts, so an early report
