@@ -58,26 +58,26 @@ namespace CameraAssistantExtension.SiteDesigner.Services
 
                 foreach (var designSchedule in designSchedules)
                 {
-                    var exisitingTimeProfileWithSameName = existingTimeProfiles.FirstOrDefault(c =>
+                    var existingTimeProfileWithSameName = existingTimeProfiles.FirstOrDefault(c =>
                     ConfigApiHelper.TryGetProperty(c, TimeProfileProperties.Name, out Property name) &&
                     name.Value == designSchedule.Name);
 
-                    if (exisitingTimeProfileWithSameName != null)
+                    if (existingTimeProfileWithSameName != null)
                     {
                         // Removes one appointment per pass. The item is reloaded after each
                         // removal, so Children shows what the server still holds, and the loop
                         // ends when the profile is empty.
-                        while (exisitingTimeProfileWithSameName.Children.Any())
+                        while (existingTimeProfileWithSameName.Children.Any())
                         {
-                            var rootResource = exisitingTimeProfileWithSameName.Children.First();
+                            var rootResource = existingTimeProfileWithSameName.Children.First();
                             if (!ConfigApiHelper.TryGetProperty(rootResource, TimeProfileProperties.AppointmentRootId, out Property appId))
                             {
                                 throw new Exception(Properties.Resources.SiteDesignerExceptionGetAppointmentsOfTimeProfileFailed);
                             }
 
-                            timeprofileConfigService.RemoveRecurringAppointment(exisitingTimeProfileWithSameName, appId.Value);
+                            timeprofileConfigService.RemoveRecurringAppointment(existingTimeProfileWithSameName, appId.Value);
 
-                            exisitingTimeProfileWithSameName = configApiUtilityService.GetRefreshedConfigItem(exisitingTimeProfileWithSameName);
+                            existingTimeProfileWithSameName = configApiUtilityService.GetRefreshedConfigItem(existingTimeProfileWithSameName);
                         }
                     }
                     else
@@ -110,11 +110,11 @@ namespace CameraAssistantExtension.SiteDesigner.Services
             {
                 foreach (var designSchedule in designSchedules)
                 {
-                    var exisitingTimeProfileWithSameName = existingTimeProfiles.FirstOrDefault(tp =>
+                    var existingTimeProfileWithSameName = existingTimeProfiles.FirstOrDefault(tp =>
                     ConfigApiHelper.TryGetProperty(tp, TimeProfileProperties.Name, out Property name) &&
                     name.Value == designSchedule.Name);
 
-                    if (exisitingTimeProfileWithSameName != null)
+                    if (existingTimeProfileWithSameName != null)
                     {
                         // Group time data by weekday
                         var weekdayGroups = new List<List<SdTimePeriod>>()
@@ -145,7 +145,7 @@ namespace CameraAssistantExtension.SiteDesigner.Services
                                 var durationStringFormat = GetTimeFormatString(duration);
 
                                 timeprofileConfigService.AddRecurringAppointment(
-                                    exisitingTimeProfileWithSameName,
+                                    existingTimeProfileWithSameName,
                                     designSchedule.Name,
                                     startTimeStringFormat,
                                     durationStringFormat,

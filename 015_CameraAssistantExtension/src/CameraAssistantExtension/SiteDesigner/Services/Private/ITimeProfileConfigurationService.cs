@@ -15,7 +15,7 @@ namespace CameraAssistantExtension.SiteDesigner.Services.Private
         void AddRecurringAppointment(ConfigurationItem timeProfile,
         string subject, string startTime, string duration, string frequency,
         string interval, string daysOfWeekBitmask, string dayOfMonth, string monthOfYear,
-        string occurenceOfDayInMonth, string patternType, string occurrenceStartDate,
+        string occurrenceOfDayInMonth, string patternType, string occurrenceStartDate,
         string occurrenceEndDate, string occurrenceLimitType, string maxOccurrences);
         void RemoveRecurringAppointment(ConfigurationItem timeProfile, string recurringAppointmentId);
     }

@@ -76,7 +76,7 @@ namespace CameraAssistantExtension.SiteDesigner.Services.Private
         /// </summary>
         public void AddRecurringAppointment(ConfigurationItem timeProfile, string subject, string startTime, string duration,
                                             string frequency, string interval, string daysOfWeekBitmask,
-                                            string dayOfMonth, string monthOfYear, string occurenceOfDayInMonth,
+                                            string dayOfMonth, string monthOfYear, string occurrenceOfDayInMonth,
                                             string patternType, string occurrenceStartDate, string occurrenceEndDate,
                                             string occurrenceLimitType, string maxOccurrences)
         {
@@ -90,7 +90,7 @@ namespace CameraAssistantExtension.SiteDesigner.Services.Private
             SetParameter(addReApNode, TimeProfileProperties.RecurrencePatternDaysOfWeek, daysOfWeekBitmask);
             SetParameter(addReApNode, TimeProfileProperties.RecurrencePatternDayOfMonth, dayOfMonth);
             SetParameter(addReApNode, TimeProfileProperties.RecurrencePatternMonthOfYear, monthOfYear);
-            SetParameter(addReApNode, TimeProfileProperties.RecurrencePatternOccurrenceOfDayInMonth, occurenceOfDayInMonth);
+            SetParameter(addReApNode, TimeProfileProperties.RecurrencePatternOccurrenceOfDayInMonth, occurrenceOfDayInMonth);
             SetParameter(addReApNode, TimeProfileProperties.RecurrencePatternType, patternType);
             SetParameter(addReApNode, TimeProfileProperties.RecurrenceRangeStartDate, occurrenceStartDate);
             SetParameter(addReApNode, TimeProfileProperties.RecurrenceRangeEndDate, occurrenceEndDate);
