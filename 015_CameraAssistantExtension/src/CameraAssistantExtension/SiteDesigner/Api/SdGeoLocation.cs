@@ -11,11 +11,10 @@ namespace CameraAssistantExtension.SiteDesigner.Api
         public SdGeoLocation(double lat, double lng)
         {
             Latitude = lat;
-            // The property name is spelled Longitute; any code reading it must use that spelling.
-            Longitute = lng;
+            Longitude = lng;
         }
 
         public double Latitude { get; }
-        public double Longitute { get; }
+        public double Longitude { get; }
     }
 }

@@ -217,7 +217,7 @@ namespace CameraAssistantExtension.SiteDesigner.Services
                 // example, latitude 55.676098 and longitude 12.568337 give "POINT (12.56834
                 // 55.6761)".
                 var latitudeToSet = Math.Round(geoLocation.Latitude, 5).ToString(CultureInfo.InvariantCulture);
-                var longitudeToSet = Math.Round(geoLocation.Longitute, 5).ToString(CultureInfo.InvariantCulture);
+                var longitudeToSet = Math.Round(geoLocation.Longitude, 5).ToString(CultureInfo.InvariantCulture);
                 var gisPointString = $"POINT ({longitudeToSet} {latitudeToSet})";
                 try
                 {
