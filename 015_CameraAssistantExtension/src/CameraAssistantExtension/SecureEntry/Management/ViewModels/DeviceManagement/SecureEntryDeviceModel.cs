@@ -15,7 +15,7 @@ namespace CameraAssistantExtension.SecureEntry.Management.ViewModels.DeviceManag
         /// <summary>
         /// Default port 443, the same value the edit form uses for a new device.
         /// </summary>
-        int port = 443;
+        int port = DeviceManagementDefinitions.DefaultPort;
         string model;
         string firmware;
         bool isOnline;        
