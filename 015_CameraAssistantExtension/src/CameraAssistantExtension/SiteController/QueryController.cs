@@ -252,8 +252,7 @@ namespace CameraAssistantExtension.SiteController
             // an error and yields null.
             if (!string.IsNullOrEmpty(organizationData))
             {
-                var orgData = JsonConvert.DeserializeObject<OrganizationData>(organizationData);
-                return orgData;
+                return JsonConvert.DeserializeObject<OrganizationData>(organizationData);
             }
             else
             {

@@ -88,9 +88,7 @@ namespace CameraAssistantExtension.SiteDesigner.Services
             }
 
             // Runs after creation so the reloaded list includes the profiles just added.
-            var recAppsResult = CreateRecurringAppointments();
-
-            return recAppsResult;
+            return CreateRecurringAppointments();
         }
 
         /// <summary>

@@ -29,8 +29,7 @@ namespace CameraAssistantExtension.SiteDesigner.Services
             {
                 byte[] answer = await downloader.DownloadDataTaskAsync(Url + accessCode);
                 // The response body is decoded as UTF-8 whatever charset the server declares.
-                string answerAsEncodedString = Encoding.UTF8.GetString(answer);
-                return answerAsEncodedString;
+                return Encoding.UTF8.GetString(answer);
             }
         }
     }

@@ -131,8 +131,7 @@ namespace CameraAssistantExtension.DeviceBrowser.UI.AcapUpdateUI
             if (device != null)
             {
                 Regex rg = new Regex(@"[A-Z]\d{4}");
-                var model = rg.Match(device.Model).Value;
-                return model;
+                return rg.Match(device.Model).Value;
             }
             else
                 return string.Empty;

@@ -315,8 +315,7 @@ namespace CameraAssistantExtension.DeviceBrowser.UI.Controls
                     allAcaps.Add(new AcapVersion(acapInfo.AcapNumber, acapInfo.Version));
                 }
             }
-            var installState = new AcapInstallState(allAcaps, device.SerialNumber);
-            return installState;
+            return new AcapInstallState(allAcaps, device.SerialNumber);
         }
 
         /// <summary>

@@ -134,8 +134,7 @@ namespace CameraAssistantExtension.SecureEntry.Services.DeviceManagement
                     // wraps.
                     response.EnsureSuccessStatusCode();
 
-                    var responseString = await response.Content.ReadAsStringAsync();
-                    return responseString;
+                    return await response.Content.ReadAsStringAsync();
                 }
             }
         }

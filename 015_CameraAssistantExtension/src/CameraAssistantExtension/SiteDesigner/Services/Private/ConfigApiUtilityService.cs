@@ -138,8 +138,7 @@ namespace CameraAssistantExtension.SiteDesigner.Services.Private
             var items = client.GetChildItems(parentItem.Path);
             var folder = items?.FirstOrDefault(f => f.ItemType == folderItemType);
             var itemsList = client.GetChildItems(folder.Path);
-            var folderItems = itemsList?.FirstOrDefault();
-            return folderItems;
+            return itemsList?.FirstOrDefault();
         }
 
         /// <summary>
