@@ -45,9 +45,9 @@ namespace CameraAssistantExtension.PasswordManagement
 
             // Reads the values back, because a write that does not throw may still not have been
             // stored.
-            bool credentialsSetsuccesfully = CheckCredentials(hardware, userName, password);
+            bool credentialsSetSuccessfully = CheckCredentials(hardware, userName, password);
 
-            if (!credentialsSetsuccesfully)
+            if (!credentialsSetSuccessfully)
             {
                 RestoreCredentials(hardware, oldUserName, oldPassword);
                 throw new AccountException(exceptionMessage);
@@ -110,10 +110,10 @@ namespace CameraAssistantExtension.PasswordManagement
         private bool CheckCredentials(ConfigurationItem hardware, string userName, string password)
         {
             // Reads the stored values back for comparison.
-            string userNamCanCan, passwordCanCan;
+            string storedUserName, storedPassword;
             try
             {
-                GetCredentials(hardware, out userNamCanCan, out passwordCanCan);
+                GetCredentials(hardware, out storedUserName, out storedPassword);
             }
             catch (Exception)
             {
@@ -121,7 +121,7 @@ namespace CameraAssistantExtension.PasswordManagement
             }
 
             // Plain string equality: both name and password must match exactly.
-            return (userName == userNamCanCan && password == passwordCanCan);
+            return (userName == storedUserName && password == storedPassword);
         }
     }
 }
