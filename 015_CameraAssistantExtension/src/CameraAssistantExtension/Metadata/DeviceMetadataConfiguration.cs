@@ -92,14 +92,14 @@ namespace CameraAssistantExtension.Metadata
 
             tooltips = GetTooltips(flags);
 
-            string delimitier = Properties.Resources.DelimiterComma + " ";
-            string toolTip = Properties.Resources.AnalyticsCapabilitiesToolTipPrefix + " " + string.Join(delimitier, tooltips);
+            string delimiter = Properties.Resources.DelimiterComma + " ";
+            string toolTip = Properties.Resources.AnalyticsCapabilitiesToolTipPrefix + " " + string.Join(delimiter, tooltips);
             // Example: items "humans", "vehicles", "speed" become "prefix humans, vehicles and
             // speed". With one item there is no delimiter, so the text is unchanged. With no items
             // only the prefix and a trailing space remain.
-            int index = toolTip.LastIndexOf(delimitier); // find index of last comma and replace with " and "
+            int index = toolTip.LastIndexOf(delimiter); // find index of last comma and replace with " and "
 
-            return index != -1 ? toolTip.Remove(index, delimitier.Length).Insert(index, " " + Properties.Resources.DelimiterAnd + " ") : toolTip;
+            return index != -1 ? toolTip.Remove(index, delimiter.Length).Insert(index, " " + Properties.Resources.DelimiterAnd + " ") : toolTip;
          }
       }
 
