@@ -68,29 +68,29 @@ namespace CameraAssistantExtension.WebView
 		{
 			try
 			{
-				string currentAdress = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+				string currentAddress = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
 
 				// Starts browsing from the typed path when it exists; otherwise starts from the
 				// Documents folder.
 				if (File.Exists(TextBoxAddress.Text) || Directory.Exists(TextBoxAddress.Text))
 				{
-					currentAdress = TextBoxAddress.Text;
+					currentAddress = TextBoxAddress.Text;
 				}
 				var browseForHtmlDialog = new OpenFileDialog
 				{
-					InitialDirectory = Path.GetDirectoryName(currentAdress),
+					InitialDirectory = Path.GetDirectoryName(currentAddress),
 					Filter = Properties.Resources.HtmlFilter + @"|*.htm;*.html",
 					FilterIndex = 0,
 					RestoreDirectory = true
 				};
 				if (browseForHtmlDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 				{
-					currentAdress = browseForHtmlDialog.FileName;
-					TextBoxAddress.Text = currentAdress;
+					currentAddress = browseForHtmlDialog.FileName;
+					TextBoxAddress.Text = currentAddress;
 					TextBoxAddress.Foreground = ToBrush(ClientControl.Instance.Theme.TextColor);
 					// A chosen file sets Address here, so SetAddressAndClose keeps it and ignores
 					// the text box.
-					Address = new Uri(@"file:///" + currentAdress);
+					Address = new Uri(@"file:///" + currentAddress);
 				}
 			}
 			catch (Exception ex)

@@ -65,12 +65,12 @@ namespace CameraAssistantExtension.WebView.UI {
         [Localizable(false)]
         private void ButtonBrowse_Click(object sender, RoutedEventArgs e) {
             try {
-                string path1 = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+                string currentAddress = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
                 if (File.Exists(TextBoxAddress.Text) || Directory.Exists(TextBoxAddress.Text)) {
-                    path1 = TextBoxAddress.Text;
+                    currentAddress = TextBoxAddress.Text;
                 }
                 System.Windows.Forms.OpenFileDialog openFileDialog = new System.Windows.Forms.OpenFileDialog {
-                    InitialDirectory = Path.GetDirectoryName(path1),
+                    InitialDirectory = Path.GetDirectoryName(currentAddress),
                     Filter           = Properties.Resources.HtmlFilter + @"|*.htm;*.html",
                     FilterIndex      = 0,
                     RestoreDirectory = true
