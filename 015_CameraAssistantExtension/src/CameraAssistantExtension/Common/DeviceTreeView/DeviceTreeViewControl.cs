@@ -27,7 +27,7 @@ namespace CameraAssistantExtension.Common.DeviceTreeView
         public event EventHandler OnNodeSelected;
         public event EventHandler<ContextMenuStripNeededEventArgs> OnContextMenuNeeded;
 
-        private readonly ConcurrentDictionary<Folder, bool> folderExpantionStateMap;
+        private readonly ConcurrentDictionary<Folder, bool> folderExpansionStateMap;
         private readonly ConcurrentDictionary<FQID, bool> deviceUpdateStatusMap;
         private readonly ConcurrentDictionary<FQID, FqidState> deviceStateMap;
 
@@ -91,7 +91,7 @@ namespace CameraAssistantExtension.Common.DeviceTreeView
             rootNodeTypes = new List<RootNodeType> { RootNodeType.TelvonexCameras };
             rootNodeConfigurations = new List<RootNodeConfiguration>();
             InitRootNodeConfiguration();
-            folderExpantionStateMap = new ConcurrentDictionary<Folder, bool>();
+            folderExpansionStateMap = new ConcurrentDictionary<Folder, bool>();
             deviceUpdateStatusMap = new ConcurrentDictionary<FQID, bool>();
             deviceStateMap = new ConcurrentDictionary<FQID, FqidState>();
 
@@ -566,7 +566,7 @@ namespace CameraAssistantExtension.Common.DeviceTreeView
                 {
                     // The expansion state is kept per Folder, so FillChildren can expand the same
                     // folders again after a rebuild.
-                    folderExpantionStateMap[fNode.Folder] = true;
+                    folderExpansionStateMap[fNode.Folder] = true;
                     UpdateFolderContentAsync(fNode).Track(Tracker.Instance, "Load Folder Content");
                 }
             }
@@ -582,7 +582,7 @@ namespace CameraAssistantExtension.Common.DeviceTreeView
             {
                 if (e.Node is FolderTreeNode fNode)
                 {
-                    folderExpantionStateMap[fNode.Folder] = false;
+                    folderExpansionStateMap[fNode.Folder] = false;
                 }
             }
             catch (Exception ex)
@@ -688,7 +688,7 @@ namespace CameraAssistantExtension.Common.DeviceTreeView
             }
             else
             {
-                if (folderExpantionStateMap.TryGetValue(folder, out var expandState) && expandState)
+                if (folderExpansionStateMap.TryGetValue(folder, out var expandState) && expandState)
                 {
                     folderNode.Expand();
                 }
