@@ -298,14 +298,14 @@ namespace CameraAssistantExtension.DeviceDiagnostics
             {
                 try
                 {
-                    propertyCollection = await FetchProperiesAsync(fqid, propertyCollection);
+                    propertyCollection = await FetchPropertiesAsync(fqid, propertyCollection);
                 }
                 catch (TypeLoadException)
                 {
                     if (useDriverCommands)
                     {
                         useDriverCommands = false;
-                        propertyCollection = await FetchProperiesAsync(fqid, propertyCollection);
+                        propertyCollection = await FetchPropertiesAsync(fqid, propertyCollection);
                     }
                 }
                 // PackageManager is only an internal flag for AcapParameterService and is dropped
@@ -441,7 +441,7 @@ namespace CameraAssistantExtension.DeviceDiagnostics
             }
         }
 
-        private async Task<PropertyCollection> FetchProperiesAsync(FQID fqid, PropertyCollection propertyCollection)
+        private async Task<PropertyCollection> FetchPropertiesAsync(FQID fqid, PropertyCollection propertyCollection)
         {
             try
             {

@@ -23,7 +23,7 @@ namespace CameraAssistantExtension.DeviceDiagnostics.Private
         public async Task<PropertyCollection> FetchAsync(IDeviceDriver deviceDriver, PropertyCollection propertyCollection)
         {
             // The application list API is always queried; its failures are not caught here and
-            // reach FetchProperiesAsync.
+            // reach FetchPropertiesAsync.
             var acapInfoList = await GetInfoFromListApiAsync(deviceDriver);
 
             if (IsPackageManagerSupport(propertyCollection))
