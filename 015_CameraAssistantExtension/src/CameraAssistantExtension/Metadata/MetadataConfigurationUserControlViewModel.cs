@@ -128,7 +128,7 @@ namespace CameraAssistantExtension.Metadata
             LoadingText = string.Format(Resources.MetadataConfigurationLoadingText, (int)(value * 100));
         }
 
-        private static AnalyticsCapabilities GetCapabilites(SampleFrame sampleFrame)
+        private static AnalyticsCapabilities GetCapabilities(SampleFrame sampleFrame)
         {
             AnalyticsCapabilities capabilities = AnalyticsCapabilities.None;
             // The result is the union over all objects. Null entries are skipped through the
@@ -463,7 +463,7 @@ namespace CameraAssistantExtension.Metadata
                 // rather than an error.
                 if (sampleFrame?.ObjectList != null)
                 {
-                    capabilities = GetCapabilites(sampleFrame);
+                    capabilities = GetCapabilities(sampleFrame);
                 }
             }
             catch(Exception e)
