@@ -210,7 +210,6 @@ namespace CameraAssistantExtension.DeviceDiagnostics
             }
             catch (ServerFaultMIPException ex)
             {
-                // CAE-16814
                 // SMTP not working or something in relation with it.
                 Log.Error("Failed to save diagnostics state", ex);
             }
@@ -220,7 +219,7 @@ namespace CameraAssistantExtension.DeviceDiagnostics
             }
             catch (Exception) when (!EnvironmentManager.Instance.ApplicationLoggedOn)
             {
-                // CAE-16652 Error in device collection takes down a lot of things
+                // Error in device collection takes down a lot of things
                 // Ignored when logged out, problem is log in service timecoming out of range and such.
             }
         }
