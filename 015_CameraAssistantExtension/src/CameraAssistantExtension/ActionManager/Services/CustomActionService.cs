@@ -65,14 +65,12 @@ namespace CameraAssistantExtension.ActionManager.Services
                 // Sleeps five seconds on a pool thread, then returns a fixed list; the devices
                 // argument is never read.
                 Thread.Sleep(5000);
-                var a = new List<MediaClip>()
+                return new List<MediaClip>()
                 {
                     new MediaClip() { Name = "Dog bark 1" },
                     new MediaClip() { Name = "Dog bark 2" },
                     new MediaClip() { Name = "Obi-wan: Hello" },
                 };
-
-                return a;
             });
         }
 
@@ -86,8 +84,7 @@ namespace CameraAssistantExtension.ActionManager.Services
                 return deviceFinder.FindAll().ToList();
             });
 
-            var newDevices = GetDevicesWithFqid(devices);
-            return newDevices;
+            return GetDevicesWithFqid(devices);
         }
 
         private List<Device> GetDevicesWithFqid(List<Device> deviceList)
