@@ -34,10 +34,10 @@ namespace CameraAssistantExtension.ActionManager.UI.Parameters.Siren
                 {
                     return;
                 }
-                var parr = ProfilesFqid.Find(p => p.Key == profileName);
+                var profileGroup = ProfilesFqid.Find(p => p.Key == profileName);
                 List<SirenDataTable> profiles = new List<SirenDataTable>();
 
-                foreach (CameraAssistantExtension.ActionManager.Siren.DeviceProfile pf in parr)
+                foreach (CameraAssistantExtension.ActionManager.Siren.DeviceProfile pf in profileGroup)
                 {
                     var p = pf.Profile;
                     // First throws when a profile's device is not in the list, and the catch below
