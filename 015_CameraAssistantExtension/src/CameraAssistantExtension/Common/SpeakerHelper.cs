@@ -89,20 +89,20 @@ namespace CameraAssistantExtension.Common
                 list = GetAudioGroupsFromAllServers();
                 foreach (var audioGroup in list)
                 {
-                    var list2 = new List<VideoOS.Platform.FQID>();
+                    var visibleSpeakers = new List<VideoOS.Platform.FQID>();
                     foreach (var fQID in audioGroup.SpeakerList)
                     {
                         // The flag is checked per speaker, so an unflagged group collects none and
                         // is skipped, while its zones are still checked on their own flag.
                         if (audioGroup.ShowInSidePanelList && VideoOS.Platform.Configuration.Instance.GetItem(fQID) != null)
                         {
-                            list2.Add(fQID);
+                            visibleSpeakers.Add(fQID);
                         }
                     }
 
-                    if (list2.Any())
+                    if (visibleSpeakers.Any())
                     {
-                        audioGroup.SpeakerList = list2;
+                        audioGroup.SpeakerList = visibleSpeakers;
                         sidePanelSpeakerList.Add(audioGroup);
                     }
 
