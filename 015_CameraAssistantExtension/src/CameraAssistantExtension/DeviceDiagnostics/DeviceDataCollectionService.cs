@@ -235,11 +235,11 @@ namespace CameraAssistantExtension.DeviceDiagnostics
             try
             {
                 // Any failure while reading roles or permissions counts as no permission.
-                IUserConfigurationService uservice = new
+                IUserConfigurationService userConfigurationService = new
                 UserConfigurationService(EnvironmentManager.Instance.MasterSite.ServerId);
-                foreach (var role in uservice.GetMyRoles())
+                foreach (var role in userConfigurationService.GetMyRoles())
                 {
-                    if (uservice.HasPermission(role, "Management Server", "GENERIC_READ"))
+                    if (userConfigurationService.HasPermission(role, "Management Server", "GENERIC_READ"))
                     {
                         return true;
                     }
