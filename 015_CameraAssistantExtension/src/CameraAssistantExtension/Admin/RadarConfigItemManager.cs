@@ -227,9 +227,9 @@ namespace CameraAssistantExtension.Admin
                         bool found = false;
                         // The scan is linear per node, so the whole list costs quadratic time in
                         // the number of nodes.
-                        foreach (var itemF in itemList)
+                        foreach (var listedItem in itemList)
                         {
-                            if (itemF.FQID.ObjectId == item.FQID.ObjectId)
+                            if (listedItem.FQID.ObjectId == item.FQID.ObjectId)
                                 found = true;
                         }
                         if (!found)
@@ -247,18 +247,18 @@ namespace CameraAssistantExtension.Admin
         /// </summary>
         private void FillNodes(List<Item> list, TreeNodeCollection treeNodeCollection)
         {
-            foreach (Item itemF in list)
+            foreach (Item item in list)
             {
-                List<Item> children = itemF.GetChildren();
-                if (itemF.FQID.Kind == Kind.Camera || itemF.FQID.Kind == Kind.Server)
+                List<Item> children = item.GetChildren();
+                if (item.FQID.Kind == Kind.Camera || item.FQID.Kind == Kind.Server)
                 {
-                    var newNode = new TreeNode(itemF.Name);
-                    newNode.ImageIndex = newNode.SelectedImageIndex = UI.Util.BuiltInItemToImageIndex(itemF);
-                    newNode.Tag = itemF;
+                    var newNode = new TreeNode(item.Name);
+                    newNode.ImageIndex = newNode.SelectedImageIndex = UI.Util.BuiltInItemToImageIndex(item);
+                    newNode.Tag = item;
 
                     // A node is only added when the item reports children; the "..." child
                     // is a placeholder so the node still shows an expand marker.
-                    if (itemF.HasChildren == HasChildren.Yes)
+                    if (item.HasChildren == HasChildren.Yes)
                     {
                         newNode.Nodes.Add("...");
                         treeNodeCollection.Add(newNode);
@@ -266,21 +266,21 @@ namespace CameraAssistantExtension.Admin
 
                     // Descendants go into the same collection, not under newNode, so the tree
                     // stays one level deep.
-                    FillNodes(itemF.GetChildren(), treeNodeCollection);
+                    FillNodes(item.GetChildren(), treeNodeCollection);
                 }
             }
         }
 
         private void FillRadarNodes(List<Item> list, TreeNodeCollection treeNodeCollection)
         {
-            foreach (Item itemF in list)
+            foreach (Item item in list)
             {
-                if (itemF.FQID.Kind == Kind.Camera || itemF.FQID.Kind == Kind.Server)
+                if (item.FQID.Kind == Kind.Camera || item.FQID.Kind == Kind.Server)
                 {
                     try
                     {
                         char[] specsDelimiters = new char[] { '[', ']' };
-                        ConfigurationItem cameraSettings = client.GetItem(string.Format("Camera[{0}]", itemF.FQID.ObjectId.ToString()));
+                        ConfigurationItem cameraSettings = client.GetItem(string.Format("Camera[{0}]", item.FQID.ObjectId.ToString()));
                         // ParentPath is split on the square brackets, so "Hardware[guid]" yields {
                         // "Hardware", "guid", "" } and index 1 holds the hardware id used in the
                         // next two lookups.
@@ -304,8 +304,8 @@ namespace CameraAssistantExtension.Admin
                                     // This renames the camera item itself to the hardware display
                                     // name, so the name shown later comes from the hardware, not
                                     // the camera.
-                                    itemF.Name = hardware.DisplayName;
-                                    newNode.Tag = itemF;
+                                    item.Name = hardware.DisplayName;
+                                    newNode.Tag = item;
                                     // One node is added for each matching property, all into the
                                     // flat top-level collection.
                                     treeNodeCollection.Add(newNode);
