@@ -98,14 +98,14 @@ namespace CameraAssistantExtension.ListManagement.LicensePlate.UI {
         /// </summary>
         private Tuple<Point, Point> GetStartStopPoints(bool hasStartCorner, bool hasStopCorner, bool isHorizontal, bool isStart) {
             var dimension = isHorizontal ? this.Width : this.Height;
-            var telvonexStart = isStart ? OffsetStart : (isHorizontal ? this.Height : this.Width) - OffsetStop;
-            var telvonexStartCorner = hasStartCorner ? CornerRadius + OffsetStart - 1 : 0;
-            var telvonexStopCorner = hasStopCorner ? dimension - CornerRadius - 1 - OffsetStart : dimension;
+            var edgeOffset = isStart ? OffsetStart : (isHorizontal ? this.Height : this.Width) - OffsetStop;
+            var edgeStart = hasStartCorner ? CornerRadius + OffsetStart - 1 : 0;
+            var edgeStop = hasStopCorner ? dimension - CornerRadius - 1 - OffsetStart : dimension;
 
             if (isHorizontal) {
-                return new Tuple<Point, Point>(new Point(telvonexStartCorner, telvonexStart), new Point(telvonexStopCorner, telvonexStart));
+                return new Tuple<Point, Point>(new Point(edgeStart, edgeOffset), new Point(edgeStop, edgeOffset));
             } else {
-                return new Tuple<Point, Point>(new Point(telvonexStart, telvonexStartCorner), new Point(telvonexStart, telvonexStopCorner));
+                return new Tuple<Point, Point>(new Point(edgeOffset, edgeStart), new Point(edgeOffset, edgeStop));
             }
         }
 
