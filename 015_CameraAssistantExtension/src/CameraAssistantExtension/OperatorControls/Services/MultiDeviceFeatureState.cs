@@ -85,14 +85,14 @@ namespace CameraAssistantExtension.OperatorControls.Services
         {
             // Updates the existing entry if the device is present, otherwise adds it, so repeated
             // calls never duplicate devices.
-            var optimization = deviceStates.FirstOrDefault(d => Equals(d.Device, device));
-            if (optimization == null)
+            var deviceState = deviceStates.FirstOrDefault(d => Equals(d.Device, device));
+            if (deviceState == null)
             {
                 deviceStates.Add(new OscDeviceFeatureState(device, status));
             }
             else
             {
-                optimization.Status = status;
+                deviceState.Status = status;
             }
         }
 
