@@ -278,9 +278,7 @@ namespace CameraAssistantExtension.PasswordManagement
                     // Hardware have probably no Kinds like speakers, output and so on. The query is thus fails.
                     Log.Error("Sub item from hardware failed (" + configItem.DisplayName + "): " + e.Message);
 
-                    FQID fqidNotFound = null;
-
-                    return fqidNotFound;
+                    return null;
                 }
 
                 throw;
