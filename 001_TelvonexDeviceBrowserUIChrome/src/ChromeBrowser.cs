@@ -250,7 +250,7 @@ namespace Telvonex.DeviceBrowser.UI.Chrome
                 {
                     var visitor = new CookieVisitor();
 
-                    visitor.FoundSessionId += AVisitor_FoundSessionId;
+                    visitor.FoundSessionId += Visitor_FoundSessionId;
                     Cef.GetGlobalCookieManager().VisitAllCookies(visitor);
                 }
             }
@@ -265,7 +265,7 @@ namespace Telvonex.DeviceBrowser.UI.Chrome
             var visitor = new CookieVisitor();
             var found = new ManualResetEventSlim(false);
 
-            visitor.FoundSessionId += AVisitor_FoundSessionId;
+            visitor.FoundSessionId += Visitor_FoundSessionId;
             visitor.FoundSessionId += (s, args) => found.Set();
             Cef.GetGlobalCookieManager().VisitAllCookies(visitor);
 
@@ -443,7 +443,7 @@ namespace Telvonex.DeviceBrowser.UI.Chrome
         //Callback
         //Found the SessionId
         //
-        private void AVisitor_FoundSessionId(object sender, SessionIdArgs e)
+        private void Visitor_FoundSessionId(object sender, SessionIdArgs e)
         {
             try
             {

@@ -292,7 +292,7 @@ namespace Telvonex.OptimizerCommon.UI.Chromium
                     CookieVisitor visitor = new CookieVisitor(tracker);
                     // The handler is attached before the cookie visit starts, so an early report
                     // is not missed.
-                    visitor.FoundSessionId += AVisitor_FoundSessionId;
+                    visitor.FoundSessionId += Visitor_FoundSessionId;
                     Cef.GetGlobalCookieManager().VisitAllCookies(visitor);
                 }
             }
@@ -304,7 +304,7 @@ namespace Telvonex.OptimizerCommon.UI.Chromium
             // Not disposed: the visit goes on after the wait and may report again.
             var visitorDone = new ManualResetEventSlim(false);
             visitor.FoundSessionId += (s, e) => visitorDone.Set();
-            visitor.FoundSessionId += AVisitor_FoundSessionId;
+            visitor.FoundSessionId += Visitor_FoundSessionId;
             Cef.GetGlobalCookieManager().VisitAllCookies(visitor);
 
             // The wait uses an event that only this visitor sets, so reports from other
@@ -461,7 +461,7 @@ namespace Telvonex.OptimizerCommon.UI.Chromium
             }
         }
 
-        private void AVisitor_FoundSessionId(object sender, SessionIdArgs e)
+        private void Visitor_FoundSessionId(object sender, SessionIdArgs e)
         {
             try
             {
