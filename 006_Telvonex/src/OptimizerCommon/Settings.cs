@@ -139,7 +139,7 @@ namespace Telvonex.OptimizerCommon
         /// <summary>
         /// Lastest version is set by AdminTask to pass on to UI
         /// </summary>
-        public static Version LastestVersion { get => new Version(registryService.ReadString("LastestVersion", "0.0.0.0", true)); 
+        public static Version LatestVersion { get => new Version(registryService.ReadString("LastestVersion", "0.0.0.0", true)); 
             // Stored per user; a null value throws NullReferenceException here.
             set => registryService.WriteString("LastestVersion", value.ToString(), true); }
 

@@ -441,7 +441,7 @@ namespace CameraAssistantExtension.SystemOverview
         }
 
         /// <summary>
-        /// The published version on the management server takes precedence. Settings.LastestVersion
+        /// The published version on the management server takes precedence. Settings.LatestVersion
         /// is used only when neither published location returned a usable version.
         /// </summary>
         private async Task<ModuleVersionStatus> GetOptimizerVersionStatusAsync(Module moduleToCheck)
@@ -460,7 +460,7 @@ namespace CameraAssistantExtension.SystemOverview
                 return GetVersionStatus(moduleToCheck.Version, publishedVersion);
             }
 
-            return GetVersionStatus(moduleToCheck.Version, Settings.LastestVersion);
+            return GetVersionStatus(moduleToCheck.Version, Settings.LatestVersion);
         }
 
         [Localizable(false)]

@@ -78,7 +78,7 @@ namespace Telvonex.OptimizerCommon
             }
         }
 
-        public static Version LastestVersion
+        public static Version LatestVersion
         {
             get
             {
