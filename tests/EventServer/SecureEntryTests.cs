@@ -64,41 +64,13 @@ namespace Telvonex.Tests.EventServer
         {
             using (var service = new SecureEntryService())
             {
-                var received = new List<BaseEvent>();
-                var receiver = EnvironmentManager.Instance.RegisterReceiver((message, destination, sender) =>
+                PushAccessGrantedEvent(service, "ev-1", "Alice Andersson", (eventServer, ackId, vmsEvent) =>
                 {
-                    lock (received)
-                    {
-                        received.Add((BaseEvent)message.Data);
-                    }
-                    return null;
-                }, new MessageIdFilter(MessageId.Server.NewEventIndication));
-                var eventServer = StartEventServer();
-                try
-                {
-                    Assert.True(eventServer.AccessControl.Single().WaitForConfiguration(Timeout), "no configuration fetched");
-
-                    var ackId = service.Server.PushEvents(new[]
-                    {
-                        new JObject
-                        {
-                            ["id"] = "ev-1", ["eventTypeId"] = "accessGranted", ["sourceOperationInstanceId"] = "door-1",
-                            ["timeStamp"] = DateTime.UtcNow.ToString("o"), ["message"] = "Alice Andersson", ["relatedCredentialHolders"] = new JArray("ch-1")
-                        }
-                    });
-
-                    Assert.True(SpinWait.SpinUntil(() => { lock (received) { return received.Any(); } }, Timeout), "no VMS event");
-                    var vmsEvent = received.Single();
                     Assert.Equal("Front door", vmsEvent.EventHeader.Source.Name);
                     Assert.Equal("Access granted: Alice Andersson", vmsEvent.EventHeader.Message);
                     Assert.Equal("Alice Andersson", eventServer.AccessControl.Single().Systems.Single().CredentialHolderManager.GetCredentialHolder("ch-1").Name);
                     Assert.True(SpinWait.SpinUntil(() => { lock (service.State) { return service.State.EventBatchAcks.Contains(ackId); } }, Timeout), "batch not acknowledged");
-                }
-                finally
-                {
-                    eventServer.Close();
-                    EnvironmentManager.Instance.UnRegisterReceiver(receiver);
-                }
+                });
             }
         }
 
@@ -138,40 +110,11 @@ namespace Telvonex.Tests.EventServer
         {
             using (var service = new SecureEntryService())
             {
-                var received = new List<BaseEvent>();
-                var receiver = EnvironmentManager.Instance.RegisterReceiver((message, destination, sender) =>
-                {
-                    lock (received)
-                    {
-                        received.Add((BaseEvent)message.Data);
-                    }
-                    return null;
-                }, new MessageIdFilter(MessageId.Server.NewEventIndication));
-                var eventServer = StartEventServer();
-                try
-                {
-                    Assert.True(eventServer.AccessControl.Single().WaitForConfiguration(Timeout), "no configuration fetched");
-
-                    // Three bytes per character in UTF-8, over several kilobytes: the message arrives in pieces
-                    // that end inside a character.
-                    var text = string.Concat(Enumerable.Repeat("入口のドアが開きました。", 150));
-                    service.Server.PushEvents(new[]
-                    {
-                        new JObject
-                        {
-                            ["id"] = "ev-2", ["eventTypeId"] = "accessGranted", ["sourceOperationInstanceId"] = "door-1",
-                            ["timeStamp"] = DateTime.UtcNow.ToString("o"), ["message"] = text, ["relatedCredentialHolders"] = new JArray("ch-1")
-                        }
-                    });
-
-                    Assert.True(SpinWait.SpinUntil(() => { lock (received) { return received.Any(); } }, Timeout), "no VMS event");
-                    Assert.Equal("Access granted: " + text, received.Single().EventHeader.Message);
-                }
-                finally
-                {
-                    eventServer.Close();
-                    EnvironmentManager.Instance.UnRegisterReceiver(receiver);
-                }
+                // Three bytes per character in UTF-8, over several kilobytes: the message arrives in pieces
+                // that end inside a character.
+                var text = string.Concat(Enumerable.Repeat("入口のドアが開きました。", 150));
+                PushAccessGrantedEvent(service, "ev-2", text, (eventServer, ackId, vmsEvent) =>
+                    Assert.Equal("Access granted: " + text, vmsEvent.EventHeader.Message));
             }
         }
 
@@ -279,6 +222,45 @@ namespace Telvonex.Tests.EventServer
                     {
                     }
                 }
+            }
+        }
+
+        /// <summary>
+        /// Starts the event server, pushes one access-granted event at the Front door with the message given, and hands
+        /// check the running event server, the push's acknowledgement id and the one VMS event it became.
+        /// </summary>
+        private static void PushAccessGrantedEvent(SecureEntryService service, string id, string message, Action<EventServerHost, int, BaseEvent> check)
+        {
+            var received = new List<BaseEvent>();
+            var receiver = EnvironmentManager.Instance.RegisterReceiver((msg, destination, sender) =>
+            {
+                lock (received)
+                {
+                    received.Add((BaseEvent)msg.Data);
+                }
+                return null;
+            }, new MessageIdFilter(MessageId.Server.NewEventIndication));
+            var eventServer = StartEventServer();
+            try
+            {
+                Assert.True(eventServer.AccessControl.Single().WaitForConfiguration(Timeout), "no configuration fetched");
+
+                var ackId = service.Server.PushEvents(new[]
+                {
+                    new JObject
+                    {
+                        ["id"] = id, ["eventTypeId"] = "accessGranted", ["sourceOperationInstanceId"] = "door-1",
+                        ["timeStamp"] = DateTime.UtcNow.ToString("o"), ["message"] = message, ["relatedCredentialHolders"] = new JArray("ch-1")
+                    }
+                });
+
+                Assert.True(SpinWait.SpinUntil(() => { lock (received) { return received.Any(); } }, Timeout), "no VMS event");
+                check(eventServer, ackId, received.Single());
+            }
+            finally
+            {
+                eventServer.Close();
+                EnvironmentManager.Instance.UnRegisterReceiver(receiver);
             }
         }
 
