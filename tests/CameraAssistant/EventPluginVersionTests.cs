@@ -36,7 +36,7 @@ namespace Telvonex.Tests.CameraAssistant
         }
 
         /// <summary>Runs the test with the installation's version set (a run without one gets it here).</summary>
-        private static void WithInstalledVersion(Action test)
+        internal static void WithInstalledVersion(Action test)
         {
             var setVersion = false;
             using (var settings = Registry.LocalMachine.CreateSubKey(SettingsKey))

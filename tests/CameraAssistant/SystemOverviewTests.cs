@@ -19,7 +19,6 @@ using Telvonex.Stubs.CloudServices;
 using Telvonex.Stubs.VmsHost;
 using Telvonex.WebBrowser.Client;
 using VideoOS.Platform;
-using Microsoft.Win32;
 using Xunit;
 
 namespace Telvonex.Tests.CameraAssistant
@@ -137,19 +136,9 @@ namespace Telvonex.Tests.CameraAssistant
         [Fact]
         public void TheOverviewListsTheEventServerModuleFromItsHello()
         {
-            WinFormsThread.Run(() =>
+            // The module's version is the installation's (registry); a run without one gets it set here.
+            WinFormsThread.Run(() => EventPluginVersionTests.WithInstalledVersion(() =>
             {
-                // The module's version is the installation's (registry); a run without one gets it set here.
-                const string SettingsKey = @"SOFTWARE\Telvonex Communications\TELVONEX Optimizer for Milestone XProtect";
-                var setVersion = false;
-                using (var settings = Registry.LocalMachine.CreateSubKey(SettingsKey))
-                {
-                    if (settings.GetValue("CurrentVersion") == null)
-                    {
-                        settings.SetValue("CurrentVersion", "4.5.0.0");
-                        setVersion = true;
-                    }
-                }
                 // The event-server plug-in runs in the host's Event Server part, a process of its own, which carries the
                 // site's messages; this process plays the Management Client with the overview's plug-in.
                 SiteFile.Load(SiteFile.DefaultPath());
@@ -188,33 +177,16 @@ namespace Telvonex.Tests.CameraAssistant
                     {
                         eventServer.Kill();
                     }
-                    if (setVersion)
-                    {
-                        using (var settings = Registry.LocalMachine.CreateSubKey(SettingsKey))
-                        {
-                            settings.DeleteValue("CurrentVersion", false);
-                        }
-                    }
                 }
-            });
+            }));
         }
 
         [Fact]
         public void ARefreshThatCannotReachTheCloudKeepsTheMachinesOnTheOverview()
         {
-            WinFormsThread.Run(() =>
+            // The overview needs the installed version (registry); a run without one gets it set here.
+            WinFormsThread.Run(() => EventPluginVersionTests.WithInstalledVersion(() =>
             {
-                // The overview needs the installed version (registry); a run without one gets it set here.
-                const string SettingsKey = @"SOFTWARE\Telvonex Communications\TELVONEX Optimizer for Milestone XProtect";
-                var setVersion = false;
-                using (var settings = Registry.LocalMachine.CreateSubKey(SettingsKey))
-                {
-                    if (settings.GetValue("CurrentVersion") == null)
-                    {
-                        settings.SetValue("CurrentVersion", "4.5.0.0");
-                        setVersion = true;
-                    }
-                }
                 SiteFile.Load(SiteFile.DefaultPath());
                 var type = EnvironmentManager.Instance.EnvironmentType;
                 EnvironmentManager.Instance.EnvironmentType = EnvironmentType.Administration;
@@ -250,15 +222,8 @@ namespace Telvonex.Tests.CameraAssistant
                     plugins.Close();
                     EnvironmentManager.Instance.EnvironmentType = type;
                     Environment.SetEnvironmentVariable("TELVONEX_ONLINE_CHECK_URL", null);
-                    if (setVersion)
-                    {
-                        using (var settings = Registry.LocalMachine.CreateSubKey(SettingsKey))
-                        {
-                            settings.DeleteValue("CurrentVersion", false);
-                        }
-                    }
                 }
-            });
+            }));
         }
 
         [Fact]

@@ -20,7 +20,6 @@ using Telvonex.Stubs.VmsHost;
 using VideoOS.Platform;
 using VideoOS.Platform.Messaging;
 using VideoOS.Platform.RuleAction;
-using Microsoft.Win32;
 using Xunit;
 
 namespace Telvonex.Tests.EventServer
@@ -135,7 +134,6 @@ namespace Telvonex.Tests.EventServer
     [Collection("VideoOS site")]
     public class EventServerTests : IClassFixture<EventServerFixture>
     {
-        private const string SettingsKey = @"SOFTWARE\Telvonex Communications\TELVONEX Optimizer for Milestone XProtect";
         private readonly EventServerFixture fixture;
 
         public EventServerTests(EventServerFixture fixture)
@@ -188,51 +186,38 @@ namespace Telvonex.Tests.EventServer
         public void SystemManagerAnswersHelloWithTheEventServerModule()
         {
             // The module's version is the installation's (registry); a run without one gets it set here.
-            var setVersion = false;
-            using (var settings = Registry.LocalMachine.CreateSubKey(SettingsKey))
+            CameraAssistant.EventPluginVersionTests.WithInstalledVersion(() =>
             {
-                if (settings.GetValue("CurrentVersion") == null)
+                var hello = new HelloMessageServiceV2();
+                var serverId = EnvironmentManager.Instance.MasterSite.ServerId;
+                MessageCommunicationManager.Start(serverId);
+                var communication = MessageCommunicationManager.Get(serverId);
+                var answers = new BlockingCollection<HelloMessageData>();
+                var filter = communication.RegisterCommunicationFilter((message, destination, source) =>
                 {
-                    settings.SetValue("CurrentVersion", "4.5.0.0");
-                    setVersion = true;
-                }
-            }
-            var hello = new HelloMessageServiceV2();
-            var serverId = EnvironmentManager.Instance.MasterSite.ServerId;
-            MessageCommunicationManager.Start(serverId);
-            var communication = MessageCommunicationManager.Get(serverId);
-            var answers = new BlockingCollection<HelloMessageData>();
-            var filter = communication.RegisterCommunicationFilter((message, destination, source) =>
-            {
-                answers.Add(hello.ParseMessage(message));
-                return null;
-            }, new CommunicationIdFilter(hello.ResponseMessageId));
-            try
-            {
-                // The plug-in starts its system manager 10 seconds after Init.
-                HelloMessageData answer = null;
-                var until = DateTime.UtcNow.AddSeconds(30);
-                while (answer == null && DateTime.UtcNow < until)
+                    answers.Add(hello.ParseMessage(message));
+                    return null;
+                }, new CommunicationIdFilter(hello.ResponseMessageId));
+                try
                 {
-                    communication.TransmitMessage(hello.CreateRequest(ModuleType.OptimizerClientPlugins, new Version(1, 0)), null, null, MessageCommunicationManager.EndPointFQID);
-                    answers.TryTake(out answer, 1000);
-                }
-
-                Assert.NotNull(answer);
-                Assert.Equal(ModuleType.EventServer, answer.KnownModuleType);
-                Assert.NotNull(answer.ModuleVersion);
-            }
-            finally
-            {
-                communication.UnRegisterCommunicationFilter(filter);
-                if (setVersion)
-                {
-                    using (var settings = Registry.LocalMachine.CreateSubKey(SettingsKey))
+                    // The plug-in starts its system manager 10 seconds after Init.
+                    HelloMessageData answer = null;
+                    var until = DateTime.UtcNow.AddSeconds(30);
+                    while (answer == null && DateTime.UtcNow < until)
                     {
-                        settings.DeleteValue("CurrentVersion", false);
+                        communication.TransmitMessage(hello.CreateRequest(ModuleType.OptimizerClientPlugins, new Version(1, 0)), null, null, MessageCommunicationManager.EndPointFQID);
+                        answers.TryTake(out answer, 1000);
                     }
+
+                    Assert.NotNull(answer);
+                    Assert.Equal(ModuleType.EventServer, answer.KnownModuleType);
+                    Assert.NotNull(answer.ModuleVersion);
                 }
-            }
+                finally
+                {
+                    communication.UnRegisterCommunicationFilter(filter);
+                }
+            });
         }
 
         [Fact]
