@@ -88,24 +88,7 @@ namespace Telvonex.OptimizerCommon.Util
                     // The item passed in is a group, so its children are read here and attached to
                     // this folder directly.
                     ct.ThrowIfCancellationRequested();
-                    var folderList = folder.FolderList;
-                    var deviceList = folder.DeviceList;
-
-                    foreach (var child in GetItemChildren(folderConfigurationItem))
-                    {
-                        if (IsGroupFolder(child.ItemType))
-                        {
-                            folderList = GetFoldersAndDevices(child, depth, folder, ct);
-                        }
-                        else if (IsDeviceFolder(child.ItemType))
-                        {
-                            deviceList = GetDevices(child, folder, ct);
-                        }
-                    }
-
-                    folder.FolderList = folderList;
-                    folder.DeviceList = deviceList;
-                    folder.IsLoaded = depth > 0;
+                    LoadGroupChildren(folder, folderConfigurationItem, depth, ct);
                 }
                 catch (ObjectDisposedException)
                 {
@@ -279,21 +262,7 @@ namespace Telvonex.OptimizerCommon.Util
                 // zero stays IsLoaded = false, so LoadFolderAsync can fill it later.
                 if (depth > 0)
                 {
-                    folder.IsLoaded = true;
-
-                    foreach (var child in GetItemChildren(item))
-                    {
-                        if (IsGroupFolder(child.ItemType))
-                        {
-                            // Depth is passed on unchanged here, and the group-folder branch takes
-                            // one off, so each group nesting level costs one depth.
-                            folder.FolderList = GetFoldersAndDevices(child, depth, folder, ct);
-                        }
-                        else if (IsDeviceFolder(child.ItemType))
-                        {
-                            folder.DeviceList = GetDevices(child, folder, ct);
-                        }
-                    }
+                    LoadGroupChildren(folder, item, depth, ct);
                 }
             }
             else if (IsGroupFolder(item.ItemType))
@@ -308,6 +277,34 @@ namespace Telvonex.OptimizerCommon.Util
 
             folders.Sort((a, b) => a.Name.CompareTo(b.Name));
             return folders;
+        }
+
+        /// <summary>
+        /// Reads a group item's subgroups and devices into its folder, parented to that folder, and
+        /// marks it loaded once both lists are in place.
+        /// </summary>
+        private void LoadGroupChildren(Folder folder, ConfigurationItem groupItem, int depth, CancellationToken ct)
+        {
+            var folderList = folder.FolderList;
+            var deviceList = folder.DeviceList;
+
+            foreach (var child in GetItemChildren(groupItem))
+            {
+                if (IsGroupFolder(child.ItemType))
+                {
+                    // Depth is passed on unchanged here, and the group-folder branch takes
+                    // one off, so each group nesting level costs one depth.
+                    folderList = GetFoldersAndDevices(child, depth, folder, ct);
+                }
+                else if (IsDeviceFolder(child.ItemType))
+                {
+                    deviceList = GetDevices(child, folder, ct);
+                }
+            }
+
+            folder.FolderList = folderList;
+            folder.DeviceList = deviceList;
+            folder.IsLoaded = true;
         }
 
         private IEnumerable<Device> GetDevices(ConfigurationItem deviceFolderItem, Folder parentFolder, CancellationToken ct)
