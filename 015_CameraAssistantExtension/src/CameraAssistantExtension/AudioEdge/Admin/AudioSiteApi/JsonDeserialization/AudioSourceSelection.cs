@@ -12,7 +12,7 @@ namespace CameraAssistantExtension.AudioEdge.Admin.AudioSiteApi.JsonDeserializat
         public string Id { get; set; }
 
         [JsonProperty("niceName")]
-        public double Name { get; set; }
+        public string Name { get; set; }
 
         [JsonProperty("type")]
         public string Type { get; set; }
