@@ -24,8 +24,8 @@ namespace CameraAssistantExtension.Common
             foreach (var audioGroup in speakerList)
             {
                 var speakerFQIDs = new List<VideoOS.Platform.FQID>();
-                // A group is added once per matching camera entry, so a camera listed twice in a
-                // group yields that group twice.
+                // A group is looked at once, at its first matching camera entry, so a camera listed
+                // twice in a group yields that group once.
                 foreach (var fQID in audioGroup.CameraList)
                 {
                     if (fQID.ObjectId.Equals(cameraGuid))
@@ -47,6 +47,8 @@ namespace CameraAssistantExtension.Common
                             audioGroup.SpeakerList = speakerFQIDs;
                             list.Add(audioGroup);
                         }
+
+                        break;
                     }
                 }
 
