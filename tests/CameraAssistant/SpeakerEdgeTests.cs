@@ -66,12 +66,30 @@ namespace Telvonex.Tests.CameraAssistant
             }
         }
 
-        /// <summary>Two speakers on 127.0.0.41 (lobby, the leader) and 127.0.0.42 (yard), Basic, free ports.</summary>
+        [Fact]
+        public void PagingIsSetUpThroughTheZonesOtherSpeakerWhenTheFirstHasNoSink()
+        {
+            using (new EdgeSite(routed: "yard"))
+            {
+                var speakers = AudioManagerEdgeControl.FindSpeakersAsync().Result;
+                var service = new AudioSiteApiService();
+                var audioSite = Assert.Single(service.GetFullSiteAsync(speakers).Result);
+
+                Assert.True(service.SetupPagingSourceForZoneAsync(speakers, audioSite, Assert.Single(audioSite.PhysicalZones)).Result);
+
+                Assert.Equal(new[] { YardSpeakerId }, Assert.Single(Assert.Single(service.GetFullSiteAsync(speakers).Result).PhysicalZones).TransmitPagingSources);
+            }
+        }
+
+        /// <summary>
+        /// Two speakers on 127.0.0.41 (lobby, the leader) and 127.0.0.42 (yard), Basic, free ports; zones are added after the
+        /// physical zone "Front", and routed names the speakers that have a sink and sources.
+        /// </summary>
         private sealed class EdgeSite : IDisposable
         {
             private readonly CameraServer yard;
 
-            public EdgeSite()
+            public EdgeSite(string zones = "", string routed = "lobby,yard")
             {
                 var folder = Path.Combine(Path.GetTempPath(), "telvonex-edge-" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(folder);
@@ -89,8 +107,8 @@ namespace Telvonex.Tests.CameraAssistant
                          ""leader"": { ""type"": ""reference"", ""id"": ""dev-lobby"" }, ""audioSiteVersion"": ""1.4"" } ],
             ""devices"": [ " + AudioDevice("lobby", "Lobby speaker", "41", "5") + ", " + AudioDevice("yard", "Yard speaker", "42", "6") + @" ],
             ""zones"": [ { ""type"": ""zone"", ""id"": ""zone-front"", ""niceName"": ""Front"", ""tags"": [ ""physical"" ], ""childZones"": [], ""childSinks"": [],
-                         ""childDevices"": [ { ""type"": ""reference"", ""id"": ""dev-lobby"" }, { ""type"": ""reference"", ""id"": ""dev-yard"" } ] } ],
-            " + Routing("lobby", "yard") + @"
+                         ""childDevices"": [ { ""type"": ""reference"", ""id"": ""dev-lobby"" }, { ""type"": ""reference"", ""id"": ""dev-yard"" } ] }" + zones + @" ],
+            " + Routing(routed.Split(',')) + @"
           }") + @",
         " + Speaker("6", "Yard", "42", string.Empty) + @"
       ]

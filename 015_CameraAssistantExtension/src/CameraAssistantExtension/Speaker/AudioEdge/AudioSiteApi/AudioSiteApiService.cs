@@ -641,7 +641,7 @@ namespace CameraAssistantExtension.Speaker.AudioEdge.AudioSiteApi
                 var sink = sinks.FirstOrDefault(fs => fs.Device.Id == device.Id);
 
                 if (
-                    sink.DestinationConfig != null &&
+                    sink?.DestinationConfig != null &&
                     sink.DestinationConfig.SourceSelections.Any() &&
                     sink.DestinationConfig.SourceSelections.Any(ss => ss.Source.RegisteredName == VAPIXAudio) &&
                     sink.DestinationConfig.SourceSelections.Any(ss => ss.Source.RegisteredName == VAPIXMediaClip) &&
