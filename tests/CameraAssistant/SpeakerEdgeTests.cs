@@ -81,6 +81,21 @@ namespace Telvonex.Tests.CameraAssistant
             }
         }
 
+        [Fact]
+        public void APagingZoneWithAnUntaggedChildZoneListsTheSpeakersOfItsPhysicalZone()
+        {
+            using (new EdgeSite(@", { ""type"": ""zone"", ""id"": ""zone-all"", ""niceName"": ""All"", ""tags"": [ ""paging"" ], ""childSinks"": [], ""childDevices"": [],
+                                       ""childZones"": [ { ""type"": ""reference"", ""id"": ""zone-front"" }, { ""type"": ""reference"", ""id"": ""zone-hall"" } ] },
+                                     { ""type"": ""zone"", ""id"": ""zone-hall"", ""niceName"": ""Hall"", ""tags"": [], ""childZones"": [], ""childSinks"": [], ""childDevices"": [] }"))
+            {
+                var audioSite = Assert.Single(new AudioSiteApiService().GetFullSiteAsync(AudioManagerEdgeControl.FindSpeakersAsync().Result).Result);
+
+                var all = Assert.Single(audioSite.PagingZones);
+                Assert.Equal("All", all.Name);
+                Assert.Equal(new[] { LobbySpeakerId, YardSpeakerId }, all.DevicesObjectIds.OrderBy(i => i));
+            }
+        }
+
         /// <summary>
         /// Two speakers on 127.0.0.41 (lobby, the leader) and 127.0.0.42 (yard), Basic, free ports; zones are added after the
         /// physical zone "Front", and routed names the speakers that have a sink and sources.

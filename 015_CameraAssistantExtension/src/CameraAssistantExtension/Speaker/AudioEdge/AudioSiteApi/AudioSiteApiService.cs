@@ -828,8 +828,8 @@ namespace CameraAssistantExtension.Speaker.AudioEdge.AudioSiteApi
                 var childZones = new List<AudioZone>();
                 foreach (var childZone in currentZone.ChildZones)
                 {
-                    // Child zones that are not paging or physical zones resolve to null here.
-                    childZones.Add(zones.FirstOrDefault(fz => fz.Id.Equals(childZone.Id)));
+                    // Child zones that are not paging or physical zones are left out here.
+                    childZones.AddRange(zones.Where(fz => fz.Id.Equals(childZone.Id)));
                 }
                 var childDevices = new List<AudioDevice>();
                 foreach (var childDevice in currentZone.ChildDevices)
