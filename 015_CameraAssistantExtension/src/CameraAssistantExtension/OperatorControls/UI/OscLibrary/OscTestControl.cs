@@ -125,15 +125,15 @@ namespace CameraAssistantExtension.OperatorControls.UI.OscLibrary
         }
 
         /// <summary>
-        /// The visibility filter is attached before Init, and only cameras are offered; a cancelled
+        /// The visibility and kind filters are set before Init, so only cameras are offered; a cancelled
         /// dialog leaves SelectedItem null, which SetSelectedDevice ignores.
         /// </summary>
         private void LaunchItemPicker()
         {
             var form = new ItemPickerForm();
             form.IsItemVisibleEvent += OnlyShowCamera1;
-            form.Init();
             form.KindFilter = Kind.Camera;
+            form.Init();
             form.ShowDialog();
             SetSelectedDevice(form.SelectedItem?.FQID, form.SelectedItem?.Name);
         }
