@@ -40,8 +40,6 @@ namespace CameraAssistantExtension.Speaker.Admin.Wizard
         public IntroductionWizard()
         {
             InitializeComponent();
-            // Bindings in the XAML resolve against this window's own properties.
-            DataContext = this;
             // Timing starts at construction, not when the window is shown, so the tracked time
             // includes any delay before display.
             windowStopwatch.Start();
@@ -186,6 +184,8 @@ namespace CameraAssistantExtension.Speaker.Admin.Wizard
                     },
                 }
             };
+            // Bindings in the XAML resolve against this window's own properties.
+            DataContext = this;
         }
 
         public ObservableCollection<TutorialCard> TutorialCards { get; set; }

@@ -46,7 +46,6 @@ namespace CameraAssistantExtension.Speaker.Legacy.Wizard
         public IntroductionWizard()
         {
             InitializeComponent();
-            DataContext = this;
 
             windowStopwatch.Start();
 
@@ -175,6 +174,7 @@ namespace CameraAssistantExtension.Speaker.Legacy.Wizard
                     }
                 }
             };
+            DataContext = this;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
