@@ -45,13 +45,7 @@ namespace CameraAssistantExtension.Speaker.Common.Wizard
         /// </summary>
         public IntroductionWizard()
         {
-            // The constructor calls InitializeComponent before TutorialCards is assigned, so
-            // bindings read a null collection at first and only pick up the cards when the window
-            // is shown or a property change is raised.
             InitializeComponent();
-            // The window is its own DataContext so the XAML can bind directly to TutorialCards,
-            // SelectedCard and the start and end flags.
-            DataContext = this;
             // Timing starts at construction, not when the window is shown, so the tracked duration
             // includes any delay before display.
             windowStopwatch.Start();
@@ -151,6 +145,10 @@ namespace CameraAssistantExtension.Speaker.Common.Wizard
                     }
                 }
             };
+            // The window is its own DataContext so the XAML can bind directly to TutorialCards,
+            // SelectedCard and the start and end flags. It is set once the cards are assigned,
+            // as TutorialCards raises no change.
+            DataContext = this;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
