@@ -143,7 +143,8 @@ namespace CameraAssistantExtension.SystemOverview.SiteController.Services
 
         private AuthenticationHeaderValue GetAuthenticationHeader()
         {
-            string credentials = "root:PASSWORD_PLACEHOLDER";
+            // The site controller's root password is a setting (TELVONEX_SITE_CONTROLLER_PASSWORD); by default the built-in one.
+            string credentials = "root:" + (Environment.GetEnvironmentVariable("TELVONEX_SITE_CONTROLLER_PASSWORD") ?? "PASSWORD_PLACEHOLDER");
             var authenticationString = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.ASCII.GetBytes(credentials)));
             return authenticationString;
         }
