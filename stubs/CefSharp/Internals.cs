@@ -34,6 +34,12 @@ namespace CefSharp
         public int HttpStatusCode { get; set; }
         public string Text { get; set; }
 
+        /// <summary>
+        /// Where the frame's meta refresh leads and when; null when it has none.
+        /// </summary>
+        public string RefreshUrl { get; set; }
+        public TimeSpan RefreshDelay { get; set; }
+
         public Task<string> GetTextAsync()
         {
             return Task.FromResult(Text);

@@ -1,7 +1,7 @@
 // Stand-in for CefSharp (the Chromium browser control): one navigation of the stand-in browser. It
 // fetches the page and its frames over HTTP(S) (or from a file), following redirects and asking
 // the request handler about each navigation, every authentication challenge and every certificate
-// error. See the README.
+// error. A frame's meta refresh is followed after the page has loaded (Refresh). See the README.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,6 +23,7 @@ namespace CefSharp
         private const int MaxAuthenticationAttempts = 3;
 
         private static readonly Regex FramePattern = new Regex("<iframe\\b[^>]*?\\ssrc\\s*=\\s*[\"']([^\"']+)[\"']", RegexOptions.IgnoreCase);
+        private static readonly Regex RefreshPattern = new Regex("<meta\\b[^>]*?http-equiv\\s*=\\s*[\"']?refresh[\"']?[^>]*?content\\s*=\\s*[\"']\\s*(\\d+)\\s*;\\s*url\\s*=\\s*([^\"']+)[\"']", RegexOptions.IgnoreCase);
         private static readonly Regex RealmPattern = new Regex("realm\\s*=\\s*\"([^\"]*)\"", RegexOptions.IgnoreCase);
 
         private readonly ChromiumWebBrowser owner;
@@ -68,7 +69,13 @@ namespace CefSharp
                         var frame = new Frame(new Uri(new Uri(MainFrame.Url), WebUtility.HtmlDecode(match.Groups[1].Value)).AbsoluteUri, false);
                         try
                         {
-                            Fetch(frame);
+                            var refresh = RefreshPattern.Match(Fetch(frame) ?? string.Empty);
+                            if (refresh.Success)
+                            {
+                                frame.RefreshDelay = TimeSpan.FromSeconds(int.Parse(refresh.Groups[1].Value));
+                                frame.RefreshUrl = new Uri(new Uri(frame.Url), WebUtility.HtmlDecode(refresh.Groups[2].Value.Trim())).AbsoluteUri;
+                            }
+
                             SubFrames.Add(frame);
                         }
                         catch (LoadFailure)
@@ -88,6 +95,24 @@ namespace CefSharp
             }
 
             return !cancellation.IsCancellationRequested;
+        }
+
+        /// <summary>
+        /// Loads a sub-frame's meta refresh target into it. Returns false when that fails.
+        /// </summary>
+        public bool Refresh(Frame frame)
+        {
+            try
+            {
+                frame.Url = frame.RefreshUrl;
+                frame.RefreshUrl = null;
+                Fetch(frame);
+                return true;
+            }
+            catch (LoadFailure)
+            {
+                return false;
+            }
         }
 
         /// <summary>

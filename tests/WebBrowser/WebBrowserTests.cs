@@ -130,6 +130,15 @@ namespace Telvonex.Tests.WebBrowser
                         }
 
                         break;
+                    case "/login":
+                        body = "<html><body><p>Sign in</p><iframe src=\"/signin\"></iframe></body></html>";
+                        break;
+                    case "/signin":
+                        body = "<html><head><meta http-equiv=\"refresh\" content=\"0;url=/callback\"></head><body>Signing in</body></html>";
+                        break;
+                    case "/callback":
+                        body = "<html><body><p>Token 42</p></body></html>";
+                        break;
                 }
 
                 var bytes = Encoding.UTF8.GetBytes(body);
@@ -160,6 +169,18 @@ namespace Telvonex.Tests.WebBrowser
                 var text = Find(browser, fixture.BaseUrl + "page", "/page");
 
                 Assert.Equal("Hello from the test page", text);
+            }
+        }
+
+        [Fact]
+        public void FindWebFrameReturnsTheTextOfAMatchingSubFrameThatLoadsAfterThePage()
+        {
+            using (var browser = WebBrowserEngine.CreateNew())
+            {
+                // The sign-in frame moves on to the callback once the page has loaded.
+                var text = Find(browser, fixture.BaseUrl + "login", "/callback");
+
+                Assert.Equal("Token 42", text);
             }
         }
 

@@ -3,7 +3,8 @@
 // (PageLoad), then raises the load events on the control's thread in the browser's order:
 // LoadingStateChanged(true), AddressChanged, FrameLoadStart, the frames' start and end,
 // FrameLoadEnd with the HTTP status, LoadingStateChanged(false); a failed load raises LoadError
-// instead of the frame events. See the README.
+// instead of the frame events. A sub-frame's meta refresh then navigates that frame: its own
+// LoadingStateChanged(true), FrameLoadStart, FrameLoadEnd, LoadingStateChanged(false). See the README.
 using System;
 using System.Drawing;
 using System.Threading;
@@ -235,6 +236,39 @@ namespace CefSharp.WinForms
             }
 
             LoadingStateChanged?.Invoke(this, new LoadingStateChangedEventArgs(browser, false));
+
+            foreach (var frame in load.SubFrames)
+            {
+                if (frame.RefreshUrl != null)
+                {
+                    RefreshLater(load, frame);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Follows a sub-frame's meta refresh unless another load or Stop came since its page loaded.
+        /// </summary>
+        private void RefreshLater(PageLoad load, Frame frame)
+        {
+            Task.Delay(frame.RefreshDelay).ContinueWith(delay =>
+            {
+                if (load.Refresh(frame))
+                {
+                    Post(() =>
+                    {
+                        if (currentLoad != null || mainFrame != load.MainFrame)
+                        {
+                            return;
+                        }
+
+                        LoadingStateChanged?.Invoke(this, new LoadingStateChangedEventArgs(browser, true));
+                        FrameLoadStart?.Invoke(this, new FrameLoadStartEventArgs(browser, frame, TransitionType.ClientRedirect));
+                        FrameLoadEnd?.Invoke(this, new FrameLoadEndEventArgs(browser, frame, frame.HttpStatusCode));
+                        LoadingStateChanged?.Invoke(this, new LoadingStateChangedEventArgs(browser, false));
+                    });
+                }
+            });
         }
 
         private void RaiseAborted(PageLoad load)

@@ -595,7 +595,7 @@ namespace Telvonex.WebBrowser.Chromium
                 {
                     this.browserUIWrapper.SetState(BrowserState.Aborted, null);
                 }
-                else if (!this.isShowingError && this.browserUIWrapper.State == BrowserState.Loading)
+                else if (!this.isShowingError && (this.browserUIWrapper.State == BrowserState.Loading || !e.Frame.IsMain))
                 {
                     // An HTTP status of 400 or higher on the main frame is shown as an error, with
                     // an extra hint for 502 and 504.
@@ -615,8 +615,8 @@ namespace Telvonex.WebBrowser.Chromium
                         this.browserUIWrapper.SetState(BrowserState.Error, message);
                     }
 
-                    // The substring match runs on any frame, including sub-frames, while the state
-                    // is still loading.
+                    // The substring match runs on any frame: on the main frame while the state is
+                    // still loading, on a sub-frame also once the page has loaded.
                     if (e.Url != BlankUrl && !string.IsNullOrEmpty(this.frameUrlMatch) && e.Url.Contains(this.frameUrlMatch))
                     {
                         this.TriggerWebFrameMatchAsync(e.Frame).Track(this.tracker, "Trigger web frame match");
