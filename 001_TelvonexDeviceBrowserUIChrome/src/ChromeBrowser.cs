@@ -171,7 +171,8 @@ namespace Telvonex.DeviceBrowser.UI.Chrome
         }
 
         /// <summary>
-        /// Runs on a pool thread because GetSessionId blocks until a session cookie is found.
+        /// Runs on a pool thread because GetSessionId blocks until a session cookie is found or the
+        /// cookie visit ends.
         /// </summary>
         public Task<string> GetSessionIdAsync()
         {
@@ -257,8 +258,8 @@ namespace Telvonex.DeviceBrowser.UI.Chrome
         }
 
         /// <summary>
-        /// Blocks until its own visitor reports a session-id. If no such cookie exists the wait never
-        /// ends. Only this visitor's hit releases it.
+        /// Blocks until its own visitor reports a session-id or its visit ends; without such a cookie
+        /// it returns null. Only this visitor releases it.
         /// </summary>
         private string GetSessionId()
         {
@@ -267,10 +268,13 @@ namespace Telvonex.DeviceBrowser.UI.Chrome
 
             visitor.FoundSessionId += Visitor_FoundSessionId;
             visitor.FoundSessionId += (s, args) => found.Set();
-            Cef.GetGlobalCookieManager().VisitAllCookies(visitor);
+            visitor.VisitEnded += (s, args) => found.Set();
 
-            //Wait for a Signal
-            found.Wait();
+            //Wait for a Signal, if a visit started (none does when no cookies can be read)
+            if (Cef.GetGlobalCookieManager().VisitAllCookies(visitor))
+            {
+                found.Wait();
+            }
 
             return visitor.SessionId;
         }

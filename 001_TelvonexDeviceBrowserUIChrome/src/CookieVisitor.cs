@@ -21,6 +21,11 @@ namespace Telvonex.DeviceBrowser.UI.Chrome
 
         public event SessionIdArgsEventHandler FoundSessionId;
 
+        /// <summary>
+        /// Raised once the visit has ended, with or without a session id.
+        /// </summary>
+        public event EventHandler VisitEnded;
+
         public CookieVisitor()
         {
             IsReady = true;
@@ -86,7 +91,16 @@ namespace Telvonex.DeviceBrowser.UI.Chrome
             return true;
         }
 
-        public void Dispose() { }
+        /// <summary>
+        /// The engine disposes the visitor when the visit ends, also when there is no cookie to visit.
+        /// </summary>
+        public void Dispose()
+        {
+            if (VisitEnded != null)
+            {
+                VisitEnded(this, EventArgs.Empty);
+            }
+        }
 
         protected virtual void OnFoundSessionId(SessionIdArgs sessionID)
         {

@@ -393,11 +393,14 @@ namespace Telvonex.WebBrowser.Chromium
             var visitor = new CookieVisitor(this.tracker);
             this.sessionEvent.Reset();
             visitor.FoundSessionId += this.Visitor_FoundSessionId;
-            Cef.GetGlobalCookieManager().VisitAllCookies(visitor);
+            visitor.VisitEnded += (s, e) => this.sessionEvent.Set();
 
-            // Waits without a timeout; if no session cookie is reported, this thread stays
-            // blocked.
-            this.sessionEvent.WaitOne();
+            // Waits until a session cookie is reported or the visit ends; without a visit (no
+            // cookies can be read) there is nothing to wait for and no session id.
+            if (Cef.GetGlobalCookieManager().VisitAllCookies(visitor))
+            {
+                this.sessionEvent.WaitOne();
+            }
 
             return visitor.SessionId;
         }

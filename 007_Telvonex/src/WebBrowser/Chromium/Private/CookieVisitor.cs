@@ -45,6 +45,11 @@ namespace Telvonex.WebBrowser.Chromium.Private
 
 		public event SessionIdArgsEventHandler FoundSessionId;
 
+		/// <summary>
+		/// Raised once the visit has ended, with or without a session id.
+		/// </summary>
+		public event EventHandler VisitEnded;
+
 		#endregion
 		#region public and internal properties
 
@@ -99,8 +104,12 @@ namespace Telvonex.WebBrowser.Chromium.Private
 
 		#region IDisposable members
 
+		/// <summary>
+		/// The engine disposes the visitor when the visit ends, also when there is no cookie to visit.
+		/// </summary>
 		public void Dispose()
 		{
+			VisitEnded?.Invoke(this, EventArgs.Empty);
 		}
 
 		#endregion

@@ -215,8 +215,8 @@ namespace Telvonex.OptimizerCommon.UI.Chromium
         }
 
         /// <summary>
-        /// GetSessionId blocks until its own cookie visitor reports a session id, so it runs on a
-        /// pool thread. If that visitor never raises FoundSessionId, the task never completes.
+        /// GetSessionId blocks until its own cookie visitor reports a session id or its visit ends,
+        /// so it runs on a pool thread. Without a session cookie the task completes with null.
         /// </summary>
         public Task<string> GetSessionIdAsync()
         {
@@ -305,11 +305,13 @@ namespace Telvonex.OptimizerCommon.UI.Chromium
             var visitorDone = new ManualResetEventSlim(false);
             visitor.FoundSessionId += (s, e) => visitorDone.Set();
             visitor.FoundSessionId += Visitor_FoundSessionId;
-            Cef.GetGlobalCookieManager().VisitAllCookies(visitor);
+            visitor.VisitEnded += (s, e) => visitorDone.Set();
 
             // The wait uses an event that only this visitor sets, so reports from other
-            // visitors, including one started by InternalLoadPage, do not release it.
-            visitorDone.Wait();
+            // visitors, including one started by InternalLoadPage, do not release it. No visit
+            // starts when no cookies can be read.
+            if (Cef.GetGlobalCookieManager().VisitAllCookies(visitor))
+                visitorDone.Wait();
             return visitor.SessionId;
         }
 
